@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.ServiceModel;
+using Vallenex.Business.Mail;
+using QuadaNia.Summarizer.Net.Cloudapp.VallenexBigrams;
+using Bratatra.Framework.Core.Log.Interface;
+
+namespace QuadaNia.Summarizer
+{
+  public class BigramExtractor
+    {
+      /// <summary>
+      /// The client is created once and shared by every caller; it is never closed or rebuilt, so a
+      /// faulted channel stays in use.
+      /// </summary>
+      static NltkWebServiceClient nltk;
+
+      static void InitNltk()
+      {
+        if (nltk == null)
+        {
+          // Transport security means the endpoint must be reached over HTTPS.
+          var binding = new BasicHttpBinding(BasicHttpSecurityMode.Transport);
+          var endpointAddress = new EndpointAddress(@"https://bigrams.example:3124/SecureBigramSvc/NltkWebService.svc");
+
+          nltk = new NltkWebServiceClient(binding, endpointAddress);
+        }
+      }
+
+      public static List<Bigram> GetBigrams(string content)
+      {
+        InitNltk();
+        try
+        {
+          var reqId = Guid.NewGuid();
+
+          var brd = nltk.GetBigrams(reqId, content);
+
+          List<Bigram> bgrms = new List<Bigram>();
+
+          foreach ( QuadaNia.Summarizer.Net.Cloudapp.VallenexBigrams.Bigram b in brd.Bigrams)
+            bgrms.Add( new Bigram(){ Entry = b.Collocation.ToLowerInvariant(), Score= b.Score});
+
+          // Results are ranked by descending score so callers can take the top entries first.
+          if (bgrms.Count > 0)
+            bgrms = bgrms.OrderByDescending( e => e.Score).ToList();
+
+          return bgrms;
+
+        }
+        catch (Exception ex)
+        {
+          // Any failure, including a null response or a null collocation, is logged as a warning
+          // and swallowed, so callers get null rather than an exception.
+          global::Bratatra.Framework.Core.Log.Interface.LogManager.This.PostLog(null, "Error", LogSeverityType.Warning, "Failed to get bigrams",ex);
+        }
+        return null;
+
+      }
+
+      public class Bigram : IStack
+      {
+        /// <summary>
+        /// Bigrams do not belong to a stack and always report -1.
+        /// </summary>
+        public int StackId { get { return -1; } }
+        public string Entry { get; set; }
+        public double Score { get; set; }
+      }
+
+    }
+}

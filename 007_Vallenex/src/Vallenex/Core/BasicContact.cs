@@ -1,0 +1,51 @@
+using System;
+using System.Linq;
+using Bratatra.Core;
+using Vallenex.Core;
+using System.ComponentModel;
+using Vallenex.Core.Utilities;
+
+namespace Vallenex.Core
+{
+    public class BasicContact : ZoominObject
+    {
+        public bool IsCompany { get; set; }
+        public string FirstName { get; set; }
+        public string LastName { get; set; }
+        public string CompanyName { get; set; }
+        public SmtpAddress Address { get; set; }
+
+        public void DeduceNamesFromAddress()
+        {
+            if (IsCompany)
+                return;
+
+            if (string.IsNullOrEmpty(FirstName) && string.IsNullOrEmpty(LastName))
+            {
+                string in1, in2;
+
+                if (!Address.GuessNameFromUser('.', out in1, out in2))
+                    Address.GuessNameFromUser('_', out in1, out in2);
+
+                FirstName = in1;
+                LastName = in2;
+            }
+
+            if (string.IsNullOrEmpty(CompanyName))
+            {
+                string sromain, topLevelDomain;
+                StringExtensions.SplitOnLastToken(Address.Host, '.', out sromain, out topLevelDomain);
+
+                CompanyName = sromain;
+            }        
+        }
+
+        public bool Matches(string searchString)
+        {
+            return (!string.IsNullOrEmpty(Address.Address)
+                    && Address.Address.Contains("@")
+                    && (Address.Address.IndexOf(searchString, StringComparison.InvariantCultureIgnoreCase) >= 0
+                            || (!string.IsNullOrEmpty(Address.DisplayName) && Address.DisplayName.IndexOf(searchString, StringComparison.InvariantCultureIgnoreCase) >= 0)));
+        }
+    }
+}

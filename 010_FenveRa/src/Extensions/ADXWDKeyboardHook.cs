@@ -1,0 +1,13 @@
+namespace FenveRa.Extensions
+{
+    /// <summary>
+    /// Keyboard hook for the word-processor host; it only binds its parent.
+    /// </summary>
+    internal class ADXWDKeyboardHook: OBDELIXKeyboardHook
+    {
+        public ADXWDKeyboardHook(ADXWDHook parent) : base()
+        {                        
+            fParent = parent;
+        }
+    }
+}

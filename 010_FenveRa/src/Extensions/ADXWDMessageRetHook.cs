@@ -1,0 +1,41 @@
+using System;
+using System.Drawing;
+
+using System.Windows.Forms;
+
+namespace FenveRa.Extensions
+{
+    /// <summary>
+    /// After-call hook that replays a click the host swallowed on mouse activation.
+    /// </summary>
+    internal class ADXWDMessageRetHook: OBDELIXMessageRetHook
+    {
+        private const int MA_ACTIVATEANDEAT = 2;
+
+        private ADXWDHook fParent;
+        public ADXWDMessageRetHook(ADXWDHook parent):base()
+        {
+            fParent = parent;
+        }
+        protected override void DefaultHandler(WindowsAPI.CWPRETSTRUCT msg)
+        {
+            Point p;
+            int message = msg.message;           
+            if (message != (int)WindowsMessages.WM_MOUSEACTIVATE) return;
+            // The hook acts only when the host's answer was MA_ACTIVATEANDEAT, which drops the
+            // activating click.
+            if (msg.result == MA_ACTIVATEANDEAT)
+            {
+                p = Control.MousePosition;
+                WindowsAPI.RECT r;
+                WindowsAPI.GetWindowRect(msg.hWnd, out r);
+                // Converts the screen position to window-relative. For example, a cursor at
+                // (500,300) over a window at (400,200) gives (100,100).
+                p.Offset(-r.Left, -r.Top);
+                // Packs the coordinates as lParam (X in the low word, Y in the high word) and
+                // posts the click again with the button-down flag.
+                WindowsAPI.PostMessage(msg.hWnd, 0x201, new IntPtr(1), new IntPtr(p.X + (p.Y << 16)));
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace BelvoNor.Model
+{
+    /// <summary>
+    /// Severity shown with a notification, ordered from least to most severe.
+    /// </summary>
+    public enum VallenexNotificationStyle
+    {
+        Info,
+        Warning,
+        Error
+    }
+}

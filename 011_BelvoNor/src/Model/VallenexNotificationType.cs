@@ -1,0 +1,11 @@
+namespace BelvoNor.Model
+{
+    /// <summary>
+    /// Standard or PermanentMessage; the stored value depends on this order.
+    /// </summary>
+    public enum VallenexNotificationType
+    {
+        Standard,
+        PermanentMessage
+    }
+}

@@ -1,0 +1,17 @@
+using System.Collections.ObjectModel;
+using Vallenex.Core.Common.Model;
+using Vallenex.Core.Common.Model.Service;
+
+namespace BelvoNor.Model
+{
+    /// <summary>
+    /// An empty abstract base over ObservableCollection that model collections derive from.
+    /// </summary>
+    public abstract class ZoominCollection<TVal> : ObservableCollection<TVal>
+    {
+        public ZoominCollection()
+        {
+        }
+    }
+
+}

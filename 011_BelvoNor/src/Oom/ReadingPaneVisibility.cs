@@ -1,0 +1,15 @@
+using NmOutlook2003 = NetOffice.OutlookApi.Enums;
+
+namespace BelvoNor.Oom
+{
+    /// <summary>
+    /// Off is zero, so a default value means the reading pane is hidden.
+    /// </summary>
+    public enum ReadingPaneVisibility
+    {
+        Off,
+        Visible
+    }
+
+
+}
