@@ -565,7 +565,7 @@ namespace FenveRa
                     }
                     if (!IsMailInspector)
                     {
-                        IntPtr InspectorWindowHandle = WindowsAPI.GetNotWordInspectorWindowHandle(inspectorObj);
+                        IntPtr InspectorWindowHandle = OutlookUtils.GetNotWordInspectorWindowHandle(inspectorObj);
                         if (!CheckRegisterOutlookInspector(InspectorWindowHandle))
                         {
                             object ItemObj = OutlookUtils.GetInspectorCurrentItem(inspectorObj);

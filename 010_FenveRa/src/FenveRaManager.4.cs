@@ -9,6 +9,7 @@ using System.IO;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
+using FenveRa.Extensions;
 
 namespace FenveRa
 {

@@ -6,7 +6,7 @@ namespace FenveRa {
 	using System.Reflection;
 	using System.Threading;
 	using FenveRa.Extensions;
-	using FenveRa.Extensions.WindowsAPI;
+	using static FenveRa.Extensions.WindowsAPI;
 
 
 	#region OlInspectorsEvents_SinkHelper

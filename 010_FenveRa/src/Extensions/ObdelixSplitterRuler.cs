@@ -74,9 +74,9 @@ namespace FenveRa.Extensions
                     Marshal.FreeHGlobal(pStr);
                 }
 
-                WindowsAPI.RECT body = new FenveRa.WindowsAPI.RECT();
-                WindowsAPI.RECT split = new FenveRa.WindowsAPI.RECT();
-                WindowsAPI.RECT bounds = new FenveRa.WindowsAPI.RECT();
+                WindowsAPI.RECT body = new WindowsAPI.RECT();
+                WindowsAPI.RECT split = new WindowsAPI.RECT();
+                WindowsAPI.RECT bounds = new WindowsAPI.RECT();
 
                 WindowsAPI.GetWindowRect(parentLayoutHandle, out body);
                 WindowsAPI.GetWindowRect(this.fOwner.Handle, out split);
