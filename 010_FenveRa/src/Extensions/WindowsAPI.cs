@@ -43,11 +43,11 @@ namespace FenveRa.Extensions
         public const int PATINVERT = 0x005A0049;
         public const int ULW_ALPHA = 2;
 
-        private const int RDW_INVALIDATE = 0x0001;
-        private const int RDW_ERASE = 0x0004;
-        private const int RDW_ALLCHILDREN = 0x0080;
-        private const int RDW_UPDATENOW = 0x0100;
-        private const int RDW_FRAME = 0x0400;
+        internal const int RDW_INVALIDATE = 0x0001;
+        internal const int RDW_ERASE = 0x0004;
+        internal const int RDW_ALLCHILDREN = 0x0080;
+        internal const int RDW_UPDATENOW = 0x0100;
+        internal const int RDW_FRAME = 0x0400;
         private const uint GA_ROOT = 2;
 
         public static class SWP
@@ -287,6 +287,7 @@ namespace FenveRa.Extensions
         public delegate int SubclassProc(IntPtr hwnd, int uMsg, IntPtr wParam, IntPtr lParam, ref bool handled);
         public delegate int HookProc(IntPtr wParam, IntPtr lParam, ref bool handled);
         private delegate IntPtr NativeHookProc(int code, IntPtr wParam, IntPtr lParam);
+        internal delegate void TimerProc(IntPtr hWnd, int uMsg, IntPtr nIDEvent, int dwTime);
         private delegate bool EnumWindowsProc(IntPtr hwnd, IntPtr lParam);
 
         #region user32
@@ -347,13 +348,17 @@ namespace FenveRa.Extensions
         [DllImport("user32.dll")]
         private static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int X, int Y, int cx, int cy, int uFlags);
         [DllImport("user32.dll")]
-        private static extern bool RedrawWindow(IntPtr hWnd, IntPtr lprcUpdate, IntPtr hrgnUpdate, int flags);
+        internal static extern bool RedrawWindow(IntPtr hWnd, IntPtr lprcUpdate, IntPtr hrgnUpdate, int flags);
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
         private static extern int GetClassName(IntPtr hWnd, StringBuilder lpClassName, int nMaxCount);
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
         private static extern int GetWindowText(IntPtr hWnd, StringBuilder lpString, int nMaxCount);
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
         private static extern int GetWindowTextLength(IntPtr hWnd);
+        [DllImport("user32.dll")]
+        internal static extern IntPtr SetTimer(IntPtr hWnd, IntPtr nIDEvent, uint uElapse, TimerProc lpTimerFunc);
+        [DllImport("user32.dll")]
+        internal static extern bool KillTimer(IntPtr hWnd, IntPtr uIDEvent);
         [DllImport("user32.dll")]
         private static extern bool EnumChildWindows(IntPtr hWndParent, EnumWindowsProc lpEnumFunc, IntPtr lParam);
 
@@ -418,7 +423,7 @@ namespace FenveRa.Extensions
         [DllImport("user32.dll")]
         public static extern short GetKeyState(int nVirtKey);
         [DllImport("user32.dll")]
-        private static extern int GetSysColor(int nIndex);
+        internal static extern int GetSysColor(int nIndex);
 
         [DllImport("user32.dll")]
         private static extern IntPtr SetWindowsHookEx(int idHook, NativeHookProc lpfn, IntPtr hMod, int dwThreadId);
@@ -462,9 +467,9 @@ namespace FenveRa.Extensions
         private static extern int GetModuleFileNameApi(IntPtr hModule, StringBuilder lpFilename, int nSize);
         [DllImport("kernel32.dll", CharSet = CharSet.Auto, EntryPoint = "GetTempPath")]
         private static extern int GetTempPathApi(int nBufferLength, StringBuilder lpBuffer);
-        [DllImport("kernel32.dll", CharSet = CharSet.Auto)]
+        [DllImport("kernel32.dll", CharSet = CharSet.Unicode, EntryPoint = "GlobalFindAtomW")]
         public static extern ushort FindAtom(string lpString);
-        [DllImport("kernel32.dll")]
+        [DllImport("kernel32.dll", EntryPoint = "GlobalDeleteAtom")]
         public static extern ushort DeleteAtom(ushort nAtom);
         [DllImport("kernel32.dll")]
         public static extern uint GetTickCount();
@@ -608,11 +613,6 @@ namespace FenveRa.Extensions
             RedrawWindow(hWnd, IntPtr.Zero, IntPtr.Zero, RDW_INVALIDATE | RDW_ERASE | RDW_FRAME | RDW_ALLCHILDREN);
         }
 
-        internal static void RedrawAll(IntPtr hWnd)
-        {
-            RedrawWindow(hWnd, IntPtr.Zero, IntPtr.Zero, RDW_INVALIDATE | RDW_ERASE | RDW_FRAME | RDW_ALLCHILDREN | RDW_UPDATENOW);
-        }
-
         // Grows the window by one pixel and puts it back, which makes it lay out its panes again.
         public static void RefreshWindowThroughDistortion(IntPtr hWnd)
         {
@@ -704,11 +704,6 @@ namespace FenveRa.Extensions
             SystemFonts.MenuFont.ToLogFont(lf);
             lf.lfWeight = (int)weight;
             return lf;
-        }
-
-        internal static Color GetSysColor(SysColor color)
-        {
-            return ColorTranslator.FromWin32(GetSysColor((int)color));
         }
 
         #endregion
