@@ -890,7 +890,7 @@ namespace FenveRa.Extensions
 		{
 			switch(m.Msg)
 			{
-				case (int)SubclassMessages.msgSetDragItems             :  
+				case int msg when msg == SubclassMessages.msgSetDragItems:
 					if (m.LParam != IntPtr.Zero)
 					{
 						this.InitializeItems(m.LParam);

@@ -79,6 +79,13 @@ namespace FenveRa.Extensions
             return IntPtr.Zero;
         }
 
+        private static bool Matches(IntPtr h, string windowName, string windowClass, bool visible)
+        {
+            return (string.IsNullOrEmpty(windowClass) || WindowsAPI.GetClassName(h) == windowClass) &&
+                (string.IsNullOrEmpty(windowName) || WindowsAPI.GetWindowText(h) == windowName) &&
+                (!visible || WindowsAPI.IsWindowVisible(h));
+        }
+
         // The first window at any depth below parent matching name and class.
         public static IntPtr FindAnyChildWindow(IntPtr parent, string windowName, string windowClass, bool visible)
         {

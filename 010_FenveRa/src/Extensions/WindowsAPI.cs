@@ -160,8 +160,8 @@ namespace FenveRa.Extensions
         [StructLayout(LayoutKind.Sequential)]
         public struct POINT
         {
-            public int x;
-            public int y;
+            public int X;
+            public int Y;
         }
 
         [StructLayout(LayoutKind.Sequential)]
@@ -212,7 +212,7 @@ namespace FenveRa.Extensions
         [StructLayout(LayoutKind.Sequential)]
         public struct CWPRETSTRUCT
         {
-            public IntPtr lResult;
+            public nint result;
             public IntPtr lParam;
             public IntPtr wParam;
             public int message;
@@ -303,9 +303,9 @@ namespace FenveRa.Extensions
         [DllImport("user32.dll", CharSet = CharSet.Unicode)]
         public static extern uint RegisterWindowMessage(string lpString);
         [DllImport("user32.dll")]
-        public static extern bool PeekMessageA(out MSG lpMsg, IntPtr hWnd, uint wMsgFilterMin, uint wMsgFilterMax, uint wRemoveMsg);
+        public static extern bool PeekMessageA(out MSG lpMsg, HandleRef hWnd, uint wMsgFilterMin, uint wMsgFilterMax, uint wRemoveMsg);
         [DllImport("user32.dll")]
-        public static extern bool PeekMessageW(out MSG lpMsg, IntPtr hWnd, uint wMsgFilterMin, uint wMsgFilterMax, uint wRemoveMsg);
+        public static extern bool PeekMessageW(out MSG lpMsg, HandleRef hWnd, uint wMsgFilterMin, uint wMsgFilterMax, uint wRemoveMsg);
         [DllImport("user32.dll")]
         public static extern IntPtr DispatchMessageA(ref MSG lpmsg);
         [DllImport("user32.dll")]
@@ -650,6 +650,14 @@ namespace FenveRa.Extensions
             pos.cy = r.Bottom - r.Top;
         }
 
+        public static void RectToWindowPos(Rectangle r, ref WINDOWPOS pos)
+        {
+            pos.x = r.X;
+            pos.y = r.Y;
+            pos.cx = r.Width;
+            pos.cy = r.Height;
+        }
+
         public static void WindowPosToRect(WINDOWPOS pos, ref RECT r)
         {
             r.Left = pos.x;
@@ -672,8 +680,8 @@ namespace FenveRa.Extensions
         public static POINT GetApiPoint(int x, int y)
         {
             POINT p = new POINT();
-            p.x = x;
-            p.y = y;
+            p.X = x;
+            p.Y = y;
             return p;
         }
 
@@ -684,7 +692,7 @@ namespace FenveRa.Extensions
 
         public static Point GetNetPoint(POINT p)
         {
-            return new Point(p.x, p.y);
+            return new Point(p.X, p.Y);
         }
 
         public static Rectangle GetNetRect(RECT r)
@@ -767,7 +775,7 @@ namespace FenveRa.Extensions
 
         // Replaces the window procedure of Handle; OnCallWndProc sees each message first and the
         // message goes on to the old procedure unless a handler sets handled.
-        internal class CustomSubclass : IDisposable
+        internal class CustomSubclass
         {
             protected IntPtr handle = IntPtr.Zero;
             private IntPtr oldProc = IntPtr.Zero;
@@ -816,11 +824,6 @@ namespace FenveRa.Extensions
                 if (!handled)
                     result = (int)DefaultWndProc(hwnd, uMsg, wParam, lParam);
                 return result;
-            }
-
-            public void Dispose()
-            {
-                Handle = IntPtr.Zero;
             }
         }
 
