@@ -553,14 +553,16 @@ namespace FenveRa.Extensions
             return SetWindowLongCheckUnicode(hWnd, nIndex, Marshal.GetFunctionPointerForDelegate(proc));
         }
 
-        // SetWindowPos can drop style bits set by the window itself (e.g. the visible bit while
-        // redraw is off), so the style read before the move is written back when it changed.
+        // The window procedures on the way may change the style while the window moves; the style
+        // from before is written back, apart from the visible bit that the flags may switch.
         public static bool SetWindowPosAndRestoreStyle(IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int cx, int cy, int flags)
         {
-            IntPtr style = GetWindowLongCheckUnicode(hWnd, GWL_STYLE);
+            long before = (long)GetWindowLongCheckUnicode(hWnd, GWL_STYLE);
             bool result = SetWindowPos(hWnd, hWndInsertAfter, x, y, cx, cy, flags);
-            if (GetWindowLongCheckUnicode(hWnd, GWL_STYLE) != style)
-                SetWindowLongCheckUnicode(hWnd, GWL_STYLE, style);
+            long after = (long)GetWindowLongCheckUnicode(hWnd, GWL_STYLE);
+            long restored = (before & ~(long)WS_VISIBLE) | (after & WS_VISIBLE);
+            if (restored != after)
+                SetWindowLongCheckUnicode(hWnd, GWL_STYLE, new IntPtr(restored));
             return result;
         }
 
