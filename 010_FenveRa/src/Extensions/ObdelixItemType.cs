@@ -32,6 +32,7 @@ namespace FenveRa.Extensions
         OlDistributionListInspector = 32,
         OlDefaultInspector = 33,
         OlMobileInspector = 34,
+        OlEnvelopeCommandBarForWordInspectorPreviwControl = 35,
         OfficeTaskPane = 41,
         OlExplorerDock = OfficeTaskPane,
         Ol10651066 = 51,

@@ -13,7 +13,7 @@ namespace FenveRa.Extensions
 
     // A pane controller's neighbours and areas, handed over when the controller is replaced.
     [StructLayout(LayoutKind.Sequential)]
-    public struct AppWindowControllerParam
+    internal struct AppWindowControllerParam
     {
         public IntPtr PrevHandle;
         public IntPtr NextHandle;
@@ -32,7 +32,7 @@ namespace FenveRa.Extensions
 
     // Sent with msgDragOverMinimized; the receiver may set Effect and Expand.
     [StructLayout(LayoutKind.Sequential)]
-    public struct ObdelixDragOverMinimizedParams
+    internal struct ObdelixDragOverMinimizedParams
     {
         public IntPtr DataObject;
         public int KeyState;
