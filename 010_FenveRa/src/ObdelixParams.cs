@@ -61,9 +61,10 @@ namespace FenveRa
     }
 
     // One form in a region container, as the forms send it with msgAddForm, msgDeleteForm and
-    // msgUpdateFormParam, and as arrays of it are read by ObdelixMarshal.
+    // msgUpdateFormParam, and as arrays of it are read by ObdelixMarshal. With msgSetContainer it
+    // also carries the container's position and its form list (Count entries at List).
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-    public struct ObdelixFormParam
+    internal struct ObdelixFormParam
     {
         public IntPtr FormHandle;
         public IntPtr AppHandle;
@@ -71,6 +72,9 @@ namespace FenveRa
         public OBDELIXWindowLayout Layout;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
         public string Caption;
+        public WindowsAPI.WINDOWPOS MainPos;
+        public int Count;
+        public IntPtr List;
     }
 
     // Size and state of a region, exchanged with msgGetRegionParam and msgSetRegionParam.
