@@ -703,7 +703,10 @@ namespace Bratatra.Core.Analytics
     public class GoogleAnalyticsEngine : AnalyticsEngine
     {
         #region Constant
-        private const string EndPointURL = "http://www.google-analytics.com/collect";
+        /// <summary>
+        /// The collect URL hits are posted to; a setting so another collector can take them.
+        /// </summary>
+        public static string EndPointURL = "http://www.google-analytics.com/collect";
         private const string SSLEndPointURL = "https://ssl.google-analytics.com/collect";
 
         private const string ProtocolVersionParam = "v";
@@ -989,12 +992,17 @@ namespace Bratatra.Core.Analytics
             switch (property)
             {
                 case AnalyticsProperty.AppName:
+                case AnalyticsProperty.ApplicationName:
                     return NameAppParam;
                 case AnalyticsProperty.AppVersion:
+                case AnalyticsProperty.ApplicationVersion:
                     return VersionAppParam;
                 case AnalyticsProperty.User:
                     return UserIDParam;
+                case AnalyticsProperty.ClientId:
+                    return ClientIDParam;
                 case AnalyticsProperty.Language:
+                case AnalyticsProperty.UserLanguage:
                     return UserLanguageParam;
                 default:
                     return null;

@@ -19,5 +19,10 @@ namespace Bratatra.Core.Analytics
 		DeviceName,
 		NetworkProvider,
 		NetworkAddress,
+		ClientId,
+		ApplicationName,
+		ApplicationVersion,
+		OperatingSystem,
+		UserLanguage,
 	}
 }

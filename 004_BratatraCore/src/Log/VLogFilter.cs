@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading;
 using System.Linq.Expressions;
-using Bratatra.Core.Helper;
+using Bratatra.Core.Helpers;
 
 #endregion
 namespace Bratatra.Core.Log {

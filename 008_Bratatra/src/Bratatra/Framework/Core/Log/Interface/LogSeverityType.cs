@@ -14,6 +14,9 @@ namespace Bratatra.Framework.Core.Log.Interface
     Info,
     DebugInfo,
     Performance,
-    Exception
+    Exception,
+    Debug,
+    Information,
+    Major
   }
 }

@@ -1,4 +1,4 @@
-namespace Vallenex.Core.Common.Helper
+namespace Bratatra.Core.Helper
 {
     public static class ObjectHelper
     {
