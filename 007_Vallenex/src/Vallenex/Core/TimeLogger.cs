@@ -23,6 +23,7 @@ namespace Vallenex.Core
         private bool _disposed = false;
 
         private readonly int _logThresholdInMilliseconds;
+        private readonly LogMode _mode;
 
 
         public TimeLogger(int pLogThresholdInMilliseconds = 0)
@@ -43,6 +44,12 @@ namespace Vallenex.Core
             }
 
             _operationName = pOperationName;
+        }
+
+        public TimeLogger(string pOperationName, LogMode pMode)
+            : this(pOperationName)
+        {
+            _mode = pMode;
         }
 
         public void Dispose()
@@ -83,7 +90,7 @@ namespace Vallenex.Core
                 {
                     // Arguments are reordered by index. Level 2, 1.5 s and "Load" give "2 -
                     // Elapsed : 00:00:01.5000000 - Load".
-                    LogManager.This.PostLog(this, "Time Log", LogSeverityType.Information,
+                    LogManager.This.PostLog(this, "Time Log", _mode == LogMode.PerformanceMonitor ? LogSeverityType.Performance : LogSeverityType.Information,
                                            string.Format("{0} - Elapsed : {2} - {1}", _level, _operationName,
                                                          operationDuration.ToString()));
                 }

@@ -82,7 +82,7 @@ namespace Vallenex.Core.Utilities
         /// Reverses ListToCommaSeparatedString by turning %COMMA% back into commas. Empty entries
         /// are dropped, so "a,,b" gives two items. Null gives an empty list.
         /// </summary>
-        public static List<string> CommaSeparatedStringToList(string commaSeparatedString)
+        public static List<string> CommaSeparatedStringToList(this string commaSeparatedString)
         {
             var elements = commaSeparatedString == null ? new List<string>() : commaSeparatedString.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
             for (int i = 0; i < elements.Count; i++)
@@ -97,7 +97,7 @@ namespace Vallenex.Core.Utilities
         /// Commas inside elements are encoded, so ["a,b","c"] becomes "a%COMMA%b,c". A null list
         /// returns null. Elements must be non-null. Empty elements do not survive the round trip.
         /// </summary>
-        public static string ListToCommaSeparatedString(List<string> elements)
+        public static string ListToCommaSeparatedString(this List<string> elements)
         {
             if (elements != null)
             {
@@ -125,7 +125,7 @@ namespace Vallenex.Core.Utilities
             }
         }
 
-        public static string CleanString(string str)
+        public static string CleanString(this string str)
         {
             if (!string.IsNullOrEmpty(str))
             {
@@ -141,7 +141,7 @@ namespace Vallenex.Core.Utilities
             return str;
         }
 
-        public static string ToTitleCase(string str)
+        public static string ToTitleCase(this string str)
         {
             if (!string.IsNullOrEmpty(str))
             {
@@ -178,7 +178,7 @@ namespace Vallenex.Core.Utilities
             return false;
         }
 
-        public static int FastHashCode(string str)
+        public static int FastHashCode(this string str)
         {
             //P.S This does not guarantee matching results on all machines and different builds of the lib
             var hasher = new MurmurHash2Unsafe();
@@ -187,7 +187,7 @@ namespace Vallenex.Core.Utilities
             return (int)hasher.Hash(Encoding.Unicode.GetBytes(str));
         }
 
-        public static string ComputeMd5Hash(string input)
+        public static string ComputeMd5Hash(this string input)
         {
             // Create a new instance of the MD5 object.
             var md5Hasher = MD5.Create();

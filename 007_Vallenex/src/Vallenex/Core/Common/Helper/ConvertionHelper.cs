@@ -1,4 +1,5 @@
 using System;
+using Bratatra.Core.Helper;
 using System.Linq;
 using System.ComponentModel;
 

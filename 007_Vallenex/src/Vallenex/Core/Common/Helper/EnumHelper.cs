@@ -1,4 +1,5 @@
 using System;
+using Bratatra.Core.Helper;
 
 namespace Vallenex.Core.Common.Helper
 {

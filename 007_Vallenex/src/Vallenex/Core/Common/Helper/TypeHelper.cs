@@ -1,4 +1,5 @@
 using System;
+using Bratatra.Core.Helper;
 using System.Collections.Generic;
 using System.Reflection;
 

@@ -66,7 +66,7 @@ namespace Vallenex.Core.Common.Model
         /// Builds a placeholder address for a stack: company contacts give "fake@" plus the company
         /// name, people give their own address.
         /// </summary>
-        public static SmtpAddress GenerateDummyEmail(StackFilterBase filter, bool isOtherBox)
+        public static SmtpAddress GenerateDummyEmail(StackFilterBase filter, bool isOtherBox = false)
         {
             BasicContact c = filter.GetImageRequest();
             string address = "";
