@@ -11,7 +11,7 @@ namespace NetOffice
 		internal readonly Dictionary<string, object> Bag = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 		private readonly Dictionary<string, Delegate> _events = new Dictionary<string, Delegate>();
 
-		public COMObject() { Core = this; }
+		internal COMObject() { Core = this; }
 		public COMObject(COMObject parentObject, object comProxy) { Core = comProxy is COMObject c ? c.Core : comProxy; }
 		public COMObject(COMObject replacedObject) : this(null, replacedObject) { }
 
@@ -121,7 +121,7 @@ namespace NetOffice.OfficeApi
 
 namespace NetOffice.OutlookApi.Tools
 {
-	public class COMAddin : COMObject { }
+	public class COMAddin { }
 }
 
 namespace stdole

@@ -112,6 +112,7 @@ namespace NetOffice.OutlookApi
 			}
 			else throw Fail("The stand-in creates only mail and contact items.");
 			item.Set("Parent", folder.F);
+			item.Set("CreationTime", DateTime.Now);
 			return item;
 		}
 
@@ -123,6 +124,7 @@ namespace NetOffice.OutlookApi
 			var f = ((MAPIFolder)k.Get("Parent")).F;
 			if (f.deleted) throw Fail("The folder has been deleted.");
 			if (k.Get("EntryID") == null) k.Set("EntryID", NewId());
+			k.Set("LastModificationTime", DateTime.Now);
 			if (f.list.Contains(k))
 			{
 				f.ItemsC.Ev<Items_ItemChangeEventHandler>("ItemChange")?.Invoke(k);
@@ -207,6 +209,7 @@ namespace NetOffice.OutlookApi
 		{
 			var scope = (Scope ?? "").Split(',').Select(s => s.Trim().Trim('\'', '"')).Where(s => s.Length > 0)
 				.Select(p => Mem.Find(A._session, p)).ToList();
+			if (scope.Count == 0) throw Mem.Fail("The search has no scope.");
 			var search = new Search(scope, new DaslFilter(Filter as string), SearchSubFolders is bool b && b, Tag as string);
 			var app = A;
 			void Complete() => app.Ev<Application_AdvancedSearchCompleteEventHandler>("AdvancedSearchComplete")?.Invoke(search);
@@ -242,7 +245,7 @@ namespace NetOffice.OutlookApi
 		internal Application app;
 		internal readonly Dictionary<string, AddressEntry> book = new Dictionary<string, AddressEntry>(StringComparer.OrdinalIgnoreCase);
 
-		public _NameSpace() { Stores = new Stores { session = this }; }
+		internal _NameSpace() { Stores = new Stores { session = this }; }
 
 		public Accounts Accounts { get; } = new Accounts();
 		public Stores Stores { get; }
@@ -339,6 +342,7 @@ namespace NetOffice.OutlookApi
 
 	public class AddressEntry : COMObject
 	{
+		internal AddressEntry() { }
 		public string ID { get; } = Mem.NewId();
 		public string Address { get; set; }
 		public string Name { get; set; }
@@ -350,7 +354,8 @@ namespace NetOffice.OutlookApi
 
 	public class AddressEntries : COMObject, IEnumerable
 	{
-		public IEnumerator GetEnumerator() => Enumerable.Empty<AddressEntry>().GetEnumerator();
+		internal readonly List<AddressEntry> list = new List<AddressEntry>();
+		public IEnumerator GetEnumerator() => list.GetEnumerator();
 	}
 
 	// The Exchange side of an address entry: its SMTP address is the entry's PR_SMTP_ADDRESS.
@@ -393,7 +398,7 @@ namespace NetOffice.OutlookApi
 		internal object icon;
 		internal OlShowItemCount showItemCount = OlShowItemCount.olShowUnreadItemCount;
 
-		public MAPIFolder() { }
+		internal MAPIFolder() { }
 		public MAPIFolder(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
 
 		internal MAPIFolder F => As<MAPIFolder>();
@@ -450,7 +455,7 @@ namespace NetOffice.OutlookApi
 		internal MAPIFolder owner;
 		internal readonly List<Folder> list = new List<Folder>();
 
-		public _Folders() { }
+		internal _Folders() { }
 		public _Folders(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
 
 		private _Folders L => As<_Folders>();
@@ -488,7 +493,7 @@ namespace NetOffice.OutlookApi
 	{
 		internal MAPIFolder owner;
 
-		public _Items() { }
+		internal _Items() { }
 		public _Items(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
 
 		private MAPIFolder O => As<_Items>().owner;
@@ -513,7 +518,7 @@ namespace NetOffice.OutlookApi
 	{
 		private Recipients _recipients;
 
-		public _MailItem() { }
+		internal _MailItem() { }
 		public _MailItem(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
 
 		private _MailItem M => As<_MailItem>();
@@ -573,7 +578,7 @@ namespace NetOffice.OutlookApi
 
 	public class MailItem : _MailItem
 	{
-		public MailItem() { }
+		internal MailItem() { }
 		public MailItem(_MailItem replacedObject) : base(null, replacedObject) { }
 	}
 
@@ -581,7 +586,7 @@ namespace NetOffice.OutlookApi
 	{
 		private Attachments _attachments;
 
-		public ContactItem() { }
+		internal ContactItem() { }
 		public ContactItem(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
 
 		public string EntryID => Get("EntryID") as string;
@@ -677,7 +682,7 @@ namespace NetOffice.OutlookApi
 		internal OlAutoPreview autoPreview = OlAutoPreview.olAutoPreviewNone;
 		internal _Views views;
 
-		public View() { }
+		internal View() { }
 		public View(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
 
 		internal View V => As<View>();
@@ -696,7 +701,7 @@ namespace NetOffice.OutlookApi
 
 	public class TableView : View
 	{
-		public TableView() { }
+		internal TableView() { }
 		public TableView(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
 
 		public OlAutoPreview AutoPreview { get => V.autoPreview; set => V.autoPreview = value; }
@@ -714,7 +719,7 @@ namespace NetOffice.OutlookApi
 		internal Selection selection;
 		internal readonly HashSet<OlPane> hidden = new HashSet<OlPane>();
 
-		public _Explorer() { }
+		internal _Explorer() { }
 		public _Explorer(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
 
 		internal _Explorer E => As<_Explorer>();
@@ -779,7 +784,7 @@ namespace NetOffice.OutlookApi
 
 	public class Explorer : _Explorer
 	{
-		public Explorer() { }
+		internal Explorer() { }
 		public Explorer(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
 		public Explorer(_Explorer replacedObject) : base(null, replacedObject) { }
 
@@ -795,7 +800,7 @@ namespace NetOffice.OutlookApi
 		internal Application app;
 		internal readonly List<Explorer> list = new List<Explorer>();
 
-		public _Explorers() { }
+		internal _Explorers() { }
 		public _Explorers(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
 
 		private _Explorers X => As<_Explorers>();
@@ -824,7 +829,7 @@ namespace NetOffice.OutlookApi
 	{
 		internal readonly List<object> list = new List<object>();
 
-		public Selection() { }
+		internal Selection() { }
 		public Selection(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
 
 		private Selection S => As<Selection>();
@@ -838,7 +843,7 @@ namespace NetOffice.OutlookApi
 		internal Application app;
 		internal object item;
 
-		public _Inspector() { }
+		internal _Inspector() { }
 		public _Inspector(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
 
 		private _Inspector I => As<_Inspector>();
@@ -856,7 +861,7 @@ namespace NetOffice.OutlookApi
 
 	public class Inspector : _Inspector
 	{
-		public Inspector() { }
+		internal Inspector() { }
 		public Inspector(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
 		public Inspector(_Inspector replacedObject) : base(null, replacedObject) { }
 
@@ -876,7 +881,7 @@ namespace NetOffice.OutlookApi
 		internal Application app;
 		internal readonly List<Inspector> list = new List<Inspector>();
 
-		public _Inspectors() { }
+		internal _Inspectors() { }
 		public _Inspectors(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
 
 		private _Inspectors X => As<_Inspectors>();
