@@ -12,6 +12,7 @@ namespace FenveRa
     using Microsoft.Win32;
 
     using FenveRa.Extensions;
+    using OBDELIXMessage = FenveRa.CustomWindowMessage;
 
     using System.Diagnostics.CodeAnalysis;
 
