@@ -37,14 +37,14 @@ namespace Stubs.OutlookHost
 			var addin = new ThisAddIn();
 			Array custom = new object[0];
 			Call("OnConnection", () => ((IDTExtensibility2)addin).OnConnection(outlook, ext_ConnectMode.ext_cm_Startup, addin, ref custom));
-			Call("GetCustomUI", () => Console.WriteLine(((IRibbonExtensibility)addin).GetCustomUI("Microsoft.Outlook.Explorer")));
+			Call("GetCustomUI", () => Console.WriteLine(((IRibbonExtensibility)addin).GetCustomUI("Microsoft.Outlook.Explorer").Length + " characters of ribbon XML"));
 			Call("Ribbon_Load", () => addin.Ribbon_Load(new RibbonUI()));
 			Call("CTPFactoryAvailable", () => ((ICustomTaskPaneConsumer)addin).CTPFactoryAvailable(null)); // no task panes here
 
 			var dispatcher = Dispatcher.CurrentDispatcher;
 			var frame = new DispatcherFrame();
-			Task.Delay(3000).ContinueWith(t => dispatcher.BeginInvoke(new Action(() => Call("new mail", () => Deliver(inbox, "sam@example.org", "Contract draft")))));
-			Task.Delay(6000).ContinueWith(t => dispatcher.BeginInvoke(new Action(() => frame.Continue = false)));
+			Task.Delay(3000).ContinueWith(t => dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => Call("new mail", () => Deliver(inbox, "sam@example.org", "Contract draft")))));
+			Task.Delay(6000).ContinueWith(t => dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => frame.Continue = false)));
 			Dispatcher.PushFrame(frame);
 
 			Call("OnDisconnection", () => ((IDTExtensibility2)addin).OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom));
