@@ -15,7 +15,7 @@ namespace BelvoNor.Helpers
         static string GetApplicationFolder()
         {
             // CodeBase gives the assembly's original location rather than a shadow-copy location.
-            return Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).AbsolutePath);
+            return Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
         }
 
         static bool IsUpdateRunning()
