@@ -204,14 +204,14 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
             int signatureIndex = 0;
             int finalHeaderEnd = _allHeaders.Count > 0 ? _allHeaders.Last().End : -1;
             TextBlockLocation lastSignature = _allSignatures.Count > 0 ? _allSignatures.Last() : null;
-            for (int i = _cleanedScanIndex; i < _lines.Count && i < maxLine; i++)
+            for (int i = _cleanedScanIndex; i < _lines.Count && i < maxLine; i++, _cleanedScanIndex++)
             {
                 bool shouldRetain = true;
 
                 // Lines after the last signature are dropped in two cases. The first is when that
                 // signature spans more than 3 lines and ends within 20 lines of the end. The
                 // second is when no header ends after it.
-                if (lastSignature != null && i > lastSignature.End)
+                if (lastSignature != null && i >= lastSignature.End)
                 {
                     if (lastSignature.Count > 3 && _lines.Count - lastSignature.End < 20)
                         continue;
@@ -226,7 +226,7 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
                     TextBlockLocation loc = _allHeaders[headerIndex];
                     if (i < loc.Offset)
                         break;
-                    if (i <= loc.End) 
+                    if (i < loc.End) 
                     {
                         shouldRetain = false;
                         break;
@@ -241,7 +241,7 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
                     TextBlockLocation loc = _allSignatures[signatureIndex];
                     if (i < loc.Offset)
                         break;
-                    if (i <= loc.End) 
+                    if (i < loc.End) 
                     {
                         shouldRetain = false;
                         break;
@@ -255,8 +255,6 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
                       cleanLine = CleanOther(_lines[i], _senderList);
                     _cleanedLines.Add(cleanLine.Trim());
                 }
-
-                _cleanedScanIndex++;
             }
         }
 

@@ -276,7 +276,7 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
                         if (!LooksLikePartOfSignature(pTextToProcess[j]))
                         {
                             // Count is set to offset difference
-                            textBlockLocations[i].Count = j - startOfSignatureOffset;
+                            textBlockLocations[i].Count = j - textBlockLocations[i].Offset;
 
                             // Time to stop
                             break;
