@@ -16,13 +16,18 @@ namespace QuadaNia.Summarizer
       /// </summary>
       static NltkWebServiceClient nltk;
 
+      /// <summary>
+      /// Address of the bigram service, read when the client is first created.
+      /// </summary>
+      public static string ServiceUrl { get; set; } = @"https://bigrams.example:3124/SecureBigramSvc/NltkWebService.svc";
+
       static void InitNltk()
       {
         if (nltk == null)
         {
-          // Transport security means the endpoint must be reached over HTTPS.
-          var binding = new BasicHttpBinding(BasicHttpSecurityMode.Transport);
-          var endpointAddress = new EndpointAddress(@"https://bigrams.example:3124/SecureBigramSvc/NltkWebService.svc");
+          // Transport security for an HTTPS address; an HTTP address is reached without it.
+          var binding = new BasicHttpBinding(ServiceUrl.StartsWith("https:", StringComparison.OrdinalIgnoreCase) ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None);
+          var endpointAddress = new EndpointAddress(ServiceUrl);
 
           nltk = new NltkWebServiceClient(binding, endpointAddress);
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Mail;
 using OpenTextSummarizer;
+using Bratatra.EP.Summarizer.Engine.OpenTextSummarizer;
 
 namespace Vallenex.Summarizer
 {

@@ -16,7 +16,7 @@ namespace Vallenex.Summarizer
     {
         string _body;
         public MessageSummarizerRequest() { }
-        public VallenexSummarizerVersion Version { get; set; }
+        public ZoominSummarizerVersion Version { get; set; }
         public string Subject { get; set; }
 
         public SmtpAddress From { get; set; }
@@ -42,36 +42,36 @@ namespace Vallenex.Summarizer
     {
         public const int DefaultKeywordCount = 4;
 
-        public VallenexSummarizerVersion Version { get; set; }
+        public ZoominSummarizerVersion Version { get; set; }
         public string Summary { get; set; }
         public string FilteredText { get; set; }
 
-        VallenexStringSet _kws;
-        public VallenexStringSet KeyworsdSet
+        ZoominStringSet _kws;
+        public ZoominStringSet KeyworsdSet
         {
             get
             {
-                return _kws ?? (_kws = new VallenexStringSet(Keywords));
+                return _kws ?? (_kws = new ZoominStringSet(Keywords));
             }
             set { _kws = value; }
         }
 
-        VallenexStringSet _ss;
-        public VallenexStringSet StemsSet
+        ZoominStringSet _ss;
+        public ZoominStringSet StemsSet
         {
             get
             {
-                return _ss ?? (_ss = new VallenexStringSet(Stems));
+                return _ss ?? (_ss = new ZoominStringSet(Stems));
             }
             set { _ss = value; }
         }
 
-        VallenexStringSet _bs;
-        public VallenexStringSet BigramsSet
+        ZoominStringSet _bs;
+        public ZoominStringSet BigramsSet
         {
             get
             {
-                return _bs ?? (_bs = new VallenexStringSet(Bigrams));
+                return _bs ?? (_bs = new ZoominStringSet(Bigrams));
             }
             set { _bs = value; }
         }

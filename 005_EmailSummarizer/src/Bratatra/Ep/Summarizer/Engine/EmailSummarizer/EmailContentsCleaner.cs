@@ -43,7 +43,8 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
         public enum ProcessMailPart
         {
            All,                 // (default) gets all the mail body
-           RecentReply          // only get the most recent reply
+           RecentReply,         // only get the most recent reply
+           NextFewLeadingLines  // asked by MailSummarizer; filtered as All, GetFilteredFirstPart gives the leading lines
         }
 
         const string DUMMYNAME = "dummy";
