@@ -41,7 +41,7 @@ namespace Tests
 			Assert.DoesNotContain("555", text);
 			Assert.DoesNotContain("From:", text);
 			Assert.DoesNotContain("Mary Jones", text);
-			Assert.Equal("Hi team,\r\nThe budget review moved to Thursday.", cleaner.GetFilteredFirstPart().Split(new[] { "\r\n" }, System.StringSplitOptions.None).Take(2).Aggregate((a, b) => a + "\r\n" + b));
+			Assert.Equal("Hi team,\r\nThe budget review moved to Thursday.\r\nPlease send the budget figures before the review, see  for the template.\r\n", cleaner.GetFilteredFirstPart());
 		}
 
 		[Fact]
