@@ -511,13 +511,13 @@ namespace FenveRa
 
             using (ErrorEventArgs ea = new ErrorEventArgs(e))
             {
-                if (errorHandler != null)
+                if (at != null)
                 {
                     // The handler runs inside an event-raising scope with LockRegionState, so
                     // region state stays fixed while user code handles the error.
                     using (new OBDELIXEventRaising("OnError", EventOptions.LockRegionState))
                     {
-                        errorHandler(this, ea);
+                        at(this, ea);
                     }
                 }
                 if (!ea.Handled)

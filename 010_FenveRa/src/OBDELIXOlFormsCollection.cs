@@ -1,0 +1,54 @@
+using System;
+using System.Collections;
+
+namespace FenveRa
+{
+    /// <summary>The items of a FenveRaManager; each item learns its manager when added.</summary>
+    public sealed class OBDELIXOlFormsCollection : CollectionBase
+    {
+        private FenveRaManager owner;
+        private bool disposed = false;
+
+        internal OBDELIXOlFormsCollection(FenveRaManager owner)
+        {
+            this.owner = owner;
+        }
+
+        public OBDELIXOlFormsCollectionItem this[int index]
+        {
+            get { return (OBDELIXOlFormsCollectionItem)List[index]; }
+        }
+
+        public int Add(OBDELIXOlFormsCollectionItem item)
+        {
+            return List.Add(item);
+        }
+
+        public void Remove(OBDELIXOlFormsCollectionItem item)
+        {
+            List.Remove(item);
+        }
+
+        protected override void OnInsertComplete(int index, object value)
+        {
+            base.OnInsertComplete(index, value);
+            ((OBDELIXOlFormsCollectionItem)value).SetOwner(owner);
+        }
+
+        protected override void OnRemoveComplete(int index, object value)
+        {
+            base.OnRemoveComplete(index, value);
+            ((OBDELIXOlFormsCollectionItem)value).Dispose();
+        }
+
+        internal void Dispose()
+        {
+            if (!disposed)
+            {
+                disposed = true;
+                while (List.Count > 0)
+                    List.RemoveAt(0);
+            }
+        }
+    }
+}
