@@ -7,7 +7,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Reflection;
-using FenveRa.Common;
 
 namespace FenveRa.Extensions
 {

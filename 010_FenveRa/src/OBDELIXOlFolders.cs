@@ -1,0 +1,19 @@
+using System.Collections;
+
+namespace FenveRa
+{
+    /// <summary>A list of folders; each folder added learns its collection.</summary>
+    internal sealed class OBDELIXOlFolders : CollectionBase
+    {
+        internal int Add(OBDELIXOlFolder folder)
+        {
+            return List.Add(folder);
+        }
+
+        protected override void OnInsertComplete(int index, object value)
+        {
+            base.OnInsertComplete(index, value);
+            ((OBDELIXOlFolder)value).SetCollection(this);
+        }
+    }
+}
