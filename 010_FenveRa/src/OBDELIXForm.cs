@@ -296,9 +296,10 @@ namespace FenveRa
                 fAppWindow.ObdelixRefresh();
         }
 
+        /// <summary>Puts the form under the other forms of its region; it stays embedded.</summary>
         internal void HideOfTop()
         {
-            SetVisibleCore(false);
+            SendToBack();
         }
 
         internal void ReleaseFloating()

@@ -35,19 +35,14 @@ namespace FenveRa
             ((OBDELIXOlFormsCollectionItem)value).SetOwner(owner);
         }
 
-        protected override void OnRemoveComplete(int index, object value)
-        {
-            base.OnRemoveComplete(index, value);
-            ((OBDELIXOlFormsCollectionItem)value).Dispose();
-        }
-
         internal void Dispose()
         {
             if (!disposed)
             {
                 disposed = true;
-                while (List.Count > 0)
-                    List.RemoveAt(0);
+                foreach (OBDELIXOlFormsCollectionItem item in List)
+                    item.Dispose();
+                List.Clear();
             }
         }
     }
