@@ -214,8 +214,12 @@ namespace FenveRa
             FormParam.FormHandle = Handle;
             FormParam.ItemType = fItemType;
             FormParam.Layout = fObdelixLayout;
+            FormParam.Caption = Text;
             if (fAppWindow != null)
+            {
+                FormParam.AppHandle = fAppWindow.Handle;
                 FormParam.MainPos = fAppWindow.MainPos;
+            }
         }
 
         /// <summary>
@@ -344,6 +348,26 @@ namespace FenveRa
         }
 
         #endregion Embedding
+
+        /// <summary>Answers the region's questions about this form: its caption and whether it can be minimized.</summary>
+        protected override void WndProc(ref Message m)
+        {
+            if (m.Msg == (int)SubclassMessages.msgGetCaption && m.LParam != IntPtr.Zero)
+            {
+                ObdelixCaption caption = new ObdelixCaption();
+                caption.Text = Text;
+                Marshal.StructureToPtr(caption, m.LParam, false);
+                m.Result = (IntPtr)SubclassMessages.resOk;
+            }
+            else if (m.Msg == (int)SubclassMessages.msgSupportMinimize)
+            {
+                m.Result = EnableMinimizeRegion() ? (IntPtr)SubclassMessages.resOk : IntPtr.Zero;
+            }
+            else
+            {
+                base.WndProc(ref m);
+            }
+        }
 
         protected override void Dispose(bool disposing)
         {
