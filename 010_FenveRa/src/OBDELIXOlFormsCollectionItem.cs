@@ -430,12 +430,12 @@ namespace FenveRa
 
         internal void HideFormsByEmulateWindowHandle(IntPtr EmulateWindowHandle)
         {
-            HideWhere(f => EmulateWindowHandle != IntPtr.Zero && f.fAppWindowProperty.EmulateWindowHandle == EmulateWindowHandle);
+            HideWhere(f => EmulateWindowHandle != IntPtr.Zero && f.fEmulateWindow == EmulateWindowHandle);
         }
 
         internal void HideFormsByEmbededWindowHandle(IntPtr EmbededWindowHandle)
         {
-            HideWhere(f => EmbededWindowHandle != IntPtr.Zero && f.fAppWindowProperty.WindowHandle == EmbededWindowHandle);
+            HideWhere(f => EmbededWindowHandle != IntPtr.Zero && f.fAppHandle == EmbededWindowHandle);
         }
 
         /// <summary>Hides the visible explorer forms and shows them again where the context allows.</summary>
