@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
 using System.ComponentModel;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
 using FenveRa.Extensions;
 
 namespace FenveRa
@@ -18,6 +21,8 @@ namespace FenveRa
         private bool isInspectorForm;
         private OBDELIXOlExplorerItemTypes explorerItemType = OBDELIXOlExplorerItemTypes.olUnknownItem;
         private OBDELIXOlReadingPaneLayout readingPaneLayout = OBDELIXOlReadingPaneLayout.Off;
+        private OBDELIXOlInspectorItemTypes inspectorItemTypes = OBDELIXOlInspectorItemTypes.olUnknown;
+        private OBDELIXOlMailPostInspectorType mailPostInspectorType = OBDELIXOlMailPostInspectorType.Standard;
 
         #region Nested event args
 
@@ -200,6 +205,8 @@ namespace FenveRa
             isExplorerForm = false;
             isInspectorForm = true;
             outlookWindowHandle = InspectorArgs.InspectorWindowHandle;
+            inspectorItemTypes = InspectorArgs.InspectorItemTypes;
+            mailPostInspectorType = InspectorArgs.MailPostInspectorType;
             InitProperties(property);
         }
 
@@ -290,6 +297,160 @@ namespace FenveRa
         }
 
         #endregion Showing
+
+        #region Drag and drop
+
+        /// <summary>
+        /// The region drag container asks the form for its drop targets (msgSetDragItems), for the
+        /// state and size of the focused one (msgGetDragLaoyoutParams) and hands on the drop
+        /// (msgSetDragForm).
+        /// </summary>
+        protected override void WndProc(ref Message m)
+        {
+            if (m.Msg == (int)SubclassMessages.msgSetDragItems && m.WParam != IntPtr.Zero)
+            {
+                SendDragItems(m.WParam);
+                m.Result = (IntPtr)SubclassMessages.resOk;
+            }
+            else if (m.Msg == (int)SubclassMessages.msgGetDragLaoyoutParams && m.LParam != IntPtr.Zero)
+            {
+                if (item != null && manager != null)
+                {
+                    ObdelixDragLayoutParams param = (ObdelixDragLayoutParams)Marshal.PtrToStructure(m.LParam, typeof(ObdelixDragLayoutParams));
+                    param.Disabled = !IsDropAllowed(param.ItemType, param.Layout);
+                    if (!param.Disabled)
+                        param.LayoutSize = isExplorerForm
+                            ? manager.GetExplorerRegionSize(manager.GetExplorerLayout(param.ItemType, param.Layout), item.Is106510661067Layout, explorerItemType, readingPaneLayout, param.ItemType)
+                            : manager.GetInspectorRegionSize(manager.GetInspectorLayout(param.ItemType, param.Layout));
+                    Marshal.StructureToPtr(param, m.LParam, false);
+                    m.Result = (IntPtr)SubclassMessages.resOk;
+                }
+            }
+            else if (m.Msg == (int)SubclassMessages.msgSetDragForm)
+            {
+                SetDragForm((ObdelixItemType)(int)m.WParam, (OBDELIXWindowLayout)(int)m.LParam);
+            }
+            else
+            {
+                base.WndProc(ref m);
+            }
+        }
+
+        private bool IsDropAllowed(ObdelixItemType itemType, OBDELIXWindowLayout layout)
+        {
+            return isExplorerForm
+                ? manager.CheckExplorerAllowedDropRegion(item, itemType, layout, explorerItemType)
+                : manager.CheckInspectorAllowedDropRegion(item, itemType, layout, inspectorItemTypes, mailPostInspectorType);
+        }
+
+        /// <summary>
+        /// One target for each window the item may be dropped on: a single side, all sides when
+        /// several (or the client area) are allowed, and every side of a task pane on its own.
+        /// </summary>
+        private void SendDragItems(IntPtr dragContainer)
+        {
+            ArrayList items = new ArrayList();
+            if (item != null && manager != null && item.IsDragDropAllowed)
+            {
+                if (isExplorerForm)
+                {
+                    foreach (OBDELIXOlExplorerAllowedDropRegions region in Enum.GetValues(typeof(OBDELIXOlExplorerAllowedDropRegions)))
+                    {
+                        if (region != OBDELIXOlExplorerAllowedDropRegions.Unknown && (item.ExplorerAllowedDropRegions & region) == region)
+                            AddDragItem(items, manager.GetExplorerAllowedDropObdelixItemType(region, explorerItemType), manager.GetExplorerObdelixLayout(region));
+                    }
+                }
+                else if (isInspectorForm)
+                {
+                    ObdelixItemType itemType = manager.GetInspectorAllowedDropObdelixItemType(inspectorItemTypes, mailPostInspectorType);
+                    foreach (OBDELIXOlInspectorAllowedDropRegions region in Enum.GetValues(typeof(OBDELIXOlInspectorAllowedDropRegions)))
+                    {
+                        if (region != OBDELIXOlInspectorAllowedDropRegions.Unknown && (item.InspectorAllowedDropRegions & region) == region)
+                            AddDragItem(items, itemType, manager.GetInspectorObdelixLayout(region));
+                    }
+                }
+            }
+            ObdelixDragItemListHeader header = new ObdelixDragItemListHeader();
+            header.Allowed = items.Count > 0;
+            header.Count = items.Count;
+            header.ListItems = ObdelixMarshal.NewPtrForObdelixDragItems(items);
+            IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(header));
+            try
+            {
+                Marshal.StructureToPtr(header, ptr, false);
+                WindowsAPI.SendMessage(dragContainer, (int)SubclassMessages.msgSetDragItems, IntPtr.Zero, ptr);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(ptr);
+                Marshal.FreeHGlobal(header.ListItems);
+            }
+        }
+
+        private void AddDragItem(ArrayList items, ObdelixItemType itemType, OBDELIXWindowLayout layout)
+        {
+            if (itemType == ObdelixItemType.OlUnknown)
+                return;
+            IntPtr handle = itemType == ObdelixItemType.OfficeTaskPane ? outlookWindowHandle
+                : Utils.GetAppWindowHandle((int)manager.OutlookVersion, itemType, outlookWindowHandle);
+            if (handle == IntPtr.Zero)
+                return;
+            DragWindowLayouts side;
+            switch ((OBDELIXWindowLayout)((int)layout >= 256 ? (int)layout >> 8 : (int)layout))
+            {
+                case OBDELIXWindowLayout.Left: side = DragWindowLayouts.Left; break;
+                case OBDELIXWindowLayout.Top: side = DragWindowLayouts.Top; break;
+                case OBDELIXWindowLayout.Right: side = DragWindowLayouts.Right; break;
+                case OBDELIXWindowLayout.Bottom: side = DragWindowLayouts.Bottom; break;
+                default: side = DragWindowLayouts.All; break;
+            }
+            for (int i = 0; i < items.Count; i++)
+            {
+                ObdelixDragItemParams known = (ObdelixDragItemParams)items[i];
+                if (known.ItemType == itemType && known.ItemHandle == handle && itemType != ObdelixItemType.OfficeTaskPane)
+                {
+                    if (known.DragLayout != side)
+                    {
+                        known.DragLayout = DragWindowLayouts.All;
+                        items[i] = known;
+                    }
+                    return;
+                }
+            }
+            ObdelixDragItemParams param = new ObdelixDragItemParams();
+            param.DragLayout = side;
+            param.ItemType = itemType;
+            param.ItemHandle = handle;
+            items.Add(param);
+        }
+
+        /// <summary>Moves the item's forms to the region they were dropped on and keeps the choice.</summary>
+        private void SetDragForm(ObdelixItemType itemType, OBDELIXWindowLayout layout)
+        {
+            if (item == null || manager == null || !IsDropAllowed(itemType, layout))
+                return;
+            if (isExplorerForm)
+            {
+                OBDELIXOlExplorerLayout explorerLayout = manager.GetExplorerLayout(itemType, layout);
+                if (explorerLayout == OBDELIXOlExplorerLayout.Unknown || explorerLayout == item.ExplorerLayout)
+                    return;
+                item.ExplorerLayout = explorerLayout;
+                item.SaveLayoutsToRegistry();
+                manager.ExplorerFormsHideShow(item);
+            }
+            else if (isInspectorForm)
+            {
+                OBDELIXOlInspectorLayout inspectorLayout = manager.GetInspectorLayout(itemType, layout);
+                if (inspectorLayout == OBDELIXOlInspectorLayout.Unknown || inspectorLayout == item.InspectorLayout)
+                    return;
+                item.InspectorLayout = inspectorLayout;
+                item.SaveLayoutsToRegistry();
+                HideByManager();
+                manager.TryProcessTheOBDELIXOlFormShowMethod(this);
+            }
+        }
+
+        #endregion Drag and drop
 
         protected override void Dispose(bool disposing)
         {

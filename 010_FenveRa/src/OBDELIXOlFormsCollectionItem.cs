@@ -281,6 +281,23 @@ namespace FenveRa
                 inspectorLayout = (OBDELIXOlInspectorLayout)(int)value;
         }
 
+        /// <summary>Keeps the layouts a drag-and-drop chose for the next start.</summary>
+        internal void SaveLayoutsToRegistry()
+        {
+            RegistryKey key = owner != null ? owner.ObdelixLocalRegistryKey() : null;
+            if (key == null)
+                return;
+            try
+            {
+                key.SetValue(LayoutValueName("ExplorerLayout"), (int)explorerLayout);
+                key.SetValue(LayoutValueName("InspectorLayout"), (int)inspectorLayout);
+            }
+            finally
+            {
+                key.Close();
+            }
+        }
+
         private object ReadLayout(string kind)
         {
             if (owner == null)
