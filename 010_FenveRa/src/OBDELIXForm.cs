@@ -349,7 +349,10 @@ namespace FenveRa
 
         #endregion Embedding
 
-        /// <summary>Answers the region's questions about this form: its caption and whether it can be minimized.</summary>
+        /// <summary>
+        /// Gives the region the form's caption. Floating over a minimized region is not offered
+        /// (msgSupportMinimize goes unanswered), so the region extracts the form instead.
+        /// </summary>
         protected override void WndProc(ref Message m)
         {
             if (m.Msg == (int)SubclassMessages.msgGetCaption && m.LParam != IntPtr.Zero)
@@ -358,10 +361,6 @@ namespace FenveRa
                 caption.Text = Text;
                 Marshal.StructureToPtr(caption, m.LParam, false);
                 m.Result = (IntPtr)SubclassMessages.resOk;
-            }
-            else if (m.Msg == (int)SubclassMessages.msgSupportMinimize)
-            {
-                m.Result = EnableMinimizeRegion() ? (IntPtr)SubclassMessages.resOk : IntPtr.Zero;
             }
             else
             {
