@@ -5,11 +5,6 @@ namespace FenveRa
     /// <summary>A list of folders; each folder added learns its collection.</summary>
     internal sealed class OBDELIXOlFolders : CollectionBase
     {
-        internal int Add(OBDELIXOlFolder folder)
-        {
-            return List.Add(folder);
-        }
-
         protected override void OnInsertComplete(int index, object value)
         {
             base.OnInsertComplete(index, value);

@@ -24,11 +24,6 @@ namespace FenveRa
             return List.Add(item);
         }
 
-        public void Remove(OBDELIXOlFormsCollectionItem item)
-        {
-            List.Remove(item);
-        }
-
         protected override void OnInsertComplete(int index, object value)
         {
             base.OnInsertComplete(index, value);
