@@ -480,7 +480,7 @@ namespace FenveRa
 	
 	                    // Settings are loaded only after the receiver window exists and before the
 	                    // Outlook hook is created.
-	                    RegistrySettings.Load(@"Software\Microsoft\Office\Common\VSTOUserData\{0}\" + GetVSTOProgID());
+	                    RegistrySettings.Load(RegistryKey);
 	                    _outlookHook = new ADXOLHook((int)OutlookVersion);
 	
 	                    // This flag stays true only while initialization runs. The finally block
