@@ -7,6 +7,10 @@ namespace Vallenex.Core.Analytics
         /// </summary>
         Mailbox,
         Priority,
-        Inbox
+        Inbox,
+
+        Dashboard,
+        NotificationBar,
+        Notification
     }
 }

@@ -17,5 +17,8 @@ namespace Vallenex.Core.Common.Helper
         Exchange2010_SP2_RU4,
         Exchange2010_SP3,    // 14.3.1xx.x
         Exchange2013,		// 15.0.7xx.x
+
+        NotSupported,
+        None = Unknown
     }
 }

@@ -23,6 +23,10 @@ namespace Vallenex.Core.Common.Model
         /// <summary>
         /// The stack template is based on a user action
         /// </summary>
-        Custom
+        Custom,
+
+        None = Unknown,
+        BootStrap = Bootstrap,
+        Suggest = Suggested
     }
 }

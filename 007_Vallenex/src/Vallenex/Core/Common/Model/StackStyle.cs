@@ -6,8 +6,11 @@ namespace Vallenex.Core.Common.Model
     public enum StackStyle
     {
         /// <summary>
-        /// The only member, value 0, so it is also default(StackStyle).
+        /// Value 0, so it is also default(StackStyle).
         /// </summary>
-        Normal
+        Normal,
+
+        Accordion,
+        DefaultStyleFlags = Normal
     }
 }

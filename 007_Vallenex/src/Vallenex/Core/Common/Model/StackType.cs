@@ -28,6 +28,11 @@ namespace Vallenex.Core.Common.Model
         /// <summary>
         /// About stack
         /// </summary>
-        Stack
+        Stack,
+
+        WellKnownByEmail = VIP,
+        WellKnownByCompanyName = Company,
+        UserCreated = Stack,
+        Local
     }
 }

@@ -28,6 +28,12 @@ namespace Vallenex.Core.Common.Model
         /// <summary>
         /// Stack is concerned by Other Box
         /// </summary>
-        OtherBox = 1 << 3
+        OtherBox = 1 << 3,
+
+        Invisible = None,
+        Normal = PriorityBox,
+        Coming = ThinkBox,
+        Classic = PriorityBox | ThinkBox | DoneBox,
+        DefaultFlags = Classic
     }
 }

@@ -20,6 +20,15 @@ namespace Vallenex.Core.Common.Model
         /// <summary>
         /// Cannot use in Zoomin flow, backup, sent and archive box, ...
         /// </summary>
-        Other
+        Other,
+
+        Undefined = Unknown,
+        EmailInbox = Inbox,
+        Custom = User,
+        EmailOther = Other,
+        /// <summary>
+        /// Search folder
+        /// </summary>
+        SearchFolder
     }
 }

@@ -23,6 +23,18 @@ namespace Vallenex.Core.Common.Model
         /// <summary>
         /// Other box
         /// </summary>
-        Other
+        Other,
+
+        // Names the rest of the code uses for the same boxes: Inbox/Normal/Undefined is Priority (no
+        // follow-up flag), Later/Keep is Think (flagged), and the dashboard's upper-case keys.
+        Inbox = Priority,
+        Normal = Priority,
+        Undefined = Priority,
+        Later = Think,
+        Keep = Think,
+        PRIORITY = Priority,
+        THINK = Think,
+        DONE = Done,
+        LASTREAD = Other
     }
 }

@@ -14,6 +14,11 @@ namespace Vallenex.Core.Common.Model
 
         About,
 
-        Folder
+        Folder,
+
+        Stack = Company,
+        Directory = People,
+        Resource = About,
+        Undefined
     }
 }

@@ -20,6 +20,11 @@ namespace Vallenex.Core.Common.Model
         /// <summary>
         /// The latest version of the summarizer, use this when asking for a new version of the tile generation
         /// </summary>
-        Latest = Version1
+        Latest = Version1,
+
+        /// <summary>
+        /// No version stored: the email counts as not summarized.
+        /// </summary>
+        Undefined = NotSummarized
     }
 }
