@@ -6,30 +6,17 @@ using Office = NetOffice.OfficeApi;
 using Outlook = NetOffice.OutlookApi;
 using SInterop = System.Runtime.InteropServices;
 using BelvoNor.Oom;
-using Vallenex.Controls;
-using BelvoNor.Controls.Screens;
 using Vallenex;
-using BelvoNor.Inspectors;
 using BelvoNor.Controls.Ribbon;
-using BelvoNor.Net;
-using BelvoNor.Dialogs;
 using BelvoNor.Controls;
 using BelvoNor.VTask;
-using BelvoNor.Mail;
-using BelvoNor.Analyze;
-using BelvoNor.ModelDisplay;
-using BelvoNor.Visualize;
-using BelvoNor.Rules;
 using BelvoNor.Decorators;
 using Outlook2003 = NetOffice.OutlookApi.Enums;
 using BelvoNor.Model;
 
-using BelvoNor.Actions;
-using BelvoNor.Decorators.Tooltip;
 
-using BelvoNor.Decorators.Interfaces;
 
-using Noti = BelvoNor.Model.VallenexNotification;
+using Noti = BelvoNor.Model.ZoominNotification;
 
 namespace BelvoNor
 {
@@ -93,6 +80,11 @@ namespace BelvoNor
         {
             if (AddinEnabled)
                 _ThisAddIn.AddinThreadPost(callback, state);
+        }
+
+        internal static void AddinThreadPost(SendOrPostCallback callback)
+        {
+            AddinThreadPost(callback, null);
         }
 
         /// <summary>

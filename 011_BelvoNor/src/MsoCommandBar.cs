@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using System.Windows;
 using NO = NetOffice.OutlookApi;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 
 namespace BelvoNor
 {

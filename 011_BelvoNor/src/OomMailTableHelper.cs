@@ -12,9 +12,9 @@ namespace BelvoNor
     using Vallenex.Business.Mail;
     using Vallenex.Core;
     using Vallenex.Core.Common.Helper;
+    using Bratatra.Core.Helper;
     using Vallenex.Core.Common.Model;
     using Vallenex.Core.Utilities;
-    using Vallenex.Log;
     using BelvoNor.Helpers;
     using BelvoNor.Model;
     using BelvoNor.Oom;
@@ -77,10 +77,10 @@ namespace BelvoNor
             return tbl.Restrict(@"@SQL=" + f.GetFilterStringDASL());
         }
 
-        public static VallenexStringSet GetAllEntryIDs(NetOffice.OutlookApi.Table tbl)
+        public static ZoominStringSet GetAllEntryIDs(NetOffice.OutlookApi.Table tbl)
         {
             CreateReadingProperties();
-            var entries = new VallenexStringSet();
+            var entries = new ZoominStringSet();
             // Existing columns are cleared so the table returns only these two. The row indexers
             // below rely on exactly these names.
             tbl.Columns.RemoveAll();
@@ -122,7 +122,7 @@ namespace BelvoNor
         /// Reads the stored box from the row and reconciles it with the follow-up flag. When
         /// neither can be read, the box falls back to Inbox.
         /// </summary>
-        private static void ReadVallenexBox(Row row, string entryid, out VallenexBox box)
+        private static void ReadVallenexBox(Row row, string entryid, out ZoominBox box)
         {
             var isInvalidBox = false;
             try
@@ -130,18 +130,18 @@ namespace BelvoNor
                 if (!EnumHelper.TryConvert((row[boxprop]), out box))
                 {
                     isInvalidBox = true;
-                    box = VallenexBox.Inbox;
+                    box = ZoominBox.Inbox;
                 }
             }
             catch (Exception ex)
             {
                 ObjectHelper.NOOP(ex);
                 isInvalidBox = true;
-                box = VallenexBox.Inbox;
+                box = ZoominBox.Inbox;
             }
 
             NetOff.OlFlagStatus todoFlag;
-            var boxFromTodoFlag = VallenexBox.Inbox;
+            var boxFromTodoFlag = ZoominBox.Inbox;
             if (EnumHelper.TryConvert(row[todoflagprop], out todoFlag))
             {
                 boxFromTodoFlag = OomMailItem.StatusFlagToBox(todoFlag);
@@ -165,12 +165,12 @@ namespace BelvoNor
         /// goes to summarizerEvent; any other mail not in loadedMailsToIgnore goes to loadedEvent.
         /// Events are raised in batches of up to 512.
         /// </summary>
-        public static IEnumerable<double> LoadExistingEmails(OomFolder folder, NetOffice.OutlookApi.Table tbl, DateTime cutoffDate, VallenexStringSet loadedMailsToIgnore, int stackEvaluationChecksumm, OomMailLoadedEvent loadedEvent, OomMailSummarizeEvent summarizerEvent, string debugPath)
+        public static IEnumerable<double> LoadExistingEmails(OomFolder folder, NetOffice.OutlookApi.Table tbl, DateTime cutoffDate, ZoominStringSet loadedMailsToIgnore, int stackEvaluationChecksumm, OomMailLoadedEvent loadedEvent, OomMailSummarizeEvent summarizerEvent, string debugPath)
         {
             CreateReadingProperties();
             using (new NetOfficeLeakLogger("LoadExistingEmails from table", -1))
             {
-                var mailsFoundInTable = new VallenexStringSet();
+                var mailsFoundInTable = new ZoominStringSet();
                 using (var timeLogger = new TimeLogger("Loading existing emails", 10))
                 {
 
@@ -191,7 +191,7 @@ namespace BelvoNor
                     tbl.Columns.Add(stackevalchecksum);
                     tbl.Columns.Add(stemsProp);
                     tbl.Columns.Add(messageclass);
-                    var currentSummarizerVersion = (int)VallenexSettings.SummarizerVersion;
+                    var currentSummarizerVersion = (int)ZoominSettings.SummarizerVersion;
                     double rowCount = tbl.GetRowCount();
                     double currentCount = 0;
 
@@ -275,7 +275,7 @@ namespace BelvoNor
                                     stackEvaluationChecksum = (int)nexRow[stackevalchecksum];
 
                                 var evaluationRequest = (EvaluationRequest)null;
-                                var membership = new VallenexGuidSet();
+                                var membership = new ZoominGuidSet();
                                 membership.LoadFromString(membershipString);
 
                                 // Senders come from the sender and sent-representing entry ids in
@@ -286,7 +286,7 @@ namespace BelvoNor
                                     loadedEvent.EvaluationRequests.Add(evaluationRequest);
                                 }
                                 
-                                var box = VallenexBox.Inbox;
+                                var box = ZoominBox.Inbox;
                                 ReadVallenexBox(nexRow, entryid, out box);
 
                                 PR_MESSAGE_FLAGS_VALUES flags;
@@ -340,7 +340,7 @@ namespace BelvoNor
                                     }
                                 }
 
-                                var mail = new VallenexMail(entryid, emailDate);
+                                var mail = new ZoominMail(entryid, emailDate);
                                 mail.FolderEntryID = folder.EntryID;
                                 mail.IsRead = flags.HasFlag(PR_MESSAGE_FLAGS_VALUES.Read);
                                 mail.Box = box;
@@ -451,7 +451,7 @@ namespace BelvoNor
 
                 request.From = param.EvaluationRequest.Params.SenderAddresses.FirstOrDefault();
                 request.Subject = row[subjectprop] as string;
-                request.Version = VallenexSettings.SummarizerVersion;
+                request.Version = ZoominSettings.SummarizerVersion;
 
                 var itemObject = Globals.GetItemFromId(entryid);
                 using (var item = itemObject as IDisposable)
@@ -464,7 +464,7 @@ namespace BelvoNor
                         // returned and the caller adds no parameters.
                         using (PropertyAccessor pa = itemObject.PropertyAccessor)
                         {
-                            if (pa.SetValue(MetadataProperty.WellKnownId.SummarizerVersion.MAPIProperty, (int)VallenexSettings.SummarizerVersion))
+                            if (pa.SetValue(MetadataProperty.WellKnownId.SummarizerVersion.MAPIProperty, (int)ZoominSettings.SummarizerVersion))
                             {
                                 itemObject.Save();
                                 return null;
@@ -497,9 +497,9 @@ namespace BelvoNor
                     }
                 }
 
-                var mail = new VallenexMail(entryid, date);
+                var mail = new ZoominMail(entryid, date);
                 param.loadedMail = mail;
-                VallenexBox box;
+                ZoominBox box;
                 ReadVallenexBox(row, entryid, out box);
 
                 mail.Box = box;
@@ -516,7 +516,7 @@ namespace BelvoNor
                 // A mail sent for summarization starts with no stack membership and a zero
                 // checksum.
                 mail.StackEvalChecksum = 0;
-                mail.StackMembership = new VallenexGuidSet();
+                mail.StackMembership = new ZoominGuidSet();
                 mail.EvaluationParameters = param.EvaluationRequest.Params;
                 mail.Subject = request.Subject;
 
@@ -528,7 +528,7 @@ namespace BelvoNor
         /// Reports the box, flags and original id for the entries in entryids that are found in the
         /// table. An event is raised only when at least one value was collected.
         /// </summary>
-        public static IEnumerable<double> ReportSyncEvents(NetOffice.OutlookApi.Table tbl, VallenexStringSet entryids, OomMailSourceFolder eventParent)
+        public static IEnumerable<double> ReportSyncEvents(NetOffice.OutlookApi.Table tbl, ZoominStringSet entryids, OomMailSourceFolder eventParent)
         {
             CreateReadingProperties();
             using (new TimeLogger(string.Format("Reporting changes on {0} emails in folder {1}", entryids.Count,
@@ -576,7 +576,7 @@ namespace BelvoNor
 
                         var originalEntryid = row[originalentryprop] as string;
 
-                        VallenexBox box;
+                        ZoominBox box;
                         ReadVallenexBox(row, entryid, out box);
 
                         var value = new OomMailSyncEvent.SyncValue();

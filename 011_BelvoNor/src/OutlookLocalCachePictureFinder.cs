@@ -3,6 +3,7 @@ using System.IO;
 using System.Windows.Media.Imaging;
 using Vallenex.Business.Contact.Social;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 
 /// <summary>
 /// Image Cache Finder, uses our own disk caching strategy rather than IE's.

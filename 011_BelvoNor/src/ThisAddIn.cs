@@ -25,13 +25,13 @@ namespace BelvoNor
   using Helpers;
   using xs = Vallenex.Business.Mail;
   using Vallenex.Core.Common.Helper;
+  using Bratatra.Core.Helper;
   using System.Security.Cryptography;
   using ZoominDebug;
   using Controls.Ribbon;
   using NetOffice.OfficeApi;
   using NetOffice.Tools;
   using BelvoNor.Controls.Ribbon.Debug;
-  using BelvoNor.Views;
   using Bratatra.Core.Analytics;
   using Vallenex.Core.Analytics;
   using NetOffice.OfficeApi.Enums;
@@ -1032,7 +1032,7 @@ namespace BelvoNor
         ZoominModel.AddEMail(email, account);
       }
 
-      if (evt.LoadingSource != OomMailLoadedEvent.LoadSource.Database)
+      if (evt.LoadingSource != OomMailLoadedEvent.Origin.SavingStore)
       {
         // Save emails only if loaded for first time
         evt.Account.MessageStore.SaveExistingEmails(evt.LoadedMails);
@@ -1628,6 +1628,11 @@ namespace BelvoNor
           ObjectHelper.NOOP(ex);
         }
       }, callbackObject);
+    }
+
+    public bool QueueWorkItem(string debugName, Action work)
+    {
+      return QueueWorkItem(debugName, work, null);
     }
 
     #region delayed posts

@@ -7,6 +7,7 @@ using Bratatra.Core;
 using Bratatra.Core.Log;
 using Bratatra.Framework.Core.Log.Interface;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 using Vallenex.Core.Crypto;
 using Vallenex.Core.Common.Model;
 
@@ -42,8 +43,7 @@ namespace BelvoNor
         {
             get
             {
-                // This is always the default address. No registry override is read for the license
-                // server.
+                // The address used when no LicenseServer value is set in the registry.
                 return DefaultWebsiteUrl + "/LicenseServer/LicenseService.svc";
             }
         }
@@ -163,7 +163,10 @@ namespace BelvoNor
         {
             get
             {
-                return DefaultLicenseServer;
+                string value;
+                if (!ConvertionHelper.TryConvert<string>(ZoominSettings.RootKey.GetValue("LicenseServer", null), out value) || string.IsNullOrEmpty(value))
+                    return DefaultLicenseServer;
+                return value;
             }
         }
 

@@ -2,7 +2,7 @@ namespace Bratatra.Core.Helper
 {
     public static class ObjectHelper
     {
-        public static void NOOP(object obj)
+        public static void NOOP(this object obj)
         {
             /*No OPeration*/
         }

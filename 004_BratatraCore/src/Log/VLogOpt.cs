@@ -12,5 +12,6 @@ namespace Bratatra.Core.Log
 		StackTrace = 0x01,
 		Analytics = 0x02,
 		FileLine = 0x04,
+		CallStck = StackTrace,
 	}
 }

@@ -213,7 +213,7 @@ namespace BelvoNor.Controls
 		private void BindCountProperty()
 		{
 			// Count is bound to StackCount on this stack's collection for the chosen box.
-			ZoominBoxedMailCollection box = Stack == null ? null : Stack.GetBoxedEMails(ZoominBox);
+			VallenexBoxedMailCollection box = Stack == null ? null : Stack.GetBoxedEMails(ZoominBox);
 			if (box == null)
 			{
 				// Clearing the binding drops Count back to its default of 0, which hides the

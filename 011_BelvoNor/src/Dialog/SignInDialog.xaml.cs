@@ -14,6 +14,7 @@ using BelvoNor.Properties;
 using BelvoNor.Commands;
 using Vallenex.Core;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 
 namespace BelvoNor.Dialog
 {

@@ -4,12 +4,8 @@ using System.Collections.Generic;
 using BelvoNor.Helpers;
 using BelvoNor.Model;
 using BelvoNor.Oom;
-using Vallenex.Core.Coreminal.Helpers;
 using System.Runtime.Serialization.Formatters.Binary;
-using BelvoNor.ServiceInteraction;
-using Vallenex.Core.Coreminal;
 using Vallenex.Core.Common.Model;
-using BelvoNor.ViewModel;
 using Bratatra.Core.Helper;
 using Vallenex.Core;
 
@@ -27,33 +23,33 @@ namespace BelvoNor.Helpers
 		//
 		public abstract bool SupportsAlternateEmailLoading();
 
-		public abstract VallenexStringSet LoadExistingEmails(OomObject loadingEventSource);
+		public abstract ZoominStringSet LoadExistingEmails(OomObject loadingEventSource);
 
 		//
 		// Save given emails to our Stack - It's used for pushed mail, or mails loaded
 		// from the ExplorerMailItemManager.
 		//
-		public abstract void SaveExistingEmails(List<VallenexMail> mails);
+		public abstract void SaveExistingEmails(List<ZoominMail> mails);
 
-		public void SaveExistingEmail(VallenexMail zm)
+		public void SaveExistingEmail(ZoominMail zm)
 		{
-			var mails = new List<VallenexMail> { zm };
+			var mails = new List<ZoominMail> { zm };
 			this.SaveExistingEmails(mails);
 		}
 
 
-		public abstract void DeleteExistingEmails(VallenexStringSet entryIds);
+		public abstract void DeleteExistingEmails(ZoominStringSet entryIds);
 
 		public void DeleteExistingEmail(string entryId)
 		{
-			var entryIds = new VallenexStringSet();
+			var entryIds = new ZoominStringSet();
 			entryIds.AddString(entryId);
 			this.DeleteExistingEmails(entryIds);
 		}
 
 		public abstract void SaveSummarizationResults(List<SummarizationQueue.SummarizationParameters> summarizationRequests);
 
-		public abstract void SaveEvaluationResults(List<VallenexMail> evaluatedEmails);
+		public abstract void SaveEvaluationResults(List<ZoominMail> evaluatedEmails);
 
 		public abstract void SaveBigrams(List<SummarizationQueue.SummarizationParameters> summarizationRequests);
 	}
@@ -77,17 +73,17 @@ namespace BelvoNor.Helpers
 			return false;
 		}
 
-		public override VallenexStringSet LoadExistingEmails(OomObject loadingEventSource)
+		public override ZoominStringSet LoadExistingEmails(OomObject loadingEventSource)
 		{
 			throw new NotImplementedException();
 		}
 
-		public override void SaveExistingEmails(List<VallenexMail> mails)
+		public override void SaveExistingEmails(List<ZoominMail> mails)
 		{
 			// No need to Save anything before
 		}
 
-		public override void DeleteExistingEmails(VallenexStringSet entryIds)
+		public override void DeleteExistingEmails(ZoominStringSet entryIds)
 		{
 			// No need to delete anything before as there are deleted by their
 			// Stacks user properties.
@@ -122,7 +118,7 @@ namespace BelvoNor.Helpers
 			WriteSummarizationResults(Requests);
 		}
 
-		IEnumerable<double> InternalSaveEvaluationResults(List<VallenexMail> evaluatedEmails)
+		IEnumerable<double> InternalSaveEvaluationResults(List<ZoominMail> evaluatedEmails)
 		{
 			// Count is a double so the ratio is fractional. For 3 mails the routine yields 0,
 			// 0.33, 0.67, 1, and for an empty list it yields only 0.
@@ -176,7 +172,7 @@ namespace BelvoNor.Helpers
 			}
 		}
 
-		public override void SaveEvaluationResults(List<VallenexMail> evaluatedEmails)
+		public override void SaveEvaluationResults(List<ZoominMail> evaluatedEmails)
 		{
 			ForegroundWork routineW = new ForegroundWork(ForegroundWork.Priority.MailResult);
 			routineW.Start(InternalSaveEvaluationResults(evaluatedEmails));
@@ -303,17 +299,17 @@ namespace BelvoNor.Helpers
 			return true;
 		}
 
-		public override VallenexStringSet LoadExistingEmails(OomObject loadingEventSource)
+		public override ZoominStringSet LoadExistingEmails(OomObject loadingEventSource)
 		{
 			throw new NotImplementedException();		 
 		}
 
-		public override void SaveExistingEmails(List<VallenexMail> mails)
+		public override void SaveExistingEmails(List<ZoominMail> mails)
 		{
 			// do not save them at this time... they'll be saved when some summary will happen
 		}
 
-		public override void DeleteExistingEmails(VallenexStringSet entryIds)
+		public override void DeleteExistingEmails(ZoominStringSet entryIds)
 		{
 			throw new NotImplementedException();
 		}
@@ -323,7 +319,7 @@ namespace BelvoNor.Helpers
 			throw new NotImplementedException();
 		}
 
-		public override void SaveEvaluationResults(List<VallenexMail> evaluatedMails)
+		public override void SaveEvaluationResults(List<ZoominMail> evaluatedMails)
 		{
 			throw new NotImplementedException();
 		}

@@ -1,6 +1,5 @@
 using System;
 using Vallenex.Core;
-using Vallenex.Core.Coreminal.Helpers;
 
 namespace BelvoNor.Helpers
 {

@@ -8,9 +8,9 @@ using Vallenex.Summarizer;
 using BelvoNor.Oom;
 using Vallenex.Core;
 using System.Windows;
-using Bratatra.Core.Common;
 using Vallenex.Core.Common.Model;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 
 namespace BelvoNor.Helpers
 {

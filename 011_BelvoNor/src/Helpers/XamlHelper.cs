@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using System.Xaml;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 
 namespace BelvoNor.Helpers
 {

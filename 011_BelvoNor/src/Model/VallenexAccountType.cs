@@ -6,21 +6,11 @@ using Office = NetOffice.OfficeApi;
 using SInterop = System.Runtime.InteropServices;
 using BelvoNor.Controls;
 using BelvoNor.Controls.Ribbon;
-using BelvoNor.Mail;
-using BelvoNor.Analyze;
-using BelvoNor.Rules;
 using BelvoNor.Decorators;
 using System.IO.Compression;
-using BelvoNor.Decorators.Tooltip;
-using BelvoNor.Actions;
 
-using Filter = BelvoNor.Rules.Filter;
-using BelvoNor.Net;
-using BelvoNor.Notifications;
-using BelvoNor.Analyze.ModelValues;
 using BelvoNor.VTask;
 
-using BelvoNor.Paywall;
 
 
 namespace BelvoNor.Model
@@ -29,7 +19,7 @@ namespace BelvoNor.Model
     /// Kind of mail account; Unknown is last, so adding a type before it changes the numeric values
     /// of Unknown.
     /// </summary>
-    public enum VallenexAccountType
+    public enum ZoominAccountType
     {
         Exchange,
         IMAP,

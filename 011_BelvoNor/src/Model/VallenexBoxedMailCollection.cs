@@ -11,11 +11,11 @@ namespace BelvoNor.Model
     /// the subclass filter mask allows, and dashboard visibility is re-evaluated on every
     /// collection change.
     /// </summary>
-    public abstract class VallenexBoxedMailCollection : VallenexMailCollection
+    public abstract class VallenexBoxedMailCollection : ZoominMailCollection
     {
         #region Fields
 
-        private VallenexStack _stack = null;
+        private ZoominStack _stack = null;
         private int _stackcnt = 0;
         private bool _showdash = false;
 
@@ -23,8 +23,8 @@ namespace BelvoNor.Model
 
         #region Public Abstract Getters
 
-        public abstract VallenexBox GetBoxType();
-        public abstract VallenexBoxFilterMask GetFilterMask(VallenexMail email);
+        public abstract ZoominBox GetBoxType();
+        public abstract VallenexBoxFilterMask GetFilterMask(ZoominMail email);
 
         #endregion
 
@@ -36,7 +36,7 @@ namespace BelvoNor.Model
 
         #region Constructor
 
-        public VallenexBoxedMailCollection(VallenexStack stack, string title)
+        public VallenexBoxedMailCollection(ZoominStack stack, string title)
             : base(title)
         {
             _stack = stack;
@@ -45,12 +45,12 @@ namespace BelvoNor.Model
 
         #region Public Properties
 
-        public VallenexStack Stack
+        public ZoominStack Stack
         {
             get { return _stack; }
         }
 
-        public VallenexBox VallenexBox
+        public ZoominBox ZoominBox
         {
             get { return GetBoxType(); }
         }
@@ -91,7 +91,7 @@ namespace BelvoNor.Model
         /// Always returns true. StackCount is incremented rather than recounted, so adding the same
         /// mail twice counts it twice.
         /// </summary>
-        public bool AddEMail(VallenexMail email)
+        public bool AddEMail(ZoominMail email)
         {
             VallenexBoxFilterMask mask = GetFilterMask(email);
 
@@ -108,9 +108,9 @@ namespace BelvoNor.Model
         /// Reconciles list membership with the mail's current mask, then recounts, because a
         /// changed read state or box can alter the count without changing membership.
         /// </summary>
-        public bool UpdateEMail(VallenexMail email, VallenexMailProperty props)
+        public bool UpdateEMail(ZoominMail email, ZoominMailProperty props)
         {
-            VallenexMail origemail = TryGetValue(email.EntryID);
+            ZoominMail origemail = TryGetValue(email.EntryID);
             VallenexBoxFilterMask mask = GetFilterMask(email);
 
             if (mask.HasFlag(VallenexBoxFilterMask.AddToEMailList))
@@ -141,7 +141,7 @@ namespace BelvoNor.Model
             if (String.IsNullOrEmpty(entryid))
                 return false;
 
-            VallenexMail email = TryGetValue(entryid);
+            ZoominMail email = TryGetValue(entryid);
             if (email == null)
                 return false;
             
@@ -164,7 +164,7 @@ namespace BelvoNor.Model
         {
             int result = 0;
 
-            foreach (VallenexMail email in this)
+            foreach (ZoominMail email in this)
             {
                 VallenexBoxFilterMask mask = GetFilterMask(email);
                 if (mask.HasFlag(VallenexBoxFilterMask.AddToStackCount))
@@ -193,7 +193,7 @@ namespace BelvoNor.Model
     {
         #region Constructor
 
-        public VallenexPriorityMailCollection(VallenexStack stack)
+        public VallenexPriorityMailCollection(ZoominStack stack)
             : base(stack, string.Format("Priority EMails of {0}", stack))
         { }
 
@@ -201,20 +201,20 @@ namespace BelvoNor.Model
 
         #region VallenexBoxedMailCollection Members
 
-        public override VallenexBox GetBoxType()
+        public override ZoominBox GetBoxType()
         {
-            return VallenexBox.Priority;
+            return ZoominBox.Priority;
         }
 
         /// <summary>
         /// Priority mails go to the list; only unread ones add to the stack count.
         /// </summary>
-        public override VallenexBoxFilterMask GetFilterMask(VallenexMail email)
+        public override VallenexBoxFilterMask GetFilterMask(ZoominMail email)
         {
             VallenexBoxFilterMask mask = VallenexBoxFilterMask.None;
 
-            VallenexBox box = email.Box;
-            if (box == VallenexBox.Priority)
+            ZoominBox box = email.Box;
+            if (box == ZoominBox.Priority)
             {
                 mask |= VallenexBoxFilterMask.AddToTotalCount;
                 mask |= VallenexBoxFilterMask.AddToEMailList;
@@ -241,7 +241,7 @@ namespace BelvoNor.Model
     {
         #region Constructor
 
-        public VallenexThinkMailCollection(VallenexStack stack)
+        public VallenexThinkMailCollection(ZoominStack stack)
             : base(stack, string.Format("Think EMails of {0}", stack))
         { }
 
@@ -249,20 +249,20 @@ namespace BelvoNor.Model
 
         #region VallenexBoxedMailCollection Members
 
-        public override VallenexBox GetBoxType()
+        public override ZoominBox GetBoxType()
         {
-            return VallenexBox.Think;
+            return ZoominBox.Think;
         }
 
         /// <summary>
         /// Every Think mail counts toward the stack, read or not.
         /// </summary>
-        public override VallenexBoxFilterMask GetFilterMask(VallenexMail email)
+        public override VallenexBoxFilterMask GetFilterMask(ZoominMail email)
         {
             VallenexBoxFilterMask mask = VallenexBoxFilterMask.None;
 
-            VallenexBox box = email.Box;
-            if (box == VallenexBox.Think)
+            ZoominBox box = email.Box;
+            if (box == ZoominBox.Think)
             {
                 mask |= VallenexBoxFilterMask.AddToTotalCount;
                 mask |= VallenexBoxFilterMask.AddToEMailList;
@@ -287,7 +287,7 @@ namespace BelvoNor.Model
     {
         #region Constructor
 
-        public VallenexDoneMailCollection(VallenexStack stack)
+        public VallenexDoneMailCollection(ZoominStack stack)
             : base(stack, string.Format("Done EMails of {0}", stack))
         { }
 
@@ -295,20 +295,20 @@ namespace BelvoNor.Model
 
         #region VallenexBoxedMailCollection Members
 
-        public override VallenexBox GetBoxType()
+        public override ZoominBox GetBoxType()
         {
-            return VallenexBox.Done;
+            return ZoominBox.Done;
         }
 
         /// <summary>
         /// Done mails are listed but never add to the stack count.
         /// </summary>
-        public override VallenexBoxFilterMask GetFilterMask(VallenexMail email)
+        public override VallenexBoxFilterMask GetFilterMask(ZoominMail email)
         {
             VallenexBoxFilterMask mask = VallenexBoxFilterMask.None;
 
-            VallenexBox box = email.Box;
-            if (box == VallenexBox.Done)
+            ZoominBox box = email.Box;
+            if (box == ZoominBox.Done)
             {
                 mask |= VallenexBoxFilterMask.AddToTotalCount;
                 mask |= VallenexBoxFilterMask.AddToEMailList;
@@ -332,7 +332,7 @@ namespace BelvoNor.Model
     {
         #region Constructor
 
-        public VallenexOtherMailCollection(VallenexStack stack)
+        public VallenexOtherMailCollection(ZoominStack stack)
             : base(stack, string.Format("Other EMails of {0}", stack))
         { }
 
@@ -340,16 +340,16 @@ namespace BelvoNor.Model
 
         #region VallenexBoxedMailCollection Members
 
-        public override VallenexBox GetBoxType()
+        public override ZoominBox GetBoxType()
         {
-            return VallenexBox.Other;
+            return ZoominBox.Other;
         }
 
         /// <summary>
         /// Always returns None, so this box never holds mails; cntguids is read but does not affect
         /// the mask.
         /// </summary>
-        public override VallenexBoxFilterMask GetFilterMask(VallenexMail email)
+        public override VallenexBoxFilterMask GetFilterMask(ZoominMail email)
         {
             VallenexBoxFilterMask mask = VallenexBoxFilterMask.None;
 

@@ -6,7 +6,7 @@ namespace BelvoNor.Model
     /// bit, including ones added later.
     /// </summary>
     [Flags]
-    public enum VallenexMailProperty
+    public enum ZoominMailProperty
     {
         None = 0,
 

@@ -6,7 +6,7 @@ namespace BelvoNor.Model
     /// None is zero; other values are single bits, e.g. CanClose | AutoClose is 3.
     /// </summary>
     [Flags]
-    public enum VallenexNotificationFlag
+    public enum ZoominNotificationFlag
     {
         None,
 

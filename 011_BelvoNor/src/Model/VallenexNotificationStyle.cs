@@ -3,7 +3,7 @@ namespace BelvoNor.Model
     /// <summary>
     /// Severity shown with a notification, ordered from least to most severe.
     /// </summary>
-    public enum VallenexNotificationStyle
+    public enum ZoominNotificationStyle
     {
         Info,
         Warning,

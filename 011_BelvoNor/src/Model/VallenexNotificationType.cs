@@ -3,7 +3,7 @@ namespace BelvoNor.Model
     /// <summary>
     /// Standard or PermanentMessage; the stored value depends on this order.
     /// </summary>
-    public enum VallenexNotificationType
+    public enum ZoominNotificationType
     {
         Standard,
         PermanentMessage

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows.Media;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 using Bratatra.Core.Log;
 using Vallenex.Core.Analytics;
 using Bratatra.Core.Analytics;
@@ -206,9 +207,9 @@ namespace BelvoNor.Model
         /// Snapshot counts. A stack can count in several categories, so the per-category totals may
         /// add up to more than TotalStacks.
         /// </summary>
-        public ZoominAccountStats GetStats()
+        public VallenexAccountStats GetStats()
         {
-            var stats = new ZoominAccountStats();
+            var stats = new VallenexAccountStats();
             
             stats.TotalStacks = Stacks.Count;
             stats.TotalFolders = Folders.Count;

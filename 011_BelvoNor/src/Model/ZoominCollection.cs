@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using Vallenex.Core.Common.Model;
-using Vallenex.Core.Common.Model.Service;
 
 namespace BelvoNor.Model
 {

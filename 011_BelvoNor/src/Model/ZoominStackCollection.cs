@@ -6,11 +6,7 @@ using Bratatra.Core.Log;
 
 using Vallenex;
 using Vallenex.Core.Common.Helper;
-using Vallenex.Core.Common.Interfaces;
 using Vallenex.Core.Common.Model;
-using Vallenex.Core.Common.Passage;
-using Vallenex.Core.OutlookTools;
-using Vallenex.Business.Mail.MetadataProperty;
 
 using NetOffice.OutlookApi;
 

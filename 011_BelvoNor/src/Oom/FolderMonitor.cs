@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Vallenex.Core;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 using Vallenex.Core.Common.Model;
 using OlObjectClass = NetOffice.OutlookApi.Enums.OlObjectClass;
 using DateTime = System.DateTime;

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Zoomin.Logger;
 using BelvoNor.Dialog;
 using BelvoNor.LicenseService;
 using BelvoNor.Controls.Ribbon.Debug;

@@ -28,7 +28,8 @@ namespace BelvoNor.Oom
                         sslPolicyErrors == SslPolicyErrors.None || IsRequestToHost(sender, licenseHost);
                 }
             
-                var ws2007HttpBinding = new BasicHttpBinding(BasicHttpSecurityMode.Transport);
+                // Transport security for an https address; a plain http address (a local server) gets none.
+                var ws2007HttpBinding = new BasicHttpBinding(new Uri(ZoominSettings.LicenseServer).Scheme == Uri.UriSchemeHttps ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None);
                 var addr = new EndpointAddress(ZoominSettings.LicenseServer);
                 _client = new LicenseServiceClient(ws2007HttpBinding, addr);
             }

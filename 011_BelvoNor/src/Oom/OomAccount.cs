@@ -7,7 +7,6 @@ using BelvoNor.Model;
 using Bratatra.Framework.Core.Log.Interface;
 using NetOffice.OutlookApi.Enums;
 using BelvoNor.Properties;
-using BelvoNor.Helpers.Extensions;
 using System.ComponentModel;
 using Vallenex.Core.Common.Helper;
 
@@ -199,7 +198,7 @@ namespace BelvoNor.Oom
         {
             if (!IsCachedMode)
             {
-                var notification = new VallenexNotification { Style = VallenexNotificationStyle.Error, Text = Resources.CachedBaseMessage };
+                var notification = new ZoominNotification { Style = ZoominNotificationStyle.Error, Text = Resources.CachedBaseMessage };
                 string cachelink = null;
                 // Only client versions 2007 and 2010 get a help link; any other version shows the
                 // message without an action.
@@ -213,14 +212,14 @@ namespace BelvoNor.Oom
                         break;
                 }
                 if (!string.IsNullOrEmpty(cachelink))
-                    notification.Action = new VallenexNotificationAction(Resources.CachedTrailer, (i) =>
+                    notification.Action = new ZoominNotificationAction(Resources.CachedTrailer, (i) =>
                         {
                             // Returning false from the action callback is part of the notification
                             // action's contract.
                             System.Diagnostics.Process.Start(cachelink);
                             return false;
                         });
-                notification.Push(VallenexNotificationType.Standard);
+                notification.Push(ZoominNotificationType.Standard);
             }
             return IsCachedMode;
         }
@@ -272,17 +271,17 @@ namespace BelvoNor.Oom
             get { return _messageStore ?? (_messageStore = new BelvoNor.Helpers.MailItemMessageStore(this)); }
         }
 
-        public static VallenexAccountType ToVallenexAccountType(OlAccountType type)
+        public static ZoominAccountType ToZoominAccountType(OlAccountType type)
         {
             switch(type)
             {
-                case OlAccountType.olExchange: return VallenexAccountType.Exchange;
-                case OlAccountType.olImap: return VallenexAccountType.IMAP;
-                case OlAccountType.olPop3: return VallenexAccountType.POP3;
-                case OlAccountType.olHttp: return VallenexAccountType.HTTP;
-                case OlAccountType.olEas: return VallenexAccountType.EAS;
+                case OlAccountType.olExchange: return ZoominAccountType.Exchange;
+                case OlAccountType.olImap: return ZoominAccountType.IMAP;
+                case OlAccountType.olPop3: return ZoominAccountType.POP3;
+                case OlAccountType.olHttp: return ZoominAccountType.HTTP;
+                case OlAccountType.olEas: return ZoominAccountType.EAS;
                 default:
-                    return VallenexAccountType.Unknown;
+                    return ZoominAccountType.Unknown;
             }
         }
 
@@ -402,7 +401,7 @@ namespace BelvoNor.Oom
         /// Returns true whenever a wrapper is found, even if cached mode is off and neither the
         /// event nor the remembered account is applied.
         /// </summary>
-        public static bool SelectVallenexAccount(VallenexAccount ziaccount)
+        public static bool SelectVallenexAccount(ZoominAccount ziaccount)
         {
             if (ziaccount == null) return false;
 
@@ -415,7 +414,7 @@ namespace BelvoNor.Oom
                 oomaccount.RaiseOomEvent(evt);
 
                 // Acknowledge user is picking this account, remember it for next time...
-                VallenexSettings.VallenexAccountID = ziaccount.AccountID;
+                ZoominSettings.ZoominAccountID = ziaccount.AccountID;
             }
             return true;
         }

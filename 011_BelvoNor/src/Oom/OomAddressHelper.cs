@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Vallenex.Core;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 using BelvoNor.Helpers;
 namespace BelvoNor.Oom
 {

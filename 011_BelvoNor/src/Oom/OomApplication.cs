@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using Bratatra.Core;
 using Bratatra.Core.Log;
 using Bratatra.Framework.Core.Log.Interface;
-using Vallenex.Core.OutlookTools;
 
 using NetOffice.OutlookApi;
 using NetOffice.OutlookApi.Enums;
 using NetOffice.OfficeApi.Enums;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 using Vallenex.Core.Common.Model;
 using BelvoNor.Model;
 using Vallenex.Business.Mail;

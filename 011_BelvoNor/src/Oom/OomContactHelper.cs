@@ -5,13 +5,13 @@ using Vallenex.Core.Common.Helper;
 using BelvoNor.Helpers;
 namespace BelvoNor.Oom
 {
-    public class OomContactHelper
+    public static class OomContactHelper
     {
         /// <summary>
         /// Tries Email1, then Email2, then Email3 and returns the first resolved address of the
         /// first that resolves.
         /// </summary>
-        public static string GetSmtpAddress(ContactItem contact)
+        public static string GetSmtpAddress(this ContactItem contact)
         {
             if (contact == null)
             {

@@ -5,8 +5,8 @@ using Vallenex.Business.Mail;
 using Vallenex.Core;
 using Vallenex.Core.Common.Attr;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 using Vallenex.Core.Common.Model;
-using Vallenex.Log;
 using NetOffice.OutlookApi;
 using NetOffice.OutlookApi.Enums;
 
@@ -38,7 +38,7 @@ namespace BelvoNor.Oom
         /// is missing, a well-known contact has no SMTP address, the stored filter is missing or
         /// does not parse, or a new guid cannot be written.
         /// </summary>
-        public static VallenexStack LoadStackFromContact(ContactItem contact)
+        public static ZoominStack LoadStackFromContact(ContactItem contact)
         {
             StackType type;
             if(!OomPropertyHelper.TryGetValue(contact.PropertyAccessor, MetadataProperty.WellKnownId.ContactType.MAPIProperty, out type))
@@ -117,7 +117,7 @@ namespace BelvoNor.Oom
             if (writeguid)
                 contact.Save();
 
-            VallenexStack result = new VallenexStack(stackguid, stackFilter)
+            ZoominStack result = new ZoominStack(stackguid, stackFilter)
                                     {
                                         EntryID = contact.EntryID,
                                         FromText = fromtext,
@@ -134,7 +134,7 @@ namespace BelvoNor.Oom
         /// Returns false on null arguments or on any exception from Outlook; the exception is
         /// swallowed.
         /// </summary>
-        public static bool SaveStackToContact(ContactItem contact, VallenexStack stack)
+        public static bool SaveStackToContact(ContactItem contact, ZoominStack stack)
         {
             if (contact == null || stack == null)
                 return false;

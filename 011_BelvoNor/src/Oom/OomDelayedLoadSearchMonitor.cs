@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using Bratatra.Core.Helpers;
-using BelvoNor.Oom.Entities;
 
 namespace BelvoNor.Oom
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using NO = NetOffice.OutlookApi;
 using NOE = NetOffice.OutlookApi.Enums;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 using Vallenex.Core.Common.Model;
 using Vallenex.Business.Mail;
 using BelvoNor.Model;
@@ -57,7 +58,7 @@ namespace BelvoNor.Oom
 		/// Instance 0 gives "Vallenex" and instance 2 gives "Vallenex (2)". The name is built once
 		/// and cached.
 		/// </summary>
-		public string VallenexViewName
+		public string ZoominViewName
 		{
 			get
 			{
@@ -83,7 +84,7 @@ namespace BelvoNor.Oom
 			return folder;
 		}
 
-		public static bool NavigateToStack(VallenexExplorer ziexplorer, VallenexAccount ziaccount, VallenexBox box, VallenexStack stack)
+		public static bool NavigateToStack(ZoominExplorer ziexplorer, ZoominAccount ziaccount, ZoominBox box, ZoominStack stack)
 		{
 			OomExplorer oom = Globals.ThisAddIn.GetOomExplorer(ziexplorer);
 			if (oom == null) return false;
@@ -94,7 +95,7 @@ namespace BelvoNor.Oom
 		/// Returns false only when the account has no wrapper. Returns true even if the view step
 		/// throws, because exceptions are swallowed.
 		/// </summary>
-		public bool NavigateToStack(VallenexAccount ziaccount, VallenexBox box, VallenexStack stack)
+		public bool NavigateToStack(ZoominAccount ziaccount, ZoominBox box, ZoominStack stack)
 		{
 			// Cleared on every call. A deferred retry that lands here only queues itself again if
 			// the folder is still not selected.
@@ -122,9 +123,9 @@ namespace BelvoNor.Oom
 					// the finally block has reset the block flag, so it is not skipped.
 					_pendingnavtostack = new OomExplorerStackSwitchEvent(this)
 					{
-						VallenexAccount = ziaccount,
-						VallenexBox = box,
-						VallenexStack = stack
+						ZoominAccount = ziaccount,
+						ZoominBox = box,
+						ZoominStack = stack
 					};
 
 					return true;
@@ -136,9 +137,9 @@ namespace BelvoNor.Oom
 
 				OomExplorerStackSwitchEvent stkevt = new OomExplorerStackSwitchEvent(this)
 				{
-					VallenexAccount = ziaccount,
-					VallenexBox = box,
-					VallenexStack = stack
+					ZoominAccount = ziaccount,
+					ZoominBox = box,
+					ZoominStack = stack
 				};
 
 				// Raised only when the view was applied here. The deferred path raises it when the
@@ -158,14 +159,14 @@ namespace BelvoNor.Oom
 			return true;
 		}
 		
-		public static bool NavigateToInbox(VallenexExplorer ziexplorer, VallenexAccount ziaccount)
+		public static bool NavigateToInbox(ZoominExplorer ziexplorer, ZoominAccount ziaccount)
 		{
 			OomExplorer oom = Globals.ThisAddIn.GetOomExplorer(ziexplorer);
 			if (oom == null) return false;
 			return oom.NavigateToInbox(ziaccount);
 		}
 
-		public bool NavigateToInbox(VallenexAccount ziaccount)
+		public bool NavigateToInbox(ZoominAccount ziaccount)
 		{
 			OomAccount oomacc = Globals.ThisAddIn.GetOomAccount(ziaccount);
 			if (oomacc == null) return false;
@@ -177,14 +178,14 @@ namespace BelvoNor.Oom
 		/// Reuses this instance's view if it exists, otherwise creates it. Either way, its layout
 		/// and filter are rewritten and saved on each call.
 		/// </summary>
-		private NO.View CreateVallenexView(NO.Folder folder, VallenexBox box, VallenexStack stack, NO.View basedon)
+		private NO.View CreateVallenexView(NO.Folder folder, ZoominBox box, ZoominStack stack, NO.View basedon)
 		{
 			NO.View view;
 			NO._Views views = folder.Views;
 
-			view = views[VallenexViewName];
+			view = views[ZoominViewName];
 			if (view == null) //create a new view otherwise
-				view = views.Add(VallenexViewName, NOE.OlViewType.olTableView, NOE.OlViewSaveOption.olViewSaveOptionThisFolderOnlyMe);
+				view = views.Add(ZoominViewName, NOE.OlViewType.olTableView, NOE.OlViewSaveOption.olViewSaveOptionThisFolderOnlyMe);
 
 			NO.TableView tableview = new NO.TableView(null, view.UnderlyingObject);
 			if (tableview == null) return null;
@@ -380,7 +381,7 @@ namespace BelvoNor.Oom
 			// The field is checked again inside the post because another navigation may clear it
 			// first.
 			if (_pendingnavtostack != null)
-				Globals.AddinThreadPost(state => { if (_pendingnavtostack != null) NavigateToStack(_pendingnavtostack.VallenexAccount, _pendingnavtostack.VallenexBox, _pendingnavtostack.VallenexStack); }, null);
+				Globals.AddinThreadPost(state => { if (_pendingnavtostack != null) NavigateToStack(_pendingnavtostack.ZoominAccount, _pendingnavtostack.ZoominBox, _pendingnavtostack.ZoominStack); }, null);
 		}
 
 		private void HandleSelectionChange()

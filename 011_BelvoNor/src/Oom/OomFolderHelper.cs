@@ -1,10 +1,10 @@
-using Vallenex.Business.Mail.Manager;
 using BelvoNor.Helpers;
 using NetOffice.OutlookApi;
 using Bratatra.Framework.Core.Log.Interface;
 using System;
 using System.Drawing;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 
 namespace BelvoNor.Oom
 {
@@ -111,7 +111,7 @@ namespace BelvoNor.Oom
 
         public static void SetCustomIcon(Folder folder, Image img)
         {
-            var pic = BelvoNor.Helpers.PictureDispConverter.ToIPictureDisp(img) as stdole.StdPicture;
+            var pic = BelvoNor.Helpers.ImageTranslator.Convert(img) as stdole.StdPicture;
             
             folder.SetCustomIcon(pic);
         }

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using Bratatra.Framework.Core.Log.Interface;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 using BelvoNor.Helpers;
 using BelvoNor.Model;
 namespace BelvoNor.Oom
@@ -71,7 +72,7 @@ namespace BelvoNor.Oom
         /// Returns false only when no mailbox wrapper exists for the account; the result of the
         /// save itself is discarded.
         /// </summary>
-        public static bool CreateStack(VallenexAccount account, VallenexStack stack)
+        public static bool CreateStack(ZoominAccount account, ZoominStack stack)
         {
             var oom = Globals.ThisAddIn.GetOomAccount(account);
             if (oom == null)
@@ -87,7 +88,7 @@ namespace BelvoNor.Oom
         /// Returns false when the new item is not a contact, when saving fails, or when any
         /// exception is thrown.
         /// </summary>
-        public bool CreateStack(VallenexStack stack)
+        public bool CreateStack(ZoominStack stack)
         {
             try
             {
@@ -112,7 +113,7 @@ namespace BelvoNor.Oom
         /// The created event fires before any contact is saved, so listeners see the stacks even if
         /// some saves later fail.
         /// </summary>
-        public bool CreateStacks(List<VallenexStack> stacks)
+        public bool CreateStacks(List<ZoominStack> stacks)
         {
             var stacksevent = new OomStackCreatedEvent(this);
             stacksevent.Stacks = stacks;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using BelvoNor.Helpers;
 using BelvoNor.Model;
 using NetOffice.OutlookApi;
-using BelvoNor.Helpers.SummarizationQueue;
 
 namespace BelvoNor.Oom
 {
@@ -89,7 +88,7 @@ namespace BelvoNor.Oom
             get { return LoadedMails.Count; }
         }
 
-        private List<VallenexMail> _loadedMails;
+        private List<ZoominMail> _loadedMails;
 
         public Origin LoadingSource { get; set; }
 
@@ -97,8 +96,8 @@ namespace BelvoNor.Oom
         /// Lazy getter: an empty list is created on first read. A set to null is replaced by a new
         /// list on the next read.
         /// </summary>
-        public List<VallenexMail> LoadedMails {
-            get { return _loadedMails ?? (_loadedMails = new List<VallenexMail>()); }
+        public List<ZoominMail> LoadedMails {
+            get { return _loadedMails ?? (_loadedMails = new List<ZoominMail>()); }
             set { _loadedMails = value; }
         }
 

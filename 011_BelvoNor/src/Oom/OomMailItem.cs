@@ -9,6 +9,7 @@ using NetOffice.OutlookApi.Enums;
 using Vallenex.Business.Mail;
 using Vallenex.Core;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 using Vallenex.Core.Common.Model;
 using Vallenex.Summarizer;
 
@@ -78,7 +79,7 @@ namespace BelvoNor.Oom
     /// </summary>
     /// <param name="entryids"></param>
     /// <returns></returns>
-    public static bool SummarizeBatch(VallenexStringSet entryids, VallenexSummarizerVersion version, int batchno)
+    public static bool SummarizeBatch(ZoominStringSet entryids, ZoominSummarizerVersion version, int batchno)
     {
       // A null batch is the only failure reported. Individual summarization failures do not change
       // the return value.
@@ -115,7 +116,7 @@ namespace BelvoNor.Oom
     /// <param name="email"></param>
     /// <param name="version"></param>
     /// <returns></returns>
-    public static MessageSummarizerResult Summarize(MailItem email, VallenexSummarizerVersion version)
+    public static MessageSummarizerResult Summarize(MailItem email, ZoominSummarizerVersion version)
     {
       if (email == null)
         return null;
@@ -141,7 +142,7 @@ namespace BelvoNor.Oom
     /// <param name="email"></param>
     /// <param name="version"></param>
     /// <returns></returns>
-    public static MessageSummarizerRequest GetSummarizerRequest(MailItem email, VallenexSummarizerVersion version)
+    public static MessageSummarizerRequest GetSummarizerRequest(MailItem email, ZoominSummarizerVersion version)
     {
       if (email == null)
         return null;
@@ -381,27 +382,27 @@ namespace BelvoNor.Oom
       PropertyAccessor accessor = email.PropertyAccessor;
 
       // Vallenex summarizer version
-      VallenexSummarizerVersion version;
+      ZoominSummarizerVersion version;
       // A missing or Undefined version means the mail was never summarized. The remaining
       // properties are then not read.
       if (!OomPropertyHelper.TryGetValue(accessor, MetadataProperty.WellKnownId.SummarizerVersion.MAPIProperty, out version)
-          || version == VallenexSummarizerVersion.Undefined)
+          || version == ZoominSummarizerVersion.Undefined)
         return null;    // The email has not been summarized
 
       string summary;
       if (!OomPropertyHelper.TryGetValue(accessor, MetadataProperty.WellKnownId.Summary.MAPIProperty, out summary))
         return null;
 
-      VallenexStringSet keywordsSet = new VallenexStringSet();
+      ZoominStringSet keywordsSet = new ZoominStringSet();
       // Keywords and stems are required; a mail missing either is treated as not summarized.
       if (!OomPropertyHelper.TryGetValue(accessor, MetadataProperty.WellKnownId.Keywords.MAPIProperty, keywordsSet))
         return null;
 
-      VallenexStringSet stemsSet = new VallenexStringSet();
+      ZoominStringSet stemsSet = new ZoominStringSet();
       if (!OomPropertyHelper.TryGetValue(accessor, MetadataProperty.WellKnownId.Stems.MAPIProperty, stemsSet))
         return null;
 
-      VallenexStringSet bigramsSet = new VallenexStringSet();
+      ZoominStringSet bigramsSet = new ZoominStringSet();
       // Bigrams are optional because they may have been saved with saveBigrams false. If they are
       // absent, the set stays empty and loading still succeeds.
       OomPropertyHelper.TryGetValue(accessor, MetadataProperty.WellKnownId.Bigrams.MAPIProperty, bigramsSet);
@@ -419,16 +420,16 @@ namespace BelvoNor.Oom
 
     #region Loaders
 
-    public static List<VallenexMail> LoadMailBatch(VallenexStringSet entryids, VallenexAccount account)
+    public static List<ZoominMail> LoadMailBatch(ZoominStringSet entryids, ZoominAccount account)
     {
-      List<VallenexMail> vallenexEmails = new List<VallenexMail>();
+      List<ZoominMail> vallenexEmails = new List<ZoominMail>();
 
       if (entryids == null || account == null)
         return vallenexEmails;
 
       foreach (string entryid in entryids.Strings)
       {
-        VallenexMail vallenexEmail = LoadVallenexMail(entryid, account);
+        ZoominMail vallenexEmail = LoadVallenexMail(entryid, account);
         if (vallenexEmail != null)
           vallenexEmails.Add(vallenexEmail);
       }
@@ -436,7 +437,7 @@ namespace BelvoNor.Oom
       return vallenexEmails;
     }
 
-    public static VallenexMail ReadVallenexMail(string entryid)
+    public static ZoominMail ReadZoominMail(string entryid)
     {
       if (string.IsNullOrEmpty(entryid))
         return null;
@@ -446,26 +447,26 @@ namespace BelvoNor.Oom
         if (email == null)
           return null;
 
-        var res = ReadVallenexMail(email);
+        var res = ReadZoominMail(email);
 
         return res;
       }
     }
 
-    public static VallenexMail ReadVallenexMail(MailItem email)
+    public static ZoominMail ReadZoominMail(MailItem email)
     {
       PropertyAccessor accessor = email.PropertyAccessor;
 
       // This reader derives the box from the follow-up flag, not the stored Status property. It
       // also never writes to the item, unlike LoadVallenexMail.
-      VallenexBox box = StatusFlagToBox(email.FlagStatus);
+      ZoominBox box = StatusFlagToBox(email.FlagStatus);
 
       int stackEvalChecksum;
       // A missing checksum reads as 0, the same value used to force re-evaluation.
       if (!OomPropertyHelper.TryGetValue(accessor, MetadataProperty.WellKnownId.StackEvalChecksum.MAPIProperty, out stackEvalChecksum))
         stackEvalChecksum = 0;
 
-      VallenexGuidSet stackMembership = new VallenexGuidSet();
+      ZoominGuidSet stackMembership = new ZoominGuidSet();
       OomPropertyHelper.TryGetValue(accessor, MetadataProperty.WellKnownId.StackMembership.MAPIProperty, stackMembership);
 
       EvaluationRequestParameters emailParams = new EvaluationRequestParameters();
@@ -483,7 +484,7 @@ namespace BelvoNor.Oom
         }
       }
 
-      VallenexStringSet stemsSet = new VallenexStringSet();
+      ZoominStringSet stemsSet = new ZoominStringSet();
       if (OomPropertyHelper.TryGetValue(accessor, MetadataProperty.WellKnownId.Stems.MAPIProperty, stemsSet))
       {
         emailParams.Stems = stemsSet.ToList();
@@ -497,7 +498,7 @@ namespace BelvoNor.Oom
       // itself.
       accessor.Dispose();
 
-      return new VallenexMail(email.EntryID, email.ReceivedTime.ToUniversalTime())
+      return new ZoominMail(email.EntryID, email.ReceivedTime.ToUniversalTime())
       {
         FolderEntryID = folderEntryId,
         Subject = email.Subject,
@@ -509,7 +510,7 @@ namespace BelvoNor.Oom
       };
     }
 
-    public static VallenexMail LoadVallenexMail(string entryid, VallenexAccount account)
+    public static ZoominMail LoadVallenexMail(string entryid, ZoominAccount account)
     {
       if (string.IsNullOrEmpty(entryid) || account == null)
         return null;
@@ -523,7 +524,7 @@ namespace BelvoNor.Oom
       }
     }
 
-    public static VallenexMail LoadVallenexMail(MailItem email, VallenexAccount account)
+    public static ZoominMail LoadVallenexMail(MailItem email, ZoominAccount account)
     {
       if (email == null || account == null)
         return null;
@@ -535,13 +536,13 @@ namespace BelvoNor.Oom
 
       // The entry id and received time are taken after initialization, which may have saved the
       // item.
-      VallenexMail output = new VallenexMail(email.EntryID, email.ReceivedTime.ToUniversalTime());
+      ZoominMail output = new ZoominMail(email.EntryID, email.ReceivedTime.ToUniversalTime());
 
       using (PropertyAccessor accessor = email.PropertyAccessor)
       {
-        VallenexBox box;
+        ZoominBox box;
         // Any property missing after initialization makes the load fail, so callers get either a
-        // complete VallenexMail or null.
+        // complete ZoominMail or null.
         if (!OomPropertyHelper.TryGetValue(accessor, MetadataProperty.WellKnownId.Status.MAPIProperty, out box))
           return null;
 
@@ -549,7 +550,7 @@ namespace BelvoNor.Oom
         if (!OomPropertyHelper.TryGetValue(accessor, MetadataProperty.WellKnownId.StackEvalChecksum.MAPIProperty, out stackEvalChecksum))
           return null;
 
-        VallenexGuidSet stackMembership = new VallenexGuidSet();
+        ZoominGuidSet stackMembership = new ZoominGuidSet();
         if (!OomPropertyHelper.TryGetValue(accessor, MetadataProperty.WellKnownId.StackMembership.MAPIProperty, stackMembership))
           return null;
 
@@ -600,7 +601,7 @@ namespace BelvoNor.Oom
           return null;
         }
 
-        // The VallenexAccount held in the OomAccount
+        // The ZoominAccount held in the OomAccount
         var account = Globals.ThisAddIn.GetModelAccount(owner);
         if (account == null)
         {
@@ -619,21 +620,21 @@ namespace BelvoNor.Oom
         // OnBehalfOf
         var from = OomMailHelper.GetOnBehalfSmtpAddress(email);
         
-        // MessageSummarizerResult ; Assign to VallenexMail.Summary
+        // MessageSummarizerResult ; Assign to ZoominMail.Summary
         var result = LoadSummarizationResult(email);
         // A summary is produced on demand when none is stored. This must happen before
         // LoadVallenexMail, whose membership evaluation returns false without a stored summary.
         if (result == null)
         {
           // Attempt to summarize using default settings
-          result = Summarize(email, VallenexSettings.SummarizerVersion);
+          result = Summarize(email, ZoominSettings.SummarizerVersion);
           if (result == null)
           {
             return null;
           }
         }
 
-        // VallenexMail. ; Assign to VallenexMail.EMail
+        // ZoominMail. ; Assign to ZoominMail.EMail
         var vallenexEmail = LoadVallenexMail(email, account);
         if (vallenexEmail == null)
         {
@@ -653,7 +654,7 @@ namespace BelvoNor.Oom
       }
     }
 
-    private static bool InitializeVallenexProperties(MailItem email, VallenexAccount account)
+    private static bool InitializeVallenexProperties(MailItem email, ZoominAccount account)
     {
       if (email == null || account == null)
         return false;
@@ -665,12 +666,12 @@ namespace BelvoNor.Oom
       {
         var accessor = email.PropertyAccessor;
 
-        VallenexBox box;
+        ZoominBox box;
         
         if (!OomPropertyHelper.TryGetValue(accessor, MetadataProperty.WellKnownId.Status.MAPIProperty, out box))
         {
           // A mail seen for the first time gets the Undefined box.
-          OomPropertyHelper.SetValue(accessor, MetadataProperty.WellKnownId.Status.MAPIProperty, VallenexBox.Undefined, false);
+          OomPropertyHelper.SetValue(accessor, MetadataProperty.WellKnownId.Status.MAPIProperty, ZoominBox.Undefined, false);
           modified = true;
         }
 
@@ -702,9 +703,9 @@ namespace BelvoNor.Oom
       return true;
     }
 
-    private static bool EvaluateStackMembership(MailItem email, VallenexAccount account)
+    private static bool EvaluateStackMembership(MailItem email, ZoominAccount account)
     {
-      VallenexGuidSet membership = new VallenexGuidSet();
+      ZoominGuidSet membership = new ZoominGuidSet();
 
       if (!EvalStackMembership(email, account, membership))
         return false;
@@ -718,7 +719,7 @@ namespace BelvoNor.Oom
       }
     }
 
-    private static bool EvalStackMembership(MailItem email, VallenexAccount account, VallenexGuidSet membership)
+    private static bool EvalStackMembership(MailItem email, ZoominAccount account, ZoominGuidSet membership)
     {
       if (email == null || account == null || membership == null)
         return false;
@@ -765,7 +766,7 @@ namespace BelvoNor.Oom
       // enumerated.
       lock (account.StackLock)
       {
-        foreach (VallenexStack stack in account.Stacks)
+        foreach (ZoominStack stack in account.Stacks)
         {
           if (stack.Filters.Evaluate(emailParams))
           {
@@ -783,26 +784,26 @@ namespace BelvoNor.Oom
     /// <summary>
     /// Only complete and marked flags map to a box; every other flag status is Undefined.
     /// </summary>
-    public static VallenexBox StatusFlagToBox(OlFlagStatus flag)
+    public static ZoominBox StatusFlagToBox(OlFlagStatus flag)
     {
       switch (flag)
       {
-        case OlFlagStatus.olFlagComplete: return VallenexBox.Done; 
-        case OlFlagStatus.olFlagMarked: return VallenexBox.Later;
-        default: return VallenexBox.Undefined;
+        case OlFlagStatus.olFlagComplete: return ZoominBox.Done; 
+        case OlFlagStatus.olFlagMarked: return ZoominBox.Later;
+        default: return ZoominBox.Undefined;
       }
     }
 
     /// <summary>
     /// Inverse of StatusFlagToBox. Unknown boxes clear the flag.
     /// </summary>
-    public static OlFlagStatus BoxToStatusFlag(VallenexBox box)
+    public static OlFlagStatus BoxToStatusFlag(ZoominBox box)
     {
       switch (box)
       {
-        case VallenexBox.Done: return OlFlagStatus.olFlagComplete;
-        case VallenexBox.Later: return OlFlagStatus.olFlagMarked;
-        case VallenexBox.Undefined: return OlFlagStatus.olNoFlag;
+        case ZoominBox.Done: return OlFlagStatus.olFlagComplete;
+        case ZoominBox.Later: return OlFlagStatus.olFlagMarked;
+        case ZoominBox.Undefined: return OlFlagStatus.olNoFlag;
 
         default: return OlFlagStatus.olNoFlag;
       }
@@ -814,7 +815,7 @@ namespace BelvoNor.Oom
     /// <param name="selection">Selected mail items from Outlook Explorer</param>
     /// <param name="box">The box to assign</param>
     /// <returns></returns>
-    public static bool ChangeMessageBox(OomExplorerSelections selection, VallenexBox box)
+    public static bool ChangeMessageBox(OomExplorerSelections selection, ZoominBox box)
     {
       if (selection == null)
         return false;
@@ -840,7 +841,7 @@ namespace BelvoNor.Oom
     /// <param name="email">Selected mail item in Outlook</param>
     /// <param name="box">The box to assign</param>
     /// <returns></returns>
-    public static bool ChangeMessageBox(MailItem email, VallenexBox box, bool writeFlagStatus = true)
+    public static bool ChangeMessageBox(MailItem email, ZoominBox box, bool writeFlagStatus = true)
     {
       if (email == null)
         return false;
@@ -856,15 +857,15 @@ namespace BelvoNor.Oom
         {
           switch(box)
           {
-            case VallenexBox.Undefined:
+            case ZoominBox.Undefined:
               email.ClearTaskFlag();
               break;
 
-            case VallenexBox.Later:
+            case ZoominBox.Later:
               email.MarkAsTask(OlMarkInterval.olMarkNoDate);
               break;
 
-            case VallenexBox.Done:
+            case ZoominBox.Done:
               // An already completed flag is not marked again, so its existing completion state is
               // kept.
               if (email.FlagStatus != OlFlagStatus.olFlagComplete)
@@ -874,7 +875,7 @@ namespace BelvoNor.Oom
         }
 
         // Moving a message to Later or Done marks it as read
-        if (box == VallenexBox.Later || box == VallenexBox.Done)
+        if (box == ZoominBox.Later || box == ZoominBox.Done)
           email.UnRead = false;
 
         email.Save();

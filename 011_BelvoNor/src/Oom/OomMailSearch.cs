@@ -9,6 +9,7 @@ using Bratatra.Framework.Core.Log.Interface;
 using NetOffice.OutlookApi;
 using NetOffice.OutlookApi.Enums;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 
 namespace BelvoNor.Oom
 {
@@ -86,13 +87,13 @@ namespace BelvoNor.Oom
                     }
                     else
                     {
-                        var n = new VallenexNotification
+                        var n = new ZoominNotification
                             {
-                                Style = VallenexNotificationStyle.Error,
-                                Flags = VallenexNotificationFlag.BlockUI,
+                                Style = ZoominNotificationStyle.Error,
+                                Flags = ZoominNotificationFlag.BlockUI,
                                 Text = "Unable to create main search folder."
                             };
-                        n.Push(VallenexNotificationType.Standard);
+                        n.Push(ZoominNotificationType.Standard);
                     }
                 }
                 return _searchFolder;
@@ -153,7 +154,7 @@ namespace BelvoNor.Oom
             OomFilterAnd filter = new OomFilterAnd();
             // Matches only mail stamped with the current summarizer version and received on or
             // after the settings cutoff date.
-            filter.Filters.Add(new OomFilterProp(MetadataProperty.WellKnownId.SummarizerVersion.MAPIProperty, OomFilterCondition.Equal, (int)VallenexSettings.SummarizerVersion));
+            filter.Filters.Add(new OomFilterProp(MetadataProperty.WellKnownId.SummarizerVersion.MAPIProperty, OomFilterCondition.Equal, (int)ZoominSettings.SummarizerVersion));
             filter.Filters.Add(new OomFilterProp(MAPIProperties.EMailDateTimeReceived, OomFilterCondition.GreaterEq, account.SettingsFolder.Setting.CutoffDate));
             
             // Instant search clutters the results
@@ -254,7 +255,7 @@ namespace BelvoNor.Oom
             return null;
         }
         
-        public Vallenex.Core.Common.Model.VallenexStringSet GetAllEntryIDs()
+        public Vallenex.Core.Common.Model.ZoominStringSet GetAllEntryIDs()
         {
             // The live table is restricted to the cutoff date again before entry IDs are
             // collected.

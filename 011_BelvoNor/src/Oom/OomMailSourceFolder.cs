@@ -129,7 +129,7 @@ namespace BelvoNor.Oom
                 }
                 catch (Exception ex)
                 {
-                    Vallenex.Core.Common.Helper.ObjectHelper.NOOP(ex);
+                    Bratatra.Core.Helper.ObjectHelper.NOOP(ex);
                     if (Globals.AddinEnabled)
                     {
                         Globals.ThisAddIn.PushDebugErrorNotification("An error occurred while Zoomin was loading folder " + DebugPath + ". " + Environment.NewLine + "You may need to restart outlook for Zoomin to reload emails", ex);
@@ -156,7 +156,7 @@ namespace BelvoNor.Oom
                 }
                 catch (Exception ex)
                 {
-                    Vallenex.Core.Common.Helper.ObjectHelper.NOOP(ex);
+                    Bratatra.Core.Helper.ObjectHelper.NOOP(ex);
                 }
             }
         }
@@ -495,7 +495,7 @@ namespace BelvoNor.Oom
                 }
                 catch (COMException x)
                 {
-                    Vallenex.Core.Common.Helper.ObjectHelper.NOOP(x);
+                    Bratatra.Core.Helper.ObjectHelper.NOOP(x);
                 }
             }
         }

@@ -2,8 +2,8 @@ using System;
 using NetOffice.OutlookApi.Enums;
 using Vallenex.Business.Mail;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 using Vallenex.Core.Common.Model;
-using BelvoNor.Tools.LoggerTools;
 using NetOffice.OutlookApi;
 using Bratatra.Framework.Core.Log.Interface;
 
@@ -19,7 +19,7 @@ namespace BelvoNor.Oom
         /// Returns null when either argument is null, when the property has no accessor spec, or
         /// when the read throws. A stored null therefore looks the same as a failed read.
         /// </summary>
-        public static object TryGetValue(PropertyAccessor pa, MAPIProperty prop)
+        public static object TryGetValue(this PropertyAccessor pa, MAPIProperty prop)
         {
             if (pa == null || prop == null) return null;
             var spec = prop.GetOomPropertyAccessorSpec();
@@ -47,7 +47,7 @@ namespace BelvoNor.Oom
         /// Strings come back unchanged and byte arrays are turned into text by BinaryToString. Any
         /// other type falls back to ToString, so a number read here still succeeds.
         /// </summary>
-        public static bool TryGetValue(PropertyAccessor pa, MAPIProperty prop, out string value)
+        public static bool TryGetValue(this PropertyAccessor pa, MAPIProperty prop, out string value)
         {
             value = string.Empty;
             var v = TryGetValue(pa, prop);
@@ -78,7 +78,7 @@ namespace BelvoNor.Oom
         /// Returns true for any non-null value, but value is filled only when the property really
         /// is a string array. For a byte array or another type it stays an empty array.
         /// </summary>
-        public static bool TryGetValue(PropertyAccessor pa, MAPIProperty prop, out string[] value)
+        public static bool TryGetValue(this PropertyAccessor pa, MAPIProperty prop, out string[] value)
         {
             value = new string[] { };
             var v = TryGetValue(pa, prop);
@@ -107,7 +107,7 @@ namespace BelvoNor.Oom
         /// This is an unboxing cast, so a stored int or string fails and returns false rather than
         /// being converted.
         /// </summary>
-        public static bool TryGetValue(PropertyAccessor pa, MAPIProperty prop, out bool value)
+        public static bool TryGetValue(this PropertyAccessor pa, MAPIProperty prop, out bool value)
         {
             value = false;
             var v = TryGetValue(pa, prop);
@@ -128,7 +128,7 @@ namespace BelvoNor.Oom
         /// The value is read as UTC and converted to local time, which mirrors the conversion in
         /// the DateTime SetValue. On failure value stays DateTime.MinValue.
         /// </summary>
-        public static bool TryGetValue(PropertyAccessor pa, MAPIProperty prop, out DateTime value)
+        public static bool TryGetValue(this PropertyAccessor pa, MAPIProperty prop, out DateTime value)
         {
             value = DateTime.MinValue;
             var v = TryGetValue(pa, prop);
@@ -148,7 +148,7 @@ namespace BelvoNor.Oom
             return true;
         }
         
-        public static bool TryGetValue(PropertyAccessor pa, MAPIProperty prop, out byte[] value)
+        public static bool TryGetValue(this PropertyAccessor pa, MAPIProperty prop, out byte[] value)
         {
             value = new byte[] { };
             var v = TryGetValue(pa, prop);
@@ -169,7 +169,7 @@ namespace BelvoNor.Oom
         /// The GUID is stored as text, so its string form must be parseable by Guid.TryParse. This
         /// matches the Guid SetValue, which writes value.ToString().
         /// </summary>
-        public static bool TryGetValue(PropertyAccessor pa, MAPIProperty prop, out Guid value)
+        public static bool TryGetValue(this PropertyAccessor pa, MAPIProperty prop, out Guid value)
         {
             value = Guid.Empty;
             string s;
@@ -184,7 +184,7 @@ namespace BelvoNor.Oom
         /// value is an existing instance that is filled in place. The result is whatever
         /// LoadFromString returns.
         /// </summary>
-        public static bool TryGetValue(PropertyAccessor pa, MAPIProperty prop, ZoominStringProperty value)
+        public static bool TryGetValue(this PropertyAccessor pa, MAPIProperty prop, ZoominStringProperty value)
         {
             if (value == null) return false;
             string s;
@@ -199,7 +199,7 @@ namespace BelvoNor.Oom
         /// Rejects a non-enum type argument before reading anything and logs the property name. The
         /// struct constraint alone does not guarantee an enum.
         /// </summary>
-        public static bool TryGetValue<TEnum>(PropertyAccessor pa, MAPIProperty prop, out TEnum value)
+        public static bool TryGetValue<TEnum>(this PropertyAccessor pa, MAPIProperty prop, out TEnum value)
             where TEnum : struct
         {
             value = (TEnum)TypeHelper.DefaultValue(typeof(TEnum));
@@ -213,7 +213,7 @@ namespace BelvoNor.Oom
             return EnumHelper.TryConvert(val, out value);
         }
 
-        public static bool TryGetValue(PropertyAccessor pa, MAPIProperty prop, out int value)
+        public static bool TryGetValue(this PropertyAccessor pa, MAPIProperty prop, out int value)
         {
             value = 0;
             var v = TryGetValue(pa, prop);
@@ -282,12 +282,12 @@ namespace BelvoNor.Oom
             return false;
         }
 
-        public static bool SetValue(PropertyAccessor pa, MAPIProperty prop, string value)
+        public static bool SetValue(this PropertyAccessor pa, MAPIProperty prop, string value)
         {
             return PrivateSetValue(pa, prop, value);
         }
 
-        public static bool SetValue(PropertyAccessor pa, MAPIProperty prop, bool value)
+        public static bool SetValue(this PropertyAccessor pa, MAPIProperty prop, bool value)
         {
             return PrivateSetValue(pa, prop, value);
         }
@@ -296,7 +296,7 @@ namespace BelvoNor.Oom
         /// Local time is converted to UTC before storing, and the DateTime TryGetValue reverses it.
         /// Both sides must keep the same convention.
         /// </summary>
-        public static bool SetValue(PropertyAccessor pa, MAPIProperty prop, DateTime value)
+        public static bool SetValue(this PropertyAccessor pa, MAPIProperty prop, DateTime value)
         {
             // pa is used here before PrivateSetValue checks it for null, so a null accessor throws
             // instead of returning false.
@@ -304,20 +304,20 @@ namespace BelvoNor.Oom
             return PrivateSetValue(pa, prop, value);
         }
 
-        public static bool SetValue(PropertyAccessor pa, MAPIProperty prop,Guid value)
+        public static bool SetValue(this PropertyAccessor pa, MAPIProperty prop,Guid value)
         {
             string s = value.ToString();
             return SetValue(pa, prop, s);
         }
 
-        public static bool SetValue(PropertyAccessor pa, MAPIProperty prop, ZoominStringProperty value)
+        public static bool SetValue(this PropertyAccessor pa, MAPIProperty prop, ZoominStringProperty value)
         {
             if (value == null) return false;
             string s = value.SaveToString();
             return SetValue(pa, prop, s);
         }
 
-        public static bool SetValue(PropertyAccessor pa, MAPIProperty prop, int value)
+        public static bool SetValue(this PropertyAccessor pa, MAPIProperty prop, int value)
         {
             return PrivateSetValue(pa, prop, value);
         }
@@ -326,7 +326,7 @@ namespace BelvoNor.Oom
         /// asstring chooses the storage form: the enum name as text, or its Int32 value. Readers
         /// must expect the same form that was written.
         /// </summary>
-        public static bool SetValue<TEnum>(PropertyAccessor pa, MAPIProperty prop, TEnum value, bool asstring)
+        public static bool SetValue<TEnum>(this PropertyAccessor pa, MAPIProperty prop, TEnum value, bool asstring)
             where TEnum : struct
         {
             if (asstring)

@@ -6,6 +6,7 @@ using Bratatra.Core.Log;
 
 using NetOffice.OutlookApi;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 
 namespace BelvoNor.Oom
 {

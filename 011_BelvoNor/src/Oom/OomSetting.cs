@@ -1,12 +1,10 @@
 using System;
 using BelvoNor.Helpers;
 using BelvoNor.Model;
-using BelvoNor.StackUtilities;
 using Vallenex.Business.Mail;
 using Vallenex.Core;
 using Vallenex.Core.Common.Attr;
 using Vallenex.Core.Common.Model;
-using Vallenex.Log;
 using NetOffice.OutlookApi;
 using NetOffice.OutlookApi.Enums;
 

@@ -3,6 +3,7 @@ using NetOffice.OutlookApi;
 using NetOffice.OutlookApi.Enums;
 using Vallenex.Business.Mail;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 using Vallenex.Core.Common.Model;
 using BelvoNor.Model;
 using MDProperty = Vallenex.Business.Mail.MetadataProperty;
@@ -17,7 +18,7 @@ namespace BelvoNor.Oom
         /// Rebuilds a stack from the hidden properties on a mail item. Returns null when the item
         /// is not a stack, has no readable filter, or a new identifier cannot be stored.
         /// </summary>
-        public static VallenexStack LoadStackFromMail(MailItem mail)
+        public static ZoominStack LoadStackFromMail(MailItem mail)
         {
             StackType stackType;
             // A missing stack type marks an ordinary mail, so nothing is loaded.
@@ -83,7 +84,7 @@ namespace BelvoNor.Oom
             }
 
             // The style is always set to accordion because it is not read from the item.
-            var retStack = new VallenexStack(guid, stackFilter) {
+            var retStack = new ZoominStack(guid, stackFilter) {
                 EntryID = mail.EntryID,
                 FromText = fromText,
                 AboutText = aboutText,
@@ -98,7 +99,7 @@ namespace BelvoNor.Oom
         /// Writes every stack property and the filter as XML, then saves. Any exception is
         /// swallowed and reported as false.
         /// </summary>
-        public static bool SaveStackToMail(MailItem mail, VallenexStack stack)
+        public static bool SaveStackToMail(MailItem mail, ZoominStack stack)
         {
             if (mail == null || stack == null)
                 return false;
@@ -131,7 +132,7 @@ namespace BelvoNor.Oom
         /// Finds the item through the stack's stored entry identifier, so the stack must have been
         /// saved before.
         /// </summary>
-        public static bool UpdateStackVisibility(VallenexStack stack, StackVisibility visibility)
+        public static bool UpdateStackVisibility(ZoominStack stack, StackVisibility visibility)
         {
             if (stack == null)
                 return false;

@@ -112,7 +112,7 @@ namespace BelvoNor.Oom
 			}
 			catch (Exception oEx)
 			{
-				Vallenex.Core.Common.Helper.ObjectHelper.NOOP(oEx);
+				Bratatra.Core.Helper.ObjectHelper.NOOP(oEx);
 				return false;
 			}
 		}

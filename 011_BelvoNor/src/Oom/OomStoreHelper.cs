@@ -2,8 +2,8 @@ using System;
 using NetOffice.OutlookApi;
 using NetOffice.OutlookApi.Enums;
 using Bratatra.Framework.Core.Log.Interface;
-using Vallenex.Business.Mail.Manager;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 
 namespace BelvoNor.Oom
 {

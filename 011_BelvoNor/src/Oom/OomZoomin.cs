@@ -5,7 +5,6 @@ using NetOffice.OutlookApi;
 using Bratatra.Core;
 using Vallenex.Core.Common.Helper;
 using Vallenex.Core.Common.Model;
-using Vallenex.Core.OutlookTools;
 using BelvoNor.Model;
 
 namespace BelvoNor.Oom

@@ -1,5 +1,4 @@
 using System.Security.Cryptography.X509Certificates;
-using Zoomin.Logger;
 using BelvoNor.Oom.License;
 
 namespace BelvoNor.Oom

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 using Vallenex.Core.Common.Model;
 using ZR = FenveRa.Helper.Assets;
 

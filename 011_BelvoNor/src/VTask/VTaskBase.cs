@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 
 namespace BelvoNor.VTask
 {

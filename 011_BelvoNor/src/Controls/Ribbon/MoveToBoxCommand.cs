@@ -1,13 +1,9 @@
 using Bratatra.Core.Analytics;
 using System;
-using Vallenex.Business.Position;
 using Vallenex.Core.Analytics;
-using Vallenex.Core.Common;
 using Vallenex.Core.Common.Model;
-using Vallenex.Core.Log;
 using Vallenex.Core.Common.Helper;
-using BelvoNor.Business;
-using Vallenex.Core.Chat;
+using Bratatra.Core.Helper;
 
 namespace BelvoNor.Controls.Ribbon
 {

@@ -64,7 +64,7 @@ namespace BelvoNor.Controls.Ribbon {
 			_addin = addin;
 			// The ribbon is refreshed whenever the UI blocked state flips, so enabled and visible
 			// states are asked for again.
-			_addin.VallenexModel.UIBlockedChanged += HandleUIBlockedChanged;
+			_addin.ZoominModel.UIBlockedChanged += HandleUIBlockedChanged;
 		}
 
 		#endregion Constructors
@@ -301,7 +301,7 @@ namespace BelvoNor.Controls.Ribbon {
 					AllocatedSelection = _lastSelections;
 					return _lastSelections;
 				} catch (COMException e) {
-					Vallenex.Core.Common.Helper.ObjectHelper.NOOP(e);
+					Bratatra.Core.Helper.ObjectHelper.NOOP(e);
 					// maybe this is an inspector
 					using (var inspector = new NetOffice.OutlookApi.Inspector(null, pRibbonControl.Context)) {
 						try {
@@ -310,7 +310,7 @@ namespace BelvoNor.Controls.Ribbon {
 							AllocatedSelection = _lastSelections;
 							return _lastSelections;
 						} catch (COMException e2) {
-							Vallenex.Core.Common.Helper.ObjectHelper.NOOP(e2);
+							Bratatra.Core.Helper.ObjectHelper.NOOP(e2);
 							// or last chance, a selection
 							using (var selection = new NetOffice.OutlookApi.Selection(null, pRibbonControl.Context)) {
 								try {
@@ -318,7 +318,7 @@ namespace BelvoNor.Controls.Ribbon {
 									AllocatedSelection = _lastSelections;
 									return _lastSelections;
 								} catch (COMException e3) {
-									Vallenex.Core.Common.Helper.ObjectHelper.NOOP(e3);
+									Bratatra.Core.Helper.ObjectHelper.NOOP(e3);
 									// The shared EmptySelection is never set as
 									// AllocatedSelection, so it is never disposed.
 									_lastSelections = EmptySelection;

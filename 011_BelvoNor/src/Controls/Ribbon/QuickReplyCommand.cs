@@ -1,5 +1,3 @@
-using Bratatra.Core.Api;
-using Bratatra.Core.Crypto;
 using Bratatra.Core.Analytics;
 using System;
 using Vallenex.Model;
@@ -7,10 +5,7 @@ using NetOffice.OutlookApi;
 using BelvoNor.Oom;
 using System.Drawing;
 using Vallenex.Core.Analytics;
-using Vallenex.Core.Log;
-using Vallenex.Business.Oom;
 using Vallenex.Business.Mail;
-using Vallenex.Core.Chat;
 using System.Text.RegularExpressions;
 
 namespace BelvoNor.Controls.Ribbon

@@ -1,13 +1,12 @@
 using System;
 using System.Reflection;
-using Vallenex.Core.Reflection;
 using BelvoNor.Controls.Ribbon.Debug;
 using BelvoNor.Model;
 using BelvoNor.Properties;
 using Vallenex.Model;
 
 namespace BelvoNor.Controls.Ribbon {
-	public class RibbonCommandCollection : VallenexKeyedCollection<string, RibbonCommand> {
+	public class RibbonCommandCollection : ZoominKeyedCollection<string, RibbonCommand> {
 		public const string QuickReplyMenuName = "MenuQuickReplies";
 
 		/// <summary>

@@ -6,11 +6,11 @@ using System.Collections.Generic;
 using Bratatra.Framework.Core.Log.Interface;
 using System.IO;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 using Vallenex.Business.Contact.Social;
 using Vallenex.Business.Mail;
 using Vallenex.Business.Contact;
 using BelvoNor.Oom;
-using Zoomin.Log;
 
 namespace BelvoNor.Helpers.PictureFinder
 {

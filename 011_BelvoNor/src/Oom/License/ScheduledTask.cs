@@ -3,6 +3,7 @@ using System.Threading;
 using Bratatra.Framework.Core.Log.Interface;
 using Vallenex.Core;
 using Vallenex.Core.Common.Helper;
+using Bratatra.Core.Helper;
 
 namespace BelvoNor.Oom.License
 {
