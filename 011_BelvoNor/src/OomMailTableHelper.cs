@@ -1,4 +1,3 @@
-using NetOffice.Exceptions;
 using System.Diagnostics.Contracts;
 using NetOff = NetOffice.OutlookApi.Enums;
 
@@ -152,7 +151,7 @@ namespace BelvoNor
                 // The follow-up flag wins. When the stored box differs from it or cannot be read,
                 // the item is rewritten to the flag's box, and the caller gets that box. Each
                 // mismatch costs an item open and a save.
-                using (MailItem mitem = Globals.GetItemFromId(entryid))
+                using (MailItem mitem = Globals.GetItemFromId(entryid) as MailItem)
                 {
                     OomMailItem.ChangeMessageBox(mitem, boxFromTodoFlag, false);
                     box = boxFromTodoFlag;
@@ -301,7 +300,7 @@ namespace BelvoNor
                                 var modified = string.IsNullOrEmpty(originalEntryId) || !originalEntryId.Equals(entryid, StringComparison.Ordinal);
                                 if (modified)
                                 {
-                                    using (MailItem mitem = Globals.GetItemFromId(entryid))
+                                    using (MailItem mitem = Globals.GetItemFromId(entryid) as MailItem)
                                     {
                                         using (var pa = mitem.PropertyAccessor)
                                         {
@@ -322,7 +321,7 @@ namespace BelvoNor
                                 {
                                     var stemsString = nexRow[stemsProp] as string;
 
-                                    using (MailItem mitem = Globals.GetItemFromId(entryid))
+                                    using (MailItem mitem = Globals.GetItemFromId(entryid) as MailItem)
                                     {
                                         // too Long
                                         if (stemsString != null && stemsString.Length == 255)
@@ -453,7 +452,7 @@ namespace BelvoNor
                 request.Subject = row[subjectprop] as string;
                 request.Version = ZoominSettings.SummarizerVersion;
 
-                var itemObject = Globals.GetItemFromId(entryid);
+                dynamic itemObject = Globals.GetItemFromId(entryid);
                 using (var item = itemObject as IDisposable)
                 {
                     var mi = itemObject as MailItem;

@@ -34,7 +34,6 @@ namespace BelvoNor
   using BelvoNor.Controls.Ribbon.Debug;
   using Bratatra.Core.Analytics;
   using Vallenex.Core.Analytics;
-  using NetOffice.OfficeApi.Enums;
   using Vallenex.Core.Common.Model;
   using Bratatra.Framework.Core.Log.Interface;
   using FenveRa;

@@ -17,7 +17,33 @@ namespace BelvoNor
             public int top;
             public int right;
             public int bottom;
+
+            public int Width { get { return right - left; } }
+            public int Height { get { return bottom - top; } }
         }
+
+        [StructLayout(LayoutKind.Sequential)]
+        public struct WINDOWPOS
+        {
+            public IntPtr hwnd;
+            public IntPtr hwndInsertAfter;
+            public int x;
+            public int y;
+            public int cx;
+            public int cy;
+            public uint flags;
+        }
+
+        public enum WindowsMessages
+        {
+            WINDOWPOSCHANGING = 0x0046
+        }
+
+        public const uint SWP_NOSIZE = 0x0001;
+        public const uint SWP_NOMOVE = 0x0002;
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr GetParent(IntPtr hWnd);
 
         private delegate bool EnumWindowsProc(IntPtr hWnd, IntPtr lParam);
 

@@ -343,7 +343,7 @@ namespace BelvoNor.Dialog
 			// On success the notification is closed through a routed command instead of showing a
 			// message.
 			if (rCode == OperationResult.ResultCode.Success)
-				ZoominCommands.RaiseRoutedCommand(this, ZoominCommands.CloseNotification);
+				ZoominCommands.RaiseRoutedCommand(this, ZoominCommands.CloseNotification, null);
 			else
 				SetMessage(rCode);
             IsEnabled = true;

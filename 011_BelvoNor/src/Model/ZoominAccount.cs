@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows.Media;
 using Vallenex.Core.Common.Helper;
-using Bratatra.Core.Helper;
+using ObjectHelper = Bratatra.Core.Helper.ObjectHelper;
 using Bratatra.Core.Log;
 using Vallenex.Core.Analytics;
 using Bratatra.Core.Analytics;

@@ -1,6 +1,5 @@
 using System;
 using BelvoNor.Oom;
-using BelvoNor.Properties;
 
 namespace BelvoNor.Model
 {
@@ -103,7 +102,7 @@ namespace BelvoNor.Model
                     {
                         NotificationID = "NoCompatibleAccount",
                         Style = ZoominNotificationStyle.Error,
-                        Text = Resources.Account_NoCompatibleAccountFoundText
+                        Text = Properties.Resources.Account_NoCompatibleAccountFoundText
                     }.Push(ZoominNotificationType.Standard);
                     return null;
                 }
@@ -114,7 +113,7 @@ namespace BelvoNor.Model
                         NotificationID = "MultipleExchangeAccounts",
                         Style = ZoominNotificationStyle.Info,
                         Flags = ZoominNotificationFlag.CanClose,
-                        Text = Resources.Account_MultipleExchangeAccountFoundText
+                        Text = Properties.Resources.Account_MultipleExchangeAccountFoundText
                     }.Push(ZoominNotificationType.Standard);
                 }
             }

@@ -72,10 +72,10 @@ namespace BelvoNor.Model
     /// </summary>
     public class ZoominNotificationAction
     {
-        public ZoominNotificationAction(string text, Visual visual)
+        public ZoominNotificationAction(string text, object visual)
         {
             Text = text;
-            Visual = visual;
+            Visual = visual as Visual;
         }
 
         public ZoominNotificationAction(string text, VallenexNotificationActionDelegate action)

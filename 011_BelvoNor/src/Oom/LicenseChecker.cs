@@ -330,7 +330,7 @@ namespace BelvoNor.Oom
                     Style = ZoominNotificationStyle.Error,
                     Flags = ZoominNotificationFlag.BlockUI | ZoominNotificationFlag.ActionAutoExecute,
                     NotificationID = "NotSignedIn",
-                    Text = Resources.Notification_NotSignedIn,
+                    Text = Properties.Resources.Notification_NotSignedIn,
                     Action = new ZoominNotificationAction("Sign in or start your trial.", dialog)
                 };
             }
@@ -353,7 +353,7 @@ namespace BelvoNor.Oom
                     Style = ZoominNotificationStyle.Error,
                     Flags = ZoominNotificationFlag.BlockUI,
                     NotificationID = "PushLicenseServerBroken",
-                    Text = Resources.Notification_Broken
+                    Text = Properties.Resources.Notification_Broken
                 };
             }
 
@@ -364,7 +364,7 @@ namespace BelvoNor.Oom
                     Style = ZoominNotificationStyle.Info,
                     Flags = ZoominNotificationFlag.CanClose,
                     NotificationID = "LicenseWillExpire",
-                    Text = string.Format(Resources.Notification_LicenseWillExpire, daysLeft)
+                    Text = string.Format(Properties.Resources.Notification_LicenseWillExpire, daysLeft)
                 };
             }
 
@@ -376,8 +376,8 @@ namespace BelvoNor.Oom
                     Style = ZoominNotificationStyle.Error,
                     Flags = ZoominNotificationFlag.BlockUI,
                     NotificationID = "LicenseExpired",
-                    Text = Resources.Notification_LicenseExpired,
-                    Action = new ZoominNotificationAction(Resources.Action_PurchaseZoominOrCheckAgain, dialog)
+                    Text = Properties.Resources.Notification_LicenseExpired,
+                    Action = new ZoominNotificationAction(Properties.Resources.Action_PurchaseZoominOrCheckAgain, dialog)
                 };
             }
 
@@ -386,7 +386,7 @@ namespace BelvoNor.Oom
                 var licenseDaysLeft = (int)Math.Max(0, Math.Ceiling((Globals.ThisAddIn.ZoominModel.License.OfflineLicenseEnd - DateTime.UtcNow).TotalDays));
                 var subscriptionDaysLeft = (int)Math.Max(0, Math.Ceiling((Globals.ThisAddIn.ZoominModel.License.EndDate - DateTime.UtcNow).TotalDays));
                 var minValue = Math.Min(licenseDaysLeft, subscriptionDaysLeft);
-                var text = minValue >= 2 ? string.Format(Resources.PermanentMsg_OfflineMode, minValue) : Resources.PermanentMsg_OfflineModeLastDay;
+                var text = minValue >= 2 ? string.Format(Properties.Resources.PermanentMsg_OfflineMode, minValue) : Properties.Resources.PermanentMsg_OfflineModeLastDay;
                 return new ZoominNotification
                 {
                     NotificationID = "OfflineModePM",
@@ -399,7 +399,7 @@ namespace BelvoNor.Oom
                 return new ZoominNotification
                 {
                     NotificationID = "TrialModePM",
-                    Text = string.Format(Resources.PermanentMsg_TrialMode, daysLeft)
+                    Text = string.Format(Properties.Resources.PermanentMsg_TrialMode, daysLeft)
                 };
             }
 

@@ -198,21 +198,21 @@ namespace BelvoNor.Oom
         {
             if (!IsCachedMode)
             {
-                var notification = new ZoominNotification { Style = ZoominNotificationStyle.Error, Text = Resources.CachedBaseMessage };
+                var notification = new ZoominNotification { Style = ZoominNotificationStyle.Error, Text = Properties.Resources.CachedBaseMessage };
                 string cachelink = null;
                 // Only client versions 2007 and 2010 get a help link; any other version shows the
                 // message without an action.
                 switch (OomApplication.Version)
                 {
                     case OutlookVersion.Outlook2007:
-                        cachelink = Resources.Cached2007Link;
+                        cachelink = Properties.Resources.Cached2007Link;
                         break;
                     case OutlookVersion.Outlook2010:
-                        cachelink = Resources.Cached2010Link;
+                        cachelink = Properties.Resources.Cached2010Link;
                         break;
                 }
                 if (!string.IsNullOrEmpty(cachelink))
-                    notification.Action = new ZoominNotificationAction(Resources.CachedTrailer, (i) =>
+                    notification.Action = new ZoominNotificationAction(Properties.Resources.CachedTrailer, (i) =>
                         {
                             // Returning false from the action callback is part of the notification
                             // action's contract.

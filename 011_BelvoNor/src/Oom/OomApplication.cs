@@ -6,7 +6,6 @@ using Bratatra.Framework.Core.Log.Interface;
 
 using NetOffice.OutlookApi;
 using NetOffice.OutlookApi.Enums;
-using NetOffice.OfficeApi.Enums;
 using Vallenex.Core.Common.Helper;
 using Bratatra.Core.Helper;
 using Vallenex.Core.Common.Model;
@@ -252,7 +251,7 @@ namespace BelvoNor.Oom
                 string entryid;
                 if (OomPropertyHelper.TryGetValue(properties, MetadataProperty.WellKnownId.OriginalReplyEntryId.MAPIProperty, out entryid))
                 {
-                    MailItem original = Globals.GetItemFromId(entryid);
+                    MailItem original = Globals.GetItemFromId(entryid) as MailItem;
 
                     ZoominBox oldbox = OomMailItem.StatusFlagToBox(original.FlagStatus);
                     if (oldbox != ZoominBox.Done)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using BelvoNor.Helpers;
+using static BelvoNor.Helpers.SummarizationQueue;
 using BelvoNor.Model;
 using NetOffice.OutlookApi;
 

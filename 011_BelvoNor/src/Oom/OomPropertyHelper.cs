@@ -326,7 +326,7 @@ namespace BelvoNor.Oom
         /// asstring chooses the storage form: the enum name as text, or its Int32 value. Readers
         /// must expect the same form that was written.
         /// </summary>
-        public static bool SetValue<TEnum>(this PropertyAccessor pa, MAPIProperty prop, TEnum value, bool asstring)
+        public static bool SetValue<TEnum>(this PropertyAccessor pa, MAPIProperty prop, TEnum value, bool asstring = false)
             where TEnum : struct
         {
             if (asstring)

@@ -4,7 +4,6 @@ using System.Windows.Media.Imaging;
 using Vallenex.Core.Common.Helper;
 using Bratatra.Core.Helper;
 using Vallenex.Core.Common.Model;
-using ZR = FenveRa.Helper.Assets;
 
 
 namespace BelvoNor.Resources

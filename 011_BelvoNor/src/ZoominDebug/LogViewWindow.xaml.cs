@@ -19,6 +19,7 @@ namespace BelvoNor.ZoominDebug
     using Bratatra.Core.Log;
     using Bratatra.Core.Helper;
     using Bratatra.Core.Collection;
+    using CollectionItemPropertyChangedEventArgs = Bratatra.Core.CollectionItemPropertyChangedEventArgs;
 
     using BelvoNor.Helpers;
     using BelvoNor.Helpers.WPF;

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Windows;
 using Bratatra.Core.Helper;
+using Bratatra.Core.Helpers;
 using BelvoNor.Helpers.WPF;
 using BelvoNor.Helpers;
 using BelvoNor.Test;

@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using Vallenex.Core.Reflection;
 using BelvoNor.Controls.Ribbon.Debug;
 using BelvoNor.Model;
 using BelvoNor.Properties;
@@ -22,7 +23,7 @@ namespace BelvoNor.Controls.Ribbon {
 		private void AddDebugCommand(Action action, string label) {
 			var ribbonCmd = new DelegatedCommand();
 			ribbonCmd.CommandCategory = SettingsCategory;
-			ribbonCmd.Icon = Resources.Settings_16;
+			ribbonCmd.Icon = Properties.Resources.Settings_16;
 			ribbonCmd.Command = action;
 			ribbonCmd.Label = label;
 			Add(ribbonCmd);
@@ -34,8 +35,8 @@ namespace BelvoNor.Controls.Ribbon {
 			if(SettingsCategory == null) {
 				SettingsCategory = new RibbonCommand.Category();
 				SettingsCategory.Label = "Settings";
-				SettingsCategory.SmallIcon = new IconImage(Resources.Settings_16);
-				SettingsCategory.LargeIcon = new IconImage(Resources.Settings_32);
+				SettingsCategory.SmallIcon = new IconImage(Properties.Resources.Settings_16);
+				SettingsCategory.LargeIcon = new IconImage(Properties.Resources.Settings_32);
 			}
 
 			// The order of adds is the order of the generated XML. Commands in one category must
@@ -47,13 +48,13 @@ namespace BelvoNor.Controls.Ribbon {
 
 			var linkCmd = new OpenUrlLinkCommand("http://feedback.example/ ");
 			linkCmd.CommandCategory = SettingsCategory;
-			linkCmd.Icon = Resources.SendFeedback;
+			linkCmd.Icon = Properties.Resources.SendFeedback;
 			linkCmd.Label = "Send Feedback";
 			Add(linkCmd);
 
 			linkCmd = new OpenUrlLinkCommand("http://www.mailhelp.example/help/faq/");
 			linkCmd.CommandCategory = SettingsCategory;
-			linkCmd.Icon = Resources.GetHelp;
+			linkCmd.Icon = Properties.Resources.GetHelp;
 			linkCmd.Label = "Help";
 			Add(linkCmd);
 

@@ -4,6 +4,7 @@ using FenveRa;
 using BelvoNor.Oom;
 using BelvoNor.Properties;
 using Bratatra.Core.Helper;
+using Vallenex.Core.Common.Helper;
 
 namespace BelvoNor.Controls.Ribbon
 {
@@ -68,12 +69,12 @@ namespace BelvoNor.Controls.Ribbon
 
         public override System.Drawing.Image GetCmdSmallIcon()
         {
-            return Resources.MarkAsDone_16;
+            return Properties.Resources.MarkAsDone_16;
         }
 
         public override System.Drawing.Image GetCmdLargeIcon()
         {
-            return Resources.MarkAsDone_32;
+            return Properties.Resources.MarkAsDone_32;
         }
 
         public override Category GetCategory()
