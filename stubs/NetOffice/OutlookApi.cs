@@ -397,6 +397,7 @@ namespace NetOffice.OutlookApi
 		internal bool deleted;
 		internal object icon;
 		internal OlShowItemCount showItemCount = OlShowItemCount.olShowUnreadItemCount;
+		internal UserDefinedProperties udps;
 
 		internal MAPIFolder() { }
 		public MAPIFolder(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
@@ -445,9 +446,32 @@ namespace NetOffice.OutlookApi
 		public View CurrentView => F.current ?? Views[1];
 		public Table GetTable() => new Table(Contents());
 		public void SetCustomIcon(stdole.StdPicture Picture) => F.icon = Picture;
+		public UserDefinedProperties UserDefinedProperties => F.udps ?? (F.udps = new UserDefinedProperties());
 
 		public event Folder_BeforeFolderMoveEventHandler BeforeFolderMoveEvent { add => On("BeforeFolderMove", value, true); remove => On("BeforeFolderMove", value, false); }
 		public event Folder_BeforeItemMoveEventHandler BeforeItemMoveEvent { add => On("BeforeItemMove", value, true); remove => On("BeforeItemMove", value, false); }
+	}
+
+	// The fields a folder declares for its items (OomFolder.RegisterFolderProperty), by name.
+	public class UserDefinedProperties : COMObject
+	{
+		internal readonly List<UserDefinedProperty> list = new List<UserDefinedProperty>();
+		public int Count => list.Count;
+		public UserDefinedProperty Find(string Name) => list.FirstOrDefault(p => string.Equals(p.Name, Name, StringComparison.OrdinalIgnoreCase));
+		public UserDefinedProperty Add(string Name, OlUserPropertyType Type)
+		{
+			if (Find(Name) != null) throw Mem.Fail("The folder already has a field named \"" + Name + "\".");
+			var p = new UserDefinedProperty { Name = Name, Type = Type };
+			list.Add(p);
+			return p;
+		}
+	}
+
+	public class UserDefinedProperty : COMObject
+	{
+		internal UserDefinedProperty() { }
+		public string Name { get; internal set; }
+		public OlUserPropertyType Type { get; internal set; }
 	}
 
 	public class _Folders : COMObject

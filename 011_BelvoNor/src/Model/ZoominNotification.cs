@@ -72,10 +72,13 @@ namespace BelvoNor.Model
     /// </summary>
     public class ZoominNotificationAction
     {
+        // Kept as object, so that a notification can be made where WPF is not loaded.
+        private readonly object _visual;
+
         public ZoominNotificationAction(string text, object visual)
         {
             Text = text;
-            Visual = visual as Visual;
+            _visual = visual;
         }
 
         public ZoominNotificationAction(string text, VallenexNotificationActionDelegate action)
@@ -85,7 +88,7 @@ namespace BelvoNor.Model
         }
 
         public string Text { get; private set; }
-        public Visual Visual { get; private set; }
+        public Visual Visual { get { return _visual as Visual; } }
         public VallenexNotificationActionDelegate Action { get; private set; }
     }
 
