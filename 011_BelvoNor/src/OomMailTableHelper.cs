@@ -249,6 +249,7 @@ namespace BelvoNor
                                     var summaraizeParams = CreateSummarizationParameters(nexRow, entryid);
                                     if (summaraizeParams != null)
                                     {
+                                        summaraizeParams.loadedMail.FolderEntryID = folder.EntryID;
                                         summarizerEvent.RequestParameters.Add(summaraizeParams);
 
                                         // Parameters are raised in batches of 512. A fresh event
