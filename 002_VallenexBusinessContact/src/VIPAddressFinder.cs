@@ -4,7 +4,6 @@ using System.Linq;
 using Bratatra.Framework.Core.Log.Interface;
 using Vallenex.Business.Mail;
 using Vallenex.Business.Mail.Contacts;
-using Vallenex.Business.Mail.FileWatcherConnectors;
 using Vallenex.Core;
 
 namespace Vallenex.Business.Contact
@@ -90,11 +89,12 @@ namespace Vallenex.Business.Contact
                 if (!lDomains.TryGetValue(lDomain, out lResult))
                 {
                     lResult = new VipAddressScore();
-                    lResult.Contact.IsCompany = true;
                     // A placeholder address is built only so the contact can carry the domain as a
-                    // host and derive names from it.
+                    // host and derive names from it; IsCompany comes after, since
+                    // DeduceNamesFromAddress skips companies.
                     lResult.Contact.Address = new SmtpAddress("fake@" + lDomain, lDomain);
                     lResult.Contact.DeduceNamesFromAddress();
+                    lResult.Contact.IsCompany = true;
                     lResult.VipScore = pair.Value;
                     lDomains.Add(lDomain, lResult);
                 }

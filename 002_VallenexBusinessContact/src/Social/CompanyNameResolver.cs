@@ -24,6 +24,10 @@ namespace Vallenex.Business.Contact.Social
         /// maps to itself.
         /// </summary>
         private static readonly ConcurrentDictionary<string, string> _companyHostToName = new ConcurrentDictionary<string, string>();
+        /// <summary>
+        /// Setting: the address whose TLS certificate names the company; {0} is the mail host.
+        /// </summary>
+        public static string CertificateProbeUrl = "https://www.{0}/";
 
         public class CompanyResolveTask
         {
@@ -160,7 +164,7 @@ namespace Vallenex.Business.Contact.Social
                 string networkConnectionGroupName = Guid.NewGuid().ToString();
 
                 ServicePoint servicePoint = null;
-                Uri uri = new Uri("https://www." + pHost + "/");
+                Uri uri = new Uri(string.Format(CertificateProbeUrl, pHost));
                 using (TimeLogger t = new TimeLogger("GetCompanyNameFromSSLCertificate: " + uri.ToString())) {
                     try {
                         servicePoint = ServicePointManager.FindServicePoint(uri);

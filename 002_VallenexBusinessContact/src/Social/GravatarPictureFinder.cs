@@ -9,6 +9,11 @@ namespace Vallenex.Business.Contact.Social
 {
     public class GravatarPictureFinder : IPictureFinder
     {
+        /// <summary>
+        /// Setting: the avatar service's base URL.
+        /// </summary>
+        public static string BaseUrl = "http://www.gravatar.com/avatar/";
+
         public int Size { get; set; }
 
         public GravatarPictureFinder()
@@ -40,7 +45,7 @@ namespace Vallenex.Business.Contact.Social
             // address.
             email = email.ComputeMd5Hash();
             //return default image
-            return "http://www.gravatar.com/avatar/" + email + "?d=404";
+            return BaseUrl + email + "?d=404";
         }
 
         public PictureInfo GetPictureInfo(BasicContact request)

@@ -335,6 +335,11 @@ namespace Vallenex.Business.Contact.Social
     {
         public const int LinkedInRequestTimeout = 15000;
 
+        /// <summary>
+        /// Setting: the site's base URL, also used by LinkedinCompanyPictureFinder.
+        /// </summary>
+        public static string BaseUrl = "http://www.linkedin.com";
+
         public LinkedinPictureFinder() { }
 
         public PictureInfo GetPictureInfo(BasicContact request)
@@ -356,7 +361,7 @@ namespace Vallenex.Business.Contact.Social
                 {
                     // Names are sent without accents, but matching below uses the original names
                     // with accent-insensitive comparison.
-                    httpResult = HttpHelper.Request("http://www.linkedin.com/pub/dir/" + firstName + "/" + lastName, LinkedInRequestTimeout);
+                    httpResult = HttpHelper.Request(BaseUrl + "/pub/dir/" + firstName + "/" + lastName, LinkedInRequestTimeout);
                 }
                 catch (Exception ex)
                 {

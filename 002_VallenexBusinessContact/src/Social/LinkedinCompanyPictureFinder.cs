@@ -75,7 +75,7 @@ namespace Vallenex.Business.Contact.Social
         private Match GetMatchForCompany(string Company)
         {
             string html = null;
-            html = HttpHelper.Request("http://www.linkedin.com/company/"+Company, 15000);
+            html = HttpHelper.Request(LinkedinPictureFinder.BaseUrl + "/company/"+Company, 15000);
 
             if (string.IsNullOrEmpty(html))
                 return null;
