@@ -2,7 +2,7 @@
 // (plain HTTP GET). From a data folder it serves:
 //   /avatar/<md5 of lower-case address>  the picture avatars/<address>.png, else 404;
 //   /pub/dir/<first>/<last>  a directory page with one vcard per person of people.tsv
-//     (first, last, title, picture) of that name;
+//     (first, last, title or empty, picture) of that name;
 //   /company/<name>  a company page with the logo of companies.tsv (name, logo), else 404;
 //   any other path ending in a file of images/  that picture.
 // Run: PictureServer [port] [data folder]; port 0 picks a free one.
@@ -93,7 +93,8 @@ namespace Stubs
                     page.AppendFormat("<li class=\"vcard\">\n<h2><strong><a href=\"{0}/in/{1}-{2}\" title=\"View profile\">{3}</a></strong></h2>\n", BaseUrl, person[0].ToLowerInvariant(), person[1].ToLowerInvariant(), WebUtility.HtmlEncode(name));
                     page.AppendFormat("<img src=\"{0}/mpr/mpr/shrink_40_40/p/{1}\" width=\"40\" height=\"40\" alt=\"{2}\" class=\"photo fn\">\n", BaseUrl, person[3], WebUtility.HtmlEncode(name));
                     page.AppendFormat("<span class=\"given-name\">{0}</span> <span class=\"family-name\">{1}</span>\n", WebUtility.HtmlEncode(person[0]), WebUtility.HtmlEncode(person[1]));
-                    page.AppendFormat("<dl class=\"vcard-basic\"><dt>Title</dt><dd class=\"title\">{0}</dd></dl>\n", WebUtility.HtmlEncode(person[2]));
+                    page.Append(person[2].Length == 0 ? "<dl class=\"vcard-basic\"></dl>\n"
+                        : string.Format("<dl class=\"vcard-basic\"><dt>Title</dt><dd class=\"title\">{0}</dd></dl>\n", WebUtility.HtmlEncode(person[2])));
                     page.AppendFormat("<a href=\"{0}/in/{1}-{2}\" class=\"view-profile\">View profile</a>\n</li>\n", BaseUrl, person[0].ToLowerInvariant(), person[1].ToLowerInvariant());
                 }
                 return Encoding.UTF8.GetBytes(page.Append("</ol></body></html>\n").ToString());

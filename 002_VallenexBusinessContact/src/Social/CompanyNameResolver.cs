@@ -61,13 +61,15 @@ namespace Vallenex.Business.Contact.Social
                 {
                     pendingTask = new CompanyResolveTask();
                     _resolveTasks.Add(pSmtpAddress.Host,pendingTask);
-                    // The task is started before the callback is attached, so it may already run;
-                    // the lock below keeps it from firing until the handler is added.
+                    // The callback is attached before the task starts, so the task always finds
+                    // it; the lock keeps the task from firing until then.
+                    pendingTask.OnCompanyResolved += func;
                     StartTask(pSmtpAddress, pendingTask);
                 }
                 // Later callers for the same host only add their handler to the pending task
                 // instead of starting a new lookup.
-                pendingTask.OnCompanyResolved += func;
+                else
+                    pendingTask.OnCompanyResolved += func;
             }
 
         }
@@ -75,8 +77,7 @@ namespace Vallenex.Business.Contact.Social
         private static void StartTask(SmtpAddress pSmtpAddress,CompanyResolveTask pTask) {    
             Task.Factory.StartNew(() =>
                 {
-                    // If no handler is attached yet when the task starts, it ends without
-                    // resolving and without removing its entry from the pending list.
+                    // The first handler is attached before the task starts.
                     if (pTask.OnCompanyResolved != null)
                     {
                         string company = ResolveCompany(pSmtpAddress);

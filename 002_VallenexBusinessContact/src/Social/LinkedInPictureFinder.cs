@@ -198,8 +198,11 @@ namespace Vallenex.Business.Contact.Social
                     {
                     }
                 }
-                // If "dd class" is missing, posClass is still the "vcard-basic" position, so the
-                // text after it is used.
+                // A card without a title has no "dd class".
+                if (posClass == -1)
+                {
+                    return string.Empty;
+                }
                 posEnd = lText.Substring(posClass).IndexOf('<');
                 if (posEnd != -1)
                 {
