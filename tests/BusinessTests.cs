@@ -56,6 +56,62 @@ namespace Tests
 
 	public class BusinessTests
 	{
+		/// <summary>
+		/// Contact folders and a directory held in lists.
+		/// </summary>
+		class ListContactSource : ExchangeContactSource
+		{
+			public List<SbContact> Folders = new List<SbContact>();
+			public List<SbContact> Directory = new List<SbContact>();
+			public SmtpAddress MailboxAsked;
+			public Exception Failure;
+
+			protected override List<SbContact> FindInContactFolders(SmtpAddress pSmtpAddress)
+			{
+				if (Failure != null)
+				{
+					throw Failure;
+				}
+				return Folders.Where(c => c.SmtpAddress.Equals(pSmtpAddress)).ToList();
+			}
+
+			protected override List<SbContact> ResolveNameInGALAndContactFolders(string pName, SmtpAddress pSmtpAddressToMatchOnMailbox = null)
+			{
+				MailboxAsked = pSmtpAddressToMatchOnMailbox;
+				return Directory.Where(c => c.Name == pName).ToList();
+			}
+		}
+
+		[Fact]
+		public void FindMergesFolderAndDirectoryContactsAndWrapsFailures()
+		{
+			ListContactSource source = new ListContactSource();
+			source.Folders.Add(new SbContact("jd", "jd", "", new SmtpAddress("jdoe@acme.test")) { Title = "CTO" });
+			source.Directory.Add(new SbContact("John Doe", "John", "Doe", new SmtpAddress("jdoe@acme.test", "John Doe")) { Company = "Acme" });
+
+			SmtpAddress address = new SmtpAddress("jdoe@acme.test", "John Doe");
+			SbContact found = source.Find(address);
+			Assert.Equal("John Doe", found.Name);
+			Assert.Equal("CTO", found.Title);
+			Assert.Equal("Acme", found.Company);
+			Assert.Same(address, source.MailboxAsked);
+
+			// Nothing found: the address alone by address, nothing by name.
+			SbContact unknown = source.Find(new SmtpAddress("ann.lee@other.test"));
+			Assert.Equal("ann", unknown.FirstName);
+			Assert.Equal("lee", unknown.LastName);
+			Assert.Null(source.Find("Nobody"));
+			Assert.Equal("Acme", source.Find("John Doe").Company);
+
+			source.Failure = new InvalidOperationException("store closed");
+			Assert.IsType<InvalidOperationException>(Assert.Throws<MailException>(() => source.Find(address)).InnerException);
+			MailException mailFailure = new MailException("offline");
+			source.Failure = mailFailure;
+			Assert.Same(mailFailure, Assert.Throws<MailException>(() => source.Find(address)));
+			Assert.Throws<ArgumentNullException>(() => source.Find((SmtpAddress)null));
+			Assert.Throws<ArgumentException>(() => source.Find(""));
+		}
+
 		[Fact]
 		public void StatusComesFromFlagStatusThenFromStatusMetadata()
 		{

@@ -68,6 +68,8 @@ namespace Tests
 			PictureInfo company = command.ExecuteSync(new BasicContact { IsCompany = true, CompanyName = "Globex", Address = new SmtpAddress("fake@globex.test") });
 			Assert.Equal(PictureFinderType.LinkedinCompany, company.Finder);
 			Assert.Equal(server.BaseUrl + "/mpr/mpr/shrink_200_200/p/globex-logo.png", company.URI.ToString());
+			// An unknown company name is tried again by its first word.
+			Assert.Equal(company.URI, command.ExecuteSync(new BasicContact { IsCompany = true, CompanyName = "Globex Asia Pacific", Address = new SmtpAddress("fake@globex.asia") }).URI);
 
 			BasicContact carol = Person("carol@cached.test");
 			byte[] picture = { 1, 2, 3 };
