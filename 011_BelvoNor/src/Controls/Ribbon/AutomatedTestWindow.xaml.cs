@@ -96,9 +96,6 @@ namespace BelvoNor.Controls.Ribbon
 
 		private void ExecuteStartTestCommand(object parameter)
 		{
-			// create some test data
-			XamlHelper.Save(new AutomatedTests(), new CFileInfo(ScriptFile));
-
 			// get ourselves a workspace
 			var acct = Globals.ThisAddIn.ZoominModel.ActiveAccount;
 			// Tests run against the active account, so without one nothing is loaded.

@@ -61,6 +61,7 @@ namespace BelvoNor.Controls.Ribbon {
 			// This command has no category. Coming after the Settings commands, it closes that
 			// menu, so no trailing separator is emitted.
 			Add(new ClientIdConverterSupportCommand());
+			Add(new AutomatedTestSupportCommand());
 		}
 
 		private void RegisterDebugCommands() {
