@@ -1,6 +1,9 @@
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
+using Bratatra.Core.Helpers;
 using Vallenex.Core.Common.Model;
 using BelvoNor.Controls;
 using BelvoNor.Model;
@@ -12,8 +15,10 @@ namespace BelvoNor.Views
 	/// Content of DashboardViewHost. Choosing a box shows that box in the active explorer; clicking a
 	/// tile shows the tile's stack in the chosen box.
 	/// </summary>
-	public partial class DashboardView : UserControl
+	public partial class DashboardView : UserControl, INotifyPropertyChanged
 	{
+		private ListCollectionView _stacks;
+
 		public static readonly DependencyProperty SelectedBoxProperty =
 			DependencyProperty.Register("SelectedBox", typeof(ZoominBox), typeof(DashboardView),
 			                            new FrameworkPropertyMetadata(ZoominBox.Priority, SelectedBoxPropertyChanged));
@@ -21,11 +26,23 @@ namespace BelvoNor.Views
 		public DashboardView()
 		{
 			InitializeComponent();
+			Model.PropertyChanged += HandleModelPropertyChanged;
+			ShowStacks();
 		}
+
+		public event PropertyChangedEventHandler PropertyChanged;
 
 		public ZoominModel Model
 		{
 			get { return Globals.ThisAddIn.ZoominModel; }
+		}
+
+		/// <summary>
+		/// The active account's stacks whose visibility includes the selected box.
+		/// </summary>
+		public ListCollectionView Stacks
+		{
+			get { return _stacks; }
 		}
 
 		public ZoominBox SelectedBox
@@ -36,7 +53,29 @@ namespace BelvoNor.Views
 
 		private static void SelectedBoxPropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs args)
 		{
-			((DashboardView)source).Navigate(null);
+			var view = (DashboardView)source;
+			if (view._stacks != null)
+				view._stacks.Refresh();
+			view.Navigate(null);
+		}
+
+		private void HandleModelPropertyChanged(object sender, PropertyChangedEventArgs args)
+		{
+			if (args.PropertyName == "ActiveAccount")
+				ShowStacks();
+		}
+
+		private void ShowStacks()
+		{
+			var account = Model.ActiveAccount;
+			_stacks = account == null ? null : new ListCollectionView(account.Stacks)
+			{
+				Filter = s => ((ZoominStack)s).IsVisibilitySet(SelectedBox),
+				IsLiveFiltering = true
+			};
+			if (_stacks != null)
+				_stacks.LiveFilteringProperties.Add("Visibility");
+			PropertyHelper.Raise(PropertyChanged, this, () => Stacks);
 		}
 
 		private void HandleStackClick(object sender, MouseButtonEventArgs args)
