@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Controls;
 using Bratatra.Core.Helpers;
+using Vallenex.Core;
 using Vallenex.Core.Common.Model;
 using BelvoNor.Helpers.WPF;
 using BelvoNor.Model;
@@ -13,8 +14,8 @@ namespace BelvoNor.Views
 {
 	/// <summary>
 	/// Content of AddStackForm: for the selected message of the active account, the sender filters a
-	/// new stack can be made of. The message must be one the model holds (received after the
-	/// account's cutoff date).
+	/// new stack can be made of, less those a stack already has. The message must be one the model
+	/// holds (received after the account's cutoff date).
 	/// </summary>
 	public partial class AddStackView : UserControl, INotifyPropertyChanged
 	{
@@ -65,17 +66,15 @@ namespace BelvoNor.Views
 			ZoominMail mail;
 			if (entryid != null && account != null)
 			{
-				if (!account.EMails.TryGetValue(entryid, out mail) || mail.EvaluationParameters == null)
+				if (!account.EMails.TryGetValue(entryid, out mail))
 					message = Properties.Resources.AddStackTooOldMessage;
 				else
 				{
-					var senders = mail.SenderAddresses.ToList();
-					if (senders.Count == 0)
-						message = Properties.Resources.NoSuggestedStack;
-					else
+					var senders = mail.EvaluationParameters == null ? new List<SmtpAddress>() : mail.SenderAddresses.ToList();
+					if (senders.Count != 0)
 						candidates = new CreateStackHelper(senders[0], senders.Skip(1).FirstOrDefault(), new List<string>()).FromFilters
 							.Where(f => account.Stacks.FindStackWithFilterKey(CreateFilter(f).GetFilterKey()) == null).ToList();
-					if (senders.Count != 0 && candidates.Count == 0)
+					if (candidates.Count == 0)
 						message = Properties.Resources.NoSuggestedStack;
 				}
 			}
