@@ -146,6 +146,15 @@ namespace Tests
 			var paths = Regex.Matches(assets, "\"/(Resources/Assets/[^\"]+)\"").Cast<Match>().Select(m => m.Groups[1].Value.ToLowerInvariant()).ToList();
 			Assert.Equal(22, paths.Count);
 			Assert.All(paths, p => Assert.Contains(p, keys));
+
+			// The brushes looked up by key are in the compiled dictionary.
+			var stream = (Stream)new ResourceManager("BelvoNor.g", typeof(ThisAddIn).Assembly).GetObject("resources/resourcedictionary.baml");
+			var baml = new StreamReader(stream, System.Text.Encoding.UTF8).ReadToEnd();
+			var src = Path.Combine(dir.FullName, "011_BelvoNor", "src");
+			var brushes = Regex.Matches(File.ReadAllText(Path.Combine(src, "Resources", "ZoominBrushes.cs")) + File.ReadAllText(Path.Combine(src, "Controls", "ZoominNotificationControl.xaml.cs")),
+				"(?:LoadResourceBrush|FindResource)\\(\"(\\w+)\"\\)").Cast<Match>().Select(m => m.Groups[1].Value).Distinct().ToList();
+			Assert.Equal(19, brushes.Count);
+			Assert.All(brushes, b => Assert.Contains(b, baml));
 		}
 	}
 }
