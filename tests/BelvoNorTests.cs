@@ -24,6 +24,7 @@ namespace Tests
     /// The add-in (011) on the NetOffice stand-in, with the refusing licence server stand-in. The
     /// add-in is process-wide (Globals), so these tests share one class and run one after another.
     /// </summary>
+    [Collection("Lower parts")]
     public class BelvoNorTests : IDisposable
     {
         /// <summary>
@@ -69,6 +70,7 @@ namespace Tests
         readonly AddinThread _thread = new AddinThread();
         readonly Application _outlook = new Application();
         readonly LicenseServiceHost _licenceServer;
+        readonly string _analyticsUrl = GoogleAnalyticsEngine.EndPointURL;
         ThisAddIn _addin;
 
         public BelvoNorTests()
@@ -89,6 +91,7 @@ namespace Tests
                 ((NetOffice.Tools.IDTExtensibility2)_addin).OnDisconnection(NetOffice.Tools.ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
             }
             _licenceServer.Dispose();
+            GoogleAnalyticsEngine.EndPointURL = _analyticsUrl;
             SynchronizationContext.SetSynchronizationContext(null);
         }
 
@@ -154,6 +157,7 @@ namespace Tests
             typeof(ThisAddIn).GetField("_threadid", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(_addin, Thread.CurrentThread.ManagedThreadId);
             Globals.ThisAddIn = _addin;
             Globals.AddinEnabled = true;
+            _addin.FormsManager = FenveRa.FenveRaManager.CurrentInstance;
             _addin.OomApplication.StartUsing();
             return _addin.ZoominModel;
         }
