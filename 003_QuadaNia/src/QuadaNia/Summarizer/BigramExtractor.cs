@@ -11,15 +11,21 @@ namespace QuadaNia.Summarizer
   public class BigramExtractor
     {
       /// <summary>
-      /// The client is created once and shared by every caller; it is never closed or rebuilt, so a
-      /// faulted channel stays in use.
+      /// The client is created once and shared by every caller; it is never closed, and rebuilt only
+      /// when ServiceUrl is set, so a faulted channel stays in use.
       /// </summary>
       static NltkWebServiceClient nltk;
 
+      static string serviceUrl = @"https://bigrams.example:3124/SecureBigramSvc/NltkWebService.svc";
+
       /// <summary>
-      /// Address of the bigram service, read when the client is first created.
+      /// Address of the bigram service; setting it makes the next call create a new client.
       /// </summary>
-      public static string ServiceUrl { get; set; } = @"https://bigrams.example:3124/SecureBigramSvc/NltkWebService.svc";
+      public static string ServiceUrl
+      {
+        get { return serviceUrl; }
+        set { serviceUrl = value; nltk = null; }
+      }
 
       static void InitNltk()
       {
