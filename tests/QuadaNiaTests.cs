@@ -89,6 +89,9 @@ namespace Tests
 				Assert.Equal("budget review", bigrams[0].Entry);
 				Assert.True(bigrams.Zip(bigrams.Skip(1), (a, b) => a.Score >= b.Score).All(x => x));
 			}
+
+			// With the service gone the failure is logged and the caller gets null.
+			Assert.Null(BigramExtractor.GetBigrams("budget review"));
 		}
 	}
 }
