@@ -198,8 +198,11 @@ namespace Vallenex.Business.Contact.Social
                     {
                     }
                 }
-                // If "dd class" is missing, posClass is still the "vcard-basic" position, so the
-                // text after it is used.
+                // A card without a title has no "dd class".
+                if (posClass == -1)
+                {
+                    return string.Empty;
+                }
                 posEnd = lText.Substring(posClass).IndexOf('<');
                 if (posEnd != -1)
                 {
@@ -335,6 +338,11 @@ namespace Vallenex.Business.Contact.Social
     {
         public const int LinkedInRequestTimeout = 15000;
 
+        /// <summary>
+        /// Setting: the site's base URL, also used by LinkedinCompanyPictureFinder.
+        /// </summary>
+        public static string BaseUrl = "http://www.linkedin.com";
+
         public LinkedinPictureFinder() { }
 
         public PictureInfo GetPictureInfo(BasicContact request)
@@ -356,7 +364,7 @@ namespace Vallenex.Business.Contact.Social
                 {
                     // Names are sent without accents, but matching below uses the original names
                     // with accent-insensitive comparison.
-                    httpResult = HttpHelper.Request("http://www.linkedin.com/pub/dir/" + firstName + "/" + lastName, LinkedInRequestTimeout);
+                    httpResult = HttpHelper.Request(BaseUrl + "/pub/dir/" + firstName + "/" + lastName, LinkedInRequestTimeout);
                 }
                 catch (Exception ex)
                 {

@@ -11,18 +11,29 @@ namespace QuadaNia.Summarizer
   public class BigramExtractor
     {
       /// <summary>
-      /// The client is created once and shared by every caller; it is never closed or rebuilt, so a
-      /// faulted channel stays in use.
+      /// The client is created once and shared by every caller; it is never closed, and rebuilt only
+      /// when ServiceUrl is set, so a faulted channel stays in use.
       /// </summary>
       static NltkWebServiceClient nltk;
+
+      static string serviceUrl = @"https://bigrams.example:3124/SecureBigramSvc/NltkWebService.svc";
+
+      /// <summary>
+      /// Address of the bigram service; setting it makes the next call create a new client.
+      /// </summary>
+      public static string ServiceUrl
+      {
+        get { return serviceUrl; }
+        set { serviceUrl = value; nltk = null; }
+      }
 
       static void InitNltk()
       {
         if (nltk == null)
         {
-          // Transport security means the endpoint must be reached over HTTPS.
-          var binding = new BasicHttpBinding(BasicHttpSecurityMode.Transport);
-          var endpointAddress = new EndpointAddress(@"https://bigrams.example:3124/SecureBigramSvc/NltkWebService.svc");
+          // Transport security for an HTTPS address; an HTTP address is reached without it.
+          var binding = new BasicHttpBinding(ServiceUrl.StartsWith("https:", StringComparison.OrdinalIgnoreCase) ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None);
+          var endpointAddress = new EndpointAddress(ServiceUrl);
 
           nltk = new NltkWebServiceClient(binding, endpointAddress);
         }

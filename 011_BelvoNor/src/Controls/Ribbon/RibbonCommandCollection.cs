@@ -7,7 +7,7 @@ using BelvoNor.Properties;
 using Vallenex.Model;
 
 namespace BelvoNor.Controls.Ribbon {
-	public class RibbonCommandCollection : VallenexKeyedCollection<string, RibbonCommand> {
+	public class RibbonCommandCollection : ZoominKeyedCollection<string, RibbonCommand> {
 		public const string QuickReplyMenuName = "MenuQuickReplies";
 
 		/// <summary>
@@ -23,7 +23,7 @@ namespace BelvoNor.Controls.Ribbon {
 		private void AddDebugCommand(Action action, string label) {
 			var ribbonCmd = new DelegatedCommand();
 			ribbonCmd.CommandCategory = SettingsCategory;
-			ribbonCmd.Icon = Resources.Settings_16;
+			ribbonCmd.Icon = Properties.Resources.Settings_16;
 			ribbonCmd.Command = action;
 			ribbonCmd.Label = label;
 			Add(ribbonCmd);
@@ -35,8 +35,8 @@ namespace BelvoNor.Controls.Ribbon {
 			if(SettingsCategory == null) {
 				SettingsCategory = new RibbonCommand.Category();
 				SettingsCategory.Label = "Settings";
-				SettingsCategory.SmallIcon = new IconImage(Resources.Settings_16);
-				SettingsCategory.LargeIcon = new IconImage(Resources.Settings_32);
+				SettingsCategory.SmallIcon = new IconImage(Properties.Resources.Settings_16);
+				SettingsCategory.LargeIcon = new IconImage(Properties.Resources.Settings_32);
 			}
 
 			// The order of adds is the order of the generated XML. Commands in one category must
@@ -48,19 +48,20 @@ namespace BelvoNor.Controls.Ribbon {
 
 			var linkCmd = new OpenUrlLinkCommand("http://feedback.example/ ");
 			linkCmd.CommandCategory = SettingsCategory;
-			linkCmd.Icon = Resources.SendFeedback;
+			linkCmd.Icon = Properties.Resources.SendFeedback;
 			linkCmd.Label = "Send Feedback";
 			Add(linkCmd);
 
 			linkCmd = new OpenUrlLinkCommand("http://www.mailhelp.example/help/faq/");
 			linkCmd.CommandCategory = SettingsCategory;
-			linkCmd.Icon = Resources.GetHelp;
+			linkCmd.Icon = Properties.Resources.GetHelp;
 			linkCmd.Label = "Help";
 			Add(linkCmd);
 
 			// This command has no category. Coming after the Settings commands, it closes that
 			// menu, so no trailing separator is emitted.
 			Add(new ClientIdConverterSupportCommand());
+			Add(new AutomatedTestSupportCommand());
 		}
 
 		private void RegisterDebugCommands() {
