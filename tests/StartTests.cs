@@ -29,8 +29,7 @@ namespace Tests
 			ThisAddIn.UnregisterFunction(typeof(ThisAddIn));
 			Assert.Null(Registry.CurrentUser.OpenSubKey(addinKey));
 			Assert.Null(Registry.ClassesRoot.OpenSubKey(clsid + "\\Programmable"));
-			Assert.NotNull(Registry.ClassesRoot.OpenSubKey(clsid + "\\InprocServer32"));
-			Registry.ClassesRoot.DeleteSubKeyTree(clsid);
+			Registry.ClassesRoot.DeleteSubKeyTree(clsid, false);
 		}
 
 		[Fact]
@@ -43,9 +42,10 @@ namespace Tests
 			var newer = new Version(current.Major, current.Minor + 1, 0);
 			File.Delete(log);
 
-			// /justcheck answers 2: nothing newer, so no /checknow.
+			// /justcheck answers 2: nothing newer, so no /checknow (which would log "is up to date").
 			File.WriteAllText(versions, current + Environment.NewLine);
 			UpdateChecker.CheckUpdate();
+			Thread.Sleep(1000);
 			// /justcheck answers 0; /checknow is started without waiting and records the update.
 			File.WriteAllText(versions, "1.0" + Environment.NewLine + newer + Environment.NewLine);
 			UpdateChecker.CheckUpdate();

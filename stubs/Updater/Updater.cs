@@ -1,8 +1,9 @@
 // Stand-in for zi-updater.EXE, the updater the add-in (Helpers/UpdateChecker.cs) starts from its own folder.
 // It compares the version of BelvoNor.dll beside it with the newest version named in zi-updater.version
 // (one version a line) beside it. "/justcheck" only answers: exit code 0 when a newer version is named,
-// 2 when not. "/checknow" checks again and, when there is a newer version, records the update it would
-// install as a line "<current> -> <newest>" in zi-updater.log beside it. Exit code 1: no version to compare.
+// 2 when not. "/checknow" checks again, answers the same way and records what it found as a line in
+// zi-updater.log beside it: the update it would install ("<current> -> <newest>") or "<current> is up to date".
+// Exit code 1: no version to compare.
 using System;
 using System.IO;
 using System.Linq;
@@ -20,11 +21,10 @@ namespace Stubs.Updater
 				Version current = AssemblyName.GetAssemblyName(Path.Combine(folder, "BelvoNor.dll")).Version;
 				Version newest = File.ReadAllLines(Path.Combine(folder, "zi-updater.version"))
 					.Where(line => line.Trim().Length > 0).Select(line => Version.Parse(line.Trim())).Max();
-				if (newest == null || newest <= current)
-					return 2;
+				bool newer = newest != null && newest > current;
 				if (args.Contains("/checknow", StringComparer.OrdinalIgnoreCase))
-					File.AppendAllText(Path.Combine(folder, "zi-updater.log"), current + " -> " + newest + Environment.NewLine);
-				return 0;
+					File.AppendAllText(Path.Combine(folder, "zi-updater.log"), (newer ? current + " -> " + newest : current + " is up to date") + Environment.NewLine);
+				return newer ? 0 : 2;
 			}
 			catch (Exception ex)
 			{
