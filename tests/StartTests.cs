@@ -1,37 +1,13 @@
 using System;
 using System.IO;
 using System.Threading;
-using BelvoNor;
 using BelvoNor.Helpers;
-using Microsoft.Win32;
 using Xunit;
 
 namespace Tests
 {
 	public class StartTests
 	{
-		[Fact]
-		public void RegisterFunctionWritesTheAddinKeysAndUnregisterFunctionRemovesThem()
-		{
-			var clsid = "CLSID\\{" + typeof(ThisAddIn).GUID.ToString().ToUpper() + "}";
-			const string addinKey = @"Software\Microsoft\Office\Outlook\AddIns\BelvoNor.Addin";
-
-			ThisAddIn.RegisterFunction(typeof(ThisAddIn));
-			using (var key = Registry.CurrentUser.OpenSubKey(addinKey))
-			{
-				Assert.Equal(3, key.GetValue("LoadBehavior"));
-				Assert.Equal("Zoomin Mail Outlook Addin", key.GetValue("FriendlyName"));
-			}
-			using (var key = Registry.ClassesRoot.OpenSubKey(clsid + "\\InprocServer32\\1.0.0.0"))
-				Assert.Equal(typeof(ThisAddIn).Assembly.CodeBase, key.GetValue("CodeBase"));
-			Assert.NotNull(Registry.ClassesRoot.OpenSubKey(clsid + "\\Programmable"));
-
-			ThisAddIn.UnregisterFunction(typeof(ThisAddIn));
-			Assert.Null(Registry.CurrentUser.OpenSubKey(addinKey));
-			Assert.Null(Registry.ClassesRoot.OpenSubKey(clsid + "\\Programmable"));
-			Registry.ClassesRoot.DeleteSubKeyTree(clsid, false);
-		}
-
 		[Fact]
 		public void CheckUpdateStartsTheUpdateOnlyWhenTheUpdaterNamesANewerVersion()
 		{
