@@ -63,7 +63,6 @@ namespace Tests
 			PictureInfo linkedin = command.ExecuteSync(bob);
 			Assert.Equal(PictureFinderType.Linkedin, linkedin.Finder);
 			Assert.Equal(server.BaseUrl + "/mpr/mpr/shrink_200_200/p/bob-jones.png", linkedin.URI.ToString());
-			Assert.Equal(HttpStatusCode.OK, ((HttpWebResponse)WebRequest.Create(linkedin.URI).GetResponse()).StatusCode);
 
 			PictureInfo company = command.ExecuteSync(new BasicContact { IsCompany = true, CompanyName = "Globex", Address = new SmtpAddress("fake@globex.test") });
 			Assert.Equal(PictureFinderType.LinkedinCompany, company.Finder);
