@@ -3,10 +3,9 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Windows.Forms.Integration;
 using FenveRa;
-using BelvoNor.Views;
 using BelvoNor.Oom;
 
-namespace BelvoNor
+namespace BelvoNor.Views
 {
 	/// <summary>
 	/// The add-stack pane, embedded by part 010 below the reading pane of mail folders; it hosts the

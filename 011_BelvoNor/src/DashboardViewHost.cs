@@ -1,9 +1,8 @@
 using System.Windows.Forms;
 using System.Windows.Forms.Integration;
 using FenveRa;
-using BelvoNor.Views;
 
-namespace BelvoNor
+namespace BelvoNor.Views
 {
 	/// <summary>
 	/// The dashboard pane, embedded by part 010 above the mail list of the first explorer (ThisAddIn's

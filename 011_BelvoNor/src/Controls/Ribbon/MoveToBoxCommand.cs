@@ -1,6 +1,7 @@
 using Bratatra.Core.Analytics;
 using System;
 using Vallenex.Core.Analytics;
+using Vallenex.Core.Common;
 using Vallenex.Core.Common.Model;
 using Vallenex.Core.Common.Helper;
 using Bratatra.Core.Helper;
