@@ -17,6 +17,8 @@ using Xunit;
 
 namespace Tests
 {
+	// Sets the add-in's process-wide globals, so it runs one after another with BelvoNorTests.
+	[Collection("Lower parts")]
 	public class BelvoNorUiTests
 	{
 		private static readonly XNamespace UI = "http://schemas.microsoft.com/office/2009/07/customui";
