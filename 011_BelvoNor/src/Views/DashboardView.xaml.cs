@@ -38,7 +38,7 @@ namespace BelvoNor.Views
 		}
 
 		/// <summary>
-		/// The active account's stacks whose visibility includes the selected box.
+		/// The active account's stacks shown on the dashboard of the selected box (ZoominStack.IsVisibleOnDashboard).
 		/// </summary>
 		public ListCollectionView Stacks
 		{
@@ -70,11 +70,12 @@ namespace BelvoNor.Views
 			var account = Model.ActiveAccount;
 			_stacks = account == null ? null : new ListCollectionView(account.Stacks)
 			{
-				Filter = s => ((ZoominStack)s).IsVisibilitySet(SelectedBox),
+				Filter = s => ((ZoominStack)s).IsVisibleOnDashboard(SelectedBox),
 				IsLiveFiltering = true
 			};
 			if (_stacks != null)
-				_stacks.LiveFilteringProperties.Add("Visibility");
+				foreach (var path in new[] { "Visibility", "PriorityEMails.IsVisibleOnDashboard", "ThinkEMails.IsVisibleOnDashboard", "DoneEMails.IsVisibleOnDashboard" })
+					_stacks.LiveFilteringProperties.Add(path);
 			PropertyHelper.Raise(PropertyChanged, this, () => Stacks);
 		}
 
