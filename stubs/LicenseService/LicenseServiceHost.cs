@@ -1,9 +1,8 @@
 // Stand-in for the licence server (WCF ILicenseService over SOAP 1.1) that 011's LicenseTaskFactory
-// calls at ZoominSettings.LicenseServer: an HttpListener on 127.0.0.1. It knows only the accounts it
-// is given, sells no licence and opens no new account, so no check is ever Ok: a malformed address
-// gets InvalidMailAddress, an unknown user or a wrong password InvalidUserOrPassword, a known user
-// LicenseExpired with the end of its last licence, a request to create an account or to set a
-// subscription RestrictedMethod. RequestUrls returns the URLs it is given.
+// calls at ZoominSettings.LicenseServer: an HttpListener on 127.0.0.1. It knows no account, sells no
+// licence and opens no new account, so no check is ever Ok: a malformed address gets
+// InvalidMailAddress, a request to create an account RestrictedMethod, any other user
+// InvalidUserOrPassword. RequestUrls returns no URL.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,17 +18,8 @@ namespace Stubs.LicenseService
         static readonly XNamespace Soap = "http://schemas.xmlsoap.org/soap/envelope/";
         static readonly XNamespace Tempuri = "http://tempuri.org/";
         static readonly XNamespace Contract = "http://schemas.datacontract.org/2004/07/LicenseServer";
-        static readonly XNamespace Arrays = "http://schemas.microsoft.com/2003/10/Serialization/Arrays";
-
-        public class Account
-        {
-            public string Password;
-            public DateTime LicenseEnd;
-        }
 
         readonly HttpListener _listener = new HttpListener();
-        readonly Dictionary<string, Account> _accounts = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
-        readonly Dictionary<string, string> _urls = new Dictionary<string, string>();
 
         /// <summary>
         /// Serves at http://127.0.0.1:port/path/ (for example ".../LicenseService.svc/").
@@ -48,16 +38,6 @@ namespace Stubs.LicenseService
         /// Each request, as "Operation email", in arrival order.
         /// </summary>
         public List<string> Requests { get; } = new List<string>();
-
-        public void AddAccount(string email, string password, DateTime licenseEnd)
-        {
-            _accounts[email] = new Account { Password = password, LicenseEnd = licenseEnd };
-        }
-
-        public void SetUrl(string name, string url)
-        {
-            _urls[name] = url;
-        }
 
         void OnRequest(IAsyncResult result)
         {
@@ -83,16 +63,10 @@ namespace Stubs.LicenseService
             switch (operation)
             {
                 case "Check":
-                    answer = Result(operation, Check(arg("email"), arg("password"), arg("createAccount") == "true"));
-                    break;
-                case "SetSubscription":
-                    answer = Result(operation, Refuse("RestrictedMethod", DateTime.MinValue));
+                    answer = Result(operation, Check(arg("email"), arg("createAccount") == "true"));
                     break;
                 case "RequestUrls":
-                    answer = new XElement(Tempuri + "RequestUrlsResult", new XAttribute(XNamespace.Xmlns + "a", Arrays),
-                        _urls.Select(u => new XElement(Arrays + "KeyValueOfstringstring",
-                            new XElement(Arrays + "Key", u.Key), new XElement(Arrays + "Value", u.Value))));
-                    answer = new XElement(Tempuri + "RequestUrlsResponse", answer);
+                    answer = new XElement(Tempuri + "RequestUrlsResponse", new XElement(Tempuri + "RequestUrlsResult"));
                     break;
                 default:
                     context.Response.StatusCode = 400;
@@ -108,17 +82,11 @@ namespace Stubs.LicenseService
             context.Response.Close();
         }
 
-        XElement[] Check(string email, string password, bool createAccount)
+        XElement[] Check(string email, bool createAccount)
         {
             if (!IsMailAddress(email))
-                return Refuse("InvalidMailAddress", DateTime.MinValue);
-
-            Account account;
-            if (!_accounts.TryGetValue(email, out account))
-                return createAccount ? Refuse("RestrictedMethod", DateTime.MinValue) : Refuse("InvalidUserOrPassword", DateTime.MinValue);
-            if (account.Password != password)
-                return Refuse("InvalidUserOrPassword", DateTime.MinValue);
-            return Refuse("LicenseExpired", account.LicenseEnd);
+                return Refuse("InvalidMailAddress");
+            return createAccount ? Refuse("RestrictedMethod") : Refuse("InvalidUserOrPassword");
         }
 
         static bool IsMailAddress(string email)
@@ -135,11 +103,11 @@ namespace Stubs.LicenseService
             }
         }
 
-        static XElement[] Refuse(string code, DateTime end)
+        static XElement[] Refuse(string code)
         {
             return new[]
             {
-                new XElement(Contract + "EndDate", XmlConvertDate(end)),
+                new XElement(Contract + "EndDate", XmlConvertDate(DateTime.MinValue)),
                 new XElement(Contract + "LicenseType", "Invalid"),
                 new XElement(Contract + "RCode", code)
             };

@@ -185,13 +185,12 @@ namespace NetOffice.OutlookApi
 		private Explorers _explorers;
 		private Inspectors _inspectors;
 		private string _version = "16.0.0.0";
-		internal _Explorer active;
 
 		public Application()
 		{
 			_session = new _NameSpace { app = this };
-			_explorers = new Explorers(this);
-			_inspectors = new Inspectors(this);
+			_explorers = new Explorers();
+			_inspectors = new Inspectors();
 		}
 		public Application(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
 
@@ -199,9 +198,9 @@ namespace NetOffice.OutlookApi
 		public _NameSpace Session => A._session;
 		public Explorers Explorers => A._explorers;
 		public Inspectors Inspectors => A._inspectors;
-		public string Version { get => A._version; set => A._version = value; }
+		public string Version => A._version;
 
-		public _Explorer ActiveExplorer() => A.active ?? A._explorers.list.FirstOrDefault();
+		public _Explorer ActiveExplorer() => A._explorers.list.FirstOrDefault();
 
 		// Runs the search at once; its completion is reported later, as Outlook does, on the caller's
 		// synchronization context (or a worker when there is none).
@@ -456,7 +455,6 @@ namespace NetOffice.OutlookApi
 	public class UserDefinedProperties : COMObject
 	{
 		internal readonly List<UserDefinedProperty> list = new List<UserDefinedProperty>();
-		public int Count => list.Count;
 		public UserDefinedProperty Find(string Name) => list.FirstOrDefault(p => string.Equals(p.Name, Name, StringComparison.OrdinalIgnoreCase));
 		public UserDefinedProperty Add(string Name, OlUserPropertyType Type)
 		{
@@ -738,10 +736,8 @@ namespace NetOffice.OutlookApi
 
 	public class _Explorer : COMObject
 	{
-		internal Application app;
 		internal MAPIFolder folder;
 		internal Selection selection;
-		internal readonly HashSet<OlPane> hidden = new HashSet<OlPane>();
 
 		internal _Explorer() { }
 		public _Explorer(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
@@ -777,8 +773,8 @@ namespace NetOffice.OutlookApi
 		}
 
 		public bool IsFolderSelected(MAPIFolder Folder) => E.folder != null && Folder != null && E.folder == Folder.F;
-		public bool IsPaneVisible(OlPane Pane) => !E.hidden.Contains(Pane);
-		public void ShowPane(OlPane Pane, bool Visible) { if (Visible) E.hidden.Remove(Pane); else E.hidden.Add(Pane); }
+		// No pane is hidden here.
+		public bool IsPaneVisible(OlPane Pane) => true;
 
 		public void AddToSelection(object Item)
 		{
@@ -789,20 +785,6 @@ namespace NetOffice.OutlookApi
 		{
 			Selection.list.Clear();
 			Ev<Explorer_SelectionChangeEventHandler>("SelectionChange")?.Invoke();
-		}
-
-		public void Activate()
-		{
-			E.app.active = E;
-			Ev<Explorer_ActivateEventHandler>("Activate")?.Invoke();
-		}
-
-		public void Close()
-		{
-			var e = E;
-			e.app.Explorers.list.Remove((Explorer)e);
-			if (e.app.active == e) e.app.active = null;
-			Ev<Explorer_CloseEventHandler>("Close")?.Invoke();
 		}
 	}
 
@@ -821,7 +803,6 @@ namespace NetOffice.OutlookApi
 
 	public class _Explorers : COMObject, IEnumerable
 	{
-		internal Application app;
 		internal readonly List<Explorer> list = new List<Explorer>();
 
 		internal _Explorers() { }
@@ -834,7 +815,7 @@ namespace NetOffice.OutlookApi
 		public Explorer Add(object Folder, object DisplayMode)
 		{
 			var x = X;
-			var e = new Explorer { app = x.app, folder = (Folder as MAPIFolder)?.F };
+			var e = new Explorer { folder = (Folder as MAPIFolder)?.F };
 			x.list.Add(e);
 			Ev<Explorers_NewExplorerEventHandler>("NewExplorer")?.Invoke(e);
 			return e;
@@ -843,7 +824,7 @@ namespace NetOffice.OutlookApi
 
 	public class Explorers : _Explorers
 	{
-		internal Explorers(Application app) { this.app = app; }
+		internal Explorers() { }
 		public Explorers(_Explorers replacedObject) : base(null, replacedObject) { }
 
 		public event Explorers_NewExplorerEventHandler NewExplorerEvent { add => On("NewExplorer", value, true); remove => On("NewExplorer", value, false); }
@@ -864,7 +845,6 @@ namespace NetOffice.OutlookApi
 
 	public class _Inspector : COMObject
 	{
-		internal Application app;
 		internal object item;
 
 		internal _Inspector() { }
@@ -873,19 +853,10 @@ namespace NetOffice.OutlookApi
 		private _Inspector I => As<_Inspector>();
 		public OlObjectClass Class => OlObjectClass.olInspector;
 		public object CurrentItem => I.item;
-
-		public void Activate() => Ev<Inspector_ActivateEventHandler>("Activate")?.Invoke();
-
-		public void Close()
-		{
-			I.app.Inspectors.list.Remove((Inspector)I);
-			Ev<Inspector_CloseEventHandler>("Close")?.Invoke();
-		}
 	}
 
 	public class Inspector : _Inspector
 	{
-		internal Inspector() { }
 		public Inspector(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
 		public Inspector(_Inspector replacedObject) : base(null, replacedObject) { }
 
@@ -902,7 +873,6 @@ namespace NetOffice.OutlookApi
 
 	public class _Inspectors : COMObject, IEnumerable
 	{
-		internal Application app;
 		internal readonly List<Inspector> list = new List<Inspector>();
 
 		internal _Inspectors() { }
@@ -910,21 +880,11 @@ namespace NetOffice.OutlookApi
 
 		private _Inspectors X => As<_Inspectors>();
 		public IEnumerator GetEnumerator() => X.list.ToList().GetEnumerator();
-
-		// Opens a window on Item and raises NewInspector.
-		public Inspector Add(object Item)
-		{
-			var x = X;
-			var i = new Inspector { app = x.app, item = Item };
-			x.list.Add(i);
-			Ev<Inspectors_NewInspectorEventHandler>("NewInspector")?.Invoke(i);
-			return i;
-		}
 	}
 
 	public class Inspectors : _Inspectors
 	{
-		internal Inspectors(Application app) { this.app = app; }
+		internal Inspectors() { }
 		public Inspectors(_Inspectors replacedObject) : base(null, replacedObject) { }
 
 		public event Inspectors_NewInspectorEventHandler NewInspectorEvent { add => On("NewInspector", value, true); remove => On("NewInspector", value, false); }
