@@ -216,7 +216,7 @@ namespace Tests
             AddMail(inbox, "Quarterly budget review", "Hello Ann, the quarterly budget review moves to Friday. Please bring the revised budget figures.", "carl@globex.test", "ann@acme.test");
 
             var zaccount = StartBehindLicence(StartAddin());
-            Assert.True(_thread.PumpUntil(() => zaccount.EMails.Any(m => m.StackMembership.Count > 0), 15000));
+            Assert.True(_thread.PumpUntil(() => zaccount.EMails.Any(m => m.StackMembership.Any()), 15000));
 
             var carl = zaccount.Stacks.Single(s => s.FromText == "carl@globex.test");
             var email = zaccount.EMails.Single();

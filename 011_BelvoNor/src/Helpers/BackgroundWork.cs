@@ -5,27 +5,17 @@ using Bratatra.Framework.Core.Log.Interface;
 namespace BelvoNor.Helpers
 {
     /// <summary>
-    /// Counts the background jobs running for the add-in; each job holds a Notifier until it ends.
+    /// The background jobs of the add-in; each job holds a Notifier until it ends.
     /// </summary>
     public class BackgroundWork
     {
-        private readonly SynchronizationContext _context;
-        private int _count;
-
         public BackgroundWork(SynchronizationContext context)
         {
-            _context = context;
-        }
-
-        public int Count
-        {
-            get { return _count; }
         }
 
         public Notifier StartWork(string name, string category)
         {
-            Interlocked.Increment(ref _count);
-            return new Notifier(this, name, category);
+            return new Notifier(name);
         }
 
         /// <summary>
@@ -33,25 +23,20 @@ namespace BelvoNor.Helpers
         /// </summary>
         public class Notifier : IDisposable
         {
-            private readonly BackgroundWork _owner;
             private readonly DateTime _started = DateTime.UtcNow;
             private int _disposed;
 
-            internal Notifier(BackgroundWork owner, string name, string category)
+            internal Notifier(string name)
             {
-                _owner = owner;
                 Name = name;
-                Category = category;
             }
 
             public string Name { get; private set; }
-            public string Category { get; private set; }
 
             public void Dispose()
             {
                 if (Interlocked.Exchange(ref _disposed, 1) != 0)
                     return;
-                Interlocked.Decrement(ref _owner._count);
                 LogManager.Log(LogSeverityType.Debug, "Background work \"{0}\" done in {1}", Name, DateTime.UtcNow - _started);
             }
         }

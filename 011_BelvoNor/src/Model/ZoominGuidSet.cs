@@ -18,19 +18,9 @@ namespace BelvoNor.Model
             get { return _guids ?? (_guids = new HashSet<Guid>()); }
         }
 
-        public int Count
-        {
-            get { return Guids.Count; }
-        }
-
         public bool AddGuid(Guid guid)
         {
             return Guids.Add(guid);
-        }
-
-        public bool ContainsGuid(Guid guid)
-        {
-            return Guids.Contains(guid);
         }
 
         public bool ContentEquals(ZoominGuidSet set)

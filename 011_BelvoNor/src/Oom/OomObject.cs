@@ -19,11 +19,6 @@ namespace BelvoNor.Oom
             _parent = parent;
         }
 
-        public OomObject Parent
-        {
-            get { return _parent; }
-        }
-
         public OomApplication OomApplication
         {
             get { return FindHierarchy<OomApplication>(); }
