@@ -9,7 +9,6 @@ namespace BelvoNor.Model
     /// </summary>
     public class ZoominModel : ZoominModelObject
     {
-        private readonly ThisAddIn _addin;
         private ZoominAccountCollection _accounts;
         private ZoominExplorerCollection _explorers;
         private ZoominAccount _active;
@@ -18,7 +17,6 @@ namespace BelvoNor.Model
 
         public ZoominModel(ThisAddIn addin)
         {
-            _addin = addin;
         }
 
         public event EventHandler UIBlockedChanged;
