@@ -32,6 +32,7 @@ namespace BelvoNor
   using NetOffice.OfficeApi;
   using NetOffice.Tools;
   using BelvoNor.Controls.Ribbon.Debug;
+  using BelvoNor.Views;
   using Bratatra.Core.Analytics;
   using Vallenex.Core.Analytics;
   using Vallenex.Core.Common.Model;
