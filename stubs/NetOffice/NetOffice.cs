@@ -79,17 +79,13 @@ namespace NetOffice.Tools
 	[AttributeUsage(AttributeTargets.Class)]
 	public class COMAddinAttribute : Attribute
 	{
-		public COMAddinAttribute(string name, string description, int loadBehavior) { Name = name; Description = description; LoadBehavior = loadBehavior; }
-		public string Name { get; }
-		public string Description { get; }
-		public int LoadBehavior { get; }
+		public COMAddinAttribute(string name, string description, int loadBehavior) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]
 	public class CustomUIAttribute : Attribute
 	{
-		public CustomUIAttribute(string value) { Value = value; }
-		public string Value { get; }
+		public CustomUIAttribute(string value) { }
 	}
 }
 
