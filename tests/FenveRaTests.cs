@@ -49,6 +49,8 @@ namespace Tests
         public void FolderSwitchRaisesBothEventsAndHandlerErrorsGoToOnError()
         {
             FenveRaManager.State.Restore();
+            // Errors go to the manager that was created first in the process; this test's manager must be that one.
+            ExceptionManager.Instance = null;
             using (var manager = new FenveRaManager())
             {
                 var order = new System.Collections.Generic.List<string>();
