@@ -19,25 +19,21 @@ namespace BelvoNor.Helpers
         }
 
         /// <summary>
-        /// Disposing it ends the job; a second Dispose does nothing.
+        /// Disposing it ends the job.
         /// </summary>
         public class Notifier : IDisposable
         {
             private readonly DateTime _started = DateTime.UtcNow;
-            private int _disposed;
+            private readonly string _name;
 
             internal Notifier(string name)
             {
-                Name = name;
+                _name = name;
             }
-
-            public string Name { get; private set; }
 
             public void Dispose()
             {
-                if (Interlocked.Exchange(ref _disposed, 1) != 0)
-                    return;
-                LogManager.Log(LogSeverityType.Debug, "Background work \"{0}\" done in {1}", Name, DateTime.UtcNow - _started);
+                LogManager.Log(LogSeverityType.Debug, "Background work \"{0}\" done in {1}", _name, DateTime.UtcNow - _started);
             }
         }
     }

@@ -73,8 +73,6 @@ namespace BelvoNor.Model
 
         public bool AddEMail(ZoominMail email, ZoominAccount account)
         {
-            if (email == null || account == null)
-                return false;
             return account.InternalAddEMail(email);
         }
 

@@ -75,7 +75,7 @@ namespace BelvoNor.Model
 
         public string FilterKey
         {
-            get { return _filters == null ? null : _filters.GetFilterKey(); }
+            get { return _filters.GetFilterKey(); }
         }
 
         public StackFilterCategory FilterCategories
@@ -160,7 +160,7 @@ namespace BelvoNor.Model
         /// </summary>
         public bool AddEMail(ZoominMail email)
         {
-            if (email == null || !IsMember(email) || EMails.Contains(email.EntryID))
+            if (!IsMember(email) || EMails.Contains(email.EntryID))
                 return false;
 
             AddToBoxes(email);
@@ -172,9 +172,6 @@ namespace BelvoNor.Model
         /// </summary>
         public bool UpdateEMail(ZoominMail email, ZoominMailProperty props)
         {
-            if (email == null)
-                return false;
-
             bool held = EMails.Contains(email.EntryID);
             if (!IsMember(email))
                 return held && DeleteEMail(email.EntryID);
@@ -194,7 +191,7 @@ namespace BelvoNor.Model
 
         public bool DeleteEMail(string entryid)
         {
-            if (string.IsNullOrEmpty(entryid) || !EMails.Contains(entryid))
+            if (!EMails.Contains(entryid))
                 return false;
 
             EMails.Remove(entryid);
@@ -210,9 +207,6 @@ namespace BelvoNor.Model
         /// </summary>
         public void UpdateProperties(ZoominStack stack)
         {
-            if (stack == null)
-                return;
-
             EntryID = stack.EntryID;
             FromText = stack.FromText;
             AboutText = stack.AboutText;

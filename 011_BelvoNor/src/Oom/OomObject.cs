@@ -74,8 +74,9 @@ namespace BelvoNor.Oom
         /// </summary>
         public virtual void StopUsing()
         {
-            foreach (Type evttype in new List<Type>(_monitors))
-                StopMonitor(evttype);
+            foreach (Type evttype in _monitors)
+                EnableMonitor(evttype, false);
+            _monitors.Clear();
             DisposeObjects();
         }
 
@@ -106,21 +107,13 @@ namespace BelvoNor.Oom
             return true;
         }
 
-        public bool StopMonitor(Type evttype)
-        {
-            if (!_monitors.Remove(evttype))
-                return false;
-            return EnableMonitor(evttype, false);
-        }
-
         #endregion
 
         #region Disposables
 
         public void AddDisposableObject(IDisposable disposable)
         {
-            if (disposable != null)
-                _disposables.Add(disposable);
+            _disposables.Add(disposable);
         }
 
         /// <summary>
