@@ -79,12 +79,5 @@ namespace BelvoNor.Model
         {
             return item.ExplorerID;
         }
-
-        protected override void RemoveItem(int index)
-        {
-            if (ReferenceEquals(this[index], _active))
-                ActiveExplorer = null;
-            base.RemoveItem(index);
-        }
     }
 }

@@ -21,11 +21,6 @@ namespace BelvoNor.Model
         /// </summary>
         public event Action<bool> OnLicenseValidityChanged;
 
-        public LicenseType Type
-        {
-            get { return _type; }
-        }
-
         public DateTime EndDate
         {
             get { return _end; }
@@ -56,7 +51,6 @@ namespace BelvoNor.Model
         {
             _type = type;
             _end = end;
-            RaisePropertyChanged(() => Type);
             RaisePropertyChanged(() => EndDate);
             UpdateValidity();
         }

@@ -29,10 +29,6 @@ namespace BelvoNor.Oom
     {
         private readonly List<OomExplorerSelection> _items = new List<OomExplorerSelection>();
 
-        public OomExplorerSelections()
-        {
-        }
-
         public static OomExplorerSelections FromOutlookSelection(Selection selection)
         {
             var result = new OomExplorerSelections();
