@@ -13,7 +13,7 @@ namespace BelvoNor.Model
     {
         public ZoominNotification()
         {
-            AutoCloseSpan = TimeSpan.FromSeconds(5);
+            AutoCloseSpan = ZoominSettings.NotificationAutoCloseSpan;
         }
 
         public string NotificationID { get; set; }
@@ -117,14 +117,9 @@ namespace BelvoNor.Model
             }
         }
 
-        public IEnumerable<ZoominNotification> Notifications
-        {
-            get { return _standard.Concat(_permanent); }
-        }
-
         public bool IsUIBlocked
         {
-            get { return Notifications.Any(n => n.Flags.HasFlag(ZoominNotificationFlag.BlockUI)); }
+            get { return _standard.Concat(_permanent).Any(n => n.Flags.HasFlag(ZoominNotificationFlag.BlockUI)); }
         }
 
         public void Push(ZoominNotification notification, ZoominNotificationType type)
