@@ -15,8 +15,8 @@ namespace Bratatra.Framework.Core.Log.Interface
     DebugInfo,
     Performance,
     Exception,
-    Debug,
-    Information,
-    Major
+    Major,
+    Debug = DebugInfo,
+    Information = Info
   }
 }
