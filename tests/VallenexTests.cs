@@ -29,7 +29,7 @@ namespace Tests
 			senders.Add(new FromHostMessageFilter(new SmtpAddress("ann@globex.com")));
 			root.List[0] = senders;
 			root.Add(new ContainsKeywordMessageFilter(new[] { "invoice", "march" }));
-			root.Add(new FolderMessageFilter(new[] { "Inbox" }));
+			root.Add(new FolderMessageFilter { Folders = { "Inbox" } });
 
 			string xml = MessageFilterHelper.AsXmlString(root);
 			Assert.NotNull(xml);

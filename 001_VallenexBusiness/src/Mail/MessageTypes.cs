@@ -50,6 +50,5 @@ namespace Vallenex.Business.Mail
 	public interface IStack
 	{
 		string Entry { get; }
-		int StackId { get; }
 	}
 }

@@ -9,7 +9,6 @@ namespace Vallenex.Business.Mail
     [Flags]
     public enum PR_MESSAGE_FLAGS_VALUES
     {
-        None = 0,
         MSGFLAG_READ = 0x0001,
         Read = MSGFLAG_READ
     }

@@ -16,11 +16,6 @@ namespace Vallenex.Core.Common.Model
             Folders = new List<string>();
         }
 
-        public FolderMessageFilter(IEnumerable<string> folders)
-        {
-            Folders = new List<string>(folders);
-        }
-
         public List<string> Folders { get; set; }
 
         public override bool Evaluate(EvaluationRequestParameters requestParameters)
