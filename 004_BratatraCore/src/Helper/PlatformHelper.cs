@@ -22,7 +22,6 @@ namespace Bratatra.Core.Helper
 			}
 			catch (Exception)
 			{
-				friendlyname = null;
 			}
 			return !string.IsNullOrEmpty(friendlyname);
 		}

@@ -17,9 +17,6 @@ namespace Vallenex.Core.Crypto
 
         public static string Encrypt(string text, string password)
         {
-            if (text == null)
-                return null;
-
             byte[] salt = new byte[SaltSize];
             using (var rng = RandomNumberGenerator.Create())
                 rng.GetBytes(salt);
@@ -40,14 +37,10 @@ namespace Vallenex.Core.Crypto
         }
 
         /// <summary>
-        /// Returns null for null input, and for text that is not the output of Encrypt under this
-        /// password.
+        /// Returns null for text that is not the output of Encrypt under this password.
         /// </summary>
         public static string Decrypt(string encrypted, string password)
         {
-            if (encrypted == null)
-                return null;
-
             try
             {
                 byte[] input = Convert.FromBase64String(encrypted);
