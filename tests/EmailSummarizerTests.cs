@@ -42,13 +42,6 @@ namespace Tests
 			Assert.DoesNotContain("From:", text);
 			Assert.DoesNotContain("Mary Jones", text);
 			Assert.Equal("Hi team,\r\nThe budget review moved to Thursday.\r\nPlease send the budget figures before the review, see  for the template.\r\n", cleaner.GetFilteredFirstPart());
-		}
-
-		[Fact]
-		public void CleanerKeepsTheLinesRightAfterABlockAndGivesTheSameTextTwice()
-		{
-			var cleaner = new EmailContentsCleaner(Mail, Sender);
-			string text = cleaner.GetFilteredText();
 
 			// The first line after the signature and after the header block are mail text.
 			Assert.Contains("Travel plans for the offsite are still open.", text);
