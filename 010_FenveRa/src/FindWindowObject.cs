@@ -20,8 +20,6 @@ namespace FenveRa
     /// </summary>
     internal abstract class FindOutlookWindowObject : FindWindowObject
     {
-        private const int GWL_ID = -12;
-
         private OBDELIXHostVersion hostVersion;
         private bool socialConnectorAddinConnected;
 
@@ -117,7 +115,7 @@ namespace FenveRa
                 return false;
             if (!String.IsNullOrEmpty(name) && WindowsAPI.GetWindowText(h) != name)
                 return false;
-            if (controlID >= 0 && (int)WindowsAPI.GetWindowLongCheckUnicode(h, GWL_ID) != controlID)
+            if (controlID >= 0 && (int)WindowsAPI.GetWindowLongCheckUnicode(h, (int)WindowsAPI.WindowLongFlags.ID) != controlID)
                 return false;
             bool morePixel = HasCondition(condition, FindWindowCondition.WindowMustVisibleAndMorePixel);
             if ((morePixel || HasCondition(condition, FindWindowCondition.WindowMustVisible)) && !WindowsAPI.IsWindowVisible(h))
