@@ -64,11 +64,7 @@ namespace FenveRa
 
         public void Dispose()
         {
-            if (handle != IntPtr.Zero)
-            {
-                RevokeDragDrop(handle);
-                handle = IntPtr.Zero;
-            }
+            RevokeDragDrop(handle);
             pane = null;
         }
     }
