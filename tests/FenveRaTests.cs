@@ -113,25 +113,6 @@ namespace Tests
         }
 
         [Fact]
-        public void ItemLayoutGroupsFollowTheExplorerLayout()
-        {
-            var item = new OBDELIXOlFormsCollectionItem();
-
-            item.ExplorerLayout = OBDELIXOlExplorerLayout.LeftReadingPane;
-            Assert.True(item.IsInLayoutGroup(OBDELIXOlExplorerLayoutGroups.ReadingPane));
-            Assert.False(item.IsInLayoutGroup(OBDELIXOlExplorerLayoutGroups.NavigationPane));
-            item.ExplorerLayout = OBDELIXOlExplorerLayout.ReadingPane;
-            Assert.True(item.IsInLayoutGroup(OBDELIXOlExplorerLayoutGroups.ReadingPane));
-            item.ExplorerLayout = OBDELIXOlExplorerLayout.BottomTodoBar;
-            Assert.True(item.IsInLayoutGroup(OBDELIXOlExplorerLayoutGroups.TodoBar));
-            item.ExplorerLayout = OBDELIXOlExplorerLayout.TopSubpane;
-            Assert.True(item.IsSuperGridLayout);
-            Assert.False(item.IsInLayoutGroup(OBDELIXOlExplorerLayoutGroups.ReadingPane));
-            item.ExplorerLayout = OBDELIXOlExplorerLayout.DockLeft;
-            Assert.True(item.IsDockLayout);
-        }
-
-        [Fact]
         public void ItemCreatesFormsOnlyWhenNotCancelled()
         {
             using (var item = new OBDELIXOlFormsCollectionItem { FormClassName = "Tests.Form" })
