@@ -227,7 +227,7 @@ namespace FenveRa
 		/// </summary>
 		internal void ProcessFolderWebViewPane(object ExplorerObj, object FolderObj)
 		{
-			if (!HasWebViewPane || FolderObj == null)
+			if (!HasWebViewPane)
 				return;
 			using (OBDELIXOlExplorerArguments ExplorerArgs = OBDELIXOlExplorerArguments.NewWithFolder(this, ExplorerObj, FolderObj, OBDELIXOlCodeContext.WebViewProcess))
 			{
@@ -310,24 +310,17 @@ namespace FenveRa
 						return;
 					foreach (string entryID in folders.GetSubKeyNames())
 					{
-						try
+						using (RegistryKey stored = folders.OpenSubKey(entryID))
 						{
-							using (RegistryKey stored = folders.OpenSubKey(entryID))
+							object folder = OutlookUtils.FolderFromEntryID(OutlookApplication, entryID);
+							if (folder != null)
 							{
-								object folder = OutlookUtils.FolderFromEntryID(OutlookApplication, entryID);
-								if (folder != null)
-								{
-									OutlookUtils.SetWebView(folder, Convert.ToString(stored.GetValue("WebViewURL", string.Empty)),
-										Convert.ToInt32(stored.GetValue("WebViewOn", 0)) != 0);
-									Marshal.ReleaseComObject(folder);
-								}
+								OutlookUtils.SetWebView(folder, Convert.ToString(stored.GetValue("WebViewURL", string.Empty)),
+									Convert.ToInt32(stored.GetValue("WebViewOn", 0)) != 0);
+								Marshal.ReleaseComObject(folder);
 							}
-							folders.DeleteSubKeyTree(entryID);
 						}
-						catch (Exception ex)
-						{
-							Log.AddWarning("RestoreWebViewFolderSettings: " + ex.Message);
-						}
+						folders.DeleteSubKeyTree(entryID);
 					}
 				}
 			}
