@@ -12,22 +12,14 @@ namespace FenveRa.Extensions
         object CreateCTP([In, MarshalAs(UnmanagedType.BStr)] string CTPAxID, [In, MarshalAs(UnmanagedType.BStr)] string CTPTitle, [In, Optional, MarshalAs(UnmanagedType.Struct)] object CTPParentWindow);
     }
 
-    // The host's values.
+    // The host's values; ObdelixDockPosition holds the same numbers.
     public enum CTPDockPosition
     {
-        ctpDockPositionLeft = 0,
-        ctpDockPositionTop = 1,
-        ctpDockPositionRight = 2,
-        ctpDockPositionBottom = 3,
-        ctpDockPositionFloating = 4
     }
 
     public enum CTPDockPositionRestrict
     {
-        ctpDockPositionRestrictNone = 0,
-        ctpDockPositionRestrictNoChange = 1,
-        ctpDockPositionRestrictNoHorizontal = 2,
-        ctpDockPositionRestrictNoVertical = 3
+        ctpDockPositionRestrictNone = 0
     }
 
     // The task pane's event dispinterface (the IID _CustomTaskPaneEvents_EventProvider connects to).

@@ -161,7 +161,6 @@ namespace FenveRa.Extensions
 
     public enum ObdelixVisualStyle
     {
-        Default = 0,
         Office2007Plus = 1
     }
 

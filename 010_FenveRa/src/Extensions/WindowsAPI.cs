@@ -51,7 +51,6 @@ namespace FenveRa.Extensions
 
         public static class SWP
         {
-            public const int SWP_NOSIZE = 0x0001;
             public const int SWP_NOMOVE = 0x0002;
             public const int SWP_NOZORDER = 0x0004;
             public const int SWP_NOREDRAW = 0x0008;
@@ -196,7 +195,6 @@ namespace FenveRa.Extensions
             public POINT pt;
             public IntPtr hwnd;
             public uint wHitTestCode;
-            public IntPtr dwExtraInfo;
         }
 
         [StructLayout(LayoutKind.Sequential)]

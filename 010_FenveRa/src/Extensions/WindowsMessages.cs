@@ -52,10 +52,7 @@ namespace FenveRa.Extensions
     [Flags]
     internal enum WindowStyles : uint
     {
-        WS_CLIPSIBLINGS = 0x04000000,
-        WS_DISABLED = 0x08000000,
-        WS_VISIBLE = 0x10000000,
-        WS_CHILD = 0x40000000
+        WS_VISIBLE = 0x10000000
     }
 
     [Flags]
