@@ -88,53 +88,6 @@ namespace FenveRa.Extensions
         internal virtual void DoThemeChanged()
         {
             themeIndex = GetThemeIndex((int)appVersion);
-            InitColors();
-        }
-
-        /// <summary>
-        /// The Office colour scheme the user chose: 2007 and 2010 keep it as Theme (1 blue,
-        /// 2 silver, 3 black), 2013 and later as UI Theme (0 white, 1 light gray, 2 dark gray).
-        /// Earlier versions have no scheme.
-        /// </summary>
-        internal static ThemeColorIndex GetThemeIndex(int appVersion)
-        {
-            if (appVersion < 12)
-                return ThemeColorIndex.Unknown;
-            string valueName = appVersion >= 15 ? "UI Theme" : "Theme";
-            int value = -1;
-            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(String.Format(@"Software\Microsoft\Office\{0}.0\Common", appVersion)))
-            {
-                if (key != null && key.GetValue(valueName) is int)
-                    value = (int)key.GetValue(valueName);
-            }
-            if (appVersion >= 15)
-            {
-                switch (value)
-                {
-                    case 1: return ThemeColorIndex.Office2013_LightGray;
-                    case 2: return ThemeColorIndex.Office2013_DarkGray;
-                    default: return ThemeColorIndex.Office2013_White;
-                }
-            }
-            if (appVersion == 12)
-            {
-                switch (value)
-                {
-                    case 2: return ThemeColorIndex.Office2007_Silver;
-                    case 3: return ThemeColorIndex.Office2007_Black;
-                    default: return ThemeColorIndex.Office2007_Blue;
-                }
-            }
-            switch (value)
-            {
-                case 1: return ThemeColorIndex.Office2010_Blue;
-                case 3: return ThemeColorIndex.Office2010_Black;
-                default: return ThemeColorIndex.Office2010_Silver;
-            }
-        }
-
-        private void InitColors()
-        {
             Color border = SystemColors.ControlDark;
             Color back = SystemColors.Control;
             switch (themeIndex)
@@ -179,6 +132,48 @@ namespace FenveRa.Extensions
             fMenuColor.ItemBorder = fBtnColor.Border;
             fMenuColor.ItemIconArea = back;
             fMenuColor.ItemSelected = fBtnColor.FocusedBegin;
+        }
+
+        /// <summary>
+        /// The Office colour scheme the user chose: 2007 and 2010 keep it as Theme (1 blue,
+        /// 2 silver, 3 black), 2013 and later as UI Theme (0 white, 1 light gray, 2 dark gray).
+        /// Earlier versions have no scheme.
+        /// </summary>
+        internal static ThemeColorIndex GetThemeIndex(int appVersion)
+        {
+            if (appVersion < 12)
+                return ThemeColorIndex.Unknown;
+            string valueName = appVersion >= 15 ? "UI Theme" : "Theme";
+            int value = -1;
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(String.Format(@"Software\Microsoft\Office\{0}.0\Common", appVersion)))
+            {
+                if (key != null && key.GetValue(valueName) is int)
+                    value = (int)key.GetValue(valueName);
+            }
+            if (appVersion >= 15)
+            {
+                switch (value)
+                {
+                    case 1: return ThemeColorIndex.Office2013_LightGray;
+                    case 2: return ThemeColorIndex.Office2013_DarkGray;
+                    default: return ThemeColorIndex.Office2013_White;
+                }
+            }
+            if (appVersion == 12)
+            {
+                switch (value)
+                {
+                    case 2: return ThemeColorIndex.Office2007_Silver;
+                    case 3: return ThemeColorIndex.Office2007_Black;
+                    default: return ThemeColorIndex.Office2007_Blue;
+                }
+            }
+            switch (value)
+            {
+                case 1: return ThemeColorIndex.Office2010_Blue;
+                case 3: return ThemeColorIndex.Office2010_Black;
+                default: return ThemeColorIndex.Office2010_Silver;
+            }
         }
 
         protected override void Dispose(bool disposing)

@@ -63,7 +63,9 @@ namespace FenveRa.Extensions
                 return IntPtr.Zero;
             for (IntPtr h = WindowsAPI.GetWindow(parent, WindowsAPI.GW_CHILD); h != IntPtr.Zero; h = WindowsAPI.GetWindow(h, WindowsAPI.GW_HWNDNEXT))
             {
-                if (Matches(h, windowName, windowClass, visible) &&
+                if ((string.IsNullOrEmpty(windowClass) || WindowsAPI.GetClassName(h) == windowClass) &&
+                    (string.IsNullOrEmpty(windowName) || WindowsAPI.GetWindowText(h) == windowName) &&
+                    (!visible || WindowsAPI.IsWindowVisible(h)) &&
                     (string.IsNullOrEmpty(excludeChildWindowClass) || FindChildWindowV(h, string.Empty, excludeChildWindowClass, string.Empty, false, false) == IntPtr.Zero))
                     return h;
             }
@@ -77,13 +79,6 @@ namespace FenveRa.Extensions
                 }
             }
             return IntPtr.Zero;
-        }
-
-        private static bool Matches(IntPtr h, string windowName, string windowClass, bool visible)
-        {
-            return (string.IsNullOrEmpty(windowClass) || WindowsAPI.GetClassName(h) == windowClass) &&
-                (string.IsNullOrEmpty(windowName) || WindowsAPI.GetWindowText(h) == windowName) &&
-                (!visible || WindowsAPI.IsWindowVisible(h));
         }
 
         // The first window at any depth below parent matching name and class.
