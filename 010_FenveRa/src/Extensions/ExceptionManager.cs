@@ -6,7 +6,7 @@ namespace FenveRa.Extensions
     /// Errors caught in the library go to ProcessError, which hands them to Instance, or to the
     /// default reporting when no instance is set.
     /// </summary>
-    internal class ExceptionManager : IDisposable
+    internal abstract class ExceptionManager : IDisposable
     {
         public static ExceptionManager Instance;
 
@@ -19,12 +19,9 @@ namespace FenveRa.Extensions
                 OBDELIXExceptionManager.DoError(e, sender, whereHappened);
         }
 
-        protected virtual void DoProcessError(Exception e, object sender, string whereHappened)
-        {
-            OBDELIXExceptionManager.DoError(e, sender, whereHappened);
-        }
+        protected abstract void DoProcessError(Exception e, object sender, string whereHappened);
 
-        public virtual void Dispose()
+        public void Dispose()
         {
         }
     }
@@ -56,15 +53,7 @@ namespace FenveRa.Extensions
 
         protected override void DoProcessError(Exception e, object sender, string whereHappened)
         {
-            if (manager != null)
-                manager.ProcessError(e, sender, whereHappened);
-            else
-                base.DoProcessError(e, sender, whereHappened);
-        }
-
-        public override void Dispose()
-        {
-            manager = null;
+            manager.ProcessError(e, sender, whereHappened);
         }
     }
 }

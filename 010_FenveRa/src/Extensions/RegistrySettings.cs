@@ -17,22 +17,15 @@ namespace FenveRa.Extensions
 
         public static void Load(string keyName)
         {
-            try
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(keyName, false))
             {
-                using (RegistryKey key = Registry.CurrentUser.OpenSubKey(keyName, false))
-                {
-                    if (key == null)
-                        return;
-                    DisableWndProcHook = ReadBool(key, "DisableWndProcHook");
-                    DisableRetWndProcHook = ReadBool(key, "DisableRetWndProcHook");
-                    DisableGetMessageHook = ReadBool(key, "DisableGetMessageHook");
-                    DisableKeyboardHook = ReadBool(key, "DisableKeyboardHook");
-                    StartIntResourceNET = ReadBool(key, "StartIntResourceNET");
-                }
-            }
-            catch (Exception e)
-            {
-                Log.AddWarning("RegistrySettings.Load: " + e.Message);
+                if (key == null)
+                    return;
+                DisableWndProcHook = ReadBool(key, "DisableWndProcHook");
+                DisableRetWndProcHook = ReadBool(key, "DisableRetWndProcHook");
+                DisableGetMessageHook = ReadBool(key, "DisableGetMessageHook");
+                DisableKeyboardHook = ReadBool(key, "DisableKeyboardHook");
+                StartIntResourceNET = ReadBool(key, "StartIntResourceNET");
             }
         }
 
