@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Text;
-using System.Threading;
 using System.Windows.Forms;
 
 namespace FenveRa.Extensions
@@ -717,24 +716,11 @@ namespace FenveRa.Extensions
 
         #region nested classes
 
-        // Holds a mutex from creation to Dispose, for use in a using block.
+        // What Mutexes.GetOutlookEventInstance hands to a using block (it hands none).
         internal class MutexBlock : IDisposable
         {
-            private Mutex mutex;
-
-            public MutexBlock(Mutex mutex)
-            {
-                if (mutex != null && mutex.WaitOne())
-                    this.mutex = mutex;
-            }
-
             public void Dispose()
             {
-                if (mutex != null)
-                {
-                    mutex.ReleaseMutex();
-                    mutex = null;
-                }
             }
         }
 
