@@ -13,16 +13,6 @@ namespace FenveRa.Extensions
     {
         private List<OBDELIXIntOlExplorer> explorers = new List<OBDELIXIntOlExplorer>();
 
-        private OBDELIXIntOlExplorer GetExplorer(IntPtr explorerHandle)
-        {
-            foreach (OBDELIXIntOlExplorer explorer in explorers)
-            {
-                if (explorer.Handle == explorerHandle)
-                    return explorer;
-            }
-            return null;
-        }
-
         /// <summary>
         /// Explorers whose window is gone are dropped before the region of explorerHandle is
         /// recorded.
@@ -37,7 +27,7 @@ namespace FenveRa.Extensions
                     explorers.RemoveAt(i);
                 }
             }
-            OBDELIXIntOlExplorer target = GetExplorer(explorerHandle);
+            OBDELIXIntOlExplorer target = explorers.Find(explorer => explorer.Handle == explorerHandle);
             if (target == null)
             {
                 target = new OBDELIXIntOlExplorer(explorerHandle);
