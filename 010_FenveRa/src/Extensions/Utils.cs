@@ -59,8 +59,6 @@ namespace FenveRa.Extensions
         // children are searched when no direct child matches.
         public static IntPtr FindChildWindowV(IntPtr parent, string windowName, string windowClass, string excludeChildWindowClass, bool detail, bool visible)
         {
-            if (parent == IntPtr.Zero)
-                return IntPtr.Zero;
             for (IntPtr h = WindowsAPI.GetWindow(parent, WindowsAPI.GW_CHILD); h != IntPtr.Zero; h = WindowsAPI.GetWindow(h, WindowsAPI.GW_HWNDNEXT))
             {
                 if ((string.IsNullOrEmpty(windowClass) || WindowsAPI.GetClassName(h) == windowClass) &&
@@ -129,8 +127,6 @@ namespace FenveRa.Extensions
         // window, joined with '\'.
         public static string GetWindowPath(IntPtr root, IntPtr hWnd)
         {
-            if (hWnd == IntPtr.Zero)
-                return string.Empty;
             string path = WindowsAPI.GetClassName(hWnd);
             IntPtr h = hWnd;
             while (h != root)

@@ -615,8 +615,7 @@ namespace FenveRa.Extensions
         public static void RefreshWindowThroughDistortion(IntPtr hWnd)
         {
             RECT r;
-            if (!GetWindowRect(hWnd, out r))
-                return;
+            GetWindowRect(hWnd, out r);
             int flags = SWP_NOMOVE | SWP_NOZORDER | SWP_NOACTIVATE;
             SetWindowPos(hWnd, IntPtr.Zero, 0, 0, r.Right - r.Left + 1, r.Bottom - r.Top, flags);
             SetWindowPos(hWnd, IntPtr.Zero, 0, 0, r.Right - r.Left, r.Bottom - r.Top, flags);
