@@ -59,11 +59,11 @@ namespace FenveRa.Extensions
         // children are searched when no direct child matches.
         public static IntPtr FindChildWindowV(IntPtr parent, string windowName, string windowClass, string excludeChildWindowClass, bool detail, bool visible)
         {
-            if (parent == IntPtr.Zero)
-                return IntPtr.Zero;
             for (IntPtr h = WindowsAPI.GetWindow(parent, WindowsAPI.GW_CHILD); h != IntPtr.Zero; h = WindowsAPI.GetWindow(h, WindowsAPI.GW_HWNDNEXT))
             {
-                if (Matches(h, windowName, windowClass, visible) &&
+                if ((string.IsNullOrEmpty(windowClass) || WindowsAPI.GetClassName(h) == windowClass) &&
+                    (string.IsNullOrEmpty(windowName) || WindowsAPI.GetWindowText(h) == windowName) &&
+                    (!visible || WindowsAPI.IsWindowVisible(h)) &&
                     (string.IsNullOrEmpty(excludeChildWindowClass) || FindChildWindowV(h, string.Empty, excludeChildWindowClass, string.Empty, false, false) == IntPtr.Zero))
                     return h;
             }
@@ -77,13 +77,6 @@ namespace FenveRa.Extensions
                 }
             }
             return IntPtr.Zero;
-        }
-
-        private static bool Matches(IntPtr h, string windowName, string windowClass, bool visible)
-        {
-            return (string.IsNullOrEmpty(windowClass) || WindowsAPI.GetClassName(h) == windowClass) &&
-                (string.IsNullOrEmpty(windowName) || WindowsAPI.GetWindowText(h) == windowName) &&
-                (!visible || WindowsAPI.IsWindowVisible(h));
         }
 
         // The first window at any depth below parent matching name and class.
@@ -134,8 +127,6 @@ namespace FenveRa.Extensions
         // window, joined with '\'.
         public static string GetWindowPath(IntPtr root, IntPtr hWnd)
         {
-            if (hWnd == IntPtr.Zero)
-                return string.Empty;
             string path = WindowsAPI.GetClassName(hWnd);
             IntPtr h = hWnd;
             while (h != root)

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Text;
-using System.Threading;
 using System.Windows.Forms;
 
 namespace FenveRa.Extensions
@@ -51,7 +50,6 @@ namespace FenveRa.Extensions
 
         public static class SWP
         {
-            public const int SWP_NOSIZE = 0x0001;
             public const int SWP_NOMOVE = 0x0002;
             public const int SWP_NOZORDER = 0x0004;
             public const int SWP_NOREDRAW = 0x0008;
@@ -196,7 +194,6 @@ namespace FenveRa.Extensions
             public POINT pt;
             public IntPtr hwnd;
             public uint wHitTestCode;
-            public IntPtr dwExtraInfo;
         }
 
         [StructLayout(LayoutKind.Sequential)]
@@ -618,8 +615,7 @@ namespace FenveRa.Extensions
         public static void RefreshWindowThroughDistortion(IntPtr hWnd)
         {
             RECT r;
-            if (!GetWindowRect(hWnd, out r))
-                return;
+            GetWindowRect(hWnd, out r);
             int flags = SWP_NOMOVE | SWP_NOZORDER | SWP_NOACTIVATE;
             SetWindowPos(hWnd, IntPtr.Zero, 0, 0, r.Right - r.Left + 1, r.Bottom - r.Top, flags);
             SetWindowPos(hWnd, IntPtr.Zero, 0, 0, r.Right - r.Left, r.Bottom - r.Top, flags);
@@ -719,24 +715,11 @@ namespace FenveRa.Extensions
 
         #region nested classes
 
-        // Holds a mutex from creation to Dispose, for use in a using block.
+        // What Mutexes.GetOutlookEventInstance hands to a using block (it hands none).
         internal class MutexBlock : IDisposable
         {
-            private Mutex mutex;
-
-            public MutexBlock(Mutex mutex)
-            {
-                if (mutex != null && mutex.WaitOne())
-                    this.mutex = mutex;
-            }
-
             public void Dispose()
             {
-                if (mutex != null)
-                {
-                    mutex.ReleaseMutex();
-                    mutex = null;
-                }
             }
         }
 
