@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 
 namespace FenveRa
@@ -7,7 +6,6 @@ namespace FenveRa
     public sealed class OBDELIXOlFormsCollection : CollectionBase
     {
         private FenveRaManager owner;
-        private bool disposed = false;
 
         internal OBDELIXOlFormsCollection(FenveRaManager owner)
         {
@@ -32,13 +30,9 @@ namespace FenveRa
 
         internal void Dispose()
         {
-            if (!disposed)
-            {
-                disposed = true;
-                foreach (OBDELIXOlFormsCollectionItem item in List)
-                    item.Dispose();
-                List.Clear();
-            }
+            foreach (OBDELIXOlFormsCollectionItem item in List)
+                item.Dispose();
+            List.Clear();
         }
     }
 }

@@ -1,5 +1,3 @@
-using System;
-
 namespace FenveRa
 {
     // The client's major version numbers, so (int)version >= 14 means 2010 or later.
