@@ -1,14 +1,7 @@
-using System.Collections;
-
 namespace FenveRa
 {
-    /// <summary>A list of folders; each folder added learns its collection.</summary>
-    internal sealed class OBDELIXOlFolders : CollectionBase
+    /// <summary>The folders collection an OBDELIXOlFolder names; nothing creates one.</summary>
+    internal sealed class OBDELIXOlFolders
     {
-        protected override void OnInsertComplete(int index, object value)
-        {
-            base.OnInsertComplete(index, value);
-            ((OBDELIXOlFolder)value).SetCollection(this);
-        }
     }
 }
