@@ -217,7 +217,7 @@ namespace FenveRa
         internal void ObdelixOlShow(AppWindowProperty property, bool checkCTPs)
         {
             InitProperties(property);
-            if (IsDockLayout() && manager != null && item != null)
+            if (IsDockLayout())
             {
                 if (checkCTPs)
                     manager.ShowCTP(GetExplorer(), GetCTPParams(true));

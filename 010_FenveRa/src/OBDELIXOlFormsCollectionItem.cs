@@ -28,10 +28,6 @@ namespace FenveRa
         private OBDELIXOlExplorerAllowedDropRegions explorerAllowedDropRegions = OBDELIXOlExplorerAllowedDropRegions.Unknown;
         private OBDELIXOlInspectorAllowedDropRegions inspectorAllowedDropRegions = OBDELIXOlInspectorAllowedDropRegions.Unknown;
 
-        public OBDELIXOlFormsCollectionItem()
-        {
-        }
-
         #region Properties
 
         [DefaultValue(true)]
@@ -46,7 +42,7 @@ namespace FenveRa
         public string FormClassName
         {
             get { return formClassName; }
-            set { formClassName = value == null ? string.Empty : value; }
+            set { formClassName = value; }
         }
 
         /// <summary>The type name part of FormClassName ("Ns.Form, Assembly" gives "Ns.Form").</summary>
@@ -64,7 +60,7 @@ namespace FenveRa
         public string FolderName
         {
             get { return folderName; }
-            set { folderName = value == null ? string.Empty : value; }
+            set { folderName = value; }
         }
 
         public List<string> FolderNames
@@ -154,7 +150,7 @@ namespace FenveRa
         /// <summary>Outlook 2000/2002 show the navigation pane's forms in the Outlook bar.</summary>
         internal bool IsOutlookBarLayout
         {
-            get { return IsNavigationPaneLayout && owner != null && owner.OutlookVersion < OBDELIXOutlookVersion.v2003; }
+            get { return IsNavigationPaneLayout && owner.OutlookVersion < OBDELIXOutlookVersion.v2003; }
         }
 
         internal bool IsTodoBarLayout { get { return explorerLayout == OBDELIXOlExplorerLayout.BottomTodoBar; } }
@@ -284,7 +280,7 @@ namespace FenveRa
         /// <summary>Keeps the layouts a drag-and-drop chose for the next start.</summary>
         internal void SaveLayoutsToRegistry()
         {
-            RegistryKey key = owner != null ? owner.ObdelixLocalRegistryKey() : null;
+            RegistryKey key = owner.ObdelixLocalRegistryKey();
             if (key == null)
                 return;
             try
@@ -300,8 +296,6 @@ namespace FenveRa
 
         private object ReadLayout(string kind)
         {
-            if (owner == null)
-                return null;
             RegistryKey key = owner.ObdelixLocalRegistryKey();
             if (key == null)
                 return null;
@@ -340,7 +334,7 @@ namespace FenveRa
             OBDELIXOlForm form = null;
             if (formClassType != null)
                 form = Activator.CreateInstance(formClassType) as OBDELIXOlForm;
-            else if (owner != null && owner.CallingAssembly != null)
+            else if (owner.CallingAssembly != null)
                 form = owner.CallingAssembly.CreateInstance(AssemblyFormClassName) as OBDELIXOlForm;
             if (form != null)
             {
@@ -458,8 +452,7 @@ namespace FenveRa
         /// <summary>Hides the visible explorer forms and shows them again where the context allows.</summary>
         internal void ExplorerFormsHideShow()
         {
-            if (owner != null)
-                owner.ExplorerFormsHideShow(this);
+            owner.ExplorerFormsHideShow(this);
         }
 
         internal void DeleteExplorerForms(OBDELIXOlExplorerArguments ExplorerArgs)
