@@ -150,7 +150,7 @@ namespace Tests
         [Fact]
         public void FormClassChosenByHandlerMustDeriveFromOBDELIXOlForm()
         {
-            using (var inspectorArgs = new OBDELIXOlInspectorArguments(null, null, null, IntPtr.Zero, OBDELIXOlCodeContext.NewInspector))
+            using (var inspectorArgs = (OBDELIXOlInspectorArguments)FormatterServices.GetUninitializedObject(typeof(OBDELIXOlInspectorArguments)))
             using (var e = new BeforeFormInstanceCreateEventArgs(new OBDELIXOlFormsCollectionItem(), inspectorArgs))
             {
                 e.FormClassType = typeof(TestForm);

@@ -59,12 +59,12 @@ namespace FenveRa
 
         private void InitializeServiceForm(FenveRaManager FormsManager, System.IntPtr InspectorWindowHandle)
         {
-            if (FormsManager == null || FormsManager.inspectorsEvents == null)
+            if (FormsManager.inspectorsEvents == null)
                 return;
             for (int i = 0; i < FormsManager.inspectorsEvents.InspectorList.Count; i++)
             {
                 OlInspectorEvents_BaseLogic inspectorLogic = FormsManager.inspectorsEvents.InspectorList[i] as OlInspectorEvents_BaseLogic;
-                if (inspectorLogic != null && inspectorLogic.InspectorWindowHandle == InspectorWindowHandle)
+                if (inspectorLogic.InspectorWindowHandle == InspectorWindowHandle)
                 {
                     InspectorRegionServiceForm = inspectorLogic.InspectorRegionServiceForm;
                 }
