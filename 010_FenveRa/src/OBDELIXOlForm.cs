@@ -456,8 +456,6 @@ namespace FenveRa
         {
             if (disposing)
             {
-                if (collection != null)
-                    collection.Remove(this);
                 collection = null;
                 item = null;
                 manager = null;

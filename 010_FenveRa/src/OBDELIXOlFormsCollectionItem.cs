@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using Microsoft.Win32;
 using FenveRa.Extensions;
 
@@ -15,7 +16,7 @@ namespace FenveRa
     public class OBDELIXOlFormsCollectionItem : Component
     {
         private FenveRaManager owner;
-        internal List<OBDELIXOlForm> formInstances = new List<OBDELIXOlForm>();
+        internal OBDELIXOlCachedFormsCollection formInstances = new OBDELIXOlCachedFormsCollection();
         private List<string> folderNames = new List<string>();
 
         private bool enabled = true;
@@ -383,7 +384,7 @@ namespace FenveRa
 
         private void HideWhere(Predicate<OBDELIXOlForm> match)
         {
-            foreach (OBDELIXOlForm form in formInstances.ToArray())
+            foreach (OBDELIXOlForm form in formInstances.Cast<OBDELIXOlForm>().ToArray())
             {
                 if (form.Visible && match(form))
                     form.HideByManager();
@@ -392,15 +393,10 @@ namespace FenveRa
 
         private void DeleteWhere(Predicate<OBDELIXOlForm> match)
         {
-            foreach (OBDELIXOlForm form in formInstances.ToArray())
+            foreach (OBDELIXOlForm form in formInstances.Cast<OBDELIXOlForm>().ToArray())
             {
                 if (match(form))
-                {
                     formInstances.Remove(form);
-                    if (form.Visible)
-                        form.HideByManager();
-                    form.Dispose();
-                }
             }
         }
 
