@@ -209,7 +209,7 @@ namespace FenveRa
         /// </summary>
         internal bool CorrespondExplorerContext(OBDELIXOlExplorerArguments ExplorerArgs)
         {
-            if (!enabled || formClassName.Trim() == string.Empty || explorerLayout == OBDELIXOlExplorerLayout.Unknown)
+            if (!OBDELIXOlCompatibilityVersion1.IsEnableForExplorer(this))
                 return false;
             string fullFolderName = ExplorerArgs.FullFolderName;
             if (folderName.Trim() == "*")
