@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using Microsoft.Win32;
 using FenveRa.Extensions;
 
@@ -15,7 +16,7 @@ namespace FenveRa
     public class OBDELIXOlFormsCollectionItem : Component
     {
         private FenveRaManager owner;
-        internal List<OBDELIXOlForm> formInstances = new List<OBDELIXOlForm>();
+        internal OBDELIXOlCachedFormsCollection formInstances = new OBDELIXOlCachedFormsCollection();
         private List<string> folderNames = new List<string>();
 
         private bool enabled = true;
@@ -27,10 +28,6 @@ namespace FenveRa
         private OBDELIXOlInspectorItemTypes inspectorItemTypes = OBDELIXOlInspectorItemTypes.olUnknown;
         private OBDELIXOlExplorerAllowedDropRegions explorerAllowedDropRegions = OBDELIXOlExplorerAllowedDropRegions.Unknown;
         private OBDELIXOlInspectorAllowedDropRegions inspectorAllowedDropRegions = OBDELIXOlInspectorAllowedDropRegions.Unknown;
-
-        public OBDELIXOlFormsCollectionItem()
-        {
-        }
 
         #region Properties
 
@@ -46,7 +43,7 @@ namespace FenveRa
         public string FormClassName
         {
             get { return formClassName; }
-            set { formClassName = value == null ? string.Empty : value; }
+            set { formClassName = value; }
         }
 
         /// <summary>The type name part of FormClassName ("Ns.Form, Assembly" gives "Ns.Form").</summary>
@@ -64,7 +61,7 @@ namespace FenveRa
         public string FolderName
         {
             get { return folderName; }
-            set { folderName = value == null ? string.Empty : value; }
+            set { folderName = value; }
         }
 
         public List<string> FolderNames
@@ -154,7 +151,7 @@ namespace FenveRa
         /// <summary>Outlook 2000/2002 show the navigation pane's forms in the Outlook bar.</summary>
         internal bool IsOutlookBarLayout
         {
-            get { return IsNavigationPaneLayout && owner != null && owner.OutlookVersion < OBDELIXOutlookVersion.v2003; }
+            get { return IsNavigationPaneLayout && owner.OutlookVersion < OBDELIXOutlookVersion.v2003; }
         }
 
         internal bool IsTodoBarLayout { get { return explorerLayout == OBDELIXOlExplorerLayout.BottomTodoBar; } }
@@ -212,7 +209,7 @@ namespace FenveRa
         /// </summary>
         internal bool CorrespondExplorerContext(OBDELIXOlExplorerArguments ExplorerArgs)
         {
-            if (!enabled || formClassName.Trim() == string.Empty || explorerLayout == OBDELIXOlExplorerLayout.Unknown)
+            if (!OBDELIXOlCompatibilityVersion1.IsEnableForExplorer(this))
                 return false;
             string fullFolderName = ExplorerArgs.FullFolderName;
             if (folderName.Trim() == "*")
@@ -284,7 +281,7 @@ namespace FenveRa
         /// <summary>Keeps the layouts a drag-and-drop chose for the next start.</summary>
         internal void SaveLayoutsToRegistry()
         {
-            RegistryKey key = owner != null ? owner.ObdelixLocalRegistryKey() : null;
+            RegistryKey key = owner.ObdelixLocalRegistryKey();
             if (key == null)
                 return;
             try
@@ -300,8 +297,6 @@ namespace FenveRa
 
         private object ReadLayout(string kind)
         {
-            if (owner == null)
-                return null;
             RegistryKey key = owner.ObdelixLocalRegistryKey();
             if (key == null)
                 return null;
@@ -340,7 +335,7 @@ namespace FenveRa
             OBDELIXOlForm form = null;
             if (formClassType != null)
                 form = Activator.CreateInstance(formClassType) as OBDELIXOlForm;
-            else if (owner != null && owner.CallingAssembly != null)
+            else if (owner.CallingAssembly != null)
                 form = owner.CallingAssembly.CreateInstance(AssemblyFormClassName) as OBDELIXOlForm;
             if (form != null)
             {
@@ -389,7 +384,7 @@ namespace FenveRa
 
         private void HideWhere(Predicate<OBDELIXOlForm> match)
         {
-            foreach (OBDELIXOlForm form in formInstances.ToArray())
+            foreach (OBDELIXOlForm form in formInstances.Cast<OBDELIXOlForm>().ToArray())
             {
                 if (form.Visible && match(form))
                     form.HideByManager();
@@ -398,15 +393,10 @@ namespace FenveRa
 
         private void DeleteWhere(Predicate<OBDELIXOlForm> match)
         {
-            foreach (OBDELIXOlForm form in formInstances.ToArray())
+            foreach (OBDELIXOlForm form in formInstances.Cast<OBDELIXOlForm>().ToArray())
             {
                 if (match(form))
-                {
                     formInstances.Remove(form);
-                    if (form.Visible)
-                        form.HideByManager();
-                    form.Dispose();
-                }
             }
         }
 
@@ -458,8 +448,7 @@ namespace FenveRa
         /// <summary>Hides the visible explorer forms and shows them again where the context allows.</summary>
         internal void ExplorerFormsHideShow()
         {
-            if (owner != null)
-                owner.ExplorerFormsHideShow(this);
+            owner.ExplorerFormsHideShow(this);
         }
 
         internal void DeleteExplorerForms(OBDELIXOlExplorerArguments ExplorerArgs)
