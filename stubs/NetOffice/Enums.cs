@@ -5,11 +5,11 @@ namespace NetOffice.OutlookApi.Enums
 
 	public enum OlAddressEntryUserType { olExchangeUserAddressEntry = 0, olExchangeRemoteUserAddressEntry = 5, olSmtpAddressEntry = 30 }
 
-	public enum OlAutoPreview { olAutoPreviewAll = 0, olAutoPreviewUnread = 1, olAutoPreviewNone = 2 }
+	public enum OlAutoPreview { olAutoPreviewUnread = 1, olAutoPreviewNone = 2 }
 
-	public enum OlBodyFormat { olFormatUnspecified = 0, olFormatPlain = 1, olFormatHTML = 2 }
+	public enum OlBodyFormat { olFormatPlain = 1, olFormatHTML = 2 }
 
-	public enum OlContextMenu { olItemContextMenu = 0 }
+	public enum OlContextMenu { }
 
 	public enum OlDefaultFolders
 	{
@@ -25,7 +25,7 @@ namespace NetOffice.OutlookApi.Enums
 		olNoExchange = 0, olCachedDisconnected = 400, olCachedConnectedHeaders = 500, olCachedConnectedDrizzle = 600, olCachedConnectedFull = 700
 	}
 
-	public enum OlExchangeStoreType { olPrimaryExchangeMailbox = 0, olExchangeMailbox = 1, olExchangePublicFolder = 2, olNotExchange = 3, olAdditionalExchangeMailbox = 4 }
+	public enum OlExchangeStoreType { olPrimaryExchangeMailbox = 0, olNotExchange = 3 }
 
 	public enum OlFlagStatus { olNoFlag = 0, olFlagComplete = 1, olFlagMarked = 2 }
 

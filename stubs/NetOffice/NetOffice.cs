@@ -13,7 +13,6 @@ namespace NetOffice
 
 		internal COMObject() { Core = this; }
 		public COMObject(COMObject parentObject, object comProxy) { Core = comProxy is COMObject c ? c.Core : comProxy; }
-		public COMObject(COMObject replacedObject) : this(null, replacedObject) { }
 
 		public object UnderlyingObject => Core;
 
@@ -63,9 +62,9 @@ namespace NetOffice
 
 namespace NetOffice.Tools
 {
-	public enum ext_ConnectMode { ext_cm_AfterStartup = 0, ext_cm_Startup = 1 }
+	public enum ext_ConnectMode { ext_cm_Startup = 1 }
 
-	public enum ext_DisconnectMode { ext_dm_HostShutdown = 0, ext_dm_UserClosed = 1 }
+	public enum ext_DisconnectMode { ext_dm_HostShutdown = 0 }
 
 	public interface IDTExtensibility2
 	{

@@ -314,7 +314,7 @@ namespace NetOffice.OutlookApi
 		public string DisplayName { get; }
 		public string StoreID { get; }
 		public OlExchangeStoreType ExchangeStoreType { get; set; } = OlExchangeStoreType.olNotExchange;
-		public bool IsInstantSearchEnabled { get; set; }
+		public bool IsInstantSearchEnabled { get; }
 
 		public MAPIFolder GetDefaultFolder(OlDefaultFolders FolderType) =>
 			defaults.TryGetValue(FolderType, out var f) ? f : throw Mem.Fail("The store has no default folder " + FolderType + ".");
@@ -328,7 +328,7 @@ namespace NetOffice.OutlookApi
 		public AddressEntry AddressEntry { get; }
 		public string Address => AddressEntry.Address;
 		public string Name => AddressEntry.Name;
-		public int Type { get; set; } = (int)OlMailRecipientType.olTo;
+		public int Type { get; } = (int)OlMailRecipientType.olTo;
 	}
 
 	public class Recipients : COMObject, IEnumerable
@@ -345,7 +345,7 @@ namespace NetOffice.OutlookApi
 		public string ID { get; } = Mem.NewId();
 		public string Address { get; set; }
 		public string Name { get; set; }
-		public OlAddressEntryUserType AddressEntryUserType { get; set; } = OlAddressEntryUserType.olSmtpAddressEntry;
+		public OlAddressEntryUserType AddressEntryUserType { get; } = OlAddressEntryUserType.olSmtpAddressEntry;
 		public AddressEntries Members => null;
 		public PropertyAccessor PropertyAccessor => new PropertyAccessor(this);
 		public ExchangeUser GetExchangeUser() => AddressEntryUserType == OlAddressEntryUserType.olSmtpAddressEntry ? null : new ExchangeUser(this);
@@ -459,7 +459,7 @@ namespace NetOffice.OutlookApi
 		public UserDefinedProperty Add(string Name, OlUserPropertyType Type)
 		{
 			if (Find(Name) != null) throw Mem.Fail("The folder already has a field named \"" + Name + "\".");
-			var p = new UserDefinedProperty { Name = Name, Type = Type };
+			var p = new UserDefinedProperty { Name = Name };
 			list.Add(p);
 			return p;
 		}
@@ -469,7 +469,6 @@ namespace NetOffice.OutlookApi
 	{
 		internal UserDefinedProperty() { }
 		public string Name { get; internal set; }
-		public OlUserPropertyType Type { get; internal set; }
 	}
 
 	public class _Folders : COMObject
@@ -609,17 +608,16 @@ namespace NetOffice.OutlookApi
 		private Attachments _attachments;
 
 		internal ContactItem() { }
-		public ContactItem(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
 
 		public string EntryID => Get("EntryID") as string;
-		public string FirstName { get => Get("FirstName") as string; set => Set("FirstName", value); }
-		public string LastName { get => Get("LastName") as string; set => Set("LastName", value); }
-		public string FullName => Get("FullName") as string ?? string.Join(" ", new[] { FirstName, LastName }.Where(s => !string.IsNullOrEmpty(s)));
-		public string CompanyName { get => Get("CompanyName") as string; set => Set("CompanyName", value); }
+		public string FirstName => Get("FirstName") as string;
+		public string LastName => Get("LastName") as string;
+		public string FullName => string.Join(" ", new[] { FirstName, LastName }.Where(s => !string.IsNullOrEmpty(s)));
+		public string CompanyName => Get("CompanyName") as string;
 		public string Email1Address { get => Get("Email1Address") as string; set => Set("Email1Address", value); }
 		public string Email1DisplayName { get => Get("Email1DisplayName") as string; set => Set("Email1DisplayName", value); }
-		public string Email2Address { get => Get("Email2Address") as string; set => Set("Email2Address", value); }
-		public string Email3Address { get => Get("Email3Address") as string; set => Set("Email3Address", value); }
+		public string Email2Address => Get("Email2Address") as string;
+		public string Email3Address => Get("Email3Address") as string;
 		public Attachments Attachments => As<ContactItem>()._attachments ?? (As<ContactItem>()._attachments = new Attachments());
 		public bool HasPicture => Attachments.list.Any(a => a.FileName == "ContactPicture.jpg");
 		public PropertyAccessor PropertyAccessor => new PropertyAccessor(this);
@@ -631,16 +629,7 @@ namespace NetOffice.OutlookApi
 	public class Attachments : COMObject
 	{
 		internal readonly List<Attachment> list = new List<Attachment>();
-		public Attachment this[object Index] => Index is int i ? list[i - 1] : list.FirstOrDefault(a => string.Equals(a.FileName, Index as string, StringComparison.OrdinalIgnoreCase));
-
-		// Attaches a copy of the file at Source.
-		public Attachment Add(object Source)
-		{
-			var path = (string)Source;
-			var a = new Attachment { PathName = path, FileName = System.IO.Path.GetFileName(path), data = System.IO.File.ReadAllBytes(path) };
-			list.Add(a);
-			return a;
-		}
+		public Attachment this[object Index] => list.FirstOrDefault(a => string.Equals(a.FileName, Index as string, StringComparison.OrdinalIgnoreCase));
 	}
 
 	public class Attachment : COMObject
@@ -764,7 +753,6 @@ namespace NetOffice.OutlookApi
 		// Set with a View of the current folder or a view name; the view is applied there.
 		public object CurrentView
 		{
-			get => (E.folder as Folder)?.CurrentView;
 			set
 			{
 				var views = ((Folder)E.folder).Views;
@@ -830,7 +818,7 @@ namespace NetOffice.OutlookApi
 		public event Explorers_NewExplorerEventHandler NewExplorerEvent { add => On("NewExplorer", value, true); remove => On("NewExplorer", value, false); }
 	}
 
-	public class Selection : COMObject, IEnumerable
+	public class Selection : COMObject
 	{
 		internal readonly List<object> list = new List<object>();
 
@@ -840,14 +828,12 @@ namespace NetOffice.OutlookApi
 		private Selection S => As<Selection>();
 		public int Count => S.list.Count;
 		public object this[object Index] => S.list[(int)Index - 1];
-		public IEnumerator GetEnumerator() => S.list.GetEnumerator();
 	}
 
 	public class _Inspector : COMObject
 	{
 		internal object item;
 
-		internal _Inspector() { }
 		public _Inspector(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
 
 		private _Inspector I => As<_Inspector>();

@@ -1,6 +1,5 @@
 // Stand-in for NetOffice's Outlook searches and tables: in-memory rows and the DASL filters the add-in writes.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -23,7 +22,7 @@ namespace NetOffice.OutlookApi
 		}
 
 		public string Tag { get; }
-		public Results Results => new Results(this);
+		public Results Results => new Results();
 		public Table GetTable() => new Table(Matches());
 
 		// Saves the search as a search folder of the store of its first scope folder.
@@ -38,22 +37,16 @@ namespace NetOffice.OutlookApi
 			_scope.SelectMany(f => _subFolders ? f.Tree() : new[] { f.F }).Distinct().SelectMany(f => f.list).Where(_filter.Match).ToList();
 	}
 
-	public class _Results : COMObject, IEnumerable
+	// The add-in only wraps a search's results; it reads its matches through the search's table.
+	public class _Results : COMObject
 	{
-		internal Search search;
-
-		public _Results() { }
+		internal _Results() { }
 		public _Results(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
-
-		private List<COMObject> Found => As<_Results>().search.Matches().ToList();
-		public int Count => Found.Count;
-		public object this[object Index] => Found[(int)Index - 1];
-		public IEnumerator GetEnumerator() => Found.GetEnumerator();
 	}
 
 	public class Results : _Results
 	{
-		internal Results(Search search) { this.search = search; }
+		internal Results() { }
 		public Results(_Results replacedObject) : base(null, replacedObject) { }
 	}
 
@@ -82,7 +75,7 @@ namespace NetOffice.OutlookApi
 
 	public class Columns : COMObject
 	{
-		internal readonly List<string> list = new List<string> { "EntryID", "Subject", "CreationTime", "LastModificationTime", "MessageClass" };
+		internal readonly List<string> list = new List<string>();
 		public void Add(string Name) => list.Add(Name);
 		public void RemoveAll() => list.Clear();
 	}
@@ -109,8 +102,8 @@ namespace NetOffice.OutlookApi
 		public string BinaryToString(object Index) => Mem.Hex(this[Index] as byte[]);
 	}
 
-	// Conditions "name" op 'value' (op: = <> > >= < <= LIKE ci_startswith, or IS [NOT] NULL) joined by
-	// AND, OR, NOT and parentheses. Dates compare in UTC, strings without case.
+	// Conditions "name" op 'value' (op: = >= LIKE ci_startswith, those the add-in writes) joined by AND
+	// and parentheses. Dates compare in UTC, strings without case.
 	internal class DaslFilter
 	{
 		private readonly List<string> _tokens = new List<string>();
@@ -119,9 +112,9 @@ namespace NetOffice.OutlookApi
 
 		internal DaslFilter(string filter)
 		{
-			var m = Regex.Matches(filter ?? "", "\"(?:[^\"]|\"\")*\"|'(?:[^']|'')*'|<>|>=|<=|[()=<>]|[^\\s()=<>\"']+");
+			var m = Regex.Matches(filter ?? "", "\"(?:[^\"]|\"\")*\"|'(?:[^']|'')*'|>=|[()=]|[^\\s()=\"']+");
 			foreach (Match t in m) _tokens.Add(t.Value);
-			_test = _tokens.Count == 0 ? (o => true) : Or();
+			_test = _tokens.Count == 0 ? (o => true) : And();
 			if (_pos != _tokens.Count) throw Mem.Fail("The filter \"" + filter + "\" is not valid.");
 		}
 
@@ -135,13 +128,6 @@ namespace NetOffice.OutlookApi
 			return true;
 		}
 
-		private Func<COMObject, bool> Or()
-		{
-			var a = And();
-			while (Take("OR")) { var l = a; var r = And(); a = o => l(o) || r(o); }
-			return a;
-		}
-
 		private Func<COMObject, bool> And()
 		{
 			var a = Term();
@@ -151,21 +137,14 @@ namespace NetOffice.OutlookApi
 
 		private Func<COMObject, bool> Term()
 		{
-			if (Take("NOT")) { var x = Term(); return o => !x(o); }
-			if (Take("(")) { var x = Or(); if (!Take(")")) throw Mem.Fail("A \")\" is missing in the filter."); return x; }
+			if (Take("(")) { var x = And(); if (!Take(")")) throw Mem.Fail("A \")\" is missing in the filter."); return x; }
 			var name = Next();
 			if (!name.StartsWith("\"")) throw Mem.Fail("A property name is expected in the filter, not " + name + ".");
 			name = name.Substring(1, name.Length - 2).Replace("\"\"", "\"");
 			var op = Next().ToLowerInvariant();
-			if (op == "is")
-			{
-				var not = Take("NOT");
-				if (!Take("NULL")) throw Mem.Fail("NULL is expected after IS in the filter.");
-				return o => (Mem.Value(o, name) == null) != not;
-			}
 			var literal = Next();
 			var value = literal.StartsWith("'") ? literal.Substring(1, literal.Length - 2).Replace("''", "'") : literal;
-			if (!new[] { "=", "<>", ">", ">=", "<", "<=", "like", "ci_startswith" }.Contains(op)) throw Mem.Fail("The stand-in does not know the operator " + op + ".");
+			if (!new[] { "=", ">=", "like", "ci_startswith" }.Contains(op)) throw Mem.Fail("The stand-in does not know the operator " + op + ".");
 			return o => Test(Mem.Value(o, name), op, value);
 		}
 
@@ -183,15 +162,7 @@ namespace NetOffice.OutlookApi
 				if (v is DateTime d) c = d.CompareTo(DateTime.Parse(value, CultureInfo.CurrentCulture));
 				else if (v is string s) c = string.Compare(s, value, StringComparison.OrdinalIgnoreCase);
 				else c = Convert.ToDouble(v, CultureInfo.InvariantCulture).CompareTo(double.Parse(value, CultureInfo.InvariantCulture));
-				switch (op)
-				{
-					case "=": return c == 0;
-					case "<>": return c != 0;
-					case ">": return c > 0;
-					case ">=": return c >= 0;
-					case "<": return c < 0;
-					default: return c <= 0;
-				}
+				return op == "=" ? c == 0 : c >= 0;
 			}
 			catch (FormatException)
 			{
