@@ -16,7 +16,7 @@ namespace NetOffice
 
 		public object UnderlyingObject => Core;
 
-		public virtual void Dispose() { }
+		public void Dispose() { }
 
 		internal T As<T>() where T : class => Core as T ?? throw new COMException("No such interface supported", unchecked((int)0x80004002));
 		internal COMObject K => As<COMObject>();

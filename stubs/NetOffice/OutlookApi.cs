@@ -96,7 +96,7 @@ namespace NetOffice.OutlookApi
 
 		internal static COMObject NewItem(MAPIFolder folder, object type)
 		{
-			var t = type is OlItemType x ? x : folder.F.messageClass.StartsWith("IPM.Contact") ? OlItemType.olContactItem : OlItemType.olMailItem;
+			var t = (OlItemType)type;
 			COMObject item;
 			if (t == OlItemType.olMailItem)
 			{
@@ -481,9 +481,7 @@ namespace NetOffice.OutlookApi
 
 		private _Folders L => As<_Folders>();
 		public int Count => L.list.Count;
-		public MAPIFolder this[object Index] => Index is int i
-			? (i >= 1 && i <= L.list.Count ? L.list[i - 1] : throw Mem.Fail("Array index out of bounds."))
-			: L.list.FirstOrDefault(f => string.Equals(f.name, Index as string, StringComparison.OrdinalIgnoreCase)) ?? throw Mem.Fail("The folder cannot be found.");
+		public MAPIFolder this[object Index] => Index is int i && i >= 1 && i <= L.list.Count ? L.list[i - 1] : throw Mem.Fail("Array index out of bounds.");
 
 		// Type: an OlDefaultFolders kind (Inbox, Contacts...); any other value keeps the parent's kind.
 		public MAPIFolder Add(string Name, object Type)
@@ -521,7 +519,7 @@ namespace NetOffice.OutlookApi
 		public int Count => O.Contents().Count();
 		public object this[object Index] => Index is int i && i >= 1 && i <= Count ? O.Contents().ElementAt(i - 1) : throw Mem.Fail("Array index out of bounds.");
 
-		// The new item joins the folder when it is first saved (Type: an OlItemType, else the folder's kind).
+		// The new item joins the folder when it is first saved.
 		public object Add(object Type) => Mem.NewItem(O, Type);
 	}
 
