@@ -35,7 +35,7 @@ namespace BigramService
 
         public string Url { get; private set; }
 
-        public static List<KeyValuePair<string, double>> RankBigrams(string text)
+        static List<KeyValuePair<string, double>> RankBigrams(string text)
         {
             string[] tokens = Regex.Matches(text.ToLowerInvariant(), @"[a-z][a-z'-]*").Cast<Match>().Select(m => m.Value).ToArray();
             var words = tokens.GroupBy(t => t).ToDictionary(g => g.Key, g => g.Count());

@@ -82,7 +82,7 @@ namespace Stubs.LicenseService
             context.Response.Close();
         }
 
-        XElement[] Check(string email, bool createAccount)
+        XElement Check(string email, bool createAccount)
         {
             if (!IsMailAddress(email))
                 return Refuse("InvalidMailAddress");
@@ -103,25 +103,16 @@ namespace Stubs.LicenseService
             }
         }
 
-        static XElement[] Refuse(string code)
+        // The licence's type and end date are left out: the client reads them as Invalid and no date.
+        static XElement Refuse(string code)
         {
-            return new[]
-            {
-                new XElement(Contract + "EndDate", XmlConvertDate(DateTime.MinValue)),
-                new XElement(Contract + "LicenseType", "Invalid"),
-                new XElement(Contract + "RCode", code)
-            };
+            return new XElement(Contract + "RCode", code);
         }
 
-        static string XmlConvertDate(DateTime date)
-        {
-            return System.Xml.XmlConvert.ToString(date, System.Xml.XmlDateTimeSerializationMode.Utc);
-        }
-
-        static XElement Result(string operation, XElement[] members)
+        static XElement Result(string operation, XElement member)
         {
             return new XElement(Tempuri + operation + "Response",
-                new XElement(Tempuri + operation + "Result", new XAttribute(XNamespace.Xmlns + "a", Contract), members));
+                new XElement(Tempuri + operation + "Result", new XAttribute(XNamespace.Xmlns + "a", Contract), member));
         }
 
         public void Dispose()

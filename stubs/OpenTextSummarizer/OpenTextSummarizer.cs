@@ -95,15 +95,16 @@ namespace OpenTextSummarizer
     {
         static readonly Regex SentenceBreak = new Regex(@"(?<=[.!?])\s+|\n\s*\n");
 
+        readonly Dictionary _rules;
+
         public Article(Dictionary rules, SummarizerArguments arguments)
         {
-            Rules = rules;
+            _rules = rules;
             Sentences = new List<Sentence>();
             WordCounts = new List<Word>();
             ImportantWords = new List<Word>();
         }
 
-        public Dictionary Rules { get; private set; }
         public List<Sentence> Sentences { get; private set; }
 
         /// <summary>
@@ -128,9 +129,9 @@ namespace OpenTextSummarizer
                 foreach (string token in tokens)
                 {
                     string bare = new string(token.Where(char.IsLetterOrDigit).ToArray());
-                    if (bare.Length < 2 || Rules.IsStopWord(bare))
+                    if (bare.Length < 2 || _rules.IsStopWord(bare))
                         continue;
-                    string stem = Rules.Stem(bare);
+                    string stem = _rules.Stem(bare);
                     Word word;
                     if (!byStem.TryGetValue(stem, out word))
                     {
@@ -182,7 +183,8 @@ namespace OpenTextSummarizer
 
     public static class Summarizer
     {
-        public static Dictionary Rules { get; set; }
+        // No rules are loaded here: callers fall back to Dictionary.LoadFromFile.
+        public static Dictionary Rules { get; }
 
         /// <summary>
         /// The selected sentences, best first.

@@ -30,14 +30,9 @@ namespace Stubs
             new Thread(Serve) { IsBackground = true }.Start();
         }
 
-        public int Port
-        {
-            get { return ((IPEndPoint)_listener.LocalEndpoint).Port; }
-        }
-
         public string BaseUrl
         {
-            get { return "http://127.0.0.1:" + Port; }
+            get { return "http://127.0.0.1:" + ((IPEndPoint)_listener.LocalEndpoint).Port; }
         }
 
         private void Serve()
@@ -86,16 +81,15 @@ namespace Stubs
             }
             if (parts.Length == 4 && parts[0] == "pub" && parts[1] == "dir")
             {
-                StringBuilder page = new StringBuilder("<html><body><ol id=\"result-set\">\n");
+                StringBuilder page = new StringBuilder("<html><body><ol>\n");
                 foreach (string[] person in Records("people.tsv").Where(p => Same(p[0], parts[2]) && Same(p[1], parts[3])))
                 {
-                    string name = person[0] + " " + person[1];
-                    page.AppendFormat("<li class=\"vcard\">\n<h2><strong><a href=\"{0}/in/{1}-{2}\" title=\"View profile\">{3}</a></strong></h2>\n", BaseUrl, person[0].ToLowerInvariant(), person[1].ToLowerInvariant(), WebUtility.HtmlEncode(name));
-                    page.AppendFormat("<img src=\"{0}/mpr/mpr/shrink_40_40/p/{1}\" width=\"40\" height=\"40\" alt=\"{2}\" class=\"photo fn\">\n", BaseUrl, person[3], WebUtility.HtmlEncode(name));
+                    page.Append("<li class=\"vcard\">\n");
+                    page.AppendFormat("<img src=\"{0}/mpr/mpr/shrink_40_40/p/{1}\" class=\"photo\">\n", BaseUrl, person[3]);
                     page.AppendFormat("<span class=\"given-name\">{0}</span> <span class=\"family-name\">{1}</span>\n", WebUtility.HtmlEncode(person[0]), WebUtility.HtmlEncode(person[1]));
                     page.Append(person[2].Length == 0 ? "<dl class=\"vcard-basic\"></dl>\n"
-                        : string.Format("<dl class=\"vcard-basic\"><dt>Title</dt><dd class=\"title\">{0}</dd></dl>\n", WebUtility.HtmlEncode(person[2])));
-                    page.AppendFormat("<a href=\"{0}/in/{1}-{2}\" class=\"view-profile\">View profile</a>\n</li>\n", BaseUrl, person[0].ToLowerInvariant(), person[1].ToLowerInvariant());
+                        : string.Format("<dl class=\"vcard-basic\"><dd class=\"title\">{0}</dd></dl>\n", WebUtility.HtmlEncode(person[2])));
+                    page.Append("</li>\n");
                 }
                 return Encoding.UTF8.GetBytes(page.Append("</ol></body></html>\n").ToString());
             }

@@ -16,7 +16,7 @@ namespace Cogworks.Core.Whois
         /// </summary>
         public static string Server = "whois.internic.net:43";
 
-        public static int Timeout = 5000;
+        private const int Timeout = 5000;
 
         public WhoisRecord Lookup(string pDomain)
         {
@@ -51,16 +51,11 @@ namespace Cogworks.Core.Whois
                 }
                 string key = lines[i].Substring(0, colon).Trim().ToLowerInvariant();
                 string value = lines[i].Substring(colon + 1).Trim();
-                // Older answers put the registrant on the line after a bare "Registrant:".
-                if (value.Length == 0 && key == "registrant" && i + 1 < lines.Length)
-                {
-                    value = lines[i + 1].Trim();
-                }
                 if (value.Length == 0)
                 {
                     continue;
                 }
-                if ((key == "registrant organization" || key == "registrant") && record.Registrant == null)
+                if (key == "registrant organization" && record.Registrant == null)
                 {
                     record.Registrant = value;
                 }
