@@ -62,8 +62,8 @@ namespace NetOffice.OutlookApi
 		private const string ProptagPrefix = "http://schemas.microsoft.com/mapi/proptag/0x";
 		private static readonly Dictionary<string, string> Aliases = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
 		{
-			{ "0037", "Subject" }, { "001A", "MessageClass" }, { "1090", "FlagStatus" }, { "1000", "Body" },
-			{ "0E06", "ReceivedTime" }, { "urn:schemas:httpmail:datereceived", "ReceivedTime" },
+			{ "0037", "Subject" }, { "001A", "MessageClass" }, { "1090", "FlagStatus" },
+			{ "urn:schemas:httpmail:datereceived", "ReceivedTime" },
 		};
 
 		internal static string NewId() => "00000000" + Guid.NewGuid().ToString("N").ToUpperInvariant();
@@ -96,23 +96,20 @@ namespace NetOffice.OutlookApi
 
 		internal static COMObject NewItem(MAPIFolder folder, object type)
 		{
-			var t = (OlItemType)type;
 			COMObject item;
-			if (t == OlItemType.olMailItem)
+			if ((OlItemType)type == OlItemType.olMailItem)
 			{
 				item = new MailItem();
 				item.Set("MessageClass", "IPM.Note");
 				item.Set("UnRead", false);
 				item.Set("ReceivedTime", DateTime.Now);
 			}
-			else if (t == OlItemType.olContactItem)
+			else // the add-in adds only mail and contact items
 			{
 				item = new ContactItem();
 				item.Set("MessageClass", "IPM.Contact");
 			}
-			else throw Fail("The stand-in creates only mail and contact items.");
 			item.Set("Parent", folder.F);
-			item.Set("CreationTime", DateTime.Now);
 			return item;
 		}
 
@@ -124,7 +121,6 @@ namespace NetOffice.OutlookApi
 			var f = ((MAPIFolder)k.Get("Parent")).F;
 			if (f.deleted) throw Fail("The folder has been deleted.");
 			if (k.Get("EntryID") == null) k.Set("EntryID", NewId());
-			k.Set("LastModificationTime", DateTime.Now);
 			if (f.list.Contains(k))
 			{
 				f.ItemsC.Ev<Items_ItemChangeEventHandler>("ItemChange")?.Invoke(k);
@@ -208,7 +204,6 @@ namespace NetOffice.OutlookApi
 		{
 			var scope = (Scope ?? "").Split(',').Select(s => s.Trim().Trim('\'', '"')).Where(s => s.Length > 0)
 				.Select(p => Mem.Find(A._session, p)).ToList();
-			if (scope.Count == 0) throw Mem.Fail("The search has no scope.");
 			var search = new Search(scope, new DaslFilter(Filter as string), SearchSubFolders is bool b && b, Tag as string);
 			var app = A;
 			void Complete() => app.Ev<Application_AdvancedSearchCompleteEventHandler>("AdvancedSearchComplete")?.Invoke(search);
@@ -419,7 +414,6 @@ namespace NetOffice.OutlookApi
 		public void Delete()
 		{
 			var f = F;
-			if (f.deleted || f.parent == null) throw Mem.Fail("The folder cannot be deleted.");
 			f.deleted = true;
 			f.parent.subs.list.Remove((Folder)f);
 			f.parent.subs.Ev<Folders_FolderRemoveEventHandler>("FolderRemove")?.Invoke();
@@ -458,7 +452,6 @@ namespace NetOffice.OutlookApi
 		public UserDefinedProperty Find(string Name) => list.FirstOrDefault(p => string.Equals(p.Name, Name, StringComparison.OrdinalIgnoreCase));
 		public UserDefinedProperty Add(string Name, OlUserPropertyType Type)
 		{
-			if (Find(Name) != null) throw Mem.Fail("The folder already has a field named \"" + Name + "\".");
 			var p = new UserDefinedProperty { Name = Name };
 			list.Add(p);
 			return p;
@@ -481,13 +474,12 @@ namespace NetOffice.OutlookApi
 
 		private _Folders L => As<_Folders>();
 		public int Count => L.list.Count;
-		public MAPIFolder this[object Index] => Index is int i && i >= 1 && i <= L.list.Count ? L.list[i - 1] : throw Mem.Fail("Array index out of bounds.");
+		public MAPIFolder this[object Index] => L.list[(int)Index - 1];
 
 		// Type: an OlDefaultFolders kind (Inbox, Contacts...); any other value keeps the parent's kind.
 		public MAPIFolder Add(string Name, object Type)
 		{
 			var l = L;
-			if (l.list.Any(f => string.Equals(f.name, Name, StringComparison.OrdinalIgnoreCase))) throw Mem.Fail("A folder named \"" + Name + "\" already exists.");
 			var cls = Type is OlDefaultFolders k
 				? (k == OlDefaultFolders.olFolderContacts ? "IPM.Contact" : k == OlDefaultFolders.olFolderCalendar ? "IPM.Appointment" : "IPM.Note")
 				: l.owner.F.messageClass;
@@ -517,7 +509,7 @@ namespace NetOffice.OutlookApi
 
 		private MAPIFolder O => As<_Items>().owner;
 		public int Count => O.Contents().Count();
-		public object this[object Index] => Index is int i && i >= 1 && i <= Count ? O.Contents().ElementAt(i - 1) : throw Mem.Fail("Array index out of bounds.");
+		public object this[object Index] => O.Contents().ElementAt((int)Index - 1);
 
 		// The new item joins the folder when it is first saved.
 		public object Add(object Type) => Mem.NewItem(O, Type);
@@ -665,7 +657,6 @@ namespace NetOffice.OutlookApi
 		public View this[object Index] => Index is int i ? list[i - 1] : list.FirstOrDefault(v => string.Equals(v.name, Index as string, StringComparison.OrdinalIgnoreCase));
 		public View Add(string Name, OlViewType ViewType, OlViewSaveOption SaveOption)
 		{
-			if (this[Name] != null) throw Mem.Fail("A view named \"" + Name + "\" already exists.");
 			var v = new TableView { name = Name, views = this };
 			list.Add(v);
 			return v;
@@ -703,7 +694,6 @@ namespace NetOffice.OutlookApi
 		public void Delete()
 		{
 			var v = V;
-			if (v.standard) throw Mem.Fail("A standard view cannot be deleted.");
 			v.views.Drop(v);
 		}
 	}

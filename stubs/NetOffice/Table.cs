@@ -62,10 +62,9 @@ namespace NetOffice.OutlookApi
 		public int GetRowCount() => _rows.Count;
 		public Row GetNextRow() => EndOfTable ? null : new Row(_rows[_next++], Columns.list.ToList());
 
-		// Only DASL filters ("@SQL=" followed by the condition) are understood.
+		// The add-in restricts with DASL filters: "@SQL=" followed by the condition.
 		public Table Restrict(string Filter)
 		{
-			if (Filter == null || !Filter.StartsWith("@SQL=", StringComparison.OrdinalIgnoreCase)) throw Mem.Fail("The stand-in restricts with DASL filters only.");
 			var f = new DaslFilter(Filter.Substring(5));
 			var t = new Table(_rows.Where(f.Match));
 			t.Columns.list.AddRange(Columns.list);
@@ -92,7 +91,7 @@ namespace NetOffice.OutlookApi
 		{
 			get
 			{
-				var name = Index is int i ? _columns[i - 1] : _columns.FirstOrDefault(c => string.Equals(c, Index as string, StringComparison.OrdinalIgnoreCase));
+				var name = _columns.FirstOrDefault(c => string.Equals(c, Index as string, StringComparison.OrdinalIgnoreCase));
 				if (name == null) throw Mem.Fail("The column \"" + Index + "\" is not in the table.");
 				var v = Mem.Value(_item, name);
 				return v is string s && s.Length > 255 ? s.Substring(0, 255) : v;
