@@ -111,9 +111,9 @@ namespace NetOffice.OutlookApi
 
 		internal DaslFilter(string filter)
 		{
-			var m = Regex.Matches(filter ?? "", "\"(?:[^\"]|\"\")*\"|'(?:[^']|'')*'|>=|[()=]|[^\\s()=\"']+");
+			var m = Regex.Matches(filter, "\"(?:[^\"]|\"\")*\"|'(?:[^']|'')*'|>=|[()=]|[^\\s()=\"']+");
 			foreach (Match t in m) _tokens.Add(t.Value);
-			_test = _tokens.Count == 0 ? (o => true) : And();
+			_test = And();
 			if (_pos != _tokens.Count) throw Mem.Fail("The filter \"" + filter + "\" is not valid.");
 		}
 
@@ -150,23 +150,16 @@ namespace NetOffice.OutlookApi
 		private static bool Test(object v, string op, string value)
 		{
 			if (v == null) return false;
-			try
-			{
-				if (op == "like")
-					return Regex.IsMatch(Convert.ToString(v, CultureInfo.InvariantCulture),
-						"^" + Regex.Escape(value).Replace("%", ".*").Replace("_", ".") + "$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-				if (op == "ci_startswith")
-					return Regex.Split(Convert.ToString(v, CultureInfo.InvariantCulture), "\\s+").Any(w => w.StartsWith(value, StringComparison.OrdinalIgnoreCase));
-				int c;
-				if (v is DateTime d) c = d.CompareTo(DateTime.Parse(value, CultureInfo.CurrentCulture));
-				else if (v is string s) c = string.Compare(s, value, StringComparison.OrdinalIgnoreCase);
-				else c = Convert.ToDouble(v, CultureInfo.InvariantCulture).CompareTo(double.Parse(value, CultureInfo.InvariantCulture));
-				return op == "=" ? c == 0 : c >= 0;
-			}
-			catch (FormatException)
-			{
-				return false;
-			}
+			if (op == "like")
+				return Regex.IsMatch(Convert.ToString(v, CultureInfo.InvariantCulture),
+					"^" + Regex.Escape(value).Replace("%", ".*").Replace("_", ".") + "$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+			if (op == "ci_startswith")
+				return Regex.Split(Convert.ToString(v, CultureInfo.InvariantCulture), "\\s+").Any(w => w.StartsWith(value, StringComparison.OrdinalIgnoreCase));
+			int c;
+			if (v is DateTime d) c = d.CompareTo(DateTime.Parse(value, CultureInfo.CurrentCulture));
+			else if (v is string s) c = string.Compare(s, value, StringComparison.OrdinalIgnoreCase);
+			else c = Convert.ToDouble(v, CultureInfo.InvariantCulture).CompareTo(double.Parse(value, CultureInfo.InvariantCulture));
+			return op == "=" ? c == 0 : c >= 0;
 		}
 	}
 }
