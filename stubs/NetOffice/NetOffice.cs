@@ -35,7 +35,7 @@ namespace NetOffice
 		internal object Prop(string name)
 		{
 			var tag = OutlookApi.Mem.Tag(name);
-			if ((tag == "0FFF" || tag == "6667") && Get("EntryID") is string id) return OutlookApi.Mem.Bytes(id);
+			if (tag == "6667" && Get("EntryID") is string id) return OutlookApi.Mem.Bytes(id);
 			if (tag == "0E07" && Get("UnRead") is bool unread) return unread ? 0 : 1;
 			var key = OutlookApi.Mem.Key(name, out var utc);
 			if (!K.Bag.TryGetValue(key, out var v)) throw OutlookApi.Mem.Fail("The property \"" + name + "\" is unknown or cannot be found.");
