@@ -41,11 +41,7 @@ namespace NetOffice
 			if (!K.Bag.TryGetValue(key, out var v)) throw OutlookApi.Mem.Fail("The property \"" + name + "\" is unknown or cannot be found.");
 			return utc && v is DateTime d ? d.ToUniversalTime() : v;
 		}
-		internal void SetProp(string name, object value)
-		{
-			var key = OutlookApi.Mem.Key(name, out var utc);
-			K.Bag[key] = utc && value is DateTime d ? DateTime.SpecifyKind(d, DateTimeKind.Utc).ToLocalTime() : value;
-		}
+		internal void SetProp(string name, object value) => K.Bag[OutlookApi.Mem.Key(name, out _)] = value;
 	}
 
 	public static class Invoker
