@@ -5,7 +5,6 @@
 //     (first, last, title or empty, picture) of that name;
 //   /company/<name>  a company page with the logo of companies.tsv (name, logo), else 404;
 //   any other path ending in a file of images/  that picture.
-// Run: PictureServer [port] [data folder]; port 0 picks a free one.
 using System;
 using System.IO;
 using System.Linq;
@@ -22,10 +21,10 @@ namespace Stubs
         private readonly string _data;
         private readonly TcpListener _listener;
 
-        public PictureServer(string pDataFolder, int pPort = 0)
+        public PictureServer(string pDataFolder)
         {
             _data = pDataFolder;
-            _listener = new TcpListener(IPAddress.Loopback, pPort);
+            _listener = new TcpListener(IPAddress.Loopback, 0);
             _listener.Start();
             new Thread(Serve) { IsBackground = true }.Start();
         }
@@ -125,13 +124,6 @@ namespace Stubs
             {
                 return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(pText)).Select(b => b.ToString("x2")));
             }
-        }
-
-        public static void Main(string[] args)
-        {
-            PictureServer server = new PictureServer(args.Length > 1 ? args[1] : "PictureServerData", args.Length > 0 ? int.Parse(args[0]) : 8080);
-            Console.WriteLine("picture stand-in on {0}; Enter stops it", server.BaseUrl);
-            Console.ReadLine();
         }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for a whois server (port-43 protocol) on 127.0.0.1: reads one query line per
 // connection, answers with the domain's record from a tab-separated data file (domain,
 // registrant organization, registrar) or "No match", and closes the connection.
-// Run: WhoisServer [port] [data file]; port 0 picks a free one.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,7 +16,7 @@ namespace Stubs
         private readonly Dictionary<string, string[]> _records = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
         private readonly TcpListener _listener;
 
-        public WhoisServer(string pDataFile, int pPort = 0)
+        public WhoisServer(string pDataFile)
         {
             foreach (string line in File.ReadAllLines(pDataFile))
             {
@@ -27,7 +26,7 @@ namespace Stubs
                     _records[fields[0]] = fields;
                 }
             }
-            _listener = new TcpListener(IPAddress.Loopback, pPort);
+            _listener = new TcpListener(IPAddress.Loopback, 0);
             _listener.Start();
             new Thread(Serve) { IsBackground = true }.Start();
         }
@@ -53,13 +52,6 @@ namespace Stubs
                     stream.Write(bytes, 0, bytes.Length);
                 }
             }
-        }
-
-        public static void Main(string[] args)
-        {
-            WhoisServer server = new WhoisServer(args.Length > 1 ? args[1] : "whois.tsv", args.Length > 0 ? int.Parse(args[0]) : 4343);
-            Console.WriteLine("whois stand-in on 127.0.0.1:{0}; Enter stops it", server.Port);
-            Console.ReadLine();
         }
     }
 }
