@@ -180,7 +180,6 @@ namespace NetOffice.OutlookApi
 		private _NameSpace _session;
 		private Explorers _explorers;
 		private Inspectors _inspectors;
-		private string _version = "16.0.0.0";
 
 		public Application()
 		{
@@ -194,7 +193,7 @@ namespace NetOffice.OutlookApi
 		public _NameSpace Session => A._session;
 		public Explorers Explorers => A._explorers;
 		public Inspectors Inspectors => A._inspectors;
-		public string Version => A._version;
+		public string Version => "16.0.0.0";
 
 		public _Explorer ActiveExplorer() => A._explorers.list.FirstOrDefault();
 
