@@ -13,11 +13,10 @@ namespace NetOffice
 
 		internal COMObject() { Core = this; }
 		public COMObject(COMObject parentObject, object comProxy) { Core = comProxy is COMObject c ? c.Core : comProxy; }
-		public COMObject(COMObject replacedObject) : this(null, replacedObject) { }
 
 		public object UnderlyingObject => Core;
 
-		public virtual void Dispose() { }
+		public void Dispose() { }
 
 		internal T As<T>() where T : class => Core as T ?? throw new COMException("No such interface supported", unchecked((int)0x80004002));
 		internal COMObject K => As<COMObject>();
@@ -36,17 +35,13 @@ namespace NetOffice
 		internal object Prop(string name)
 		{
 			var tag = OutlookApi.Mem.Tag(name);
-			if ((tag == "0FFF" || tag == "6667") && Get("EntryID") is string id) return OutlookApi.Mem.Bytes(id);
+			if (tag == "6667" && Get("EntryID") is string id) return OutlookApi.Mem.Bytes(id);
 			if (tag == "0E07" && Get("UnRead") is bool unread) return unread ? 0 : 1;
 			var key = OutlookApi.Mem.Key(name, out var utc);
 			if (!K.Bag.TryGetValue(key, out var v)) throw OutlookApi.Mem.Fail("The property \"" + name + "\" is unknown or cannot be found.");
 			return utc && v is DateTime d ? d.ToUniversalTime() : v;
 		}
-		internal void SetProp(string name, object value)
-		{
-			var key = OutlookApi.Mem.Key(name, out var utc);
-			K.Bag[key] = utc && value is DateTime d ? DateTime.SpecifyKind(d, DateTimeKind.Utc).ToLocalTime() : value;
-		}
+		internal void SetProp(string name, object value) => K.Bag[OutlookApi.Mem.Key(name, out _)] = value;
 	}
 
 	public static class Invoker
@@ -63,9 +58,9 @@ namespace NetOffice
 
 namespace NetOffice.Tools
 {
-	public enum ext_ConnectMode { ext_cm_AfterStartup = 0, ext_cm_Startup = 1 }
+	public enum ext_ConnectMode { ext_cm_Startup = 1 }
 
-	public enum ext_DisconnectMode { ext_dm_HostShutdown = 0, ext_dm_UserClosed = 1 }
+	public enum ext_DisconnectMode { ext_dm_HostShutdown = 0 }
 
 	public interface IDTExtensibility2
 	{

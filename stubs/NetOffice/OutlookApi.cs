@@ -62,8 +62,8 @@ namespace NetOffice.OutlookApi
 		private const string ProptagPrefix = "http://schemas.microsoft.com/mapi/proptag/0x";
 		private static readonly Dictionary<string, string> Aliases = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
 		{
-			{ "0037", "Subject" }, { "001A", "MessageClass" }, { "1090", "FlagStatus" }, { "1000", "Body" },
-			{ "0E06", "ReceivedTime" }, { "urn:schemas:httpmail:datereceived", "ReceivedTime" },
+			{ "0037", "Subject" }, { "001A", "MessageClass" }, { "1090", "FlagStatus" },
+			{ "urn:schemas:httpmail:datereceived", "ReceivedTime" },
 		};
 
 		internal static string NewId() => "00000000" + Guid.NewGuid().ToString("N").ToUpperInvariant();
@@ -96,23 +96,20 @@ namespace NetOffice.OutlookApi
 
 		internal static COMObject NewItem(MAPIFolder folder, object type)
 		{
-			var t = type is OlItemType x ? x : folder.F.messageClass.StartsWith("IPM.Contact") ? OlItemType.olContactItem : OlItemType.olMailItem;
 			COMObject item;
-			if (t == OlItemType.olMailItem)
+			if ((OlItemType)type == OlItemType.olMailItem)
 			{
 				item = new MailItem();
 				item.Set("MessageClass", "IPM.Note");
 				item.Set("UnRead", false);
 				item.Set("ReceivedTime", DateTime.Now);
 			}
-			else if (t == OlItemType.olContactItem)
+			else // the add-in adds only mail and contact items
 			{
 				item = new ContactItem();
 				item.Set("MessageClass", "IPM.Contact");
 			}
-			else throw Fail("The stand-in creates only mail and contact items.");
 			item.Set("Parent", folder.F);
-			item.Set("CreationTime", DateTime.Now);
 			return item;
 		}
 
@@ -124,7 +121,6 @@ namespace NetOffice.OutlookApi
 			var f = ((MAPIFolder)k.Get("Parent")).F;
 			if (f.deleted) throw Fail("The folder has been deleted.");
 			if (k.Get("EntryID") == null) k.Set("EntryID", NewId());
-			k.Set("LastModificationTime", DateTime.Now);
 			if (f.list.Contains(k))
 			{
 				f.ItemsC.Ev<Items_ItemChangeEventHandler>("ItemChange")?.Invoke(k);
@@ -184,7 +180,6 @@ namespace NetOffice.OutlookApi
 		private _NameSpace _session;
 		private Explorers _explorers;
 		private Inspectors _inspectors;
-		private string _version = "16.0.0.0";
 
 		public Application()
 		{
@@ -198,7 +193,7 @@ namespace NetOffice.OutlookApi
 		public _NameSpace Session => A._session;
 		public Explorers Explorers => A._explorers;
 		public Inspectors Inspectors => A._inspectors;
-		public string Version => A._version;
+		public string Version => "16.0.0.0";
 
 		public _Explorer ActiveExplorer() => A._explorers.list.FirstOrDefault();
 
@@ -208,7 +203,6 @@ namespace NetOffice.OutlookApi
 		{
 			var scope = (Scope ?? "").Split(',').Select(s => s.Trim().Trim('\'', '"')).Where(s => s.Length > 0)
 				.Select(p => Mem.Find(A._session, p)).ToList();
-			if (scope.Count == 0) throw Mem.Fail("The search has no scope.");
 			var search = new Search(scope, new DaslFilter(Filter as string), SearchSubFolders is bool b && b, Tag as string);
 			var app = A;
 			void Complete() => app.Ev<Application_AdvancedSearchCompleteEventHandler>("AdvancedSearchComplete")?.Invoke(search);
@@ -314,7 +308,7 @@ namespace NetOffice.OutlookApi
 		public string DisplayName { get; }
 		public string StoreID { get; }
 		public OlExchangeStoreType ExchangeStoreType { get; set; } = OlExchangeStoreType.olNotExchange;
-		public bool IsInstantSearchEnabled { get; set; }
+		public bool IsInstantSearchEnabled { get; }
 
 		public MAPIFolder GetDefaultFolder(OlDefaultFolders FolderType) =>
 			defaults.TryGetValue(FolderType, out var f) ? f : throw Mem.Fail("The store has no default folder " + FolderType + ".");
@@ -328,7 +322,7 @@ namespace NetOffice.OutlookApi
 		public AddressEntry AddressEntry { get; }
 		public string Address => AddressEntry.Address;
 		public string Name => AddressEntry.Name;
-		public int Type { get; set; } = (int)OlMailRecipientType.olTo;
+		public int Type { get; } = (int)OlMailRecipientType.olTo;
 	}
 
 	public class Recipients : COMObject, IEnumerable
@@ -345,7 +339,7 @@ namespace NetOffice.OutlookApi
 		public string ID { get; } = Mem.NewId();
 		public string Address { get; set; }
 		public string Name { get; set; }
-		public OlAddressEntryUserType AddressEntryUserType { get; set; } = OlAddressEntryUserType.olSmtpAddressEntry;
+		public OlAddressEntryUserType AddressEntryUserType { get; } = OlAddressEntryUserType.olSmtpAddressEntry;
 		public AddressEntries Members => null;
 		public PropertyAccessor PropertyAccessor => new PropertyAccessor(this);
 		public ExchangeUser GetExchangeUser() => AddressEntryUserType == OlAddressEntryUserType.olSmtpAddressEntry ? null : new ExchangeUser(this);
@@ -419,7 +413,6 @@ namespace NetOffice.OutlookApi
 		public void Delete()
 		{
 			var f = F;
-			if (f.deleted || f.parent == null) throw Mem.Fail("The folder cannot be deleted.");
 			f.deleted = true;
 			f.parent.subs.list.Remove((Folder)f);
 			f.parent.subs.Ev<Folders_FolderRemoveEventHandler>("FolderRemove")?.Invoke();
@@ -458,8 +451,7 @@ namespace NetOffice.OutlookApi
 		public UserDefinedProperty Find(string Name) => list.FirstOrDefault(p => string.Equals(p.Name, Name, StringComparison.OrdinalIgnoreCase));
 		public UserDefinedProperty Add(string Name, OlUserPropertyType Type)
 		{
-			if (Find(Name) != null) throw Mem.Fail("The folder already has a field named \"" + Name + "\".");
-			var p = new UserDefinedProperty { Name = Name, Type = Type };
+			var p = new UserDefinedProperty { Name = Name };
 			list.Add(p);
 			return p;
 		}
@@ -469,7 +461,6 @@ namespace NetOffice.OutlookApi
 	{
 		internal UserDefinedProperty() { }
 		public string Name { get; internal set; }
-		public OlUserPropertyType Type { get; internal set; }
 	}
 
 	public class _Folders : COMObject
@@ -482,15 +473,12 @@ namespace NetOffice.OutlookApi
 
 		private _Folders L => As<_Folders>();
 		public int Count => L.list.Count;
-		public MAPIFolder this[object Index] => Index is int i
-			? (i >= 1 && i <= L.list.Count ? L.list[i - 1] : throw Mem.Fail("Array index out of bounds."))
-			: L.list.FirstOrDefault(f => string.Equals(f.name, Index as string, StringComparison.OrdinalIgnoreCase)) ?? throw Mem.Fail("The folder cannot be found.");
+		public MAPIFolder this[object Index] => L.list[(int)Index - 1];
 
 		// Type: an OlDefaultFolders kind (Inbox, Contacts...); any other value keeps the parent's kind.
 		public MAPIFolder Add(string Name, object Type)
 		{
 			var l = L;
-			if (l.list.Any(f => string.Equals(f.name, Name, StringComparison.OrdinalIgnoreCase))) throw Mem.Fail("A folder named \"" + Name + "\" already exists.");
 			var cls = Type is OlDefaultFolders k
 				? (k == OlDefaultFolders.olFolderContacts ? "IPM.Contact" : k == OlDefaultFolders.olFolderCalendar ? "IPM.Appointment" : "IPM.Note")
 				: l.owner.F.messageClass;
@@ -520,9 +508,9 @@ namespace NetOffice.OutlookApi
 
 		private MAPIFolder O => As<_Items>().owner;
 		public int Count => O.Contents().Count();
-		public object this[object Index] => Index is int i && i >= 1 && i <= Count ? O.Contents().ElementAt(i - 1) : throw Mem.Fail("Array index out of bounds.");
+		public object this[object Index] => O.Contents().ElementAt((int)Index - 1);
 
-		// The new item joins the folder when it is first saved (Type: an OlItemType, else the folder's kind).
+		// The new item joins the folder when it is first saved.
 		public object Add(object Type) => Mem.NewItem(O, Type);
 	}
 
@@ -609,17 +597,16 @@ namespace NetOffice.OutlookApi
 		private Attachments _attachments;
 
 		internal ContactItem() { }
-		public ContactItem(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
 
 		public string EntryID => Get("EntryID") as string;
-		public string FirstName { get => Get("FirstName") as string; set => Set("FirstName", value); }
-		public string LastName { get => Get("LastName") as string; set => Set("LastName", value); }
-		public string FullName => Get("FullName") as string ?? string.Join(" ", new[] { FirstName, LastName }.Where(s => !string.IsNullOrEmpty(s)));
-		public string CompanyName { get => Get("CompanyName") as string; set => Set("CompanyName", value); }
+		public string FirstName => Get("FirstName") as string;
+		public string LastName => Get("LastName") as string;
+		public string FullName => string.Join(" ", new[] { FirstName, LastName }.Where(s => !string.IsNullOrEmpty(s)));
+		public string CompanyName => Get("CompanyName") as string;
 		public string Email1Address { get => Get("Email1Address") as string; set => Set("Email1Address", value); }
 		public string Email1DisplayName { get => Get("Email1DisplayName") as string; set => Set("Email1DisplayName", value); }
-		public string Email2Address { get => Get("Email2Address") as string; set => Set("Email2Address", value); }
-		public string Email3Address { get => Get("Email3Address") as string; set => Set("Email3Address", value); }
+		public string Email2Address => Get("Email2Address") as string;
+		public string Email3Address => Get("Email3Address") as string;
 		public Attachments Attachments => As<ContactItem>()._attachments ?? (As<ContactItem>()._attachments = new Attachments());
 		public bool HasPicture => Attachments.list.Any(a => a.FileName == "ContactPicture.jpg");
 		public PropertyAccessor PropertyAccessor => new PropertyAccessor(this);
@@ -631,16 +618,7 @@ namespace NetOffice.OutlookApi
 	public class Attachments : COMObject
 	{
 		internal readonly List<Attachment> list = new List<Attachment>();
-		public Attachment this[object Index] => Index is int i ? list[i - 1] : list.FirstOrDefault(a => string.Equals(a.FileName, Index as string, StringComparison.OrdinalIgnoreCase));
-
-		// Attaches a copy of the file at Source.
-		public Attachment Add(object Source)
-		{
-			var path = (string)Source;
-			var a = new Attachment { PathName = path, FileName = System.IO.Path.GetFileName(path), data = System.IO.File.ReadAllBytes(path) };
-			list.Add(a);
-			return a;
-		}
+		public Attachment this[object Index] => list.FirstOrDefault(a => string.Equals(a.FileName, Index as string, StringComparison.OrdinalIgnoreCase));
 	}
 
 	public class Attachment : COMObject
@@ -678,7 +656,6 @@ namespace NetOffice.OutlookApi
 		public View this[object Index] => Index is int i ? list[i - 1] : list.FirstOrDefault(v => string.Equals(v.name, Index as string, StringComparison.OrdinalIgnoreCase));
 		public View Add(string Name, OlViewType ViewType, OlViewSaveOption SaveOption)
 		{
-			if (this[Name] != null) throw Mem.Fail("A view named \"" + Name + "\" already exists.");
 			var v = new TableView { name = Name, views = this };
 			list.Add(v);
 			return v;
@@ -716,7 +693,6 @@ namespace NetOffice.OutlookApi
 		public void Delete()
 		{
 			var v = V;
-			if (v.standard) throw Mem.Fail("A standard view cannot be deleted.");
 			v.views.Drop(v);
 		}
 	}
@@ -764,7 +740,6 @@ namespace NetOffice.OutlookApi
 		// Set with a View of the current folder or a view name; the view is applied there.
 		public object CurrentView
 		{
-			get => (E.folder as Folder)?.CurrentView;
 			set
 			{
 				var views = ((Folder)E.folder).Views;
@@ -830,7 +805,7 @@ namespace NetOffice.OutlookApi
 		public event Explorers_NewExplorerEventHandler NewExplorerEvent { add => On("NewExplorer", value, true); remove => On("NewExplorer", value, false); }
 	}
 
-	public class Selection : COMObject, IEnumerable
+	public class Selection : COMObject
 	{
 		internal readonly List<object> list = new List<object>();
 
@@ -840,14 +815,12 @@ namespace NetOffice.OutlookApi
 		private Selection S => As<Selection>();
 		public int Count => S.list.Count;
 		public object this[object Index] => S.list[(int)Index - 1];
-		public IEnumerator GetEnumerator() => S.list.GetEnumerator();
 	}
 
 	public class _Inspector : COMObject
 	{
 		internal object item;
 
-		internal _Inspector() { }
 		public _Inspector(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
 
 		private _Inspector I => As<_Inspector>();
