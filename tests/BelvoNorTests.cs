@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading;
 using System.Windows.Threading;
 using NetOffice.OutlookApi;
@@ -11,6 +12,7 @@ using NetOffice.OutlookApi.Enums;
 using BelvoNor;
 using BelvoNor.Model;
 using BelvoNor.Oom;
+using BelvoNor.Views;
 using Bratatra.Core.Analytics;
 using Vallenex.Business.Mail;
 using Vallenex.Core;
@@ -286,6 +288,39 @@ namespace Tests
 
                 Assert.True(_thread.PumpUntil(() => zaccount.EMails.All(m => m.Box == box), 10000), "mails did not reach " + box);
             }
+        }
+
+        [Fact]
+        public void FormsAreAllowedOnTheAddinsExplorersAndTheDashboardOnlyOnTheFirst()
+        {
+            var inbox = AddAccount("ann@acme.test", OlExchangeConnectionMode.olCachedConnectedFull).DeliveryStore.GetDefaultFolder(OlDefaultFolders.olFolderInbox);
+            var first = _outlook.Explorers.Add(inbox, 0);
+            StartAddin();
+            var second = _outlook.Explorers.Add(inbox, 0);
+            // 010 raises OnInitialize, which subscribes this handler, after its Win32 setup, which can't run here.
+            var manager = _addin.FormsManager;
+            manager.OBDELIXBeforeFormInstanceCreate += (FenveRa.FenveRaManager.BeforeFormInstanceCreate_EventHandler)Delegate.CreateDelegate(
+                typeof(FenveRa.FenveRaManager.BeforeFormInstanceCreate_EventHandler), _addin, "FormsManager_OBDELIXBeforeFormInstanceCreate");
+            var dashboard = DashboardViewHost.GetFormsCollectionItem();
+            // AddStackForm.GetFormsCollectionItem's item (its class holds a WPF view, which Mono can't load).
+            var addStack = new FenveRa.OBDELIXOlFormsCollectionItem { FormClassName = "BelvoNor.Views.AddStackForm", ExplorerLayout = FenveRa.OBDELIXOlExplorerLayout.BottomReadingPane };
+
+            // As 010 asks before it creates a form on an explorer window.
+            bool Allowed(Explorer explorer, FenveRa.OBDELIXOlFormsCollectionItem item)
+            {
+                var args = (FenveRa.OBDELIXOlExplorerArguments)FormatterServices.GetUninitializedObject(typeof(FenveRa.OBDELIXOlExplorerArguments));
+                typeof(FenveRa.OBDELIXOlExplorerArguments).GetField("explorerObj", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(args, explorer.UnderlyingObject);
+                using (var e = new FenveRa.BeforeFormInstanceCreateEventArgs(item, args))
+                {
+                    typeof(FenveRa.FenveRaManager).GetMethod("RaiseOBDELIXBeforeFormInstanceCreate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, new object[] { e });
+                    return !e.Cancel;
+                }
+            }
+
+            Assert.True(Allowed(first, dashboard));
+            Assert.True(Allowed(first, addStack));
+            Assert.False(Allowed(second, dashboard));
+            Assert.True(Allowed(second, addStack));
         }
 
         [Fact]

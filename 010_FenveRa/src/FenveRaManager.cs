@@ -202,7 +202,7 @@ namespace FenveRa
 				// The binding flags let "Application" be read as a field or a property, static or
 				// instance, of any visibility. A missing member throws from InvokeMember, and
 				// VSTOInitialized then stays false.
-				vstoOutlookApplicationObject = application.GetType().InvokeMember("Application", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.GetField | System.Reflection.BindingFlags.GetProperty | System.Reflection.BindingFlags.NonPublic, null, application, null);
+				vstoOutlookApplicationObject = application.GetType().InvokeMember("Application", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.GetField | System.Reflection.BindingFlags.GetProperty | System.Reflection.BindingFlags.NonPublic, null, application, null);
 
 				this.VSTOInitialized = true;
 			}

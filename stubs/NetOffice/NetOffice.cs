@@ -16,6 +16,12 @@ namespace NetOffice
 
 		public object UnderlyingObject => Core;
 
+		// Two wrappers of one Outlook object are equal, as the add-in's lookups by wrapper expect.
+		public override bool Equals(object obj) => obj is COMObject o && ReferenceEquals(o.Core, Core);
+		public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(Core);
+		public static bool operator ==(COMObject a, COMObject b) => ReferenceEquals(a, b) || (!ReferenceEquals(a, null) && a.Equals(b));
+		public static bool operator !=(COMObject a, COMObject b) => !(a == b);
+
 		public void Dispose() { }
 
 		internal T As<T>() where T : class => Core as T ?? throw new COMException("No such interface supported", unchecked((int)0x80004002));

@@ -175,7 +175,15 @@ namespace NetOffice.OutlookApi
 				?? throw Fail("The folder \"" + path + "\" cannot be found.");
 	}
 
-	public class Application : COMObject
+	public class _Application : COMObject
+	{
+		internal _Application() { }
+		public _Application(COMObject parentObject, object comProxy) : base(parentObject, comProxy) { }
+
+		public Application Application => As<Application>();
+	}
+
+	public class Application : _Application
 	{
 		private _NameSpace _session;
 		private Explorers _explorers;
@@ -193,7 +201,7 @@ namespace NetOffice.OutlookApi
 		public _NameSpace Session => A._session;
 		public Explorers Explorers => A._explorers;
 		public Inspectors Inspectors => A._inspectors;
-		public string Version => "16.0.0.0";
+		public string Version => "15.0.0.0";
 
 		public _Explorer ActiveExplorer() => A._explorers.list.FirstOrDefault();
 
