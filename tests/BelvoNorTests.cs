@@ -198,6 +198,25 @@ namespace Tests
         }
 
         [Fact]
+        public void ShutdownWithoutAChosenAccountRunsToItsLastStep()
+        {
+            AddAccount("ann@acme.test", OlExchangeConnectionMode.olNoExchange);
+            StartAddin();
+            // The log listener that ThisAddIn_Startup starts first and shutdown stops last.
+            var outputlog = typeof(ThisAddIn).GetField("_outputlog", BindingFlags.NonPublic | BindingFlags.Instance);
+            var listener = new Bratatra.Core.Log.OutputVLogListener(false, false);
+            listener.StartListening();
+            outputlog.SetValue(_addin, listener);
+            var addin = _addin;
+            _addin = null;
+
+            Array custom = new object[0];
+            ((NetOffice.Tools.IDTExtensibility2)addin).OnDisconnection(NetOffice.Tools.ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
+
+            Assert.Null(outputlog.GetValue(addin));
+        }
+
+        [Fact]
         public void TheLicenceCheckAgainstTheRefusingServerLeavesTheLicenceInvalidAndTheUIBlocked()
         {
             AddAccount("ann@acme.test", OlExchangeConnectionMode.olCachedConnectedFull);

@@ -112,9 +112,13 @@ namespace BelvoNor
       // being stopped below. Logging stops last so the earlier steps can still log.
       CancelAllPosts();
 
-      _licenseChecker.Stop();
-      _remoteConfigUpdater.Stop();
-      _licenseTaskFactory.Dispose();
+      // The licence objects exist only once an account was selected.
+      if (_licenseChecker != null)
+      {
+        _licenseChecker.Stop();
+        _remoteConfigUpdater.Stop();
+        _licenseTaskFactory.Dispose();
+      }
 
       foreach (var kvp in _summarization)
         kvp.Value.Exit();
@@ -767,8 +771,8 @@ namespace BelvoNor
 
       ZoominModel.License.OnLicenseValidityChanged += OnLicenseCheckValidChanged;
 
-      // Both objects are created even without a license server, so shutdown can always call Stop
-      // and Dispose on them.
+      // These are created even without a license server, so shutdown calls Stop and Dispose on
+      // them whenever an account was selected.
       _licenseTaskFactory = new LicenseTaskFactory();
       _remoteConfigUpdater = new RemoteConfigUpdater(this, _licenseTaskFactory);
       _licenseChecker = new LicenseChecker(this, _licenseTaskFactory);
