@@ -110,11 +110,13 @@ namespace Tests
 				explorer.AddToSelection(plain);
 				addin.RibbonExecute(control("MoveToThinkRibbonRibbon"));
 				Assert.Equal(OlFlagStatus.olFlagMarked, plain.FlagStatus);
+				Assert.Equal("1 email moved to the Think box.", addin.ZoominModel.NotificationManager.Current.Text);
 				Assert.False(addin.RibbonIsEnabled(control("MoveToThinkRibbonRibbon")));
 				Assert.False(addin.RibbonIsEnabled(control("MarkUndoneRibbonRibbon")));
 
 				addin.RibbonExecute(control("MarkAsDoneRibbonContextMenu"));
 				Assert.Equal(OlFlagStatus.olFlagComplete, plain.FlagStatus);
+				Assert.Equal("1 email moved to the Done box.", addin.ZoominModel.NotificationManager.Current.Text);
 				Assert.True(addin.RibbonIsEnabled(control("MarkUndoneRibbonRibbon")));
 				addin.RibbonExecute(control("MarkUndoneRibbonRibbon"));
 				Assert.Equal(OlFlagStatus.olNoFlag, plain.FlagStatus);

@@ -26,6 +26,7 @@ namespace BelvoNor.Controls.Ribbon
                 {
                     // Any failure here is swallowed, so the user gets no error when a move fails.
                     Oom.OomMailItem.ChangeMessageBox(selection, box);
+                    notify.Push(Model.ZoominNotificationType.Standard);
                     // Only the inspector ribbon is redrawn here, so its buttons reflect the new
                     // box.
                     if (cntx == OutlookCommandCntx.InspectorRibbon)
