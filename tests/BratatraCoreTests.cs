@@ -44,6 +44,27 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ATimeLogIsPlacedAtTheTimedCodeNotInTheLogger()
+		{
+			LogManagerOptions.UseVLogSystem = true;
+			VLogEntry entry = null;
+			EventHandler<VLogEntry> handler = (s, e) => entry = e;
+			VLog.LogEntryLogged += handler;
+			VLogEntry.SessionOptions = VLogOpt.StackTrace;
+			try
+			{
+				using (new Vallenex.Core.TimeLogger("load")) { }
+			}
+			finally
+			{
+				VLogEntry.SessionOptions = VLogOpt.None;
+				VLog.LogEntryLogged -= handler;
+			}
+
+			Assert.StartsWith("Tests.BratatraCoreTests.", entry.Stack);
+		}
+
+		[Fact]
 		public void GoogleAnalyticsEnginePostsHitsToTheCollector()
 		{
 			string oldUrl = GoogleAnalyticsEngine.EndPointURL;

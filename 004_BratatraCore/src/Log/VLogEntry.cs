@@ -113,7 +113,7 @@ namespace Bratatra.Core.Log
 			// skipped.
 			if (string.Compare(method.DeclaringType.Namespace, typeof(VLogEntry).Namespace) == 0) return true;
 			if (string.Compare(method.DeclaringType.FullName, "Bratatra.Framework.Core.Log.Interface.FrameworkLogManager") == 0) return true;
-			if (string.Compare(method.DeclaringType.FullName, "Zoomin.Core.TimeLogger") == 0) return true;
+			if (string.Compare(method.DeclaringType.FullName, "Vallenex.Core.TimeLogger") == 0) return true;
 			return false;
 		}
 
