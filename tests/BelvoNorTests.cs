@@ -18,6 +18,8 @@ using Vallenex.Business.Mail;
 using Vallenex.Core;
 using Vallenex.Core.Common.Model;
 using Stubs.LicenseService;
+using BigramService;
+using QuadaNia.Summarizer;
 using Xunit;
 
 namespace Tests
@@ -236,6 +238,9 @@ namespace Tests
             var inbox = account.DeliveryStore.GetDefaultFolder(OlDefaultFolders.olFolderInbox);
             AddMail(inbox, "Quarterly budget review", "Hello Ann, the quarterly budget review moves to Friday. Please bring the revised budget figures.", "carl@globex.test", "ann@acme.test");
 
+            var bigramService = new BigramServiceHost(FreePort(), "SecureBigramSvc/NltkWebService.svc");
+            BigramExtractor.ServiceUrl = bigramService.Url;
+
             var zaccount = StartBehindLicence(StartAddin());
             Assert.True(_thread.PumpUntil(() => zaccount.EMails.Any(m => m.StackMembership.Any()), 15000));
 
@@ -249,9 +254,19 @@ namespace Tests
                 return OomPropertyHelper.TryGetValue(Mails(inbox).Single().PropertyAccessor, MetadataProperty.WellKnownId.StackMembership.MAPIProperty, saved)
                     && saved.ContentEquals(email.StackMembership);
             }, 10000));
+            // The bigrams of the mail's own text, saved once its summary is.
+            var bigrams = new ZoominStringSet();
+            Assert.True(_thread.PumpUntil(() => OomPropertyHelper.TryGetValue(Mails(inbox).Single().PropertyAccessor, MetadataProperty.WellKnownId.Bigrams.MAPIProperty, bigrams), 10000));
+            Assert.Contains("budget review", bigrams.Strings);
+            Assert.All(bigrams.Strings, b => Assert.Contains(b, Mails(inbox).Single().Body.ToLowerInvariant()));
 
+            // With the bigram service down, the next batch still saves its summaries.
+            bigramService.Dispose();
             AddMail(inbox, "Dinner", "Hi Ann, are we still on for dinner on Saturday evening?", "carl@globex.test", "ann@acme.test");
             Assert.True(_thread.PumpUntil(() => zaccount.EMails.Any(m => m.Subject == "Dinner" && m.StackMembership.Contains(carl.StackID)), 15000));
+            var dinner = Mails(inbox).Single(m => m.Subject == "Dinner");
+            Assert.True(_thread.PumpUntil(() => OomMailItem.LoadSummarizationResult(dinner) != null, 10000));
+            Assert.False(OomPropertyHelper.TryGetValue(dinner.PropertyAccessor, MetadataProperty.WellKnownId.Bigrams.MAPIProperty, new ZoominStringSet()));
         }
 
         [Fact]

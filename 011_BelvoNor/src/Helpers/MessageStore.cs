@@ -247,7 +247,8 @@ namespace BelvoNor.Helpers
 						{
 							using (mail)
 							{
-								OomMailItem.SetSummarizationResult(mail, curReq.SummarizerResult);
+								// The bigrams are computed after this batch and saved by SaveBigrams.
+								OomMailItem.SetSummarizationResult(mail, curReq.SummarizerResult, false);
 								// Membership and its checksum are written together, only when an
 								// evaluation result exists, while the summary is always written.
 								if (curReq.EvaluationRequest.EvaluationResult != null)

@@ -335,6 +335,7 @@ namespace BelvoNor.Helpers
 					}
 				}
 				_messageStore.SaveSummarizationResults(summarizationRequests);
+				RequestAndSaveBigrams(summarizationRequests);
 				lock(this)
 				{
 					_ThreadRequests--;
