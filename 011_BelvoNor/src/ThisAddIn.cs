@@ -645,6 +645,12 @@ namespace BelvoNor
     }
 
     [DebugCommand]
+    static void DebugConsole()
+    {
+      new ZoominDebugWindow(Globals.ThisAddIn.ZoominModel).Show();
+    }
+
+    [DebugCommand]
     static void ClearStacksAndSettings()
     {
       OomAccount oomacc = Globals.ThisAddIn.GetOomAccount(Globals.ThisAddIn.ZoominModel.ActiveAccount);

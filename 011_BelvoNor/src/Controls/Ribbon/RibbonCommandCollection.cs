@@ -58,6 +58,10 @@ namespace BelvoNor.Controls.Ribbon {
 			linkCmd.Label = "Help";
 			Add(linkCmd);
 
+			// The debug commands join the Settings menu, before the command that closes it.
+			if(ZoominSettings.AllowDebugConsole)
+				RegisterDebugCommands();
+
 			// This command has no category. Coming after the Settings commands, it closes that
 			// menu, so no trailing separator is emitted.
 			Add(new ClientIdConverterSupportCommand());
