@@ -643,8 +643,8 @@ namespace Vallenex.Business.Contact
 				return false;
 			}
 
-			// Throws when this contact has no SmtpAddress.
-			return SmtpAddress.Equals(testObject.SmtpAddress);
+			// Contacts without an SmtpAddress compare equal only to each other.
+			return object.Equals(SmtpAddress, testObject.SmtpAddress);
 		}
 
 		/// <summary>
@@ -652,7 +652,7 @@ namespace Vallenex.Business.Contact
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return SmtpAddress.GetHashCode();
+			return null == SmtpAddress ? 0 : SmtpAddress.GetHashCode();
 		}
 
 		/// <summary>
