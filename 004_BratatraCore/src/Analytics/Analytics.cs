@@ -810,6 +810,9 @@ namespace Bratatra.Core.Analytics
         #region Overrides
         protected override bool OnStartEngine()
         {
+            if (Properties == null)
+                return false;
+
             // Reset before the thread starts, otherwise a signal left from an earlier stop would
             // end the new loop after one pass.
             _stopevt.Reset();
