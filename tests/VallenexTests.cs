@@ -84,6 +84,12 @@ namespace Tests
 			});
 			Assert.Equal(new[] { "Let's discuss.", "Thanks" }, replies.Select(r => r.Title));
 			Assert.Equal("Call me.", replies["Let's discuss."].Body);
+
+			System.Collections.Specialized.NotifyCollectionChangedEventArgs change = null;
+			replies.CollectionChanged += (s, e) => change = e;
+			replies[1] = new QuickReply("Later", "Later.");
+			Assert.Equal("Thanks", change.OldItems.Cast<QuickReply>().Single().Title);
+			Assert.Equal("Later", replies[1].Title);
 		}
 
 		[Fact]

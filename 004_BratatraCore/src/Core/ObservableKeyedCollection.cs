@@ -73,9 +73,10 @@ namespace Bratatra.Core {
 
             list.Sort(comparer);
 
-            // Only the content event is raised; no CollectionChanged Reset goes out, so bound
-            // views are not told the order changed.
+            // The content event and a CollectionChanged Reset are raised, so bound views are
+            // told the order changed.
             this.RaiseCollectionContentChanged(new CollectionContentChangedEventArgs<TVal>(CollectionContentChangedAction.Sort, default(TVal)));
+            this.RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
 
             return true;
         }
@@ -168,7 +169,7 @@ namespace Bratatra.Core {
             base.SetItem(index, item);
 
             // Count does not change on a replace, so no Count notification is raised here.
-            this.RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, item, index));
+            this.RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, item, replacedItem, index));
 
             // A replace is reported as a Remove of the old item followed by an Add of the new one,
             // so content listeners only handle those two actions.
