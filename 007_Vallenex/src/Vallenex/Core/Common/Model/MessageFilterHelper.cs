@@ -12,6 +12,13 @@ namespace Vallenex.Core.Common.Model
     /// </summary>
     public static class MessageFilterHelper
     {
+        private static XmlSerializer cachedSerializer;
+
+        private static XmlSerializer GetSerializer()
+        {
+            return cachedSerializer ?? (cachedSerializer = new XmlSerializer(RootType, Types));
+        }
+
         public static Type RootType
         {
             get
@@ -53,7 +60,7 @@ namespace Vallenex.Core.Common.Model
             try
             {
                 StringReader sr = new StringReader(xml);
-                XmlSerializer serializer = new XmlSerializer(RootType, Types);
+                XmlSerializer serializer = GetSerializer();
                 return (MessageFilterList)serializer.Deserialize(sr);
             }
             catch
@@ -125,7 +132,7 @@ namespace Vallenex.Core.Common.Model
             try
             {
                 StringWriter sb = new StringWriter();
-                XmlSerializer serializer = new XmlSerializer(RootType, Types);
+                XmlSerializer serializer = GetSerializer();
                 serializer.Serialize(sb, filter);
                 return sb.ToString();
             }
