@@ -180,7 +180,10 @@ namespace Bratatra.Framework.Core.Log.Interface
 		void InitLogFile()
 		{
 			if (_streamWriter == null)
+			{
 				_streamWriter = LogManagerOptions.CreateLogFile();
+				LogFileName = LogManagerOptions.LogFileName;
+			}
 		}
 		#endregion
 
