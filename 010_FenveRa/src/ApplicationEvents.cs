@@ -120,6 +120,7 @@ namespace FenveRa
 
         Int32 IOutlookApplicationEvents_10.Quit()
         {
+            DoQuit();
             return 0;
         }
 
