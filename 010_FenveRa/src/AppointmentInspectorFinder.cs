@@ -240,10 +240,9 @@ namespace FenveRa
             }
             else
             {
-                // The caller's condition is not passed on, so every condition other than OnlyName
-                // gives the same result.
+                // Here the caller's condition applies to the only step.
                 return InternalFindChildWindow(HostHandle, String.Empty, "AfxWndW",
-                    String.Empty, false, FindWindowCondition.AnyVisibleState);
+                    String.Empty, false, condition);
             }
         }
     }
