@@ -86,10 +86,10 @@ namespace FenveRa
                 WindowsAPI.RECT winRect = new WindowsAPI.RECT();
                 WindowsAPI.GetWindowRect(this.WindowHandle, out winRect);
 
-                // + binds tighter than <<, so this shifts Left by (16 + Top) rather than packing
-                // Left and Top into two halves. For example, Left 2 and Top 3 give 2 << 19.
-                int activeViewLocation = winRect.Left << 16 + winRect.Top;
-                int activeViewSize = winRect.Right << 16 + winRect.Bottom;
+                // Left and Top are packed into the high and low halves, as are Right and Bottom.
+                // For example, Left 2 and Top 3 give (2 << 16) + 3.
+                int activeViewLocation = (winRect.Left << 16) + winRect.Top;
+                int activeViewSize = (winRect.Right << 16) + winRect.Bottom;
 
                 if ((winRect.Right - winRect.Left != priorWindowRect.Right - priorWindowRect.Left) ||
                     (winRect.Bottom - winRect.Top != priorWindowRect.Bottom - priorWindowRect.Top))
