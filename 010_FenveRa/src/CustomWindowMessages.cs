@@ -71,6 +71,8 @@ namespace FenveRa
 
 		protected override void DoExecute(int Message)
 		{
+			if (this._handleFinder == null)
+				return;
 			_requiredWindowHandle = _handleFinder.GetAppWindowHandle(_hostVersion, _itemType, hostHandle);
 			if (_requiredWindowHandle != IntPtr.Zero)
 			{
@@ -958,6 +960,8 @@ namespace FenveRa
 				this.StopWatch = true;
 				return;
 			}
+			if (this.handleFinder == null)
+				return;
 			VisibleState undoVisibleState = this.visibleState;
 			// While the state is Unknown, the handle is looked up before any window text is read.
 			if (this.visibleState == VisibleState.Unknown)
