@@ -227,7 +227,11 @@ namespace FenveRa.Extensions {
                 // Unwraps the factory result to a unique runtime wrapper so it can be cast to
                 // CustomTaskPane.
                 IntPtr ip = Marshal.GetIUnknownForObject(res);
-                ctp = (CustomTaskPane)Marshal.GetUniqueObjectForIUnknown(ip);
+                try {
+                  ctp = (CustomTaskPane)Marshal.GetUniqueObjectForIUnknown(ip);
+                } finally {
+                  Marshal.Release(ip);
+                }
 
 
               } finally {
