@@ -27,11 +27,9 @@ namespace FenveRa.Extensions
             if (msg.result == MA_ACTIVATEANDEAT)
             {
                 p = Control.MousePosition;
-                WindowsAPI.RECT r;
-                WindowsAPI.GetWindowRect(msg.hWnd, out r);
-                // Converts the screen position to window-relative. For example, a cursor at
-                // (500,300) over a window at (400,200) gives (100,100).
-                p.Offset(-r.Left, -r.Top);
+                // Converts the screen position to client-relative. For example, a cursor at
+                // (500,300) over a window whose client area starts at (400,200) gives (100,100).
+                WindowsAPI.ScreenToClient(msg.hWnd, ref p);
                 // Packs the coordinates as lParam (X in the low word, Y in the high word) and
                 // posts the click again with the button-down flag.
                 WindowsAPI.PostMessage(msg.hWnd, 0x201, new IntPtr(1), new IntPtr(p.X + (p.Y << 16)));
