@@ -184,9 +184,9 @@ namespace FenveRa.Extensions
                      case OBDELIXEnabledHooks.getMessage:
                           if (this.getMessageHook == null)
                           {
-                          // The getMessage case builds the base OBDELIXGetMessageHook, not
-                          // ADXXLGetMessageHook as the constructor does.
-                          this.getMessageHook = new OBDELIXGetMessageHook();
+                          // The getMessage case builds ADXXLGetMessageHook, as the
+                          // constructor does.
+                          this.getMessageHook = new ADXXLGetMessageHook(this);
                           }
                           break;
                   }
