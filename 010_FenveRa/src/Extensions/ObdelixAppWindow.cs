@@ -678,7 +678,7 @@ namespace FenveRa.Extensions
       {
         Log.AddException(ex.Message
                     , string.Format("AppWindow.WndProc({0:x}; {1:x}; {2:x})"
-                          , uMsg, (int)wParam, (int)lParam));
+                          , uMsg, wParam.ToInt64(), lParam.ToInt64()));
         // When an exception occurs, the default procedure is used, because the state of the chain
         // is uncertain at that point.
         return (int)WindowsAPI.DefWindowProc(hwnd, uMsg, wParam, lParam);
