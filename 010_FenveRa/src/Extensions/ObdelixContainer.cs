@@ -559,8 +559,9 @@ namespace FenveRa.Extensions
 
 
             WindowsAPI.SelectObject(memoDC, lastMemo);
-            // The screen DC from GetDC is not released here.
-            WindowsAPI.DeleteObject(memoDC);
+            // The screen DC from GetDC is released here.
+            WindowsAPI.ReleaseDC(WindowsAPI.GetDesktopWindow(), screenDC);
+            WindowsAPI.DeleteDC(memoDC);
         }
     }
 
