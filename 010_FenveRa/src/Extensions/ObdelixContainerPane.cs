@@ -156,11 +156,12 @@ namespace FenveRa.Extensions
                         {
                             HostEnableWindow(false);
                             // If the form refuses to float, the field is cleared and the setter
-                            // returns. The host stays disabled from the line above, and the
-                            // earlier form is already hidden.
+                            // returns. The host is enabled again, and the earlier form is
+                            // already hidden.
                             if (!ShowFormFloating(value))
                             {
                                 fFloatingFormHandle = IntPtr.Zero;
+                                HostEnableWindow(true);
                                 return;
                             }
                         }
@@ -195,6 +196,7 @@ namespace FenveRa.Extensions
                             tempFormHandle = fContainerForm.Param.FormHandle;
                         else tempFormHandle = fObdelixControl.ObdelixHandle;
                     }
+                    else tempFormHandle = IntPtr.Zero;
                 }
             }
         }
@@ -437,6 +439,7 @@ namespace FenveRa.Extensions
                     {
                         IntPtr dc = WindowsAPI.GetWindowDC(ObdelixHandle);
                         PaintTo(dc, 0, 0);
+                        WindowsAPI.ReleaseDC(ObdelixHandle, dc);
                     }
                 }
             }
@@ -1543,7 +1546,7 @@ namespace FenveRa.Extensions
                         // is computed after all size adjustments so the pane stays flush with that
                         // edge.
                         ScreenPos.x = fAppWindow.MainPos.x + fAppWindow.MainPos.cx - ScreenPos.cx;
-                        fAppWindow.ScreenPos.cx -= ScreenPos.cx;
+                        fAppWindow.ScreenPos.cx -= ScreenPos.cx * Convert.ToByte(!IsMainPosValid);
                         break;
                     case OBDELIXWindowLayout.Top:
                         ScreenPos.cy = UserHeight + SplitterMove.Y;
