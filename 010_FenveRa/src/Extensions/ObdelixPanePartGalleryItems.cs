@@ -62,6 +62,7 @@ namespace FenveRa.Extensions
         fStartIndex++;
         ((ObdelixPanePart)fParts[0]).Dispose();
         fParts.RemoveAt(0);
+        TotalWidth = RequiredWidthFromIndex(0);
       }
 
       int StartOffset = 0;
