@@ -483,6 +483,7 @@ namespace FenveRa
             {
                 object explorerObj = null;
                 GetRegisterExplorer(HostHandle, ref explorerObj);
+                if (explorerObj != null)
                 {
                     OBDELIXOlExplorerArguments ExplorerArgs = new OBDELIXOlExplorerArguments(this, explorerObj, OBDELIXOlCodeContext.NewExplorer);
                     try
@@ -740,7 +741,7 @@ namespace FenveRa
         private void SaveActiveInspectorFormsCase693(OBDELIXOlForm[] activeInspectorForms, OBDELIXOlInspectorArguments InspectorArgs)
         {
             int i;
-            for (i = 0; (i <= activeInspectorForms.Length - 1 - 1); i++)
+            for (i = 0; (i <= activeInspectorForms.Length - 1); i++)
             {
                 activeInspectorForms[i] = null;
             }
@@ -783,7 +784,7 @@ namespace FenveRa
         private void ShowActiveInspectorFormsCase693(OBDELIXOlForm[] activeInspectorForms, OBDELIXOlInspectorArguments InspectorArgs)
         {
             int i;
-            for (i = 0; (i <= activeInspectorForms.Length - 1 - 1); i++)
+            for (i = 0; (i <= activeInspectorForms.Length - 1); i++)
             {
                 if (activeInspectorForms[i] != null)
                 {
