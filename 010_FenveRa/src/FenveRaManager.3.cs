@@ -38,7 +38,7 @@ namespace FenveRa
 					    _watchEngine.Add(controlHideWindowWatchObject);
 
 					    h = System.IntPtr.Zero;
-					    Utils.GetAppWindowHandle((int)OutlookVersion, (ObdelixItemType)ItemType, HostHandle);
+					    h = Utils.GetAppWindowHandle((int)OutlookVersion, (ObdelixItemType)ItemType, HostHandle);
 					    bResult = h != System.IntPtr.Zero;
 
 					    // The outside-window hook is added only for standard mail inspectors that
