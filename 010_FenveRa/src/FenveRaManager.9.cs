@@ -646,7 +646,7 @@ namespace FenveRa
                 // Below major version 14 no registry value is read, so the result is always Fast.
                 if (MajorHostVersion >= 14)
                 {
-                    using (Microsoft.Win32.RegistryKey officeKey = Registry.CurrentUser.OpenSubKey("Software").OpenSubKey("Microsoft").OpenSubKey("Office").OpenSubKey(MajorHostVersion.ToString() + ".0").OpenSubKey("Outlook").OpenSubKey("Options").OpenSubKey("Shutdown", false))
+                    using (Microsoft.Win32.RegistryKey officeKey = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\" + MajorHostVersion.ToString() + ".0\\Outlook\\Options\\Shutdown", false))
                     {
                         if (officeKey != null)
                         {
