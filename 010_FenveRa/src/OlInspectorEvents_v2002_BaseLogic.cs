@@ -505,8 +505,9 @@ namespace FenveRa
                     Log.AddMessage(string.Format("InspectorList.Count = {0}", Owner.InspectorList.Count));
 
                     // The close handler in FormsManager runs first and may change InspectorList.
-                    // The index is therefore checked against the current count before RemoveAt.
-                    if (i < Owner.InspectorList.Count)
+                    // The index is therefore looked up again before RemoveAt.
+                    i = Owner.InspectorList.IndexOf(this);
+                    if (i >= 0)
                     {
                         Owner.InspectorList.RemoveAt(i);
                     }
