@@ -19,19 +19,12 @@ namespace FenveRa
         }
 
         /// <summary>
-        /// Any missing key before the last one makes the chain throw NullReferenceException; only a
-        /// missing Mail key comes back as null.
+        /// A missing key anywhere on the path comes back as null.
         /// </summary>
         RegistryKey GetOutlookMailOptionsKey(bool writable)
         {
             return Registry.CurrentUser
-                .OpenSubKey("Software")
-                .OpenSubKey("Microsoft")
-                .OpenSubKey("Office")
-                .OpenSubKey(_versionSubKey)
-                .OpenSubKey("Outlook")
-                .OpenSubKey("Options")
-                .OpenSubKey("Mail", writable);
+                .OpenSubKey(@"Software\Microsoft\Office\" + _versionSubKey + @"\Outlook\Options\Mail", writable);
         }
 
         /// <summary>
@@ -129,9 +122,13 @@ namespace FenveRa
         {
             get 
             {
-                // Unlike the other properties, there is no null check here; a missing Mail key
-                // throws on access.
+                // A missing Mail key is logged and read as false, as in the other properties.
                 RegistryKey outlookMailOptionsKey = GetOutlookMailOptionsKey(false);
+                if (outlookMailOptionsKey == null)
+                {
+                    Log.AddWarning("OutlookMailOptions.GetUseWordToReadRichTextEmailMessages: outlookMailOptionsKey is null");
+                    return false;
+                }
 
                 try
                 {
@@ -147,6 +144,11 @@ namespace FenveRa
             set 
             {
                 RegistryKey outlookMailOptionsKey = GetOutlookMailOptionsKey(true);
+                if (outlookMailOptionsKey == null)
+                {
+                    Log.AddWarning("OutlookMailOptions.SetUseWordToReadRichTextEmailMessages: outlookMailOptionsKey is null");
+                    return;
+                }
 
                 try
                 {
@@ -226,9 +228,8 @@ namespace FenveRa
 
                         ParseEditorPreference(nn, out editor, out format);
 
-                        // Writing the format also sets the editor half to 1, whatever editor was
-                        // stored before.
-                        outlookMailOptionsKey.SetValue(EditorPreferenceValue, CombineEditorPreference(1, (int)value));
+                        // The stored editor is kept, so only the format half changes.
+                        outlookMailOptionsKey.SetValue(EditorPreferenceValue, CombineEditorPreference(editor, (int)value));
                     }
                     finally
                     {
