@@ -203,10 +203,9 @@ namespace FenveRa
             }
             else
             {
-                // The caller's condition is not passed on. Every condition other than OnlyName
-                // searches with AnyVisibleState, so all of them give the same result.
+                // The caller's condition is passed on to the search.
                 return InternalFindChildWindow(HostHandle, "", "AfxWndW",
-                    "", false, FindWindowCondition.AnyVisibleState);
+                    "", false, condition);
             }
         }
     }
