@@ -236,7 +236,10 @@ namespace BelvoNor.Helpers
                         return;
                     }
 					SaveEvaluationToModel(evaluationRequests, account);
-					_messageStore.SaveEvaluationResults(evaluationRequests.Select(z => z.modelMail).ToList());
+					if(_messageStore != null)
+					{
+						_messageStore.SaveEvaluationResults(evaluationRequests.Select(z => z.modelMail).ToList());
+					}
 				});
 			});
 		}
@@ -334,7 +337,10 @@ namespace BelvoNor.Helpers
 						parameter.EvaluationRequest.EvaluationResult = null;
 					}
 				}
-				_messageStore.SaveSummarizationResults(summarizationRequests);
+				if(_messageStore != null)
+				{
+					_messageStore.SaveSummarizationResults(summarizationRequests);
+				}
 				RequestAndSaveBigrams(summarizationRequests);
 				lock(this)
 				{
@@ -388,7 +394,10 @@ namespace BelvoNor.Helpers
 				}						
 				Globals.AddinThreadPost((state2) =>
 				{
-					_messageStore.SaveBigrams(summarizationRequests);
+					if(_messageStore != null)
+					{
+						_messageStore.SaveBigrams(summarizationRequests);
+					}
 				});
 			});
 		}
