@@ -89,8 +89,8 @@ namespace BelvoNor.Helpers.WPF
         {
             if (child == null || parent == null)
                 return false;
-            if (allowequal && ReferenceEquals(child, parent))
-                return true;
+            if (ReferenceEquals(child, parent))
+                return allowequal;
             while (child != null)
             {
                 if (ReferenceEquals(child, parent))
@@ -123,6 +123,10 @@ namespace BelvoNor.Helpers.WPF
         public static BitmapSource CaptureVisual(Visual visual)
         {
             var bounds = VisualTreeHelper.GetDescendantBounds(visual);
+            if (bounds.IsEmpty || bounds.Width < 1 || bounds.Height < 1)
+            {
+                return null;
+            }
             var rtb = new RenderTargetBitmap((int)bounds.Width, (int)bounds.Height, 96, 96, PixelFormats.Pbgra32);
 
             DrawingVisual dv = new DrawingVisual();
@@ -245,7 +249,12 @@ namespace BelvoNor.Helpers.WPF
                 return 0.0;
             }
 
-            var trans = PresentationSource.FromVisual(visual).CompositionTarget.TransformToDevice;
+            var source = PresentationSource.FromVisual(visual);
+            if(source == null || source.CompositionTarget == null)
+            {
+                return 0.0;
+            }
+            var trans = source.CompositionTarget.TransformToDevice;
             var factor = orientation == Orientation.Horizontal ? trans.M11 : trans.M22;
 
             return pixel * 72 / (factor * 96.0);
