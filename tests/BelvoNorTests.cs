@@ -176,10 +176,12 @@ namespace Tests
             return model.ActiveAccount;
         }
 
-        [Fact]
-        public void AccountsLoadAndTheCachedExchangeAccountIsChosen()
+        [Theory]
+        [InlineData(OlExchangeConnectionMode.olCachedConnectedFull)]
+        [InlineData(OlExchangeConnectionMode.olCachedOffline)]
+        public void AccountsLoadAndTheCachedExchangeAccountIsChosen(OlExchangeConnectionMode mode)
         {
-            AddAccount("ann@acme.test", OlExchangeConnectionMode.olCachedConnectedFull);
+            AddAccount("ann@acme.test", mode);
 
             var model = StartAddin();
 

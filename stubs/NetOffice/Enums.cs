@@ -22,7 +22,7 @@ namespace NetOffice.OutlookApi.Enums
 
 	public enum OlExchangeConnectionMode
 	{
-		olNoExchange = 0, olCachedDisconnected = 400, olCachedConnectedHeaders = 500, olCachedConnectedDrizzle = 600, olCachedConnectedFull = 700
+		olNoExchange = 0, olCachedOffline = 200, olCachedDisconnected = 400, olCachedConnectedHeaders = 500, olCachedConnectedDrizzle = 600, olCachedConnectedFull = 700
 	}
 
 	public enum OlExchangeStoreType { olPrimaryExchangeMailbox = 0, olNotExchange = 3 }

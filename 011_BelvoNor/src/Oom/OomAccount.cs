@@ -181,12 +181,13 @@ namespace BelvoNor.Oom
             get
             {
                 var mode = Account.ExchangeConnectionMode;
-                // Cached mode here means any of the four cached connection states, including
-                // disconnected; online modes return false.
+                // Cached mode here means any of the five cached connection states, including
+                // disconnected and offline; online modes return false.
                 return mode == OlExchangeConnectionMode.olCachedConnectedDrizzle ||
                        mode == OlExchangeConnectionMode.olCachedConnectedFull ||
                        mode == OlExchangeConnectionMode.olCachedConnectedHeaders ||
-                       mode == OlExchangeConnectionMode.olCachedDisconnected;
+                       mode == OlExchangeConnectionMode.olCachedDisconnected ||
+                       mode == OlExchangeConnectionMode.olCachedOffline;
             }
         }
 
