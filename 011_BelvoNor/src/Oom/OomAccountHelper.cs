@@ -78,17 +78,11 @@ namespace BelvoNor.Oom
         /// </summary>
         public static Account GetAccountForEmailAddress(NetOffice.OutlookApi.Application application, string smtpAddress)
         {
-            using (var session = application.Session)
+            foreach (Account account in application.Session.Accounts)
             {
-                using (var accounts = session.Accounts)
+                if (String.Compare(account.SmtpAddress, smtpAddress, /*ignorecase*/ true) == 0)
                 {
-                    foreach (Account account in accounts)
-                    {
-                        if (String.Compare(account.SmtpAddress, smtpAddress, /*ignorecase*/ true) == 0)
-                        {
-                            return account;
-                        }
-                    }
+                    return account;
                 }
             }
             return null;
