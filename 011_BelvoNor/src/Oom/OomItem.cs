@@ -122,12 +122,12 @@ namespace BelvoNor.Oom
             for (int i = 1; i <= LegacyFolder.Items.Count; ++i)
             {
                 object item = LegacyFolder.Items[i];
-                using (item as IDisposable)
-                {
-                    ItemAdapter adapter = new ItemAdapter(item);
-                    if (adapter.IsValid)
-                        return new OomSetting(adapter);
-                }
+                ItemAdapter adapter = new ItemAdapter(item);
+                if (adapter.IsValid)
+                    return new OomSetting(adapter);
+                IDisposable disposable = item as IDisposable;
+                if (disposable != null)
+                    disposable.Dispose();
             }
 
             // no settings item in the user's drafts folder, let's create one
