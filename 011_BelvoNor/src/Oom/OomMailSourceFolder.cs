@@ -36,7 +36,10 @@ namespace BelvoNor.Oom
                 // Sub folders are listed lazily on first access when LoadSubFolders has not run;
                 // later calls reuse the same dictionary.
                 if (_subFolders == null)
+                {
+                    _subFolders = new Dictionary<string, OomMailSourceFolder>();
                     ListSubFolders();
+                }
                 return _subFolders.Values;
             }
         }
@@ -103,6 +106,7 @@ namespace BelvoNor.Oom
             // The folder itself counts as pending, so an empty subtree finishes only when its own
             // loading work completes.
             _foldersToLoad.Add(this);
+            bool tableLoadFailed = false;
 
             if (Items != null)
             {
@@ -133,6 +137,7 @@ namespace BelvoNor.Oom
                     if (Globals.AddinEnabled)
                     {
                         Globals.ThisAddIn.PushDebugErrorNotification("An error occurred while Zoomin was loading folder " + DebugPath + ". " + Environment.NewLine + "You may need to restart outlook for Zoomin to reload emails", ex);
+                        tableLoadFailed = true;
                     }
                     else
                     {
@@ -146,6 +151,8 @@ namespace BelvoNor.Oom
             // Subfolders are queued as pending before any of them starts, so a subfolder finishing
             // synchronously cannot empty the list early.
             _foldersToLoad.AddRange(SubFolders);
+            if (tableLoadFailed)
+                OnSubfolderLoaded(this);
             foreach (var folder in SubFolders)
             {
                 try
