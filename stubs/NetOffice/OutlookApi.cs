@@ -209,7 +209,7 @@ namespace NetOffice.OutlookApi
 		// synchronization context (or a worker when there is none).
 		public Search AdvancedSearch(string Scope, object Filter, object SearchSubFolders, object Tag)
 		{
-			var scope = (Scope ?? "").Split(',').Select(s => s.Trim().Trim('\'', '"')).Where(s => s.Length > 0)
+			var scope = (Scope ?? "").Split(',').Select(s => s.Trim().Trim('\'', '"').Replace("''", "'")).Where(s => s.Length > 0)
 				.Select(p => Mem.Find(A._session, p)).ToList();
 			var search = new Search(scope, new DaslFilter(Filter as string), SearchSubFolders is bool b && b, Tag as string);
 			var app = A;

@@ -92,7 +92,7 @@ namespace BelvoNor.Oom
             {
                 sb.Append(",");
             }
-            sb.Append(string.Format("'{0}'", folder));
+            sb.Append(string.Format("'{0}'", folder.Replace("'", "''")));
         }
 
         private void AddFilterString(StringBuilder sb, string filter)
