@@ -124,7 +124,10 @@ namespace BelvoNor.Oom
             if (evttype == typeof(OomInspectorCreateEvent))
             {
                 if (enable)
+                {
+                    activity.NewInspectorEvent -= new Inspectors_NewInspectorEventHandler(HandleNewInspector);
                     activity.NewInspectorEvent += new Inspectors_NewInspectorEventHandler(HandleNewInspector);
+                }
                 else
                     activity.NewInspectorEvent -= new Inspectors_NewInspectorEventHandler(HandleNewInspector);
                 return true;
