@@ -36,10 +36,11 @@ public class OutlookLocalCachePictureFinder : LocalCachePictureFinder
 			
 				encoder.Frames.Add(BitmapFrame.Create(uiImg));
 				// FileMode.Create overwrites any earlier cached picture at this path.
-				FileStream fileStream = new FileStream(fullPath, FileMode.Create);
-				encoder.Save(fileStream);
-				fileStream.Flush();
-				fileStream.Close();
+				using (FileStream fileStream = new FileStream(fullPath, FileMode.Create))
+				{
+					encoder.Save(fileStream);
+					fileStream.Flush();
+				}
 			}
 			catch (Exception e)
 			{
