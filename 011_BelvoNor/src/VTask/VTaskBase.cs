@@ -50,11 +50,13 @@ namespace BelvoNor.VTask
         {
             if (State != VTaskState.Created)
                 return false;
+            State = VTaskState.Scheduled;
             var ret = ThreadPool.QueueUserWorkItem((state) => PrivateInvokeTask(), null);
             if (!ret)
+            {
+                State = VTaskState.Created;
                 return false;
-
-            State = VTaskState.Scheduled;
+            }
 
             return true;
 
