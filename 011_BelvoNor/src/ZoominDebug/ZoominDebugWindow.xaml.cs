@@ -48,7 +48,9 @@ namespace BelvoNor.ZoominDebug
 				PropertyHelper.Raise(PropertyChanged, this, () => SelectedAccount);
 				// Clearing the stack cascades down: the collections list is rebuilt, then the
 				// collection and mail selections reset.
-				SelectedStack = null;
+				_stack = null;
+				PropertyHelper.Raise(PropertyChanged, this, () => SelectedStack);
+				EMailCollections = null;
 			}
 		}
 
