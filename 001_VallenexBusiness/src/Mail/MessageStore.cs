@@ -27,7 +27,7 @@ namespace Vallenex.Business.Mail
         public const int PT_CURRENCY = 0x0006;
         public const int PT_MV_CURRENCY = 0x1006;
         public const int PT_BOOLEAN = 0x000B;
-        public const int PT_MV_12 = 0x100B;
+        public const int PT_MV_BOOLEAN = 0x100B;
         /// <summary>
         /// The low 16 bits of a full property tag carry one of these types, e.g. PR_ENTRYID
         /// 0x0FFF0102 ends in 0x0102 = PT_BINARY.
