@@ -204,22 +204,22 @@ namespace Vallenex.Business.Contact.Social
             if (pos == -1) {
                 return String.Empty;
             }
-            int posPrim = pLdap.IndexOf(',', pos);
-            if (posPrim == -1) {
+            int commaPos = pLdap.IndexOf(',', pos);
+            if (commaPos == -1) {
                 return pLdap.Substring(pos + "O=".Length);
             }
-            return pLdap.Substring(pos + "O=".Length, posPrim - pos - "O=".Length);
+            return pLdap.Substring(pos + "O=".Length, commaPos - pos - "O=".Length);
         }
 
         private static bool CompareCompany(string pCompanyName, string pHost) {
             if (pCompanyName == null || pHost == null) {
                 return false;
             }
-            string a = pCompanyName.Replace(" ", "").ToLowerInvariant();
+            string companyKey = pCompanyName.Replace(" ", "").ToLowerInvariant();
             // Throws if the host has no '.', since LastIndexOf returns -1; the caller's catch
             // absorbs it.
-            string b = pHost.Remove(pHost.LastIndexOf('.')).ToLowerInvariant();
-            return a.Contains(b);
+            string hostWithoutSuffix = pHost.Remove(pHost.LastIndexOf('.')).ToLowerInvariant();
+            return companyKey.Contains(hostWithoutSuffix);
         }
     }
 }

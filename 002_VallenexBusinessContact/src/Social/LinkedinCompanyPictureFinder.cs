@@ -44,10 +44,10 @@ namespace Vallenex.Business.Contact.Social
                         if (companyname.IndexOf(' ') >= 0)
                         {
                             //take only the first word
-                            string[] tmpString = companyname.Split(' ');
-                            if(tmpString.Length > 1)
+                            string[] words = companyname.Split(' ');
+                            if(words.Length > 1)
                             {
-                                companyname = tmpString[0];
+                                companyname = words[0];
                                 match = GetMatchForCompany(companyname);
                             }
                         }
