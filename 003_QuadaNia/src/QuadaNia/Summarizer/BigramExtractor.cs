@@ -46,18 +46,18 @@ namespace QuadaNia.Summarizer
         {
           var reqId = Guid.NewGuid();
 
-          var brd = nltk.GetBigrams(reqId, content);
+          var response = nltk.GetBigrams(reqId, content);
 
-          List<Bigram> bgrms = new List<Bigram>();
+          List<Bigram> bigrams = new List<Bigram>();
 
-          foreach ( QuadaNia.Summarizer.Net.Cloudapp.VallenexBigrams.Bigram b in brd.Bigrams)
-            bgrms.Add( new Bigram(){ Entry = b.Collocation.ToLowerInvariant(), Score= b.Score});
+          foreach ( QuadaNia.Summarizer.Net.Cloudapp.VallenexBigrams.Bigram b in response.Bigrams)
+            bigrams.Add( new Bigram(){ Entry = b.Collocation.ToLowerInvariant(), Score= b.Score});
 
           // Results are ranked by descending score so callers can take the top entries first.
-          if (bgrms.Count > 0)
-            bgrms = bgrms.OrderByDescending( e => e.Score).ToList();
+          if (bigrams.Count > 0)
+            bigrams = bigrams.OrderByDescending( e => e.Score).ToList();
 
-          return bgrms;
+          return bigrams;
 
         }
         catch (Exception ex)

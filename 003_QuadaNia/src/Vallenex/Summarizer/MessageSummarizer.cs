@@ -46,34 +46,34 @@ namespace Vallenex.Summarizer
         public string Summary { get; set; }
         public string FilteredText { get; set; }
 
-        ZoominStringSet _kws;
+        ZoominStringSet _keywordsSet;
         public ZoominStringSet KeyworsdSet
         {
             get
             {
-                return _kws ?? (_kws = new ZoominStringSet(Keywords));
+                return _keywordsSet ?? (_keywordsSet = new ZoominStringSet(Keywords));
             }
-            set { _kws = value; }
+            set { _keywordsSet = value; }
         }
 
-        ZoominStringSet _ss;
+        ZoominStringSet _stemsSet;
         public ZoominStringSet StemsSet
         {
             get
             {
-                return _ss ?? (_ss = new ZoominStringSet(Stems));
+                return _stemsSet ?? (_stemsSet = new ZoominStringSet(Stems));
             }
-            set { _ss = value; }
+            set { _stemsSet = value; }
         }
 
-        ZoominStringSet _bs;
+        ZoominStringSet _bigramsSet;
         public ZoominStringSet BigramsSet
         {
             get
             {
-                return _bs ?? (_bs = new ZoominStringSet(Bigrams));
+                return _bigramsSet ?? (_bigramsSet = new ZoominStringSet(Bigrams));
             }
-            set { _bs = value; }
+            set { _bigramsSet = value; }
         }
 
         public List<string> Keywords { get; set; }
@@ -269,16 +269,16 @@ namespace Vallenex.Summarizer
         /// </summary>
         public static string RemoveSummaryFromHtml(string bodyHtml)
         {
-            int s = bodyHtml.IndexOf(VallenexSummaryStartTag, System.StringComparison.Ordinal);
-            int e = 0;
-            if (s > 0)
-                e = bodyHtml.IndexOf(VallenexSummaryEndTag, System.StringComparison.Ordinal);
+            int start = bodyHtml.IndexOf(VallenexSummaryStartTag, System.StringComparison.Ordinal);
+            int end = 0;
+            if (start > 0)
+                end = bodyHtml.IndexOf(VallenexSummaryEndTag, System.StringComparison.Ordinal);
 
-            if (s > 0 && e > 0 && s < e)
+            if (start > 0 && end > 0 && start < end)
             {
-                var newBody = bodyHtml.Substring(0, s);
+                var newBody = bodyHtml.Substring(0, start);
                 // Everything from the start tag through the end of the end tag is cut out.
-                newBody = newBody + bodyHtml.Substring(e + VallenexSummaryEndTag.Length);
+                newBody = newBody + bodyHtml.Substring(end + VallenexSummaryEndTag.Length);
                 return newBody;
             }
             return bodyHtml;
