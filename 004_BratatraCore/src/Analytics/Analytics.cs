@@ -462,8 +462,8 @@ namespace Bratatra.Core.Analytics
         /// </summary>
         public static void Send(string checkpoint)
         {
-            AnalyticsCheckPoint tcp = new AnalyticsCheckPoint(checkpoint, null);
-            AnalyticsEngine.Current.Send(tcp);
+            AnalyticsCheckPoint checkPoint = new AnalyticsCheckPoint(checkpoint, null);
+            AnalyticsEngine.Current.Send(checkPoint);
         }
 
         /// <summary>
@@ -480,8 +480,8 @@ namespace Bratatra.Core.Analytics
                 String argv = args[i + 1].ToString();
                 aargs.Add(new AnalyticsArg(argn, argv));
             }
-            AnalyticsCheckPoint tcp = new AnalyticsCheckPoint(checkpoint, aargs);
-            AnalyticsEngine.Current.Send(tcp);
+            AnalyticsCheckPoint checkPoint = new AnalyticsCheckPoint(checkpoint, aargs);
+            AnalyticsEngine.Current.Send(checkPoint);
         }
     }
 
@@ -1070,9 +1070,9 @@ namespace Bratatra.Core.Analytics
                 string body = BuildBody(args);
                 VLog.Debug(typeof(GoogleAnalyticsEngine), "Posting: {0}", body);
                 byte[] bytes = Encoding.UTF8.GetBytes(body);
-                Stream sd = req.GetRequestStream();
-                sd.Write(bytes, 0, bytes.Length);
-                sd.Close();
+                Stream requestStream = req.GetRequestStream();
+                requestStream.Write(bytes, 0, bytes.Length);
+                requestStream.Close();
 
                 using (WebResponse resp = req.GetResponse())
                 { }

@@ -148,18 +148,18 @@ namespace Bratatra.Core {
 
             // The item is captured before removal because it is needed for the events and for
             // unhooking afterwards.
-            var replacedItem = this[index];
+            var removedItem = this[index];
 
             base.RemoveItem(index);
 
             this.RaisePropertyChanged(() => this.Count);
 
             // The Remove args carry no index, unlike the Add args in InsertItem.
-            this.RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, replacedItem));
+            this.RaiseCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, removedItem));
 
-            this.RaiseCollectionContentChanged(new CollectionContentChangedEventArgs<TVal>(CollectionContentChangedAction.Remove, replacedItem));
+            this.RaiseCollectionContentChanged(new CollectionContentChangedEventArgs<TVal>(CollectionContentChangedAction.Remove, removedItem));
 
-            this.HookItemPropertyChanged(replacedItem, false);
+            this.HookItemPropertyChanged(removedItem, false);
         }
 
         protected override void SetItem(int index, TVal item) {
