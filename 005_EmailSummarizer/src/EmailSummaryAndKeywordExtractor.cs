@@ -129,9 +129,9 @@ public class EmailSummaryAndKeywordExtractor
             // search skips.
             string[] lines = content.Split(Environment.NewLine.ToCharArray());
             // First throws if no line starts with "sender".
-            string sl = lines.First(x => x.StartsWith("sender", StringComparison.InvariantCultureIgnoreCase));
+            string senderLine = lines.First(x => x.StartsWith("sender", StringComparison.InvariantCultureIgnoreCase));
             // Only the text between the first and second colon is used.
-            string[] parts = sl.Split(':');
+            string[] parts = senderLine.Split(':');
 
             if (parts.Length > 1)
             {

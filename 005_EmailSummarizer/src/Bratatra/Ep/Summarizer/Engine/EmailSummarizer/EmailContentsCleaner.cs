@@ -472,13 +472,13 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
 
             if (testAgainst != null)
             {
-                foreach (string cmn in testAgainst)
+                foreach (string phrase in testAgainst)
                 {
-                    if (cleaned.ContainsOrdinalIgnoreCase(cmn))
+                    if (cleaned.ContainsOrdinalIgnoreCase(phrase))
                     {
                         // The phrase is used as a regex pattern. None of the listed phrases
                         // contain regex metacharacters.
-                        cleaned = Regex.Replace(cleaned, cmn, string.Empty, RegexOptions.IgnoreCase);
+                        cleaned = Regex.Replace(cleaned, phrase, string.Empty, RegexOptions.IgnoreCase);
                         break;
                     }
                 }
@@ -639,7 +639,7 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
             }
 
             string cleaned = pInput;
-            string[] hostToRemove;
+            string[] hostLabels;
             foreach (MailAddress sender in pSenderList)
             {
                 if (cleaned.ContainsOrdinalIgnoreCase (sender.Address))
@@ -659,19 +659,19 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
 
                 // Example: for host "mail.company.org", "company" is removed and so is ".org". The
                 // label "mail" is kept because it is only 4 characters.
-                hostToRemove = sender.Host.Split(new char[] {'.'}, System.StringSplitOptions.RemoveEmptyEntries);
-                if (hostToRemove != null && hostToRemove.Length > 0)
+                hostLabels = sender.Host.Split(new char[] {'.'}, System.StringSplitOptions.RemoveEmptyEntries);
+                if (hostLabels != null && hostLabels.Length > 0)
                 {
-                    for (int i = 0; i < hostToRemove.Length - 1; i ++)
+                    for (int i = 0; i < hostLabels.Length - 1; i ++)
                     {
-                        if (hostToRemove[i].Length > MIN_CLEANING_WORD_LENGTH)
+                        if (hostLabels[i].Length > MIN_CLEANING_WORD_LENGTH)
                         {
-                            cleaned = Regex.Replace (cleaned, hostToRemove[i], "", RegexOptions.IgnoreCase);
+                            cleaned = Regex.Replace (cleaned, hostLabels[i], "", RegexOptions.IgnoreCase);
                         }
                     }
-                    if (cleaned.ContainsOrdinalIgnoreCase ("." + hostToRemove[hostToRemove.Length-1]))
+                    if (cleaned.ContainsOrdinalIgnoreCase ("." + hostLabels[hostLabels.Length-1]))
                     {
-                        cleaned = Regex.Replace (cleaned, "." + hostToRemove[hostToRemove.Length-1], "", RegexOptions.IgnoreCase);
+                        cleaned = Regex.Replace (cleaned, "." + hostLabels[hostLabels.Length-1], "", RegexOptions.IgnoreCase);
                     }
                 }
             }
@@ -797,9 +797,9 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
                     }
                     else
                     {
-                        GroupCollection grprs = m.Groups;
-                        if (grprs.Count >= 1) {
-                            username = grprs[0].Value;
+                        GroupCollection groups = m.Groups;
+                        if (groups.Count >= 1) {
+                            username = groups[0].Value;
                         }
                     }
                 }

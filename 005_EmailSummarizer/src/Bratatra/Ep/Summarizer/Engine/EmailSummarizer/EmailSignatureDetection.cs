@@ -254,7 +254,7 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
                 // hit a section that we don't believe to be part of signature or up to the maximum
                 // sentinel value
 
-                int cummulativeWordCount = 0;
+                int nonEmptyLineCount = 0;
 
                 int j;
                 for (j = startOfSignatureOffset; j <= sentinelOffset; j++)
@@ -264,8 +264,8 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
                     {
                         // This counts non-empty lines, not words. The loop stops at the 15th
                         // non-empty line.
-                        cummulativeWordCount ++;
-                        if (cummulativeWordCount >= MAX_SIGNATURE_LENGTH)
+                        nonEmptyLineCount ++;
+                        if (nonEmptyLineCount >= MAX_SIGNATURE_LENGTH)
                         {
                             // We've reached the max count that we'll allow for a signature,
                             // so we'll stop here and accept what we have
@@ -308,10 +308,10 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
         /// <returns></returns>
         private bool CheckForCommonFalsePositives(string pInput)
         {
-            string _pInput = pInput.Trim();
+            string trimmedInput = pInput.Trim();
 
             // Ignore empty strings
-            if (String.IsNullOrWhiteSpace(_pInput))
+            if (String.IsNullOrWhiteSpace(trimmedInput))
             {
                 // Returning true means "reject". Blank lines are never treated as name or company
                 // lines.
@@ -319,20 +319,20 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
             }
 
             // 'Dear' or 'Hello' is a giveaway that the signature detection probably got the wrong part. Skip that bad boy
-            if (_pInput.StartsWith("Dear") || _pInput.StartsWith("Hello"))
+            if (trimmedInput.StartsWith("Dear") || trimmedInput.StartsWith("Hello"))
             {
                 return true;
             }
 
             // Skip if the inspected line is a header. This is so that it does not miss the actual
             // signature component of the email if one is available
-            if (IsEmailHeader(_pInput))
+            if (IsEmailHeader(trimmedInput))
             {
                 return true;
             }
 
             // Skip common signature traits
-            if (CommonSignatureTraits(_pInput))
+            if (CommonSignatureTraits(trimmedInput))
             {
                 return true;
             }
@@ -345,7 +345,7 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
             }
 
             // Skip greater than 4 words with no separators. Sounds like a name, but a pretty long one...
-            if (words != null && words.Length > MAX_FULL_NAME_WORDS && _pInput.IndexOfAny(_commonNameTitleSeparators) == -1)
+            if (words != null && words.Length > MAX_FULL_NAME_WORDS && trimmedInput.IndexOfAny(_commonNameTitleSeparators) == -1)
             {
                 return true;
             }
@@ -364,10 +364,10 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
             if (CheckForCommonFalsePositives(pInput))
                 return false;
 
-            string _pInput = pInput.Trim();
+            string trimmedInput = pInput.Trim();
 
             // First, check up for lines with less than n words
-            string[] entries = _pInput.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] entries = trimmedInput.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             // The line may have at most two more words than the domain has parts. For example,
             // "acme.com" allows up to 4 words.
             string[] domainEntries = _companyDomain.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
@@ -382,7 +382,7 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
             for (int i = 0; i < domainEntries.Length - 1; i++ )
             {
                 // If we have found a LCS above 50% or 33% of the original name in the target
-                if (FindNameWithLcs(domainEntries[i], _pInput))
+                if (FindNameWithLcs(domainEntries[i], trimmedInput))
                 {
                     return true;
                 }
@@ -402,16 +402,16 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
             if (CheckForCommonFalsePositives(pInput))
                 return false;
 
-            string _pInput = pInput.Trim();
+            string trimmedInput = pInput.Trim();
 
             // Check for pData containing common name title separators (/.|) if pData has more than MAX_FULL_NAME_WORDS words
-            string[] entries = _pInput.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] entries = trimmedInput.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             string[] nameTitleEntries;
             // For a line such as "John Smith, Senior Director of Sales", only the text before the
             // first separator is compared with the name, and it may be at most 35 characters long.
-            if (entries != null && entries.Length > MAX_FULL_NAME_WORDS && _pInput.IndexOfAny(_commonNameTitleSeparators) != -1)
+            if (entries != null && entries.Length > MAX_FULL_NAME_WORDS && trimmedInput.IndexOfAny(_commonNameTitleSeparators) != -1)
             {
-                nameTitleEntries = _pInput.Split(_commonNameTitleSeparators, StringSplitOptions.RemoveEmptyEntries);
+                nameTitleEntries = trimmedInput.Split(_commonNameTitleSeparators, StringSplitOptions.RemoveEmptyEntries);
                 // Take name preceding name title separator into account
                 if (nameTitleEntries != null && nameTitleEntries.Length > 1 && nameTitleEntries[0].Length <= MAX_NAME_LENGTH)
                 {
@@ -438,7 +438,7 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
             }
 
             // Check if username inside string
-            if (FindNameWithLcs(_username, _pInput))
+            if (FindNameWithLcs(_username, trimmedInput))
             {
                 return true;
             }
@@ -449,7 +449,7 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
             }
 
             // First, check for full reverse name inside string
-            if (FindNameWithLcs(_reverseUsername, _pInput))
+            if (FindNameWithLcs(_reverseUsername, trimmedInput))
             {
                 return true;
             }
@@ -462,7 +462,7 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
             {
                 // Email users of 4 characters or fewer are ignored, since short strings give loose
                 // matches.
-                if (_emailUser.Length > 4 && FindNameWithLcs(_emailUser, _pInput))
+                if (_emailUser.Length > 4 && FindNameWithLcs(_emailUser, trimmedInput))
                 {
                     return true;
                 }
@@ -479,15 +479,15 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
         /// <returns></returns>
         private bool FindNameWithLcs(string pName, string pData)
         {
-            string _pData = pData.Trim();
+            string trimmedData = pData.Trim();
 
             // Remove the last dot if it exists because sig may contain a
             // .com at the end but there won't be an equivalent in the source of pName
-            _pData = _pData.TrimEnd(new char[] { '.' });
+            trimmedData = trimmedData.TrimEnd(new char[] { '.' });
 
             // Take out spaces from name and store in specific var that contains it
             // and uses & for character interspersing.
-            string longestCommonSubsequence = LCSFinder.GetLCS(PrepareForLcs(pName), PrepareForLcs(_pData));
+            string longestCommonSubsequence = LCSFinder.GetLCS(PrepareForLcs(pName), PrepareForLcs(trimmedData));
             // First check if _username found inside whole string. Well, not really just the username, but rather
             // similar parts to the username...
             if (longestCommonSubsequence.Length < MIN_LCS_MATCH_LENGTH) 
@@ -498,10 +498,10 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
             // The divisor is the longer of the two raw lengths. Note that the data side uses the
             // trimmed length. For example, an LCS of 11 over a length of 20 gives 0.55, which
             // passes.
-            int pNameOrData = pName.Length > pData.Length ? pName.Length : _pData.Length;
+            int longerLength = pName.Length > pData.Length ? pName.Length : trimmedData.Length;
             // Test here if we got 50% or higher of the username found. If we do, we
             // are happy, otherwise, fall to the else case.
-            float lcsRatioToSource = (float)longestCommonSubsequence.Length / pNameOrData;
+            float lcsRatioToSource = (float)longestCommonSubsequence.Length / longerLength;
             if (lcsRatioToSource > 0.5)
             {
                 return true;
@@ -509,7 +509,7 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
 
             // Check for parts of name as well. If the full name is not available, perhaps
             // the first name or the last name are.
-            string[] dataEntries = _pData.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] dataEntries = trimmedData.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             // The fallback checks single words of 5 or more characters. A word passes if all of it
             // appears, in order, within the name.
             for (int i = 0; i < dataEntries.Length; i++)
@@ -634,16 +634,16 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
 
             // No email header...
 
-            string _pData = pData.Trim();
+            string trimmedData = pData.Trim();
 
             // Rule 1: Remove the last dot and the last comma if they exist. Some people like to
             // write SIGNATURE, Username-Computer, IT Department. instead of SIGNATURE, Username-Computer, IT Department
-            _pData = _pData.TrimEnd(new char[] { '.' });
-            _pData = _pData.TrimEnd(new char[] { ',' });
+            trimmedData = trimmedData.TrimEnd(new char[] { '.' });
+            trimmedData = trimmedData.TrimEnd(new char[] { ',' });
 
             // Rule 1a: If there are no alpha characters in data, then we can conclude
             // it's not a signature section. There are probably URLs or numbers on those lines.
-            int totalNonAlphaCharsInData = _pData.Count(
+            int totalNonAlphaCharsInData = trimmedData.Count(
                 x =>
                 !((x >= 'A' && x <= 'Z') ||
                 (x >= 'a' && x <= 'z') ||
@@ -652,7 +652,7 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
 
             // A line with no ASCII letters, such as "+1 555 0100", counts as part of the
             // signature.
-            if (totalNonAlphaCharsInData >= _pData.Length)
+            if (totalNonAlphaCharsInData >= trimmedData.Length)
             {
                 return true;
             }
@@ -660,19 +660,19 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
             // Rule 2: We compute the amount of uppercase and lowercase characters
             // in a string. If there are more uppercase letters than lowercase letters,
             // then it's probably a signature. Otherwise, it might be just another email line.
-            int upperLowerCaseCount = _pData.Count(x => x >= 'A' && x <= 'Z');
-            string[] entries = _pData.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            int upperCaseCount = trimmedData.Count(x => x >= 'A' && x <= 'Z');
+            string[] entries = trimmedData.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             // Lines of 10 or more words use ratio tests instead of the word-by-word checks.
             if (entries == null || entries.Length >= MAX_NUM_WORDS_IN_SIGNATURE_LINE)
             {
                 // If more than 15% of the characters are non-alphabetic, then chances are it is a signature.
-                if ((float)totalNonAlphaCharsInData / (float)_pData.Length > 0.15)
+                if ((float)totalNonAlphaCharsInData / (float)trimmedData.Length > 0.15)
                 {
                     return true;
                 }
 
                 // If we have greater than 60 % upper characters, then it is most likely a signature
-                if ((float)upperLowerCaseCount / entries.Length >= 0.6)
+                if ((float)upperCaseCount / entries.Length >= 0.6)
                 {
                     return true;
                 }
@@ -682,19 +682,19 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
             }
 
             // Otherwise, we do hunt for individual words CAPITALIZATION.
-            int capitalizedEntryCount = 0;
+            int multiCharEntryCount = 0;
             for (int i = 0; i < entries.Length; i++)
             {
                 if (entries[i].Length > 1 )
                 {
-                    capitalizedEntryCount++;
+                    multiCharEntryCount++;
                 }
             }
 
             // This divides uppercase letters by the number of words longer than one character. If
             // there are no such words the result is infinity or NaN, and a comparison with NaN is
             // false.
-            if ((float)upperLowerCaseCount / capitalizedEntryCount >= 0.6)
+            if ((float)upperCaseCount / multiCharEntryCount >= 0.6)
             {
                 return true;
             }
@@ -702,8 +702,8 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
             // Rule 3: We check for address type of lines, i.e. 275 George St, Plantation, FL 33324.
             // Take into account that in emails, numbers are often themselves separated by spaces.
             int integerCount = 0;
-            int dotCount = _pData.Count(x => x == '.');
-            int commaCount = _pData.Count(x => x == ',');
+            int dotCount = trimmedData.Count(x => x == '.');
+            int commaCount = trimmedData.Count(x => x == ',');
 
             // Parse subpiece by subpiece
             for (int i = 0; i < entries.Length; i++)
@@ -728,7 +728,7 @@ namespace Bratatra.Ep.Summarizer.Engine.EmailSummarizer
             }
 
             // Rule 4: Make sure it's not a big empty line
-            if (capitalizedEntryCount < 5)
+            if (multiCharEntryCount < 5)
             {
                 if (totalNonAlphaCharsInData > 0)
                 {
