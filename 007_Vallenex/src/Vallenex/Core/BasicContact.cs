@@ -22,21 +22,21 @@ namespace Vallenex.Core
 
             if (string.IsNullOrEmpty(FirstName) && string.IsNullOrEmpty(LastName))
             {
-                string in1, in2;
+                string firstName, lastName;
 
-                if (!Address.GuessNameFromUser('.', out in1, out in2))
-                    Address.GuessNameFromUser('_', out in1, out in2);
+                if (!Address.GuessNameFromUser('.', out firstName, out lastName))
+                    Address.GuessNameFromUser('_', out firstName, out lastName);
 
-                FirstName = in1;
-                LastName = in2;
+                FirstName = firstName;
+                LastName = lastName;
             }
 
             if (string.IsNullOrEmpty(CompanyName))
             {
-                string sromain, topLevelDomain;
-                StringExtensions.SplitOnLastToken(Address.Host, '.', out sromain, out topLevelDomain);
+                string domain, topLevelDomain;
+                StringExtensions.SplitOnLastToken(Address.Host, '.', out domain, out topLevelDomain);
 
-                CompanyName = sromain;
+                CompanyName = domain;
             }        
         }
 

@@ -27,12 +27,12 @@ namespace Vallenex.Model {
             if (qrs == null || qrs.Count == 0)
                 return;
 
-            var toAdd = new HashSet<string>();
+            var titlesToKeep = new HashSet<string>();
 
             foreach (var qr in qrs) {
 
                 // Entries without a title are skipped because Title is the key; they also never
-                // reach toAdd.
+                // reach titlesToKeep.
                 if (string.IsNullOrEmpty(qr.Title))
                     continue;
 
@@ -45,7 +45,7 @@ namespace Vallenex.Model {
                     qrcol.Body = qr.Body;
                 }
 
-                toAdd.Add(qr.Title);
+                titlesToKeep.Add(qr.Title);
             }
 
             {
@@ -56,7 +56,7 @@ namespace Vallenex.Model {
 
                     var qrcol = this[i];
 
-                    if (!toAdd.Contains(qrcol.Title)) {
+                    if (!titlesToKeep.Contains(qrcol.Title)) {
                         this.RemoveAt(i);
                     }
                 }

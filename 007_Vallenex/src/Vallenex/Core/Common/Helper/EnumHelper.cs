@@ -38,11 +38,11 @@ namespace Vallenex.Core.Common.Helper
             if (string.IsNullOrEmpty(value))
                 return defval;
 
-            TEnum ogval;
-            if (!System.Enum.TryParse<TEnum>(value, out ogval))
+            TEnum parsed;
+            if (!System.Enum.TryParse<TEnum>(value, out parsed))
                 return defval;
 
-            return ogval;
+            return parsed;
         }
 
         public static object FromValue(Type type, string value, bool ignorecase)

@@ -44,17 +44,17 @@ namespace Vallenex.Core.Common.Model
                     //add from filter
                     if (_from != null && !_from.Equals(_sender))
                     {
-                        string f_text = _from.DisplayName;
-                        if (!f_text.Equals(_from.Address))
+                        string fromTitle = _from.DisplayName;
+                        if (!fromTitle.Equals(_from.Address))
                         {
-                            f_text = string.Format("{0} ({1})", f_text, _from.Address);
+                            fromTitle = string.Format("{0} ({1})", fromTitle, _from.Address);
                         }
                         if (!_sender.DisplayName.Equals(_sender.Address))
                         {
                             f.Title = string.Format("{0} ({1})", f.Title, _sender.Address);
                         }
                         _fromflts.Add(new AddStackFilter(
-                            new FromMessageFilter(_from, string.Empty, string.Empty, string.Empty), f_text));
+                            new FromMessageFilter(_from, string.Empty, string.Empty, string.Empty), fromTitle));
                     }
 
                     //add sender host filter
@@ -124,11 +124,11 @@ namespace Vallenex.Core.Common.Model
             List<string> kws = new List<string>();
             foreach (StackFilterBase f in about)
             {
-                ContainsKeywordMessageFilter delegate_filter =
+                ContainsKeywordMessageFilter keywordFilter =
                     f as ContainsKeywordMessageFilter;
-                if (delegate_filter != null)
+                if (keywordFilter != null)
                 {
-                    foreach (string kw in delegate_filter.Keywords)
+                    foreach (string kw in keywordFilter.Keywords)
                     {
                         if (!kws.Contains(kw))
                         {

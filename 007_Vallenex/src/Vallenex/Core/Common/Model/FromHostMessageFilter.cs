@@ -20,11 +20,11 @@ namespace Vallenex.Core.Common.Model
 
         public override bool Evaluate(Model.EvaluationRequestParameters requestParameters)
         {
-            foreach (var add in requestParameters.SenderAddresses)
+            foreach (var address in requestParameters.SenderAddresses)
             {
                 // Host must be non-null here, or Equals throws; the parameterless constructor
                 // leaves it null until set.
-                if (Host.Equals(add.Host, StringComparison.OrdinalIgnoreCase))
+                if (Host.Equals(address.Host, StringComparison.OrdinalIgnoreCase))
                 {
                     return true;
                 }

@@ -136,12 +136,12 @@ namespace Vallenex.Core.Common.Model {
             var sb = new StringBuilder();
 
             bool first = true;
-            foreach (StackFilterBase list in this.List) {
+            foreach (StackFilterBase filter in this.List) {
 
                 if (!first)
                     sb.Append("\n");
 
-                sb.Append(list.GetDefaultTitle());
+                sb.Append(filter.GetDefaultTitle());
 
                 first = false;
             }
@@ -166,43 +166,43 @@ namespace Vallenex.Core.Common.Model {
 
             // About is built from keyword filters only; the From title and address come from every
             // other filter, nested lists included.
-            var sb = this.List
+            var keywordFilters = this.List
 
                 .Where(f => f.GetType() == typeof(ContainsKeywordMessageFilter))
                 .ToList();
 
-            if (sb.Count == 0)
+            if (keywordFilters.Count == 0)
                 return "";
 
             // Aggregate throws on an empty sequence, which is why the empty case returns "" first.
-            return sb.Select(f => f.GetDefaultTitle()).Aggregate((i, j) => i + "," + j);
+            return keywordFilters.Select(f => f.GetDefaultTitle()).Aggregate((i, j) => i + "," + j);
         }
 
         public string GetDefaultFromTitle() {
 
-            var sb = this.List
+            var fromFilters = this.List
 
                 .Where(f => f.GetType() != typeof(ContainsKeywordMessageFilter))
                 .ToList();
 
-            if (sb.Count == 0)
+            if (fromFilters.Count == 0)
                 return "";
 
-            return sb.Select(f => f.GetDefaultTitle()).Aggregate((i, j) => i + "," + j);
+            return fromFilters.Select(f => f.GetDefaultTitle()).Aggregate((i, j) => i + "," + j);
         }
 
         public string GetDefaultFromAddress() {
 
-            var sb = this.List
+            var fromFilters = this.List
 
                 .Where(f => f.GetType() != typeof(ContainsKeywordMessageFilter))
                 .ToList();
 
-            if (sb.Count == 0)
+            if (fromFilters.Count == 0)
                 return "";
 
             // Nested lists return an empty address, which can leave empty entries such as "a,,b".
-            return sb.Select(f => f.GetFromAddress()).Aggregate((i, j) => i + "," + j);
+            return fromFilters.Select(f => f.GetFromAddress()).Aggregate((i, j) => i + "," + j);
         }
 
         public override string GetFromAddress() {

@@ -77,21 +77,21 @@ namespace Vallenex.Core.Common.Model
         {
             BasicContact c = filter.GetImageRequest();
             string address = "";
-            string defaultUrl = "";
+            string displayName = "";
             if (c != null)
             {
                 if (c.IsCompany)
                 {
                     address = "fake@" + c.CompanyName;
-                    defaultUrl = c.CompanyName;
+                    displayName = c.CompanyName;
                 }
                 else
                 {
                     address = c.Address.Address;
                     if (!string.IsNullOrWhiteSpace(c.FirstName))
-                        defaultUrl = c.FirstName + c.LastName;
+                        displayName = c.FirstName + c.LastName;
                     else
-                        defaultUrl = c.Address.Address;
+                        displayName = c.Address.Address;
                 }
             }
             // The other box overrides any contact address.
@@ -107,12 +107,12 @@ namespace Vallenex.Core.Common.Model
                     address = aboutText + "+" + address;
                 else
                     address = aboutText + "@mail.example";
-                if (string.IsNullOrEmpty(defaultUrl))
-                    defaultUrl = "About: " + aboutText;
+                if (string.IsNullOrEmpty(displayName))
+                    displayName = "About: " + aboutText;
                 else
-                    defaultUrl = defaultUrl + " About: " + aboutText;
+                    displayName = displayName + " About: " + aboutText;
             }
-            SmtpAddress addr = new SmtpAddress(address, defaultUrl);
+            SmtpAddress addr = new SmtpAddress(address, displayName);
             // A first name replaces the display name with "First Last".
             if (c != null && !string.IsNullOrWhiteSpace(c.FirstName))
                 addr.DisplayName = c.FirstName + " " + c.LastName;
@@ -131,10 +131,10 @@ namespace Vallenex.Core.Common.Model
 
             try
             {
-                StringWriter sb = new StringWriter();
+                StringWriter writer = new StringWriter();
                 XmlSerializer serializer = GetSerializer();
-                serializer.Serialize(sb, filter);
-                return sb.ToString();
+                serializer.Serialize(writer, filter);
+                return writer.ToString();
             }
             catch
             {

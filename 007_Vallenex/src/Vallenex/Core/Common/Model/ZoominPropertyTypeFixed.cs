@@ -76,17 +76,17 @@ namespace Vallenex.Core.Common.Model {
 
             List<ZoominStringSet> sets = new List<ZoominStringSet>();
 
-            ZoominStringSet crr = null;
+            ZoominStringSet batch = null;
             foreach (string email in this.Strings) {
 
                 // A new batch starts whenever the current one is full, e.g. 5 strings with count 2
                 // give batches of 2, 2 and 1. An empty set gives an empty list.
-                if (crr == null || crr.Strings.Count >= count) {
-                    crr = new ZoominStringSet();
-                    sets.Add(crr);
+                if (batch == null || batch.Strings.Count >= count) {
+                    batch = new ZoominStringSet();
+                    sets.Add(batch);
                 }
 
-                crr.AddString(email);
+                batch.AddString(email);
             }
 
             return sets;
