@@ -32,7 +32,7 @@ namespace Vallenex.Net
             }
 
             // Stays default(T) unless the handler finishes in time.
-            T responseString = default(T);
+            T result = default(T);
 
             try
             {
@@ -79,7 +79,7 @@ namespace Vallenex.Net
                         }
                         else
                         {
-                            responseString = outputTask.Result;
+                            result = outputTask.Result;
                         }
                     }
                 }
@@ -106,7 +106,7 @@ namespace Vallenex.Net
                     "HTTP request failed: " + pQuery, exception);
             }
 
-            return responseString;
+            return result;
         }
 
         public static string Request(string pQuery, int pTimeout = DefaultRequestTimeout)
