@@ -274,8 +274,7 @@ namespace Vallenex.Business.Mail
 
 				if (null != data)
 				{
-					MessageStatusType status = (MessageStatusType)data.Value;
-					return status;
+					return (MessageStatusType)data.Value;
 				}
 
 				// Messages with neither property are treated as Priority.
