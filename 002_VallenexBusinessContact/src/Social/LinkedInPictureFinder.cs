@@ -256,8 +256,7 @@ namespace Vallenex.Business.Contact.Social
         {
             //<img src="http://c.lnkd.licdn.com/mpr/mpr/shrink_40_40/p/4/000/027/309/161557b.jpg" width="40" height="40" alt="..." class="photo fn  header-photo">
 
-            string res = GetAttributeValueByClass(lText, "photo", "src");
-            return res;
+            return GetAttributeValueByClass(lText, "photo", "src");
         }
         private string GetAttributeValueByClass(string lText, string pClass, string pAttribute)
         {

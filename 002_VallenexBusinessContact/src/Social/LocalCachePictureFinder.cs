@@ -98,12 +98,7 @@ namespace Vallenex.Business.Contact.Social
 
         public PictureInfo GetPictureInfo(BasicContact request) 
         {
-            PictureInfo result = null;
-
-            string path = GetFullPath(request);
-            result = LoadPictureInfo(path,PictureFinderType.LocalCache);
-            
-            return result;
+            return LoadPictureInfo(GetFullPath(request), PictureFinderType.LocalCache);
         }
 
         public static PictureInfo LoadPictureInfo(string fullPath,PictureFinderType finderType)
