@@ -303,8 +303,7 @@ namespace Vallenex.Summarizer
             if (bodytag.Success)
             {
                 // The block goes right after the first opening body tag, attributes included.
-                var newBody = bodyHtml.Insert(bodytag.Index + bodytag.Length, summaryHtml);
-                return newBody;
+                return bodyHtml.Insert(bodytag.Index + bodytag.Length, summaryHtml);
             }
 
             return bodyHtml;
