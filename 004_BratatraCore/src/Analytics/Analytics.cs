@@ -1091,8 +1091,7 @@ namespace Bratatra.Core.Analytics
                 // Values are percent-encoded; names are written as is. Each pair gets a leading
                 // '&', so the body starts with '&'. A null value would throw here.
                 string value = Uri.EscapeDataString(arg.Value);
-                string nval = string.Format("&{0}={1}", name, value);
-                sb.Append(nval);
+                sb.Append(string.Format("&{0}={1}", name, value));
             }
 
             return sb.ToString();

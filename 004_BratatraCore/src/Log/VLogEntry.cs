@@ -135,7 +135,6 @@ namespace Bratatra.Core.Log
 
 				if (sb.Length > 0) sb.Append(Environment.NewLine);
 				var method = sf.GetMethod();
-				var clsname = method.ReflectedType.FullName;
 				var file = sf.GetFileName();
 				var line = sf.GetFileLineNumber();
 				var methodname = string.Format("{0}.{1} {2}", method.ReflectedType.FullName, method, FileLineToString(file, line));
