@@ -68,13 +68,11 @@ namespace Vallenex.Core.Common.Model
         {
             // The host stands in as the company name, so picture lookup is keyed by domain rather
             // than by a person.
-            var result = new BasicContact()
+            return new BasicContact()
             {
                 IsCompany = true,
                 CompanyName = Host
             };
-
-            return result;
         }
 
         public override StackFilterSender GetSenderInfo()

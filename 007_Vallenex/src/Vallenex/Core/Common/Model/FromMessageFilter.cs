@@ -87,7 +87,7 @@ namespace Vallenex.Core.Common.Model
 
         public override BasicContact GetImageRequest()
         {
-            var result = new BasicContact()
+            return new BasicContact()
             {
                 IsCompany = false,
                 Address = Address,
@@ -95,8 +95,6 @@ namespace Vallenex.Core.Common.Model
                 LastName = LastName,
                 CompanyName = CompanyName
             };
-
-            return result;
         }
 
         public override StackFilterSender GetSenderInfo()
