@@ -745,7 +745,7 @@ namespace Vallenex.Business.Mail
                 if (_long_term_entryid_from_table == null)
                 {
                     _long_term_entryid_from_table = new MAPIProperty("PR_LONG_TERM_ENTRYID_FROM_TABLE", typeof(byte[]));
-                    _long_term_entryid_from_table.AddPropertySpec(new MAPIProptagPropertySpec(0x66670102));
+                    _long_term_entryid_from_table.AddPropertySpec(new MAPIProptagPropertySpec(MAPIProptagPropertySpec.PR_LONGTERM_ENTRYID_FROM_TABLE));
                 }
                 return _long_term_entryid_from_table;
             }
