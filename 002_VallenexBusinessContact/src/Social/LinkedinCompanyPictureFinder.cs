@@ -75,7 +75,7 @@ namespace Vallenex.Business.Contact.Social
         private Match GetMatchForCompany(string Company)
         {
             string html = null;
-            html = HttpHelper.Request(LinkedinPictureFinder.BaseUrl + "/company/"+Company, 15000);
+            html = HttpHelper.Request(LinkedinPictureFinder.BaseUrl + "/company/"+Company, LinkedinPictureFinder.LinkedInRequestTimeout);
 
             if (string.IsNullOrEmpty(html))
                 return null;
