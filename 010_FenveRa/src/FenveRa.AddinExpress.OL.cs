@@ -212,7 +212,7 @@ namespace FenveRa
 			// CompareExchange returned.
 			add
 			{
-				FolderSwitchEx_EventHandler eventHandler = this.af; 
+				FolderSwitchEx_EventHandler eventHandler = this.folderSwitchExHandler; 
 				FolderSwitchEx_EventHandler prevHandler;
 				do
 				{
@@ -224,7 +224,7 @@ namespace FenveRa
 					// CompareExchange returns the value that was stored before the call. The
 					// exchange succeeded exactly when that value is the same reference as
 					// prevHandler, which is what the loop condition tests.
-					eventHandler = System.Threading.Interlocked.CompareExchange<FolderSwitchEx_EventHandler>(ref this.af, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<FolderSwitchEx_EventHandler>(ref this.folderSwitchExHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
@@ -233,13 +233,13 @@ namespace FenveRa
 			// unchanged. Removing the only handler leaves null.
 			remove
 			{
-				FolderSwitchEx_EventHandler eventHandler = this.af;
+				FolderSwitchEx_EventHandler eventHandler = this.folderSwitchExHandler;
 				FolderSwitchEx_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					FolderSwitchEx_EventHandler newHandler = (FolderSwitchEx_EventHandler) System.Delegate.Remove(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<FolderSwitchEx_EventHandler>(ref this.af, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<FolderSwitchEx_EventHandler>(ref this.folderSwitchExHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
@@ -254,25 +254,25 @@ namespace FenveRa
 		{
 			add
 			{
-				OnComponentInitialize_EventHandler eventHandler = this.ag; 
+				OnComponentInitialize_EventHandler eventHandler = this.onComponentInitializeHandler; 
 				OnComponentInitialize_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					OnComponentInitialize_EventHandler newHandler = (OnComponentInitialize_EventHandler) System.Delegate.Combine(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<OnComponentInitialize_EventHandler>(ref this.ag, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<OnComponentInitialize_EventHandler>(ref this.onComponentInitializeHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
 			remove
 			{
-				OnComponentInitialize_EventHandler eventHandler = this.ag;
+				OnComponentInitialize_EventHandler eventHandler = this.onComponentInitializeHandler;
 				OnComponentInitialize_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					OnComponentInitialize_EventHandler newHandler = (OnComponentInitialize_EventHandler) System.Delegate.Remove(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<OnComponentInitialize_EventHandler>(ref this.ag, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<OnComponentInitialize_EventHandler>(ref this.onComponentInitializeHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
@@ -288,25 +288,25 @@ namespace FenveRa
 		{
 			add
 			{
-				NewInspector_EventHandler eventHandler = this.ah; 
+				NewInspector_EventHandler eventHandler = this.newInspectorHandler; 
 				NewInspector_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					NewInspector_EventHandler newHandler = (NewInspector_EventHandler) System.Delegate.Combine(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<NewInspector_EventHandler>(ref this.ah, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<NewInspector_EventHandler>(ref this.newInspectorHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
 			remove
 			{
-				NewInspector_EventHandler eventHandler = this.ah;
+				NewInspector_EventHandler eventHandler = this.newInspectorHandler;
 				NewInspector_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					NewInspector_EventHandler newHandler = (NewInspector_EventHandler) System.Delegate.Remove(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<NewInspector_EventHandler>(ref this.ah, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<NewInspector_EventHandler>(ref this.newInspectorHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
@@ -321,25 +321,25 @@ namespace FenveRa
 		{
 			add
 			{
-				BeforeFormInstanceCreate_EventHandler eventHandler = this.ai; 
+				BeforeFormInstanceCreate_EventHandler eventHandler = this.beforeFormInstanceCreateHandler; 
 				BeforeFormInstanceCreate_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					BeforeFormInstanceCreate_EventHandler newHandler = (BeforeFormInstanceCreate_EventHandler) System.Delegate.Combine(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<BeforeFormInstanceCreate_EventHandler>(ref this.ai, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<BeforeFormInstanceCreate_EventHandler>(ref this.beforeFormInstanceCreateHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
 			remove
 			{
-				BeforeFormInstanceCreate_EventHandler eventHandler = this.ai;
+				BeforeFormInstanceCreate_EventHandler eventHandler = this.beforeFormInstanceCreateHandler;
 				BeforeFormInstanceCreate_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					BeforeFormInstanceCreate_EventHandler newHandler = (BeforeFormInstanceCreate_EventHandler) System.Delegate.Remove(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<BeforeFormInstanceCreate_EventHandler>(ref this.ai, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<BeforeFormInstanceCreate_EventHandler>(ref this.beforeFormInstanceCreateHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
@@ -355,25 +355,25 @@ namespace FenveRa
 		{
 			add
 			{
-				NavigationPaneHide_EventHandler eventHandler = this.aj; 
+				NavigationPaneHide_EventHandler eventHandler = this.navigationPaneHideHandler; 
 				NavigationPaneHide_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					NavigationPaneHide_EventHandler newHandler = (NavigationPaneHide_EventHandler) System.Delegate.Combine(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<NavigationPaneHide_EventHandler>(ref this.aj, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<NavigationPaneHide_EventHandler>(ref this.navigationPaneHideHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
 			remove
 			{
-				NavigationPaneHide_EventHandler eventHandler = this.aj;
+				NavigationPaneHide_EventHandler eventHandler = this.navigationPaneHideHandler;
 				NavigationPaneHide_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					NavigationPaneHide_EventHandler newHandler = (NavigationPaneHide_EventHandler) System.Delegate.Remove(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<NavigationPaneHide_EventHandler>(ref this.aj, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<NavigationPaneHide_EventHandler>(ref this.navigationPaneHideHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
@@ -385,25 +385,25 @@ namespace FenveRa
 		{
 			add
 			{
-				NavigationPaneMinimize_EventHandler eventHandler = this.ak; 
+				NavigationPaneMinimize_EventHandler eventHandler = this.navigationPaneMinimizeHandler; 
 				NavigationPaneMinimize_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					NavigationPaneMinimize_EventHandler newHandler = (NavigationPaneMinimize_EventHandler) System.Delegate.Combine(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<NavigationPaneMinimize_EventHandler>(ref this.ak, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<NavigationPaneMinimize_EventHandler>(ref this.navigationPaneMinimizeHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
 			remove
 			{
-				NavigationPaneMinimize_EventHandler eventHandler = this.ak;
+				NavigationPaneMinimize_EventHandler eventHandler = this.navigationPaneMinimizeHandler;
 				NavigationPaneMinimize_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					NavigationPaneMinimize_EventHandler newHandler = (NavigationPaneMinimize_EventHandler) System.Delegate.Remove(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<NavigationPaneMinimize_EventHandler>(ref this.ak, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<NavigationPaneMinimize_EventHandler>(ref this.navigationPaneMinimizeHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
@@ -415,25 +415,25 @@ namespace FenveRa
 		{
 			add
 			{
-				NavigationPaneShow_EventHandler eventHandler = this.al; 
+				NavigationPaneShow_EventHandler eventHandler = this.navigationPaneShowHandler; 
 				NavigationPaneShow_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					NavigationPaneShow_EventHandler newHandler = (NavigationPaneShow_EventHandler) System.Delegate.Combine(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<NavigationPaneShow_EventHandler>(ref this.al, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<NavigationPaneShow_EventHandler>(ref this.navigationPaneShowHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
 			remove
 			{
-				NavigationPaneShow_EventHandler eventHandler = this.al;
+				NavigationPaneShow_EventHandler eventHandler = this.navigationPaneShowHandler;
 				NavigationPaneShow_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					NavigationPaneShow_EventHandler newHandler = (NavigationPaneShow_EventHandler) System.Delegate.Remove(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<NavigationPaneShow_EventHandler>(ref this.al, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<NavigationPaneShow_EventHandler>(ref this.navigationPaneShowHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
@@ -445,25 +445,25 @@ namespace FenveRa
 		{
 			add
 			{
-				ReadingPaneHide_EventHandler eventHandler = this.am; 
+				ReadingPaneHide_EventHandler eventHandler = this.readingPaneHideHandler; 
 				ReadingPaneHide_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					ReadingPaneHide_EventHandler newHandler = (ReadingPaneHide_EventHandler) System.Delegate.Combine(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<ReadingPaneHide_EventHandler>(ref this.am, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<ReadingPaneHide_EventHandler>(ref this.readingPaneHideHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
 			remove
 			{
-				ReadingPaneHide_EventHandler eventHandler = this.am;
+				ReadingPaneHide_EventHandler eventHandler = this.readingPaneHideHandler;
 				ReadingPaneHide_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					ReadingPaneHide_EventHandler newHandler = (ReadingPaneHide_EventHandler) System.Delegate.Remove(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<ReadingPaneHide_EventHandler>(ref this.am, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<ReadingPaneHide_EventHandler>(ref this.readingPaneHideHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
@@ -475,25 +475,25 @@ namespace FenveRa
 		{
 			add
 			{
-				ReadingPaneShow_EventHandler eventHandler = this.an; 
+				ReadingPaneShow_EventHandler eventHandler = this.readingPaneShowHandler; 
 				ReadingPaneShow_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					ReadingPaneShow_EventHandler newHandler = (ReadingPaneShow_EventHandler) System.Delegate.Combine(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<ReadingPaneShow_EventHandler>(ref this.an, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<ReadingPaneShow_EventHandler>(ref this.readingPaneShowHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
 			remove
 			{
-				ReadingPaneShow_EventHandler eventHandler = this.an;
+				ReadingPaneShow_EventHandler eventHandler = this.readingPaneShowHandler;
 				ReadingPaneShow_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					ReadingPaneShow_EventHandler newHandler = (ReadingPaneShow_EventHandler) System.Delegate.Remove(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<ReadingPaneShow_EventHandler>(ref this.an, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<ReadingPaneShow_EventHandler>(ref this.readingPaneShowHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
@@ -505,25 +505,25 @@ namespace FenveRa
 		{
 			add
 			{
-				ReadingPaneMove_EventHandler eventHandler = this.ao; 
+				ReadingPaneMove_EventHandler eventHandler = this.readingPaneMoveHandler; 
 				ReadingPaneMove_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					ReadingPaneMove_EventHandler newHandler = (ReadingPaneMove_EventHandler) System.Delegate.Combine(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<ReadingPaneMove_EventHandler>(ref this.ao, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<ReadingPaneMove_EventHandler>(ref this.readingPaneMoveHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
 			remove
 			{
-				ReadingPaneMove_EventHandler eventHandler = this.ao;
+				ReadingPaneMove_EventHandler eventHandler = this.readingPaneMoveHandler;
 				ReadingPaneMove_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					ReadingPaneMove_EventHandler newHandler = (ReadingPaneMove_EventHandler) System.Delegate.Remove(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<ReadingPaneMove_EventHandler>(ref this.ao, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<ReadingPaneMove_EventHandler>(ref this.readingPaneMoveHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
@@ -535,25 +535,25 @@ namespace FenveRa
 		{
 			add
 			{
-				TodoBarHide_EventHandler eventHandler = this.ap; 
+				TodoBarHide_EventHandler eventHandler = this.todoBarHideHandler; 
 				TodoBarHide_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					TodoBarHide_EventHandler newHandler = (TodoBarHide_EventHandler) System.Delegate.Combine(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<TodoBarHide_EventHandler>(ref this.ap, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<TodoBarHide_EventHandler>(ref this.todoBarHideHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
 			remove
 			{
-				TodoBarHide_EventHandler eventHandler = this.ap;
+				TodoBarHide_EventHandler eventHandler = this.todoBarHideHandler;
 				TodoBarHide_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					TodoBarHide_EventHandler newHandler = (TodoBarHide_EventHandler) System.Delegate.Remove(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<TodoBarHide_EventHandler>(ref this.ap, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<TodoBarHide_EventHandler>(ref this.todoBarHideHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
@@ -565,25 +565,25 @@ namespace FenveRa
 		{
 			add
 			{
-				TodoBarMinimize_EventHandler eventHandler = this.aq; 
+				TodoBarMinimize_EventHandler eventHandler = this.todoBarMinimizeHandler; 
 				TodoBarMinimize_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					TodoBarMinimize_EventHandler newHandler = (TodoBarMinimize_EventHandler) System.Delegate.Combine(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<TodoBarMinimize_EventHandler>(ref this.aq, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<TodoBarMinimize_EventHandler>(ref this.todoBarMinimizeHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
 			remove
 			{
-				TodoBarMinimize_EventHandler eventHandler = this.aq;
+				TodoBarMinimize_EventHandler eventHandler = this.todoBarMinimizeHandler;
 				TodoBarMinimize_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					TodoBarMinimize_EventHandler newHandler = (TodoBarMinimize_EventHandler) System.Delegate.Remove(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<TodoBarMinimize_EventHandler>(ref this.aq, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<TodoBarMinimize_EventHandler>(ref this.todoBarMinimizeHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
@@ -595,25 +595,25 @@ namespace FenveRa
 		{
 			add
 			{
-				TodoBarShow_EventHandler eventHandler = this.ar; 
+				TodoBarShow_EventHandler eventHandler = this.todoBarShowHandler; 
 				TodoBarShow_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					TodoBarShow_EventHandler newHandler = (TodoBarShow_EventHandler) System.Delegate.Combine(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<TodoBarShow_EventHandler>(ref this.ar, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<TodoBarShow_EventHandler>(ref this.todoBarShowHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
 			remove
 			{
-				TodoBarShow_EventHandler eventHandler = this.ar;
+				TodoBarShow_EventHandler eventHandler = this.todoBarShowHandler;
 				TodoBarShow_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					TodoBarShow_EventHandler newHandler = (TodoBarShow_EventHandler) System.Delegate.Remove(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<TodoBarShow_EventHandler>(ref this.ar, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<TodoBarShow_EventHandler>(ref this.todoBarShowHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
@@ -629,25 +629,25 @@ namespace FenveRa
 		{
 			add
 			{
-				Error_EventHandler eventHandler = this.at; 
+				Error_EventHandler eventHandler = this.errorHandler; 
 				Error_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					Error_EventHandler newHandler = (Error_EventHandler) System.Delegate.Combine(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<Error_EventHandler>(ref this.at, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<Error_EventHandler>(ref this.errorHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}
 			remove
 			{
-				Error_EventHandler eventHandler = this.at;
+				Error_EventHandler eventHandler = this.errorHandler;
 				Error_EventHandler prevHandler;
 				do
 				{
 					prevHandler = eventHandler;
 					Error_EventHandler newHandler = (Error_EventHandler) System.Delegate.Remove(prevHandler, value);
-					eventHandler = System.Threading.Interlocked.CompareExchange<Error_EventHandler>(ref this.at, newHandler, prevHandler);
+					eventHandler = System.Threading.Interlocked.CompareExchange<Error_EventHandler>(ref this.errorHandler, newHandler, prevHandler);
 				}
 				while ((object) eventHandler != (object) prevHandler);
 			}

@@ -134,8 +134,8 @@ namespace FenveRa
 		
 		internal event ExplorerActivate_EventHandler OnExplorerActivate
 		{
-			add { this.ac += value; }
-			remove { this.ac -= value; }
+			add { this.explorerActivateHandler += value; }
+			remove { this.explorerActivateHandler -= value; }
 		}
 		
 		/// <summary>
@@ -167,8 +167,8 @@ namespace FenveRa
 		[Description("Occurs before an Outlook explorer goes to a new folder, either as a result of user action or through program code.")]
 		public event FenveRaManager.BeforeFolderSwitchEx_EventHandler OBDELIXBeforeFolderSwitchEx
 		{
-			add { this.ad += value; }
-			remove { this.ad -= value; }
+			add { this.beforeFolderSwitchExHandler += value; }
+			remove { this.beforeFolderSwitchExHandler -= value; }
 		}
 		
 		/// <summary>
@@ -181,8 +181,8 @@ namespace FenveRa
 		[Category("Add-in Express")]
 		public event FenveRaManager.FolderSwitch_EventHandler OBDELIXFolderSwitch
 		{
-			add { this.ae += value; }
-			remove { this.ae -= value; }
+			add { this.folderSwitchHandler += value; }
+			remove { this.folderSwitchHandler -= value; }
 		}
 
 		/// <summary>

@@ -246,13 +246,13 @@ namespace FenveRa
 				DeleteFormsForAbsentInspectors();
 				// An exception from the handler is reported here, so the rest of the method still
 				// runs.
-				if (ah != null)
+				if (newInspectorHandler != null)
 				{
 					try
 					{
 						using (new OBDELIXEventRaising("OBDELIXNewInspector", EventOptions.LockRegionState))
 						{
-							ah(InspectorArgs.InspectorObj);
+							newInspectorHandler(InspectorArgs.InspectorObj);
 						}
 					}
 					catch (Exception ex)
@@ -491,12 +491,12 @@ namespace FenveRa
 		internal void DoExplorerActivate(object sender)
 		{
 			Log.AddMessage("DoExplorerActivate");
-			if (ac != null)
+			if (explorerActivateHandler != null)
 			{
 				try
 				{
 					Log.AddMessage("Before OnExplorerActivate");
-					ac(this);
+					explorerActivateHandler(this);
 					Log.AddMessage("After OnExplorerActivate");
 				}
 				catch (Exception ex)
@@ -821,7 +821,7 @@ namespace FenveRa
 					{
 						ObdelixLockWindowUpdate(IntPtr.Zero);
 					}
-					if (ad != null)
+					if (beforeFolderSwitchExHandler != null)
 					{
 						// The handler receives both the old and new folder. Its exceptions are
 						// reported without stopping the web-view processing that follows.
@@ -831,7 +831,7 @@ namespace FenveRa
 							{
 								using (new OBDELIXEventRaising("OBDELIXBeforeFolderSwitchEx", EventOptions.LockRegionState))
 								{
-									ad(this, args);
+									beforeFolderSwitchExHandler(this, args);
 								}
 							}
 							catch (Exception ex)

@@ -11,23 +11,23 @@ namespace FenveRa
 	{
 		#region Event fields
 
-		private ExplorerActivate_EventHandler ac;
-		private BeforeFolderSwitchEx_EventHandler ad;
-		private FolderSwitch_EventHandler ae;
-		private FolderSwitchEx_EventHandler af;
-		private OnComponentInitialize_EventHandler ag;
-		private NewInspector_EventHandler ah;
-		private BeforeFormInstanceCreate_EventHandler ai;
-		private NavigationPaneHide_EventHandler aj;
-		private NavigationPaneMinimize_EventHandler ak;
-		private NavigationPaneShow_EventHandler al;
-		private ReadingPaneHide_EventHandler am;
-		private ReadingPaneShow_EventHandler an;
-		private ReadingPaneMove_EventHandler ao;
-		private TodoBarHide_EventHandler ap;
-		private TodoBarMinimize_EventHandler aq;
-		private TodoBarShow_EventHandler ar;
-		private Error_EventHandler at;
+		private ExplorerActivate_EventHandler explorerActivateHandler;
+		private BeforeFolderSwitchEx_EventHandler beforeFolderSwitchExHandler;
+		private FolderSwitch_EventHandler folderSwitchHandler;
+		private FolderSwitchEx_EventHandler folderSwitchExHandler;
+		private OnComponentInitialize_EventHandler onComponentInitializeHandler;
+		private NewInspector_EventHandler newInspectorHandler;
+		private BeforeFormInstanceCreate_EventHandler beforeFormInstanceCreateHandler;
+		private NavigationPaneHide_EventHandler navigationPaneHideHandler;
+		private NavigationPaneMinimize_EventHandler navigationPaneMinimizeHandler;
+		private NavigationPaneShow_EventHandler navigationPaneShowHandler;
+		private ReadingPaneHide_EventHandler readingPaneHideHandler;
+		private ReadingPaneShow_EventHandler readingPaneShowHandler;
+		private ReadingPaneMove_EventHandler readingPaneMoveHandler;
+		private TodoBarHide_EventHandler todoBarHideHandler;
+		private TodoBarMinimize_EventHandler todoBarMinimizeHandler;
+		private TodoBarShow_EventHandler todoBarShowHandler;
+		private Error_EventHandler errorHandler;
 
 		#endregion Event fields
 
@@ -54,13 +54,13 @@ namespace FenveRa
 		/// <summary>Handlers may cancel the creation or choose another form class.</summary>
 		private void RaiseOBDELIXBeforeFormInstanceCreate(BeforeFormInstanceCreateEventArgs e)
 		{
-			if (ai != null)
+			if (beforeFormInstanceCreateHandler != null)
 			{
 				try
 				{
 					using (new OBDELIXEventRaising("OBDELIXBeforeFormInstanceCreate", EventOptions.LockRegionState))
 					{
-						ai(this, e);
+						beforeFormInstanceCreateHandler(this, e);
 					}
 				}
 				catch (Exception ex)
@@ -87,7 +87,7 @@ namespace FenveRa
 			{
 				State.OutlookNewExplorerJustNowOccured = false;
 				bool showForm = true;
-				if (ae != null)
+				if (folderSwitchHandler != null)
 				{
 					using (FolderSwitchEventArgs args = new FolderSwitchEventArgs(ExplorerArgs.ExplorerObj,
 						OBDELIXOlCompatibilityVersion1.FindItemByFolder(this, ExplorerArgs.FolderObj), ExplorerArgs.FolderObj))
@@ -96,7 +96,7 @@ namespace FenveRa
 						{
 							using (new OBDELIXEventRaising("OBDELIXFolderSwitch", EventOptions.LockRegionState))
 							{
-								ae(this, args);
+								folderSwitchHandler(this, args);
 							}
 						}
 						catch (Exception ex)
@@ -106,7 +106,7 @@ namespace FenveRa
 						showForm = args.ShowForm;
 					}
 				}
-				if (af != null)
+				if (folderSwitchExHandler != null)
 				{
 					using (FolderSwitchExEventArgs args = new FolderSwitchExEventArgs(ExplorerArgs.ExplorerObj, ExplorerArgs.FolderObj, ExplorerArgs.ExplorerWindowHandle))
 					{
@@ -114,7 +114,7 @@ namespace FenveRa
 						{
 							using (new OBDELIXEventRaising("OBDELIXFolderSwitchEx", EventOptions.LockRegionState))
 							{
-								af(this, args);
+								folderSwitchExHandler(this, args);
 							}
 						}
 						catch (Exception ex)

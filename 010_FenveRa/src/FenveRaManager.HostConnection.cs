@@ -28,13 +28,13 @@ namespace FenveRa
             // Nothing is shown before add-in initialization has completed.
             if (!State.WasAddinInitialize)
                 return;
-			if (al != null)
+			if (navigationPaneShowHandler != null)
 			{
                 using (NavigationPaneShowEventArgs eventArgs = new NavigationPaneShowEventArgs(false))
 				{
                     using (new Extensions.OBDELIXEventRaising("OBDELIXNavigationPaneShow", Extensions.EventOptions.LockRegionState))
                     {
-                        al(this, eventArgs);
+                        navigationPaneShowHandler(this, eventArgs);
                     }
 				}
 			}
@@ -108,7 +108,7 @@ namespace FenveRa
 
 				Refresh10651066Layout(ExplorerArgs);
 
-				if (am != null)
+				if (readingPaneHideHandler != null)
 				{
                     using (ReadingPaneHideEventArgs eventArgs = new ReadingPaneHideEventArgs())
 					{
@@ -117,7 +117,7 @@ namespace FenveRa
 							Log.AddMessage("Before OBDELIXReadingPaneHide");
                             using (new Extensions.OBDELIXEventRaising("OBDELIXReadingPaneHide", Extensions.EventOptions.LockRegionState))
                             {
-                                am(this, eventArgs);
+                                readingPaneHideHandler(this, eventArgs);
                             }
 							Log.AddMessage("After OBDELIXReadingPaneHide");
 						}
@@ -140,7 +140,7 @@ namespace FenveRa
 
 		internal void RaiseTodoBarHideEvent()
 		{
-            if (ap != null)
+            if (todoBarHideHandler != null)
             {
             	using (var eventArgs = new TodoBarHideEventArgs())
                 {
@@ -148,7 +148,7 @@ namespace FenveRa
                     {
                         using (new Extensions.OBDELIXEventRaising("OBDELIXTodoBarHide", Extensions.EventOptions.LockRegionState))
                         {
-                            ap(this, eventArgs);
+                            todoBarHideHandler(this, eventArgs);
                         }
                     }
                     catch (Exception exc)
@@ -182,7 +182,7 @@ namespace FenveRa
 
 		internal void RaiseTodoBarMinimizeEvent()
 		{
-			if (aq != null)
+			if (todoBarMinimizeHandler != null)
 			{
 				using (TodoBarMinimizeEventArgs eventArgs = new TodoBarMinimizeEventArgs())
 				{
@@ -190,7 +190,7 @@ namespace FenveRa
 					{
                         using (new Extensions.OBDELIXEventRaising("OBDELIXTodoBarMinimize", Extensions.EventOptions.LockRegionState))
                         {
-                            aq(this, eventArgs);
+                            todoBarMinimizeHandler(this, eventArgs);
                         }
 					}
 					catch (Exception exc)
@@ -223,7 +223,7 @@ namespace FenveRa
 
 		internal void RaiseOBDELIXTodoBarShowEvent()
 		{
-			if (ar != null)
+			if (todoBarShowHandler != null)
 			{
 				using (TodoBarShowEventArgs eventArgs = new TodoBarShowEventArgs())
 				{
@@ -231,7 +231,7 @@ namespace FenveRa
 					{
                         using (new Extensions.OBDELIXEventRaising("OBDELIXTodoBarShow", Extensions.EventOptions.LockRegionState))
                         {
-                            ar(this, eventArgs);
+                            todoBarShowHandler(this, eventArgs);
                         }
 					}
 					catch (Exception exc)
@@ -282,7 +282,7 @@ namespace FenveRa
 				_readingPaneLayout = ExplorerArgs.ReadingPaneLayout;
 
 				Refresh10651066Layout(ExplorerArgs);
-				if (ao != null)
+				if (readingPaneMoveHandler != null)
 				{
                     using (ReadingPaneMoveEventArgs eventArgs = new ReadingPaneMoveEventArgs(ExplorerArgs.ReadingPaneLayout))
 					{
@@ -290,7 +290,7 @@ namespace FenveRa
 						{
                             using (new Extensions.OBDELIXEventRaising("OBDELIXReadingPaneMove", Extensions.EventOptions.LockRegionState))
                             {
-                                ao(this, eventArgs);
+                                readingPaneMoveHandler(this, eventArgs);
                             }
 						}
 						catch (Exception exc)

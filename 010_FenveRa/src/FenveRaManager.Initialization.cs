@@ -495,7 +495,7 @@ namespace FenveRa
 	                    // Forms that the handler adds to Items then get their stored layouts too.
 	                    LoadLayoutsFromRegistry();
 	
-	                    if (ag != null)
+	                    if (onComponentInitializeHandler != null)
 	                    {
 	                        try
 	                        {
@@ -503,7 +503,7 @@ namespace FenveRa
 	                            // exception there is reported but does not stop initialization.
 	                            using (new OBDELIXEventRaising("OnInitialize", EventOptions.LockRegionState))
 	                            {
-	                                ag();
+	                                onComponentInitializeHandler();
 	                            }
 	                        }
 	                        catch (Exception exc)

@@ -510,7 +510,7 @@ namespace FenveRa
 					return;
 				}
 
-				if (al != null)
+				if (navigationPaneShowHandler != null)
 				{	
 					// The handler call is wrapped so a subscriber exception is logged and the
 					// forms below are still shown.
@@ -521,7 +521,7 @@ namespace FenveRa
 							// The region state stays locked while subscribers run.
 							using (new OBDELIXEventRaising("OBDELIXNavigationPaneShow", EventOptions.LockRegionState))
 							{
-								al(this, e);
+								navigationPaneShowHandler(this, e);
 							}
 						}
 						catch (System.Exception Error)
@@ -556,13 +556,13 @@ namespace FenveRa
 
 		    // Unlike DoOutlookBarShow, a subscriber exception here is not caught and propagates to
 		    // the caller. The forms below are then not shown.
-		    if (al != null)
+		    if (navigationPaneShowHandler != null)
 		    {	
 			    using (NavigationPaneShowEventArgs e = new NavigationPaneShowEventArgs(false))
 			    {
 				    using (new OBDELIXEventRaising("OBDELIXNavigationPaneShow", EventOptions.LockRegionState))
 				    {
-					    al(this, e);
+					    navigationPaneShowHandler(this, e);
 				    }
 			    }
 		    }
@@ -640,7 +640,7 @@ namespace FenveRa
 				// pane position.
 				ExplorerArgs.ReadingPaneLayout = MoveReadingPaneWindowWatchObject.CurrentLayout((int)OutlookVersion, ReadingPaneHandle, MsoDockTopHandle);
 
-				if (an != null)
+				if (readingPaneShowHandler != null)
 				{	
 					using (ReadingPaneShowEventArgs e = new ReadingPaneShowEventArgs(ExplorerArgs.ReadingPaneLayout))
 					{
@@ -650,7 +650,7 @@ namespace FenveRa
 							// exceptions are logged so the forms are still shown.
 							using (new OBDELIXEventRaising("OBDELIXReadingPaneShow", EventOptions.LockRegionState))
 							{
-								an(this, e);
+								readingPaneShowHandler(this, e);
 							}
 						}
 						catch (System.Exception Error)
@@ -695,7 +695,7 @@ namespace FenveRa
 
 				HideContextedExplorerForms(ExplorerArgs, OBDELIXOlExplorerLayoutGroups.OutlookBar);
             
-				if (aj != null)
+				if (navigationPaneHideHandler != null)
 				{	
 					using (NavigationPaneHideEventArgs e = new NavigationPaneHideEventArgs(true))
 					{
@@ -703,7 +703,7 @@ namespace FenveRa
 						{
 							using (new OBDELIXEventRaising("OBDELIXNavigationPaneHide", EventOptions.LockRegionState))
 							{
-								aj(this, e);
+								navigationPaneHideHandler(this, e);
 							}
 						}
 						catch (System.Exception Error)
@@ -727,14 +727,14 @@ namespace FenveRa
 
 			HideContextedExplorerForms(ExplorerArgs, OBDELIXOlExplorerLayoutGroups.NavigationPane);
             
-			if (aj != null)
+			if (navigationPaneHideHandler != null)
 			{	
 				using (NavigationPaneHideEventArgs e = new NavigationPaneHideEventArgs(false))
 				{
 					// Subscriber exceptions are not caught here and propagate to the caller.
 					using (new OBDELIXEventRaising("OBDELIXNavigationPaneHide", EventOptions.LockRegionState))
 					{
-						aj(this, e);
+						navigationPaneHideHandler(this, e);
 					}
 				}
 			}
@@ -751,13 +751,13 @@ namespace FenveRa
 
 			HideContextedExplorerForms(ExplorerArgs, OBDELIXOlExplorerLayoutGroups.NavigationPane);
             
-			if (aj != null)
+			if (navigationPaneHideHandler != null)
 			{	
 				using (NavigationPaneHideEventArgs e = new NavigationPaneHideEventArgs(false))
 				{
 					using (new OBDELIXEventRaising("OBDELIXNavigationPaneHide", EventOptions.LockRegionState))
 					{
-						aj(this, e);
+						navigationPaneHideHandler(this, e);
 					}
 				}
 			}
@@ -776,7 +776,7 @@ namespace FenveRa
 
 				HideContextedExplorerForms(ExplorerArgs, OBDELIXOlExplorerLayoutGroups.NavigationPane);
             
-				if (ak != null)
+				if (navigationPaneMinimizeHandler != null)
 				{	
 					using (NavigationPaneMinimizeEventArgs e = new NavigationPaneMinimizeEventArgs())
 					{
@@ -784,7 +784,7 @@ namespace FenveRa
 						{
 							using (new OBDELIXEventRaising("OBDELIXNavigationPaneMinimize", EventOptions.LockRegionState))
 							{
-								ak(this, e);
+								navigationPaneMinimizeHandler(this, e);
 							}
 						}
 						catch (System.Exception Error)

@@ -383,24 +383,6 @@ namespace FenveRa
         private OBDELIXOlFormsCollection items;
         private OBDELIXOlVisualStyle visualStyle;
 
-        private ExplorerActivate_EventHandler explorerActivateHandler;
-        private BeforeFolderSwitchEx_EventHandler beforeFolderSwitchExHandler;
-        private FolderSwitch_EventHandler folderSwitchHandler;
-        private FolderSwitchEx_EventHandler folderSwitchExHandler;
-        private OnComponentInitialize_EventHandler onComponentInitializeHandler;
-        private NewInspector_EventHandler newInspectorHandler;
-        private BeforeFormInstanceCreate_EventHandler beforeFormInstanceCreateHandler;
-        private NavigationPaneHide_EventHandler navigationPaneHideHandler;
-        private NavigationPaneMinimize_EventHandler navigationPaneMinimizeHandler;
-        private NavigationPaneShow_EventHandler navigationPaneShowHandler;
-        private ReadingPaneHide_EventHandler readingPaneHideHandler;
-        private ReadingPaneShow_EventHandler readingPaneShowHandler;
-        private ReadingPaneMove_EventHandler readingPaneMoveHandler;
-        private TodoBarHide_EventHandler todoBarHideHandler;
-        private TodoBarMinimize_EventHandler todoBarMinimizeHandler;
-        private TodoBarShow_EventHandler todoBarShowHandler;
-        private Error_EventHandler errorHandler;
-
         
         internal object ctpFactory
         {
@@ -512,13 +494,13 @@ namespace FenveRa
 
             using (ErrorEventArgs ea = new ErrorEventArgs(e))
             {
-                if (at != null)
+                if (errorHandler != null)
                 {
                     // The handler runs inside an event-raising scope with LockRegionState, so
                     // region state stays fixed while user code handles the error.
                     using (new OBDELIXEventRaising("OnError", EventOptions.LockRegionState))
                     {
-                        at(this, ea);
+                        errorHandler(this, ea);
                     }
                 }
                 if (!ea.Handled)
