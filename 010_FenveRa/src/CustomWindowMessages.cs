@@ -962,23 +962,23 @@ namespace FenveRa
 			}
 			if (this.handleFinder == null)
 				return;
-			VisibleState undoVisibleState = this.visibleState;
+			VisibleState previousVisibleState = this.visibleState;
 			// While the state is Unknown, the handle is looked up before any window text is read.
 			if (this.visibleState == VisibleState.Unknown)
 			{
 				_windowHandle = this.handleFinder.GetAppWindowHandle(this.hostVersion, this.itemType, this.hostHandle);
 			}
 
-			string msgTxt = WindowsAPI.GetWindowText(_windowHandle);
+			string windowText = WindowsAPI.GetWindowText(_windowHandle);
 			// A window whose text is not "Envelope" counts as stale or wrong, so it is looked up
 			// again. A zero handle also lands here and gets a fresh lookup each run.
-			if(!Globals.CompareOBDELIXStrings(msgTxt, "Envelope"))
+			if(!Globals.CompareOBDELIXStrings(windowText, "Envelope"))
 				_windowHandle = this.handleFinder.GetAppWindowHandle(this.hostVersion, this.itemType, this.hostHandle);
 			
 			// A lost handle is still handled when the window was last seen visible. Visibility of
 			// a zero handle comes out Unvisible, which sends the On message for the window that
 			// vanished.
-			if (_windowHandle != IntPtr.Zero || (undoVisibleState == VisibleState.Visible && _windowHandle == IntPtr.Zero))
+			if (_windowHandle != IntPtr.Zero || (previousVisibleState == VisibleState.Visible && _windowHandle == IntPtr.Zero))
 			{
 				VisibleState currentVisibleState = this.GetVisibleState(_windowHandle, this.hostHandle, this.hostVersion, this.itemType);
 
@@ -999,7 +999,7 @@ namespace FenveRa
 						case VisibleState.Unvisible:
 							// Unknown to Unvisible sends nothing. Only a real hide of a window
 							// that had been seen visible does.
-							if (undoVisibleState == VisibleState.Visible)
+							if (previousVisibleState == VisibleState.Visible)
 							{
 								Log.AddMessage("WordInspectorPreviewWatchObject.previewOnMessage.SendMessage");
 								int result2 = (int)this.previewOnMessage.SendMessageSync(this.hostHandle, (IntPtr)this.itemType, FenveRa.Mutexes.ADXOLWatchEngineSendMessage, WatchEngineIsHook);

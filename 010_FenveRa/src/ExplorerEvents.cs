@@ -95,27 +95,29 @@ namespace FenveRa
             {
                 using (Mutexes.GetOutlookEventInstance("IExplorerEvents.BeforeFolderSwitch"))
                 {
-                    // e describes the explorer as it is now. v is built with newFolder, the folder
-                    // being switched to. Both use the FolderEvent context.
-                    OBDELIXOlExplorerArguments e = new OBDELIXOlExplorerArguments(owner.Owner, _Explorer, OBDELIXOlCodeContext.FolderEvent);
-                    OBDELIXOlExplorerArguments v = OBDELIXOlExplorerArguments.NewWithFolder(owner.Owner, _Explorer, newFolder, OBDELIXOlCodeContext.FolderEvent);
+                    // explorerArgs describes the explorer as it is now. newFolderExplorerArgs is
+                    // built with newFolder, the folder being switched to. Both use the FolderEvent
+                    // context.
+                    OBDELIXOlExplorerArguments explorerArgs = new OBDELIXOlExplorerArguments(owner.Owner, _Explorer, OBDELIXOlCodeContext.FolderEvent);
+                    OBDELIXOlExplorerArguments newFolderExplorerArgs = OBDELIXOlExplorerArguments.NewWithFolder(owner.Owner, _Explorer, newFolder, OBDELIXOlCodeContext.FolderEvent);
 
                     try
                     {
-                        FormsManager.DoExplorerBeforeFolderSwitch(e, v);
+                        FormsManager.DoExplorerBeforeFolderSwitch(explorerArgs, newFolderExplorerArgs);
                     }
                     finally
                     {
                         // Both argument objects are disposed whether or not the forms manager
                         // throws.
-                        e.Dispose();
-                        e = null;
-                        v.Dispose();
-                        v = null;
+                        explorerArgs.Dispose();
+                        explorerArgs = null;
+                        newFolderExplorerArgs.Dispose();
+                        newFolderExplorerArgs = null;
                     }
                     // This runs only when the forms manager call returns normally. If it throws,
-                    // the catch runs and newFolder is not released here. When it does run, v,
-                    // which was built from newFolder, has already been disposed.
+                    // the catch runs and newFolder is not released here. When it does run,
+                    // newFolderExplorerArgs, which was built from newFolder, has already been
+                    // disposed.
                     Globals.ReleaseComObject(newFolder);
                 }
             }
@@ -339,23 +341,23 @@ namespace FenveRa
             {
                 using (Mutexes.GetOutlookEventInstance("Event IExplorerEvents_10.BeforeFolderSwitch"))
                 {
-                    OBDELIXOlExplorerArguments e = new OBDELIXOlExplorerArguments(owner.Owner, _Explorer, OBDELIXOlCodeContext.FolderEvent);
-                    OBDELIXOlExplorerArguments v = OBDELIXOlExplorerArguments.NewWithFolder(owner.Owner, _Explorer, newFolder, OBDELIXOlCodeContext.FolderEvent);
+                    OBDELIXOlExplorerArguments explorerArgs = new OBDELIXOlExplorerArguments(owner.Owner, _Explorer, OBDELIXOlCodeContext.FolderEvent);
+                    OBDELIXOlExplorerArguments newFolderExplorerArgs = OBDELIXOlExplorerArguments.NewWithFolder(owner.Owner, _Explorer, newFolder, OBDELIXOlCodeContext.FolderEvent);
 
                     try
                     {
-                        FormsManager.DoExplorerBeforeFolderSwitch(e, v);
+                        FormsManager.DoExplorerBeforeFolderSwitch(explorerArgs, newFolderExplorerArgs);
 
                         // This runs only when the forms manager call returns normally, and before
-                        // the finally disposes e and v.
+                        // the finally disposes explorerArgs and newFolderExplorerArgs.
                         Globals.ReleaseComObject(newFolder);
                     }
                     finally
                     {
-                        e.Dispose();
-                        e = null;
-                        v.Dispose();
-                        v = null;
+                        explorerArgs.Dispose();
+                        explorerArgs = null;
+                        newFolderExplorerArgs.Dispose();
+                        newFolderExplorerArgs = null;
                     }
                 }
             }

@@ -817,18 +817,18 @@ namespace FenveRa
 					    // An inspector already open at startup raised no NewInspector event, so it
 					    // is fed to the sink by hand; a failure to read ActiveInspector is
 					    // ignored.
-					    object ActiveInspectorHandle = null;
+					    object ActiveInspectorObj = null;
 					    try
 					    {
-						    ActiveInspectorHandle = OutlookApplication.GetType().InvokeMember("ActiveInspector",
+						    ActiveInspectorObj = OutlookApplication.GetType().InvokeMember("ActiveInspector",
 								BindingFlags.GetProperty, null, OutlookApplication, null);
 					    }
 					    catch
 					    {
 					    }
-					    if (ActiveInspectorHandle != null)
+					    if (ActiveInspectorObj != null)
 					    {
-						    ((IInspectorsEvents)inspectorsEvents).NewInspector(ActiveInspectorHandle);
+						    ((IInspectorsEvents)inspectorsEvents).NewInspector(ActiveInspectorObj);
 					    }
                     }
                 }

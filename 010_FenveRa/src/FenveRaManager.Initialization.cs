@@ -140,13 +140,13 @@ namespace FenveRa
 			{
 				if (_progIDValue == string.Empty)
 				{
-					string JalnoVexAssemblyCodeBase = vstoAddin.GetType().Assembly.CodeBase;
+					string VSTOAssemblyCodeBase = vstoAddin.GetType().Assembly.CodeBase;
 					// The code base is a file URI. Dropping the scheme and escaping '#' as "%23"
 					// lets it be compared with the manifest path, which is changed in the same way
 					// below.
-					JalnoVexAssemblyCodeBase = JalnoVexAssemblyCodeBase.Replace("file:///", string.Empty);
-  					JalnoVexAssemblyCodeBase = System.IO.Path.GetDirectoryName(JalnoVexAssemblyCodeBase);
-  					JalnoVexAssemblyCodeBase = JalnoVexAssemblyCodeBase.Replace("#", "%23");
+					VSTOAssemblyCodeBase = VSTOAssemblyCodeBase.Replace("file:///", string.Empty);
+  					VSTOAssemblyCodeBase = System.IO.Path.GetDirectoryName(VSTOAssemblyCodeBase);
+  					VSTOAssemblyCodeBase = VSTOAssemblyCodeBase.Replace("#", "%23");
   					
 			        // Each OpenSubKey call in this chain returns null if the key is missing, and
 			        // the next call then throws. The outer catch turns that into an empty result.
@@ -182,7 +182,7 @@ namespace FenveRa
 									  			// The first add-in key whose manifest folder matches
 									  			// becomes the ProgID. If nothing matches, the result
 									  			// is an empty string.
-									  			if (Globals.CompareOBDELIXStrings(JalnoVexAssemblyCodeBase, s))
+									  			if (Globals.CompareOBDELIXStrings(VSTOAssemblyCodeBase, s))
 									  			{
 									  				result = addinKeys[i];
 									  				break; //for
@@ -213,34 +213,34 @@ namespace FenveRa
 			Log.AddMessage("LoadDefaultFoldersEntryIDFromRegistry");
 			Log.AddIndent();  	
 			
-			Microsoft.Win32.RegistryKey k1 = null;
-			Microsoft.Win32.RegistryKey k2 = null;
-			Microsoft.Win32.RegistryKey k3 = null;
+			Microsoft.Win32.RegistryKey addinKey = null;
+			Microsoft.Win32.RegistryKey formsKey = null;
+			Microsoft.Win32.RegistryKey excludedFoldersKey = null;
 			
 			try {
 				string s = RegistryKey;
-				k1 = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(s, true);
-				if (k1 == null) {
+				addinKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(s, true);
+				if (addinKey == null) {
 					// If the add-in's own key is missing, it is created under VSTOUserData. When
-					// the parent key is missing, k1 is null here and the outer catch only logs a
+					// the parent key is missing, addinKey is null here and the outer catch only logs a
 					// warning.
-					k1 = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(GetVSTORegKey(string.Empty), true);  //Software\Microsoft\Office\Common\VSTOUserData\
+					addinKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(GetVSTORegKey(string.Empty), true);  //Software\Microsoft\Office\Common\VSTOUserData\
 					// The key that was opened first is replaced here without being closed. Only
 					// the created subkey is closed in finally.
-					k1 = k1.CreateSubKey(GetVSTOProgID());
+					addinKey = addinKey.CreateSubKey(GetVSTOProgID());
 				}
 				
-				if (k1 != null) {	
-					k2 = k1.OpenSubKey(Globals.ADXOLForm(false), true);
-					if (k2 != null) {		
-						k3 = k2.OpenSubKey(Globals.FoldersForExcludingFromUseWebViewPaneLayout, true);
-						if (k3 != null) {
-                            string[] valueNames = k3.GetValueNames();			
+				if (addinKey != null) {	
+					formsKey = addinKey.OpenSubKey(Globals.ADXOLForm(false), true);
+					if (formsKey != null) {		
+						excludedFoldersKey = formsKey.OpenSubKey(Globals.FoldersForExcludingFromUseWebViewPaneLayout, true);
+						if (excludedFoldersKey != null) {
+                            string[] valueNames = excludedFoldersKey.GetValueNames();			
 							for (int i = 0; i < valueNames.Length; i++) {														
 								// Value names are matched through CompareOBDELIXStrings. Values
 								// with other names are ignored.
 								if (Globals.CompareOBDELIXStrings(valueNames[i], Globals.PublicFolders)) {
-									string publicFoldersEntryID = Convert.ToString(k3.GetValue(valueNames[i]));
+									string publicFoldersEntryID = Convert.ToString(excludedFoldersKey.GetValue(valueNames[i]));
 									// A temporary ID is not reused. The flag stays false, so the
 									// property getter asks Outlook for the folder again.
 									if (! IsTemporaryEntryID(publicFoldersEntryID)) {								
@@ -256,7 +256,7 @@ namespace FenveRa
 			                    		Log.AddWarning("PublicFoldersEntryID from Registry is Temporary: " + publicFoldersEntryID);
 			                    	}
 			                    } else if (Globals.CompareOBDELIXStrings(valueNames[i], Globals.PublicFoldersAllPublicFolders)) {
-			                    	string publicFoldersAllPublicFoldersEntryID = Convert.ToString(k3.GetValue(valueNames[i]));
+			                    	string publicFoldersAllPublicFoldersEntryID = Convert.ToString(excludedFoldersKey.GetValue(valueNames[i]));
 									if (! IsTemporaryEntryID(publicFoldersAllPublicFoldersEntryID)) {
 				                    	_publicFoldersAllPublicFoldersEntryID = publicFoldersAllPublicFoldersEntryID;
 				                    	wasGettingpublicFoldersAllPublicFoldersObj = true;
@@ -265,7 +265,7 @@ namespace FenveRa
 			                    		Log.AddWarning("PublicFoldersAllPublicFoldersEntryID from Registry is Temporary: " + publicFoldersAllPublicFoldersEntryID);
 			                    	}
 			                    } else if (Globals.CompareOBDELIXStrings(valueNames[i], Globals.FolderSyncIssues)) {
-			                    	string folderSyncIssuesEntryID = Convert.ToString(k3.GetValue(valueNames[i]));
+			                    	string folderSyncIssuesEntryID = Convert.ToString(excludedFoldersKey.GetValue(valueNames[i]));
 									if (! IsTemporaryEntryID(folderSyncIssuesEntryID)) {
 				                    	_folderSyncIssuesEntryID = folderSyncIssuesEntryID;
 				                    	wasGettingfolderSyncIssuesObj = true;
@@ -283,9 +283,9 @@ namespace FenveRa
 			} finally {
 				Log.RemoveIndent();
 				// All three keys are closed even when loading failed partway through.
-				if (k1 != null) { k1.Close(); }
-				if (k3 != null) { k3.Close(); }
-				if (k2 != null) { k2.Close(); }
+				if (addinKey != null) { addinKey.Close(); }
+				if (excludedFoldersKey != null) { excludedFoldersKey.Close(); }
+				if (formsKey != null) { formsKey.Close(); }
 			}
 		}
 		
@@ -293,9 +293,9 @@ namespace FenveRa
 		{
 			Log.AddMessage("SaveDefaultFoldersEntryIDToRegistry");
 			
-			Microsoft.Win32.RegistryKey k1 = null;
-			Microsoft.Win32.RegistryKey k2 = null;
-			Microsoft.Win32.RegistryKey k3 = null;
+			Microsoft.Win32.RegistryKey addinKey = null;
+			Microsoft.Win32.RegistryKey formsKey = null;
+			Microsoft.Win32.RegistryKey excludedFoldersKey = null;
 
             // RegistryKey is computed outside the try block, so an error while finding the ProgID
             // reaches the caller.
@@ -303,29 +303,29 @@ namespace FenveRa
 			try {
 				// Nothing is saved when the add-in key does not exist. Loading is what creates
 				// that key.
-				k1 = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(s, true);
-				if (k1 != null) {
-					k2 = k1.CreateSubKey(Globals.ADXOLForm(false));
-					if (k2 != null) {
-						k3 = k2.CreateSubKey(Globals.FoldersForExcludingFromUseWebViewPaneLayout);
-						if (k3 != null) {
+				addinKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(s, true);
+				if (addinKey != null) {
+					formsKey = addinKey.CreateSubKey(Globals.ADXOLForm(false));
+					if (formsKey != null) {
+						excludedFoldersKey = formsKey.CreateSubKey(Globals.FoldersForExcludingFromUseWebViewPaneLayout);
+						if (excludedFoldersKey != null) {
 							// Empty IDs are never written, so a value stored earlier is kept.
 							if (PublicFoldersEntryID.Length > 0) {
-								k3.SetValue(Globals.PublicFolders, PublicFoldersEntryID);
+								excludedFoldersKey.SetValue(Globals.PublicFolders, PublicFoldersEntryID);
 							}
 							if (PublicFoldersAllPublicFoldersEntryID.Length > 0) {
-								k3.SetValue(Globals.PublicFoldersAllPublicFolders, PublicFoldersAllPublicFoldersEntryID);
+								excludedFoldersKey.SetValue(Globals.PublicFoldersAllPublicFolders, PublicFoldersAllPublicFoldersEntryID);
 							}
 							if (FolderSyncIssuesEntryID.Length > 0) {
-								k3.SetValue(Globals.FolderSyncIssues, FolderSyncIssuesEntryID);
+								excludedFoldersKey.SetValue(Globals.FolderSyncIssues, FolderSyncIssuesEntryID);
 							}
 						}
 					}
 				}
 			} finally {
-				if (k1 != null) { k1.Close(); }
-				if (k3 != null) { k3.Close(); }
-				if (k2 != null) { k2.Close(); }
+				if (addinKey != null) { addinKey.Close(); }
+				if (excludedFoldersKey != null) { excludedFoldersKey.Close(); }
+				if (formsKey != null) { formsKey.Close(); }
 			}
 		}
 		
@@ -737,8 +737,8 @@ namespace FenveRa
 		{
 			// A web view window exists when the explorer has an Internet Explorer server child
 			// window.
-			nint obdelixKernelWindow = Utils.GetInternetExplorerServerWindow((int)OutlookVersion, ExplorerArgs.ExplorerWindowHandle);
-			return (obdelixKernelWindow != IntPtr.Zero);
+			nint webViewWindow = Utils.GetInternetExplorerServerWindow((int)OutlookVersion, ExplorerArgs.ExplorerWindowHandle);
+			return (webViewWindow != IntPtr.Zero);
 		}
 
         private bool ExistsServiceForm(nint WindowHandle)

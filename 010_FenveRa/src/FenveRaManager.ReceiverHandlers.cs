@@ -738,7 +738,7 @@ namespace FenveRa
         /// the bottom subpane, 1 the inspector region or complete replacement, 2 left, 3 right and
         /// 4 top. The slots are cleared first so stale forms are not shown again.
         /// </summary>
-        private void SaveActiveInspectorFormsCase693(OBDELIXOlForm[] activeInspectorForms, OBDELIXOlInspectorArguments InspectorArgs)
+        private void SaveActiveInspectorForms(OBDELIXOlForm[] activeInspectorForms, OBDELIXOlInspectorArguments InspectorArgs)
         {
             int i;
             for (i = 0; (i <= activeInspectorForms.Length - 1); i++)
@@ -781,7 +781,7 @@ namespace FenveRa
         /// Shows the saved forms again in slot order. The RefreshInspectorTab cause and the false
         /// flag are passed for each form.
         /// </summary>
-        private void ShowActiveInspectorFormsCase693(OBDELIXOlForm[] activeInspectorForms, OBDELIXOlInspectorArguments InspectorArgs)
+        private void ShowActiveInspectorForms(OBDELIXOlForm[] activeInspectorForms, OBDELIXOlInspectorArguments InspectorArgs)
         {
             int i;
             for (i = 0; (i <= activeInspectorForms.Length - 1); i++)
@@ -865,10 +865,10 @@ namespace FenveRa
                                 // because hiding clears their active state. Only then are all
                                 // forms on the old window hidden. The saved forms are shown before
                                 // the general window show restores the rest.
-                                SaveActiveInspectorFormsCase693(ActiveInspectorForms, InspectorArgs);
+                                SaveActiveInspectorForms(ActiveInspectorForms, InspectorArgs);
                                 HideAllFormsInAllAddins(OldWindowHandle);
                                 DoInspectorWindowHide(InspectorArgs);
-                                ShowActiveInspectorFormsCase693(ActiveInspectorForms, InspectorArgs);
+                                ShowActiveInspectorForms(ActiveInspectorForms, InspectorArgs);
                                 DoInspectorWindowShow(InspectorArgs, OBDELIXOlCauseInspectorFormShowing.RefreshInspectorTab);
                             }
                         }

@@ -131,10 +131,10 @@ namespace FenveRa
                         {
                             // Each parent key is closed as soon as its child is open, so only the
                             // returned key stays open and the caller must close it.
-                            RegistryKey kk = res;
-                            res = kk.OpenSubKey(s[i], true);
-                            if (res == null) res = kk.CreateSubKey(s[i]);
-                            if (kk != null) kk.Close();
+                            RegistryKey parentKey = res;
+                            res = parentKey.OpenSubKey(s[i], true);
+                            if (res == null) res = parentKey.CreateSubKey(s[i]);
+                            if (parentKey != null) parentKey.Close();
                         }
                         else return null;
                     }

@@ -243,19 +243,19 @@ namespace FenveRa
             System.IntPtr HReadWindow = AFormsManager.outlookHandleFinder.GetAppWindowHandle((int)AFormsManager.OutlookVersion,
                                                                                              10,
                                                                                              ExplorerWindowHandle);
-            System.IntPtr HPreReadWindow = IntPtr.Zero;
+            System.IntPtr MsoDockTopHandle = IntPtr.Zero;
             // The dock window is only looked up for versions 14 and above; older ones pass
             // IntPtr.Zero.
             if ((int)AFormsManager.OutlookVersion >= 14)
             {
-                HPreReadWindow = AFormsManager.outlookHandleFinder.GetMsoDockTopWindowHandle((int)AFormsManager.OutlookVersion,
-                                                                                              ExplorerWindowHandle);
+                MsoDockTopHandle = AFormsManager.outlookHandleFinder.GetMsoDockTopWindowHandle((int)AFormsManager.OutlookVersion,
+                                                                                                ExplorerWindowHandle);
             }
             else
             {
-                HPreReadWindow = IntPtr.Zero;
+                MsoDockTopHandle = IntPtr.Zero;
             }
-            this.ReadingPaneLayout = MoveReadingPaneWindowWatchObject.CurrentLayout((int)AFormsManager.OutlookVersion, HReadWindow, HPreReadWindow);
+            this.ReadingPaneLayout = MoveReadingPaneWindowWatchObject.CurrentLayout((int)AFormsManager.OutlookVersion, HReadWindow, MsoDockTopHandle);
         }
         #endregion additionalProperties
         #region get/set

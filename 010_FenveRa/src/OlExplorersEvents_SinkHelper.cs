@@ -327,10 +327,10 @@ namespace FenveRa
                 // event can already find it in the list.
                 RegisterExplorer(explorer);
 
-                using (OBDELIXOlExplorerArguments olcode = new OBDELIXOlExplorerArguments(owner, 
+                using (OBDELIXOlExplorerArguments explorerArgs = new OBDELIXOlExplorerArguments(owner, 
                     explorer, OBDELIXOlCodeContext.NewExplorer))
                 {
-                    owner.DoExplorerNew(olcode);
+                    owner.DoExplorerNew(explorerArgs);
                 }
             }
             catch (Exception e)
@@ -350,17 +350,17 @@ namespace FenveRa
             {
                 if (owner != null)
                 {
-                    using (OBDELIXOlExplorerArguments olcode = new OBDELIXOlExplorerArguments(owner,
+                    using (OBDELIXOlExplorerArguments explorerArgs = new OBDELIXOlExplorerArguments(owner,
                         expl._Explorer, OBDELIXOlCodeContext.ExplorerClose))
                     {
-                        FormsManager.DoExplorerClose(olcode);
+                        FormsManager.DoExplorerClose(explorerArgs);
 
                         // The explorer is removed from the list after the close notification and
                         // before the search windows are deleted. Its arguments stay valid inside
                         // the using block.
                         UnregisterExplorer(expl);
 
-                        FormsManager.DeleteExplorerWindowsForSearching(olcode);
+                        FormsManager.DeleteExplorerWindowsForSearching(explorerArgs);
                     }
                 }
             }

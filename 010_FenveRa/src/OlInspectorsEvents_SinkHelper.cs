@@ -145,14 +145,14 @@ namespace FenveRa {
 					Log.AddWarning("InspectorObj == null");
 					return null; 
 				}
-				IntPtr mdHandle = IntPtr.Zero;
+				IntPtr inspectorWindowHandle = IntPtr.Zero;
 
 				try { 
 					// Retries with the last argument true when the first lookup finds no window;
 					// the handle may still be zero and registration goes on.
-					mdHandle = OutlookUtils.GetNewInspectorWindowHandle(InspectorObj, this.Owner.OutlookVersion, false);
-					if (mdHandle == IntPtr.Zero) { 
-					  mdHandle = OutlookUtils.GetNewInspectorWindowHandle(InspectorObj, this.Owner.OutlookVersion, true);
+					inspectorWindowHandle = OutlookUtils.GetNewInspectorWindowHandle(InspectorObj, this.Owner.OutlookVersion, false);
+					if (inspectorWindowHandle == IntPtr.Zero) { 
+					  inspectorWindowHandle = OutlookUtils.GetNewInspectorWindowHandle(InspectorObj, this.Owner.OutlookVersion, true);
 					}
 				} 
 				catch(Exception ex) { Log.AddWarning(ex.Message); }
@@ -212,7 +212,7 @@ namespace FenveRa {
 					else inspProcessor = new OlInspectorEvents_SinkHelper(this, outsideNotWordInspector);
 					// Only connected handlers enter InspectorList, which RemoveConnection later
 					// walks; a failed one is disposed here.
-					if (inspProcessor.ConnectTo(InspectorObj, mdHandle))
+					if (inspProcessor.ConnectTo(InspectorObj, inspectorWindowHandle))
 					{ 
 						InspectorList.Add(inspProcessor);
 					}

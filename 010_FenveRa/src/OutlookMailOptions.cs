@@ -58,11 +58,11 @@ namespace FenveRa
                     try
                     {
                         // A missing value converts to 0, which reads as the non-Word editor.
-                        Int32 nn = Convert.ToInt32(outlookMailOptionsKey.GetValue(EditorPreferenceValue));
+                        Int32 editorPreference = Convert.ToInt32(outlookMailOptionsKey.GetValue(EditorPreferenceValue));
                         Int32 editor;
                         Int32 format;
 
-                        ParseEditorPreference(nn, out editor, out format);
+                        ParseEditorPreference(editorPreference, out editor, out format);
 
                         return (editor == 1); // Word editor
                     }
@@ -90,12 +90,12 @@ namespace FenveRa
                 {
                     try
                     {
-                        Int32 nn = Convert.ToInt32(outlookMailOptionsKey.GetValue(EditorPreferenceValue));
+                        Int32 editorPreference = Convert.ToInt32(outlookMailOptionsKey.GetValue(EditorPreferenceValue));
                         Int32 editor;
                         Int32 format;
 
                         // The stored format is kept, so only the editor half changes.
-                        ParseEditorPreference(nn, out editor, out format);
+                        ParseEditorPreference(editorPreference, out editor, out format);
 
                         if (value)
                         {
@@ -132,9 +132,9 @@ namespace FenveRa
 
                 try
                 {
-                    Int32 nn = Convert.ToInt32(outlookMailOptionsKey.GetValue(UseWordMailValue));
+                    Int32 useWordMail = Convert.ToInt32(outlookMailOptionsKey.GetValue(UseWordMailValue));
 
-                    return nn == 1;
+                    return useWordMail == 1;
                 }
                 finally
                 {
@@ -152,7 +152,7 @@ namespace FenveRa
 
                 try
                 {
-                    Int32 nn = Convert.ToInt32(outlookMailOptionsKey.GetValue(UseWordMailValue));
+                    Int32 useWordMail = Convert.ToInt32(outlookMailOptionsKey.GetValue(UseWordMailValue));
 
                     if (value)
                     {
@@ -188,11 +188,11 @@ namespace FenveRa
                 {
                     try
                     {
-                        Int32 nn = Convert.ToInt32(outlookMailOptionsKey.GetValue(EditorPreferenceValue));
+                        Int32 editorPreference = Convert.ToInt32(outlookMailOptionsKey.GetValue(EditorPreferenceValue));
                         Int32 editor;
                         Int32 format;
 
-                        ParseEditorPreference(nn, out editor, out format);
+                        ParseEditorPreference(editorPreference, out editor, out format);
 
                         // The format half is cast without a range check, so values outside the
                         // enum pass through unchanged.
@@ -222,11 +222,11 @@ namespace FenveRa
                 {
                     try
                     {
-                        Int32 nn = Convert.ToInt32(outlookMailOptionsKey.GetValue(EditorPreferenceValue));
+                        Int32 editorPreference = Convert.ToInt32(outlookMailOptionsKey.GetValue(EditorPreferenceValue));
                         Int32 editor;
                         Int32 format;
 
-                        ParseEditorPreference(nn, out editor, out format);
+                        ParseEditorPreference(editorPreference, out editor, out format);
 
                         // The stored editor is kept, so only the format half changes.
                         outlookMailOptionsKey.SetValue(EditorPreferenceValue, CombineEditorPreference(editor, (int)value));

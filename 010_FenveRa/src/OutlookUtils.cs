@@ -17,7 +17,7 @@ namespace FenveRa
         /// </summary>
         public static IntPtr GetNewInspectorWindowHandle(object InspectorObj, OBDELIXOutlookVersion version, bool Visibility)
         {
-            IntPtr z = IntPtr.Zero;
+            IntPtr inspectorWindowHandle = IntPtr.Zero;
 
             if (InspectorObj == null) return IntPtr.Zero;
 
@@ -42,7 +42,7 @@ namespace FenveRa
                         case OBDELIXOutlookVersion.v2003:
 
                             object WordEditor = null;
-                            object WordActiveInspector = null;
+                            object wordActiveWindow = null;
                             try
                             {
                                 WordEditor = GetInspectorWordEditor(InspectorObj);
@@ -54,15 +54,15 @@ namespace FenveRa
                                     // back. A failure between the set and the restore leaves the
                                     // temporary caption in place, because the catch below swallows
                                     // it.
-                                    WordActiveInspector = WordEditor.GetType().InvokeMember("ActiveWindow", System.Reflection.BindingFlags.GetProperty,
+                                    wordActiveWindow = WordEditor.GetType().InvokeMember("ActiveWindow", System.Reflection.BindingFlags.GetProperty,
                                                 null, WordEditor, new object[] { });
-                                    if (WordActiveInspector != null)
+                                    if (wordActiveWindow != null)
                                     {
-                                        string Caption = Convert.ToString(WordActiveInspector.GetType().InvokeMember("Caption", System.Reflection.BindingFlags.GetProperty,
-                                            null, WordActiveInspector, new object[] { }));
+                                        string Caption = Convert.ToString(wordActiveWindow.GetType().InvokeMember("Caption", System.Reflection.BindingFlags.GetProperty,
+                                            null, wordActiveWindow, new object[] { }));
 
-                                        WordActiveInspector.GetType().InvokeMember("Caption", System.Reflection.BindingFlags.SetProperty,
-                                            null, WordActiveInspector, new object[] { Globals.InspectorCaptionGuid });
+                                        wordActiveWindow.GetType().InvokeMember("Caption", System.Reflection.BindingFlags.SetProperty,
+                                            null, wordActiveWindow, new object[] { Globals.InspectorCaptionGuid });
 
 
                                         f = new WindowsAPI.FindWindowUtil(IntPtr.Zero, 0, "_WwB", Globals.InspectorCaptionGuid);
@@ -71,11 +71,12 @@ namespace FenveRa
                                         {
                                             // Visibility picks which match to accept: the first
                                             // visible window when true, the first hidden one when
-                                            // false. With no match, z stays IntPtr.Zero and that
-                                            // is returned after the caption is restored.
+                                            // false. With no match, inspectorWindowHandle stays
+                                            // IntPtr.Zero and that is returned after the caption
+                                            // is restored.
                                             if (WindowsAPI.IsWindowVisible(wnd) == Visibility)
                                             {
-                                                z = WindowsAPI.GetAppHandle(wnd);
+                                                inspectorWindowHandle = WindowsAPI.GetAppHandle(wnd);
                                                 break;
                                             }
                                         }
@@ -89,9 +90,9 @@ namespace FenveRa
                                             Caption = Name;
                                         }
 
-                                        WordActiveInspector.GetType().InvokeMember("Caption", System.Reflection.BindingFlags.SetProperty,
-                                            null, WordActiveInspector, new object[] { Caption });
-                                        return z;
+                                        wordActiveWindow.GetType().InvokeMember("Caption", System.Reflection.BindingFlags.SetProperty,
+                                            null, wordActiveWindow, new object[] { Caption });
+                                        return inspectorWindowHandle;
                                     }
                                 }
 
@@ -110,10 +111,10 @@ namespace FenveRa
                             var wndHandles2002 = f.Handles;
                             foreach (var wnd in wndHandles2002)
                             {
-                                z = WindowsAPI.GetAppHandle(wnd);
-                                string text = WindowsAPI.GetWindowText(z);
+                                inspectorWindowHandle = WindowsAPI.GetAppHandle(wnd);
+                                string text = WindowsAPI.GetWindowText(inspectorWindowHandle);
                                 if (text.Length > 0)
-                                    return z;
+                                    return inspectorWindowHandle;
                                 else continue;
                             }
 
@@ -697,9 +698,9 @@ namespace FenveRa
                         }
                     }
                 }
-                catch (Exception DotMattersException)
+                catch (Exception e)
                 {
-                    Log.AddWarning("GetFullFolderName error: " + DotMattersException.Message);
+                    Log.AddWarning("GetFullFolderName error: " + e.Message);
                 }
             }
 
@@ -1076,7 +1077,7 @@ namespace FenveRa
         /// error on any item ends the search with null, and the remaining explorers are not
         /// checked.
         /// </summary>
-        internal static object GetExplorerByHandle(object OutlookAppObj, int ExploereWindowHandle)
+        internal static object GetExplorerByHandle(object OutlookAppObj, int ExplorerWindowHandle)
         {
             try
             {
@@ -1105,7 +1106,7 @@ namespace FenveRa
                                 if (ExpObj != null)
                                 {
                                     int ExpHandle = (int)WindowsAPI.GetExplorerWindowHandle(ExpObj);
-                                    if (ExpHandle == ExploereWindowHandle) return ExpObj;
+                                    if (ExpHandle == ExplorerWindowHandle) return ExpObj;
                                     else
                                     {
                                         Marshal.ReleaseComObject(ExpObj);
@@ -1166,7 +1167,7 @@ namespace FenveRa
         /// </summary>
         internal static int ExplorersCount(object OutlookAppObj)
         {
-            int z = 0;
+            int explorersCount = 0;
             try
             {
                 object Exps = null;
@@ -1180,7 +1181,7 @@ namespace FenveRa
 
                         if (Exps != null)
                         {
-                            z = Convert.ToInt32(Exps.GetType().InvokeMember("Count", System.Reflection.BindingFlags.GetProperty,
+                            explorersCount = Convert.ToInt32(Exps.GetType().InvokeMember("Count", System.Reflection.BindingFlags.GetProperty,
                                 null, Exps, new object[] { }));
                         }
 
@@ -1197,17 +1198,17 @@ namespace FenveRa
             }
             catch (Exception e)
             {
-                z = -1;
+                explorersCount = -1;
                 FenveRa.Extensions.ExceptionManager.ProcessError(e, null, "ExplorersCount");
             }
 
-            return z;
+            return explorersCount;
 
         }
 
         internal static int InspectorsCount(object OutlookAppObj)
         {
-            int z = 0;
+            int inspectorsCount = 0;
             try
             {
                 object Insps = null;
@@ -1221,7 +1222,7 @@ namespace FenveRa
 
                         if (Insps != null)
                         {
-                            z = Convert.ToInt32(Insps.GetType().InvokeMember("Count", System.Reflection.BindingFlags.GetProperty,
+                            inspectorsCount = Convert.ToInt32(Insps.GetType().InvokeMember("Count", System.Reflection.BindingFlags.GetProperty,
                                 null, Insps, new object[] { }));
                         }
 
@@ -1238,11 +1239,11 @@ namespace FenveRa
             }
             catch (Exception e)
             {
-                z = -1;
+                inspectorsCount = -1;
                 FenveRa.Extensions.ExceptionManager.ProcessError(e, null, "InspectorsCount");
             }
 
-            return z;
+            return inspectorsCount;
 
         }
 
@@ -1528,11 +1529,11 @@ namespace FenveRa
         {
             if (Obj != null)
             {
-                IntPtr ptrKiff = Marshal.GetIUnknownForObject(Obj);
+                IntPtr unkPtr = Marshal.GetIUnknownForObject(Obj);
 
-                Marshal.Release(ptrKiff);
+                Marshal.Release(unkPtr);
 
-                return Marshal.GetObjectForIUnknown(ptrKiff);
+                return Marshal.GetObjectForIUnknown(unkPtr);
             }
             else return null;
         }

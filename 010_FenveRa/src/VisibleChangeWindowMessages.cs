@@ -101,16 +101,16 @@ namespace FenveRa
         }
 
         /// <summary>
-        /// wParam is the controlled window and lParam its host window; both are passed through as
-        /// handles with no conversion.
+        /// wParam is the host window and lParam the emulated window over it; both are passed
+        /// through as handles with no conversion.
         /// </summary>
         public override IntPtr ProcessMessage(IntPtr wParam, IntPtr lParam)
         {
-            IntPtr window = wParam;
-            IntPtr hostWindow = lParam;
+            IntPtr hostHandle = wParam;
+            IntPtr emulateWindowHandle = lParam;
             if (_handler != null)
             {
-                _handler(window, hostWindow);
+                _handler(hostHandle, emulateWindowHandle);
             }
             else
             {

@@ -686,9 +686,9 @@ namespace FenveRa
 
             if (locationWasChanged)
             {
-                // This local shadows the HostHandle property and holds the NetUI host window found
-                // under it; zero means none was found.
-                IntPtr HostHandle = finder.FindNetUINativeHWNDHost(this.HostHandle);
+                // Holds the NetUI host window found under the HostHandle window; zero means none
+                // was found.
+                IntPtr netUIHostHandle = finder.FindNetUINativeHWNDHost(this.HostHandle);
                 if (MinimizedToDoBar(CurrentLocation))
                 {
                     UpdatePriorInformation();
@@ -728,7 +728,7 @@ namespace FenveRa
                     {
                         // The prior location is left unchanged here, so the same location change
                         // is checked again on the next event.
-                        if (HostHandle != IntPtr.Zero && !WindowsAPI.IsWindowVisible(HostHandle))
+                        if (netUIHostHandle != IntPtr.Zero && !WindowsAPI.IsWindowVisible(netUIHostHandle))
                         {
                             return;
                         }
