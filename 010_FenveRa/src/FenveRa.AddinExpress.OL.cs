@@ -184,8 +184,7 @@ namespace FenveRa
 		#region Private data members
 
 		/// <summary>
-		/// This field is not read or written anywhere in the code shown; CurrentInstance uses
-		/// currentInstance instead.
+		/// CurrentInstance uses currentInstance instead.
 		/// </summary>
 		private static FenveRaManager singleton = null;
 
