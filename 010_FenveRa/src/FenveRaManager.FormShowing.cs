@@ -66,7 +66,7 @@ namespace FenveRa
             }
             // The slot may hold a plain OBDELIXForm. Anything that is not an OBDELIXOlServiceForm is
             // reported as null rather than cast.
-            return (serviceForm is OBDELIXOlServiceForm) ? serviceForm as OBDELIXOlServiceForm : null;
+            return serviceForm as OBDELIXOlServiceForm;
         }
 
         /// <summary>

@@ -965,7 +965,7 @@ namespace FenveRa
 			get 
 			{
 				// Dock layouts are supported from 2007 onwards.
-				return ((int)OutlookVersion >= (int)OBDELIXOutlookVersion.v2007); 
+				return (OutlookVersion >= OBDELIXOutlookVersion.v2007); 
 			}
 		}
 

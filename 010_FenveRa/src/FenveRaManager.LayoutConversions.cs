@@ -205,7 +205,7 @@ namespace FenveRa
         {
             // Maps the client's inspector item kind to the add-in's item type. Mail and post share
             // a branch because their result depends on which editor the inspector uses.
-            switch ((OBDELIXOlInspectorItemTypes)InspectorItemType)
+            switch (InspectorItemType)
             {
                 // Recipient inspectors fall to the default inspector type; they have no dedicated
                 // one.
@@ -235,7 +235,7 @@ namespace FenveRa
                     // A Word-editor mail window gets its own type, separate from the standard
                     // editor. Any other editor value falls back to the default inspector rather
                     // than Unknown.
-                    switch ((OBDELIXOlMailPostInspectorType)MailPostInspectorType)
+                    switch (MailPostInspectorType)
                     {
                         case OBDELIXOlMailPostInspectorType.Standard:
                             return ObdelixItemType.OlMailInspector;
@@ -347,7 +347,7 @@ namespace FenveRa
         {
             // Drop-region overload of the explorer lookup. WebViewPane and the Ol-prefixed layouts
             // have no drop-region counterpart, so this switch has fewer cases than the layout one.
-            switch ((OBDELIXOlExplorerAllowedDropRegions)ExplorerAllowedDropRegion)
+            switch (ExplorerAllowedDropRegion)
             {
                 case OBDELIXOlExplorerAllowedDropRegions.TopSubpane:
                 case OBDELIXOlExplorerAllowedDropRegions.TopReadingPane:
@@ -393,7 +393,7 @@ namespace FenveRa
         {
             // Inspectors allow only the four subpanes and the inspector region itself. Any other
             // value throws.
-            switch ((OBDELIXOlInspectorAllowedDropRegions)InspectorAllowedDropRegion)
+            switch (InspectorAllowedDropRegion)
             {
                 case OBDELIXOlInspectorAllowedDropRegions.TopSubpane:
                     return OBDELIXWindowLayout.Top;
@@ -431,7 +431,7 @@ namespace FenveRa
                     // Subpanes and the folder view take their type from the folder's item kind.
                     // Distribution lists and posts are counted as mail, so mail forms show in
                     // those folders too.
-                    switch ((OBDELIXOlExplorerItemTypes)ExplorerArgs.ExplorerItemType)
+                    switch (ExplorerArgs.ExplorerItemType)
                     {
                         case OBDELIXOlExplorerItemTypes.olMailItem:
                             ReturnValue = ObdelixItemType.OlMail;
@@ -548,12 +548,12 @@ namespace FenveRa
         {
             // Inverse of GetExplorerObdelixItemType plus GetExplorerObdelixLayout. It returns Unknown for
             // pairs with no explorer region, and for item types not listed, instead of throwing.
-            switch ((ObdelixItemType)ItemType)
+            switch (ItemType)
             {
                 case ObdelixItemType.OlFolderList:
                     // A folder list can only sit at the bottom of its pane; every other side is
                     // reported as Unknown.
-                    switch ((OBDELIXWindowLayout)WindowLayout)
+                    switch (WindowLayout)
                     {
                         case OBDELIXWindowLayout.Bottom:
                             return OBDELIXOlExplorerLayout.BottomNavigationPane;
@@ -575,7 +575,7 @@ namespace FenveRa
                 case ObdelixItemType.OlOutlookBar:
                     // Every side of the Outlook bar returns Unknown, so no explorer layout is ever
                     // produced for it.
-                    switch ((OBDELIXWindowLayout)WindowLayout)
+                    switch (WindowLayout)
                     {
                         case OBDELIXWindowLayout.Bottom:
                             return OBDELIXOlExplorerLayout.Unknown;
@@ -597,7 +597,7 @@ namespace FenveRa
                 case ObdelixItemType.OlNavigationPane:
                     // Navigation pane: only Bottom maps. Sides not listed drop through to the
                     // Unknown at the end of the method.
-                    switch ((OBDELIXWindowLayout)WindowLayout)
+                    switch (WindowLayout)
                     {
                         case OBDELIXWindowLayout.Bottom:
                             return OBDELIXOlExplorerLayout.BottomNavigationPane;
@@ -607,7 +607,7 @@ namespace FenveRa
                     break;
                 
                 case ObdelixItemType.OlTodoBar:
-                    switch ((OBDELIXWindowLayout)WindowLayout)
+                    switch (WindowLayout)
                     {
                         case OBDELIXWindowLayout.Bottom:
                             return OBDELIXOlExplorerLayout.BottomTodoBar;
@@ -634,7 +634,7 @@ namespace FenveRa
                 case ObdelixItemType.OlTask:
                     // Folder item types share one region set, and Client means the folder view
                     // itself.
-                    switch ((OBDELIXWindowLayout)WindowLayout)
+                    switch (WindowLayout)
                     {
                         case OBDELIXWindowLayout.Bottom:
                             return OBDELIXOlExplorerLayout.BottomSubpane;
@@ -654,7 +654,7 @@ namespace FenveRa
                     break;
 
                 case ObdelixItemType.OlReadingPane:
-                    switch ((OBDELIXWindowLayout)WindowLayout)
+                    switch (WindowLayout)
                     {
                         case OBDELIXWindowLayout.Bottom:
                             return OBDELIXOlExplorerLayout.BottomReadingPane;
@@ -676,7 +676,7 @@ namespace FenveRa
                 case ObdelixItemType.OfficeTaskPane:
                     // Only the Dock* values are valid for task panes. Plain sides such as Left
                     // give Unknown.
-                    switch ((OBDELIXWindowLayout)WindowLayout)
+                    switch (WindowLayout)
                     {
                         case OBDELIXWindowLayout.DockBottom:
                             return OBDELIXOlExplorerLayout.DockBottom;
@@ -703,7 +703,7 @@ namespace FenveRa
         {
             // Every inspector item type supports the same five regions. Non-inspector item types
             // throw instead of returning Unknown, unlike the explorer version.
-            switch ((ObdelixItemType)ItemType)
+            switch (ItemType)
             {
                 case ObdelixItemType.OlMailInspector:
                 case ObdelixItemType.OlWordMailInspector:
@@ -717,7 +717,7 @@ namespace FenveRa
                 case ObdelixItemType.OlSharingInspector:
                 case ObdelixItemType.OlMobileInspector:
                 case ObdelixItemType.OlDefaultInspector:
-                    switch ((OBDELIXWindowLayout)WindowLayout)
+                    switch (WindowLayout)
                     {
                         case OBDELIXWindowLayout.Bottom:
                             return OBDELIXOlInspectorLayout.BottomSubpane;

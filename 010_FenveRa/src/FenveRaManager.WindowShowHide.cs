@@ -112,7 +112,7 @@ namespace FenveRa
 					finally
 					{
         				// InspectorArgs cannot be null here because it was constructed above.
-        				if (InspectorArgs != null) ((IDisposable)InspectorArgs).Dispose();
+        				if (InspectorArgs != null) InspectorArgs.Dispose();
 						InspectorObj = null;
 					}
 				}

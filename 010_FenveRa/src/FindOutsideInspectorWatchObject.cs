@@ -24,7 +24,7 @@ namespace FenveRa
         {
             get
             {
-                _actualInspectorsCount = (int)(IntPtr)_getActualInspectorsCountMessage.SendMessage(IntPtr.Zero, IntPtr.Zero);
+                _actualInspectorsCount = (int)_getActualInspectorsCountMessage.SendMessage(IntPtr.Zero, IntPtr.Zero);
                 return _actualInspectorsCount;
             }
         }

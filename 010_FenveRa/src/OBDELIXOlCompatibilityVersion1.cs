@@ -136,7 +136,7 @@ namespace FenveRa
 				{
 					if(FormsManager.Items[index].formInstances[formIndex] is OBDELIXOlForm)
 					{
-						OBDELIXOlForm aForm = (OBDELIXOlForm)FormsManager.Items[index].formInstances[formIndex];
+						OBDELIXOlForm aForm = FormsManager.Items[index].formInstances[formIndex];
 						if(aForm.IsExplorerForm && aForm.Visible) return aForm;
 					}
 				}
@@ -155,7 +155,7 @@ namespace FenveRa
 				{
 					if(FormsManager.Items[index].formInstances[formIndex] is OBDELIXOlForm)
 					{
-						OBDELIXOlForm aForm = (OBDELIXOlForm)FormsManager.Items[index].formInstances[formIndex];
+						OBDELIXOlForm aForm = FormsManager.Items[index].formInstances[formIndex];
 						if(aForm.IsInspectorForm && aForm.Visible) return aForm;
 					}
 				}

@@ -261,13 +261,13 @@ namespace FenveRa
                     switch (windowVisibleState)
                     {
                         case VisibleState.Minimize:
-                            if (((IntPtr)SendMinimizeMessage(hostHandle, (IntPtr)itemType)) == IntPtr.Zero)
+                            if (SendMinimizeMessage(hostHandle, (IntPtr)itemType) == IntPtr.Zero)
                             {
                                 visibleState = windowVisibleState;
                             }
                             break;
                         case VisibleState.Visible:
-                            if (((IntPtr)SendShowMessage(hostHandle, (IntPtr)itemType)) == IntPtr.Zero)
+                            if (SendShowMessage(hostHandle, (IntPtr)itemType) == IntPtr.Zero)
                             {
                                 visibleState = windowVisibleState;
                             }
@@ -277,7 +277,7 @@ namespace FenveRa
                             // reported shown is not reported hidden.
                             if (lastVisibleState == VisibleState.Visible || lastVisibleState == VisibleState.Minimize)
                             {
-                                if (((IntPtr)SendHideMessage(hostHandle, (IntPtr)itemType)) == IntPtr.Zero)
+                                if (SendHideMessage(hostHandle, (IntPtr)itemType) == IntPtr.Zero)
                                 {
                                     visibleState = windowVisibleState;
                                 }
