@@ -14,8 +14,7 @@ namespace FenveRa
 		{
 			// Each CreateSubKey opens the key or creates it when missing, and the intermediate
 			// keys are not closed. The caller owns the returned key and must close it.
-			RegistryKey key = Registry.CurrentUser.CreateSubKey("Software").CreateSubKey("Microsoft").CreateSubKey("Office").CreateSubKey("Outlook").CreateSubKey("AddIns").CreateSubKey(Globals.ADXOLForm(true));
-			return key;
+			return Registry.CurrentUser.CreateSubKey("Software").CreateSubKey("Microsoft").CreateSubKey("Office").CreateSubKey("Outlook").CreateSubKey("AddIns").CreateSubKey(Globals.ADXOLForm(true));
 		}
 
 		internal RegistryKey ObdelixLocalRegistryKey()
@@ -25,8 +24,7 @@ namespace FenveRa
 			RegistryKey key = Globals.GetRegistryKey(RegistryKey);
 			if (key != null)
 			{
-				RegistryKey formKey = key.CreateSubKey(Globals.ADXOLForm(false));
-				return formKey;
+				return key.CreateSubKey(Globals.ADXOLForm(false));
 			}
 			return null;
 		}

@@ -468,9 +468,7 @@ namespace FenveRa
         /// </summary>
         internal void DoRegionCloseButtonClick(IntPtr formHandle)
         {
-            OBDELIXOlForm form;
-            form = FindFormByHandle(formHandle);
-            DoRegionCloseButtonClick(form);
+            DoRegionCloseButtonClick(FindFormByHandle(formHandle));
         }
 
         /// <summary>
@@ -509,8 +507,7 @@ namespace FenveRa
 
                     if (e.DisableItem)
                     {
-                        OBDELIXOlFormsCollectionItem item = form.Item;
-                        item.Enabled = false;
+                        form.Item.Enabled = false;
                     }
                 }
             }
@@ -754,11 +751,9 @@ namespace FenveRa
                 return;
             }
             object explorerObj = null;
-            OlExplorerEvents_BaseLogic explorerLogic;
             OBDELIXOlServiceForm serviceForm = null;
-            foreach (OlExplorerEvents_BaseLogic tempLoopVarexplorerLogic in explorersEvents.ExplorerList)
+            foreach (OlExplorerEvents_BaseLogic explorerLogic in explorersEvents.ExplorerList)
             {
-                explorerLogic = tempLoopVarexplorerLogic;
                 // Win32 allows only one window to be locked at a time, so each explorer is
                 // unlocked in finally before the next one is locked.
                 WindowsAPI.LockWindowUpdate(explorerLogic.ExplorerWindowHandle);

@@ -604,8 +604,7 @@ namespace FenveRa
 
                                 ExplorerArgs = new OBDELIXOlExplorerArguments(this, Explorer, OBDELIXOlCodeContext.Initialize);
 		                        
-		                        bool wasWebViewLoad = State.WasWebViewLoad;
-		                        if (! wasWebViewLoad) {
+		                        if (!State.WasWebViewLoad) {
 			                        // The folder is refreshed when the web view URL is set but no
 			                        // browser window exists yet. It is also refreshed when no URL
 			                        // is set but a web view item matches. In both cases the
@@ -651,10 +650,9 @@ namespace FenveRa
 	                            // from the last explorer.
 	                            _readingPaneLayout = ExplorerArgs.ReadingPaneLayout;
 			                    
-			                    bool wasWebViewLoad = State.WasWebViewLoad;
 			                    // If the web view page has already loaded, forms are not shown
 			                    // here. ExplorerArgs is then not disposed in this loop.
-			                    if (! wasWebViewLoad) {
+			                    if (!State.WasWebViewLoad) {
 			                        try {
 			                            try {
 				                            // Window updates are locked while forms are shown, to

@@ -200,8 +200,7 @@ namespace FenveRa
         public void ProcessHookEvent(IntPtr hWnd, int Message,
             IntPtr wParam, IntPtr lParam)
         {
-            int iMsg = Message;
-            switch(iMsg)
+            switch(Message)
             {
                 case WM_WINDOWPOSCHANGED:
                     // Only position changes of the watched pane itself trigger a check.

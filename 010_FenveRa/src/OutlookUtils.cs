@@ -401,10 +401,8 @@ namespace FenveRa
 
             try
             {
-                object WordEditor = null;
-                WordEditor = InspectorObj.GetType().InvokeMember("WordEditor", System.Reflection.BindingFlags.GetProperty,
+                return InspectorObj.GetType().InvokeMember("WordEditor", System.Reflection.BindingFlags.GetProperty,
                     null, InspectorObj, new object[] { });
-                return WordEditor;
             }
             catch (Exception e)
             {
@@ -418,10 +416,8 @@ namespace FenveRa
 
             try
             {
-                object HtmlEditor = null;
-                HtmlEditor = InspectorObj.GetType().InvokeMember("HTMLEditor", System.Reflection.BindingFlags.GetProperty,
+                return InspectorObj.GetType().InvokeMember("HTMLEditor", System.Reflection.BindingFlags.GetProperty,
                     null, InspectorObj, new object[] { });
-                return HtmlEditor;
             }
             catch (Exception e)
             {
@@ -791,11 +787,7 @@ namespace FenveRa
 
         internal static OBDELIXOlExplorerItemTypes GetExplorerItemType(object FolderObj)
         {
-            int ItemType = 0;
-
-            ItemType = GetDefaultItemType(FolderObj);
-
-            return Globals.ConvertItemTypeToOlExplorerItemType(ItemType);
+            return Globals.ConvertItemTypeToOlExplorerItemType(GetDefaultItemType(FolderObj));
         }
 
         internal static string GetWebViewURL(object FolderObj)
@@ -949,7 +941,6 @@ namespace FenveRa
             if (FolderObj == null || FolderEntryID.Length == 0) return false;
 
             string FolderEntryID2 = String.Empty;
-            string FolderEntryID1 = FolderEntryID;
 
             try
             {
@@ -962,7 +953,7 @@ namespace FenveRa
                 return false;
             }
 
-            return Globals.CompareOBDELIXStrings(FolderEntryID2, FolderEntryID1);
+            return Globals.CompareOBDELIXStrings(FolderEntryID2, FolderEntryID);
         }
 
         /// <summary>

@@ -47,15 +47,13 @@ namespace FenveRa
         protected override IntPtr FindIn2010(IntPtr HostHandle, FindWindowCondition condition)
         {
             ToDoBar2010Location Location;
-            IntPtr ToDoBarHandle = this.FindToDoBar2010(HostHandle, IntPtr.Zero, out Location);
-            return ToDoBarHandle;
+            return this.FindToDoBar2010(HostHandle, IntPtr.Zero, out Location);
         }
 
         protected override IntPtr FindIn2013(IntPtr HostHandle, FindWindowCondition condition) 
         {
             ToDoBar2010Location Location;
-            IntPtr ToDoBarHandle = this.FindToDoBar2010(HostHandle, IntPtr.Zero, out Location);
-            return ToDoBarHandle;
+            return this.FindToDoBar2010(HostHandle, IntPtr.Zero, out Location);
         }
 
 
