@@ -65,7 +65,7 @@ namespace FenveRa
         #region "IHelper"
         protected override System.String GetGUID()
         {
-            return "0006304E-0000-0000-C000-000000000046";
+            return GuidConsts.OutlookApplicationEventsID;
         }
         #endregion
 
@@ -148,7 +148,7 @@ namespace FenveRa
         /// </summary>
         protected override System.String GetGUID()
         {
-            return "0006300E-0000-0000-C000-000000000046";
+            return GuidConsts.OutlookApplicationEventsID_10;
         }
         #endregion
 

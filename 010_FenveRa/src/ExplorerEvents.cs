@@ -256,7 +256,7 @@ namespace FenveRa
         /// </summary>
         protected override System.String GetGUID()
         {
-            return "0006304F-0000-0000-C000-000000000046";
+            return GuidConsts.ExplorerEventsID;
         }
         #endregion
     }
@@ -553,7 +553,7 @@ namespace FenveRa
         /// </summary>
         protected override System.String GetGUID()
         {
-            return "0006300F-0000-0000-C000-000000000046";
+            return GuidConsts.ExplorerEventsID_10;
         }
         #endregion
 

@@ -897,7 +897,7 @@ namespace FenveRa
             // this add-in's own receiver.
             Utils.SendMessageFindWindows(WindowsAPI.GetDesktopWindow(),
                 ReceiverWindowHandle,
-                "OBDELIXOlReceiverWindowCaption",
+                Globals.OBDELIXOlReceiverWindowCaption,
                 string.Empty, (int)WatchEngineMessages.msgInformToShowDockLayout, (IntPtr)((int)DockPosition), IntPtr.Zero, false);
         }
 

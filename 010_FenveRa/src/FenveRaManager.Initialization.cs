@@ -444,7 +444,7 @@ namespace FenveRa
 	                    // Every custom message is registered against ReceiverWindowHandle. They
 	                    // must all be added before the watch engine and the hooks start posting
 	                    // messages.
-	                    _receiverWindow = new ADXXReceiverWindow("OBDELIXOlReceiverWindowCaption");
+	                    _receiverWindow = new ADXXReceiverWindow(Globals.OBDELIXOlReceiverWindowCaption);
 	                    ShowSearchWindowMessage msgCommonReceiverWindowShow = new ShowSearchWindowMessage(ReceiverWindowHandle, CommonReceiverWindowShow);
 	                    _receiverWindow.AddReceiverCustomMessage(msgCommonReceiverWindowShow);
 	

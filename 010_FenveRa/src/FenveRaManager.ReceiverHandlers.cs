@@ -408,7 +408,7 @@ namespace FenveRa
             if (WindowHandle != IntPtr.Zero)
             {
                 hookTransactionWindowHandle = WindowHandle;
-                Utils.SendMessageFindWindows(WindowsAPI.GetDesktopWindow(), this.ReceiverWindowHandle, "OBDELIXOlReceiverWindowCaption", String.Empty, (int)SubclassMessages.msgStartTransaction, (IntPtr)((long)Transaction.HookTransaction), WindowHandle, false);
+                Utils.SendMessageFindWindows(WindowsAPI.GetDesktopWindow(), this.ReceiverWindowHandle, Globals.OBDELIXOlReceiverWindowCaption, String.Empty, (int)SubclassMessages.msgStartTransaction, (IntPtr)((long)Transaction.HookTransaction), WindowHandle, false);
             }
             else
             {
@@ -425,7 +425,7 @@ namespace FenveRa
             Log.AddMessage("EndHookTransaction");
             if (WindowHandle != IntPtr.Zero)
             {
-                Utils.SendMessageFindWindows(WindowsAPI.GetDesktopWindow(), this.ReceiverWindowHandle, "OBDELIXOlReceiverWindowCaption", String.Empty, (int)SubclassMessages.msgEndTransaction, (IntPtr)((long)Transaction.HookTransaction), WindowHandle, false);
+                Utils.SendMessageFindWindows(WindowsAPI.GetDesktopWindow(), this.ReceiverWindowHandle, Globals.OBDELIXOlReceiverWindowCaption, String.Empty, (int)SubclassMessages.msgEndTransaction, (IntPtr)((long)Transaction.HookTransaction), WindowHandle, false);
                 hookTransactionWindowHandle = IntPtr.Zero;
             }
             else
@@ -817,7 +817,7 @@ namespace FenveRa
         {
             Log.AddMessage("StartRefreshInspectorTabTransaction");
             FenveRaManager.State.isRefreshInspectorTabTransaction = true;
-            Utils.SendMessageFindWindows(WindowsAPI.GetDesktopWindow(), this.ReceiverWindowHandle, "OBDELIXOlReceiverWindowCaption", String.Empty, (int)SubclassMessages.msgStartTransaction, (IntPtr)((long)Transaction.RefreshInspectorTab), WindowHandle, false);
+            Utils.SendMessageFindWindows(WindowsAPI.GetDesktopWindow(), this.ReceiverWindowHandle, Globals.OBDELIXOlReceiverWindowCaption, String.Empty, (int)SubclassMessages.msgStartTransaction, (IntPtr)((long)Transaction.RefreshInspectorTab), WindowHandle, false);
         }
 
         /// <summary>
@@ -827,7 +827,7 @@ namespace FenveRa
         internal void EndRefreshInspectorTabTransaction(IntPtr WindowHandle)
         {
             Log.AddMessage("EndRefreshInspectorTabTransaction");
-            Utils.SendMessageFindWindows(WindowsAPI.GetDesktopWindow(), this.ReceiverWindowHandle, "OBDELIXOlReceiverWindowCaption", String.Empty, (int)SubclassMessages.msgEndTransaction, (IntPtr)((long)Transaction.RefreshInspectorTab), WindowHandle, false);
+            Utils.SendMessageFindWindows(WindowsAPI.GetDesktopWindow(), this.ReceiverWindowHandle, Globals.OBDELIXOlReceiverWindowCaption, String.Empty, (int)SubclassMessages.msgEndTransaction, (IntPtr)((long)Transaction.RefreshInspectorTab), WindowHandle, false);
             FenveRaManager.State.isRefreshInspectorTabTransaction = false;
         }
 

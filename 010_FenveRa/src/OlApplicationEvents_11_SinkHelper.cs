@@ -24,7 +24,7 @@ namespace FenveRa {
 			Dispose();
 		}
 
-		protected override string GetGUID() { return "0006302C-0000-0000-C000-000000000046"; }
+		protected override string GetGUID() { return GuidConsts.OutlookApplicationEventsID_11; }
 
 
 		#region IOutlookApplicationEvents_11 Members

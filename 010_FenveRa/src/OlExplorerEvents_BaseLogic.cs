@@ -123,7 +123,7 @@ namespace FenveRa
         {
             if (FormsManager != null)
             {
-                Utils.SendMessageFindWindows(WindowsAPI.GetDesktopWindow(), FormsManager.ReceiverWindowHandle, "OBDELIXOlReceiverWindowCaption", String.Empty, (int)WatchEngineMessages.msgCloseReadingPaneServiceForm, ExplorerWindowHandle, WindowHandle, false);
+                Utils.SendMessageFindWindows(WindowsAPI.GetDesktopWindow(), FormsManager.ReceiverWindowHandle, Globals.OBDELIXOlReceiverWindowCaption, String.Empty, (int)WatchEngineMessages.msgCloseReadingPaneServiceForm, ExplorerWindowHandle, WindowHandle, false);
             }
             else
             {
@@ -135,7 +135,7 @@ namespace FenveRa
         {
             if (FormsManager != null)
             {
-                Utils.SendMessageFindWindows(WindowsAPI.GetDesktopWindow(), FormsManager.ReceiverWindowHandle, "OBDELIXOlReceiverWindowCaption", String.Empty, (int)WatchEngineMessages.msgCloseSuperGridServiceForm, ExplorerWindowHandle, WindowHandle, false);
+                Utils.SendMessageFindWindows(WindowsAPI.GetDesktopWindow(), FormsManager.ReceiverWindowHandle, Globals.OBDELIXOlReceiverWindowCaption, String.Empty, (int)WatchEngineMessages.msgCloseSuperGridServiceForm, ExplorerWindowHandle, WindowHandle, false);
             }
             else
             {

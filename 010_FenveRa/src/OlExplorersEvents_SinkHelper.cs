@@ -159,7 +159,7 @@ namespace FenveRa
                 if (_explorers != null)
                 {
                     // This is the IID of the explorers events interface that this sink implements.
-                    Guid guid = new Guid("00063078-0000-0000-C000-000000000046");
+                    Guid guid = new Guid(GuidConsts.ExplorersEventsID);
                     IConnectionPointContainer oPointCont = (IConnectionPointContainer)_explorers;
                     oPointCont.FindConnectionPoint(ref guid, out m_oConnectionPoint);
 

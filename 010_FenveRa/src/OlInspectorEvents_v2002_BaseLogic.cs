@@ -151,7 +151,7 @@ namespace FenveRa
         {
             if (!this.IsWordMailInspector)
             {
-                Utils.SendMessageFindWindows(WindowsAPI.GetDesktopWindow(), FormsManager.ReceiverWindowHandle, "OBDELIXOlReceiverWindowCaption", string.Empty, (int)WatchEngineMessages.msgCloseServiceFormForNotWordInspector, this.InspectorWindowHandle, WindowHandle, false);
+                Utils.SendMessageFindWindows(WindowsAPI.GetDesktopWindow(), FormsManager.ReceiverWindowHandle, Globals.OBDELIXOlReceiverWindowCaption, string.Empty, (int)WatchEngineMessages.msgCloseServiceFormForNotWordInspector, this.InspectorWindowHandle, WindowHandle, false);
             }
         }
 
@@ -241,7 +241,7 @@ namespace FenveRa
                 if (HasEmulateWindow)
                 {
                     emulateWindow.fResponse = false;
-                    Utils.SendMessageFindWindows(WindowsAPI.GetDesktopWindow(), FormsManager.ReceiverWindowHandle, "OBDELIXOlReceiverWindowCaption", string.Empty, (int)WatchEngineMessages.msgDeleteEmulateWindow, emulateWindow.Handle, InspectorWindowHandle, false);
+                    Utils.SendMessageFindWindows(WindowsAPI.GetDesktopWindow(), FormsManager.ReceiverWindowHandle, Globals.OBDELIXOlReceiverWindowCaption, string.Empty, (int)WatchEngineMessages.msgDeleteEmulateWindow, emulateWindow.Handle, InspectorWindowHandle, false);
                     emulateWindow.Dispose();
                     emulateWindow = null;
                 }
@@ -549,7 +549,7 @@ namespace FenveRa
         {
             // This is the interface ID of the event interface that ConnectTo looks up through
             // FindConnectionPoint.
-            return "0006307D-0000-0000-C000-000000000046";
+            return GuidConsts.InspectorEventsID;
         }
 
         void IInspectorEvents.Activate()
@@ -613,7 +613,7 @@ namespace FenveRa
 
         protected override string GetGUID()
         {
-            return "0006302A-0000-0000-C000-000000000046";
+            return GuidConsts.InspectorEventsID_10;
         }
 
         int IInspectorEvents_10.Activate()

@@ -76,7 +76,7 @@ namespace FenveRa {
 			try {
 				inspectorsObj = app.GetType().InvokeMember("Inspectors", BindingFlags.GetProperty, null, app, null);
 				if (inspectorsObj != null) {
-					Guid connectionPointGuid = new Guid("00063079-0000-0000-C000-000000000046");
+					Guid connectionPointGuid = new Guid(GuidConsts.InspectorsEventsID);
 					// Get the connection point container -- QI for IConnectionPointContainer interface
 					IConnectionPointContainer cpc = (IConnectionPointContainer)inspectorsObj;
 					// Now find the connection point
