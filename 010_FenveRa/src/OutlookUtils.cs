@@ -600,7 +600,7 @@ namespace FenveRa
 
                     IntPtr resPtr = new IntPtr();
 
-                    resPtr = (IntPtr)0;
+                    resPtr = IntPtr.Zero;
 
                     Guid iidholder;
 
@@ -629,7 +629,7 @@ namespace FenveRa
                         while (resPtr != IntPtr.Zero)
                         {
                             Marshal.Release(resPtr);
-                            resPtr = (IntPtr)0;
+                            resPtr = IntPtr.Zero;
 
                             Name = Convert.ToString(tempFolderObj.GetType().InvokeMember("Name", System.Reflection.BindingFlags.GetProperty,
                                 null, tempFolderObj, null));
@@ -679,7 +679,7 @@ namespace FenveRa
                                     // so it cannot loop forever.
                                     if (Globals.CompareOBDELIXStrings(FolderEntryID, TempFolderEntryID))
                                     {
-                                        resPtr = (IntPtr)0;
+                                        resPtr = IntPtr.Zero;
                                     }
                                 }
 

@@ -311,7 +311,7 @@ namespace FenveRa
         /// </summary>
         public IntPtr WindowHandle
         {
-            get { return (IntPtr)0; }
+            get { return IntPtr.Zero; }
         }
         #endregion
     }
@@ -773,7 +773,7 @@ namespace FenveRa
 
         public IntPtr WindowHandle
         {
-            get { return (IntPtr)0; }
+            get { return IntPtr.Zero; }
         }
 
         public virtual void START_WM_SETREDRAW(IntPtr window)
