@@ -203,7 +203,7 @@ namespace FenveRa
 			}
 			if (_requiredWindowHandle == IntPtr.Zero)
 			{
-				if (_hostVersion == 9 || _hostVersion == 10 || _hostVersion == 11)
+				if (_hostVersion == (int)OBDELIXOutlookVersion.v2000 || _hostVersion == (int)OBDELIXOutlookVersion.v2002 || _hostVersion == (int)OBDELIXOutlookVersion.v2003)
 				{
 					_requiredWindowHandle = _handleFinder.GetAppWindowHandle(_hostVersion, (int)ItemType.OlWordMailInspector, hostHandle);
 					if (_requiredWindowHandle != IntPtr.Zero)

@@ -644,7 +644,7 @@ namespace FenveRa
                 // Software\Microsoft\Office\14.0\Outlook\Options\Shutdown.
                 int MajorHostVersion = Globals.GetMajorHostVersion(this.HostVersion);
                 // Below major version 14 no registry value is read, so the result is always Fast.
-                if (MajorHostVersion >= 14)
+                if (MajorHostVersion >= (int)OBDELIXHostVersion.v2010)
                 {
                     using (Microsoft.Win32.RegistryKey officeKey = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\" + MajorHostVersion.ToString() + ".0\\Outlook\\Options\\Shutdown", false))
                     {

@@ -398,7 +398,7 @@ namespace FenveRa
 					// Asks the receiver window to hide the form hosted in this inspector. A zero
 					// result ends the loop, and the inspector's windows are then dropped from the
 					// search list. A nonzero result sends the message again.
-					result = (int)WindowsAPI.SendMessage(ReceiverWindowHandle, (int)WatchEngineMessages.msgWindowEngineHide, InspectorArgs.InspectorWindowHandle, new IntPtr(12));
+					result = (int)WindowsAPI.SendMessage(ReceiverWindowHandle, (int)WatchEngineMessages.msgWindowEngineHide, InspectorArgs.InspectorWindowHandle, new IntPtr((int)ObdelixItemType.OlMailInspector));
 					if (result == 0)
 					{
 						DeleteInspectorWindowsForSearching(InspectorArgs);

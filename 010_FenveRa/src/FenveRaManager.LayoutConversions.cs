@@ -483,7 +483,7 @@ namespace FenveRa
                     {
                         ReturnValue = ObdelixItemType.OlFolderList;
                     }
-                    else if ((int)OutlookVersion >= 11)
+                    else if (OutlookVersion >= OBDELIXOutlookVersion.v2003)
                     {
                         ReturnValue = ObdelixItemType.OlNavigationPane;
                     }

@@ -428,7 +428,7 @@ namespace FenveRa
 			// Only versions 14 and above react. On hide, forms are removed only when the app
 			// window is itself no longer visible, so hiding a single task pane does not hide the
 			// forms.
-			if ((int)OutlookVersion >= 14)
+			if (OutlookVersion >= OBDELIXOutlookVersion.v2010)
 			{
 				if (param.visible)
 				{
@@ -586,9 +586,9 @@ namespace FenveRa
 			
 			// 10 is passed through as the item-type argument of the handle finder. The MsoDockTop
 			// handle is only looked up for version 14 and above and is zero otherwise.
-			nint ReadingPaneHandle = outlookHandleFinder.GetAppWindowHandle((int)OutlookVersion, 10, ExplorerArgs.ExplorerWindowHandle);
+			nint ReadingPaneHandle = outlookHandleFinder.GetAppWindowHandle((int)OutlookVersion, (int)ObdelixItemType.OlReadingPane, ExplorerArgs.ExplorerWindowHandle);
 			nint MsoDockTopHandle = System.IntPtr.Zero;
-			if ((int)OutlookVersion >= 14)
+			if (OutlookVersion >= OBDELIXOutlookVersion.v2010)
 			{
 				MsoDockTopHandle = outlookHandleFinder.GetMsoDockTopWindowHandle((int)OutlookVersion, ExplorerArgs.ExplorerWindowHandle);
 			}
@@ -624,9 +624,9 @@ namespace FenveRa
 					return;
 				}
 
-				nint ReadingPaneHandle = outlookHandleFinder.GetAppWindowHandle((int)OutlookVersion, 10, ExplorerArgs.ExplorerWindowHandle);
+				nint ReadingPaneHandle = outlookHandleFinder.GetAppWindowHandle((int)OutlookVersion, (int)ObdelixItemType.OlReadingPane, ExplorerArgs.ExplorerWindowHandle);
 				nint MsoDockTopHandle = System.IntPtr.Zero;
-				if ((int)OutlookVersion >= 14)
+				if (OutlookVersion >= OBDELIXOutlookVersion.v2010)
 				{
 					MsoDockTopHandle = outlookHandleFinder.GetMsoDockTopWindowHandle((int)OutlookVersion, ExplorerArgs.ExplorerWindowHandle);
 				}

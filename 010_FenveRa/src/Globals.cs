@@ -189,7 +189,7 @@ namespace FenveRa
                     CreateParams cp = new CreateParams();
                     cp.Parent = WindowsAPI.GetDesktopWindow();
                     // The visible bit is cleared so the probe window never shows on screen.
-                    cp.Style &= ~0x10000000; // WS_VISIBLE
+                    cp.Style &= ~WindowsAPI.WS_VISIBLE;
 
                     wnd.CreateHandle(cp);
 

@@ -45,7 +45,7 @@ namespace FenveRa
             OBDELIXOlReadingPaneLayout existingLayout = (OBDELIXOlReadingPaneLayout)(int)lParam;
             if (_handler != null)
             {
-                _handler(hWnd, 10, existingLayout);
+                _handler(hWnd, (int)ObdelixItemType.OlReadingPane, existingLayout);
             }
             else
             {

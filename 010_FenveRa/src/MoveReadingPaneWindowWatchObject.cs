@@ -70,7 +70,7 @@ namespace FenveRa
             // rectangle is never used, because every invalid case returns Off.
             WindowsAPI.GetWindowRect(readingPaneWindowHandle, out rr);
             
-            if (HostVersion < 14)
+            if (HostVersion < (int)OBDELIXOutlookVersion.v2010)
             {
                 if (!WindowsAPI.IsWindow(readingPaneWindowHandle))
                 {

@@ -110,7 +110,7 @@ namespace FenveRa
         /// <summary>Side regions of the reading pane from Outlook 2010 on negotiate their place with it.</summary>
         internal bool IsSupportAdjacentWindow()
         {
-            return HostVersion >= 14 && fItemType == (int)ObdelixItemType.OlReadingPane && fObdelixLayout != OBDELIXWindowLayout.Client;
+            return HostVersion >= (int)OBDELIXHostVersion.v2010 && fItemType == (int)ObdelixItemType.OlReadingPane && fObdelixLayout != OBDELIXWindowLayout.Client;
         }
 
         internal bool IsSplitterVisible()
@@ -130,12 +130,12 @@ namespace FenveRa
 
         internal bool IsRedesignSupport(int version)
         {
-            return version >= 12;
+            return version >= (int)OBDELIXHostVersion.v2007;
         }
 
         internal ObdelixVisualStyle GetVisualStyle()
         {
-            return HostVersion >= 12 ? ObdelixVisualStyle.Office2007Plus : default(ObdelixVisualStyle);
+            return HostVersion >= (int)OBDELIXHostVersion.v2007 ? ObdelixVisualStyle.Office2007Plus : default(ObdelixVisualStyle);
         }
 
         internal ObdelixInternalRegionState GetDefaultRegionState()

@@ -241,12 +241,12 @@ namespace FenveRa
             // Reads the reading pane window handle using the version number and the fixed selector
             // 10, then pairs it with the dock window handle below to work out the layout.
             System.IntPtr HReadWindow = AFormsManager.outlookHandleFinder.GetAppWindowHandle((int)AFormsManager.OutlookVersion,
-                                                                                             10,
+                                                                                             (int)ObdelixItemType.OlReadingPane,
                                                                                              ExplorerWindowHandle);
             System.IntPtr MsoDockTopHandle = IntPtr.Zero;
             // The dock window is only looked up for versions 14 and above; older ones pass
             // IntPtr.Zero.
-            if ((int)AFormsManager.OutlookVersion >= 14)
+            if (AFormsManager.OutlookVersion >= OBDELIXOutlookVersion.v2010)
             {
                 MsoDockTopHandle = AFormsManager.outlookHandleFinder.GetMsoDockTopWindowHandle((int)AFormsManager.OutlookVersion,
                                                                                                 ExplorerWindowHandle);

@@ -74,7 +74,7 @@ namespace FenveRa
             , VisibleState visibleState, int hostVersion)
         {
             var needFind = visibleState == VisibleState.Unknown ||
-                           (hostVersion == (int)OBDELIXHostVersion.v2010 && visibleState == 0) ||
+                           (hostVersion == (int)OBDELIXHostVersion.v2010 && visibleState == VisibleState.Unvisible) ||
                             !WindowsAPI.IsWindow(windowHandle);
             return needFind;
         }

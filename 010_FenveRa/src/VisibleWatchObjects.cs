@@ -42,7 +42,7 @@ namespace FenveRa
         public virtual bool NeedFindHandle(IntPtr windowHandle, VisibleState visibleState, int hostVersion)
         {
             bool result = (visibleState == VisibleState.Unknown) ||
-                          ((hostVersion == (int)OBDELIXHostVersion.v2000) && (visibleState == 0)) ||
+                          ((hostVersion == (int)OBDELIXHostVersion.v2000) && (visibleState == VisibleState.Unvisible)) ||
                           !WindowsAPI.IsWindow(windowHandle);
             return result;
         }
