@@ -197,9 +197,9 @@ namespace FenveRa.Extensions
                         // Low word is the activation state and high word is the minimized flag.
                         // For example, 0x00010001 is active but minimized, which does not count as
                         // a restore.
-                        int wParamA = ((IntPtr)msg.wParam).ToInt32() & 0xffff;
-                        int wParamB = ((IntPtr)msg.wParam).ToInt32() >> 16;
-                        if (wParamA != 0 && wParamB == 0)
+                        int activeState = ((IntPtr)msg.wParam).ToInt32() & 0xffff;
+                        int minimized = ((IntPtr)msg.wParam).ToInt32() >> 16;
+                        if (activeState != 0 && minimized == 0)
                         {
                             // ActiveControl is set only on deactivation, while an add-in form has
                             // focus. On the next real activation that form gets command 44 once,

@@ -19,7 +19,7 @@ namespace FenveRa.Extensions
             createstruct.Caption = caption;
 
             this.CreateHandle(createstruct);
-            // Messages that arrive during CreateHandle see a null list in RegisterMessage and go
+            // Messages that arrive during CreateHandle see a null list in IsRegisteredMessage and go
             // to base.WndProc.
             this.customMessages = new ArrayList();
             if (Handle != IntPtr.Zero)
@@ -81,7 +81,7 @@ namespace FenveRa.Extensions
             }
         }
 
-        private bool RegisterMessage(int Msg)
+        private bool IsRegisteredMessage(int Msg)
         {
             bool registered = false;
 
@@ -99,7 +99,7 @@ namespace FenveRa.Extensions
 
         protected override void WndProc(ref Message m)
         {
-            if (this.RegisterMessage(m.Msg))
+            if (this.IsRegisteredMessage(m.Msg))
             {
                 // Reentrancy guard: a registered message that arrives while a handler runs, for
                 // example through SendMessage from inside that handler, gets NoRealized as its

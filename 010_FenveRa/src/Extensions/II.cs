@@ -56,7 +56,7 @@ namespace FenveRa.Extensions
                 // docked pane.
                 Owner.ReleaseFloating();
                 // Change state
-                ObdelixInternalRegionState epreState = fState;
+                ObdelixInternalRegionState previousState = fState;
                 fState = value;
                 // The field always changes, but the window is only updated while the owner is
                 // visible. A hidden owner picks the new state up later.
@@ -91,7 +91,7 @@ namespace FenveRa.Extensions
                                 {
                                     // From normal, the dock layout shrinks and the pane is hidden.
                                     // From any other state, the pane is shown on top instead.
-                                    if (epreState == ObdelixInternalRegionState.ssNormal)
+                                    if (previousState == ObdelixInternalRegionState.ssNormal)
                                     {
                                         Owner.UpdateDockLayout(false);
                                         Owner.HideOfTop();

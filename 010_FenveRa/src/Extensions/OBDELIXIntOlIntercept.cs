@@ -48,7 +48,7 @@ namespace FenveRa.Extensions
         /// </summary>
         internal virtual Boolean HandleBitBlt(OBDELIXIntGraphics graphics, IntPtr SourceDC, ref IntPtr UpdateRgn)
         {
-            Boolean handle = false;
+            Boolean handled = false;
 
             WindowsAPI.RECT r;
             WindowsAPI.GetWindowRect(this.handle, out r);
@@ -67,11 +67,11 @@ namespace FenveRa.Extensions
 
             if (WindowsAPI.CallWindowProc(wndProc, this.handle, (int)SubclassMessages.msgUpdateClipRegion, graphics.DC, UpdateRgn) == (IntPtr)returnCTPReserved)
             {
-                handle = true;
+                handled = true;
                 graphics.UpdateDC(SourceDC);
                 WindowsAPI.BitBlt(graphics.DC, r.Left-nLeftBorder, r.Top, r.Right - r.Left, r.Bottom - r.Top, SourceDC, this.originalPos.x, this.originalPos.y, (int)WindowsAPI.TernaryRasterOperations.SRCCOPY);
             }
-            return handle;
+            return handled;
         }
 
         internal IntPtr Handle
@@ -109,16 +109,16 @@ namespace FenveRa.Extensions
         /// </summary>
         internal override Boolean HandleBitBlt(OBDELIXIntGraphics graphics, IntPtr SourceDC, ref IntPtr UpdateRgn)
         {
-            Boolean handle = false;
+            Boolean handled = false;
 
             IntPtr wndProc = WindowsAPI.GetWindowLongCheckUnicode(this.Handle, (int)WindowsAPI.WindowLongFlags.WNDPROC);
 
             if (WindowsAPI.CallWindowProc(wndProc, this.Handle, (int)SubclassMessages.msgUpdateClipRegion, graphics.DC, UpdateRgn) == (IntPtr)returnCTPReserved)
             {
-                handle = true;
+                handled = true;
                 graphics.UpdateDC(SourceDC);
             }
-            return handle;
+            return handled;
         }
     }
 
@@ -217,40 +217,40 @@ namespace FenveRa.Extensions
 
         internal Boolean IsUpdating(Rectangle URect)
         {
-            Boolean handle = false;
+            Boolean updating = false;
             if (this.superGrid != null)
             {
-                handle = this.superGrid.IsUpdating(URect);
+                updating = this.superGrid.IsUpdating(URect);
             }
-            if (!handle && this.readingPane != null)
+            if (!updating && this.readingPane != null)
             {
-                handle = this.readingPane.IsUpdating(URect);
+                updating = this.readingPane.IsUpdating(URect);
             }
-            if (!handle && this.taskView != null)
+            if (!updating && this.taskView != null)
             {
-                handle = this.taskView.IsUpdating(URect);
+                updating = this.taskView.IsUpdating(URect);
             }
-            if (!handle && this.navigationPane != null)
+            if (!updating && this.navigationPane != null)
             {
-                handle = this.navigationPane.IsUpdating(URect);
+                updating = this.navigationPane.IsUpdating(URect);
             }
-            if (!handle && this.notes != null)
+            if (!updating && this.notes != null)
             {
-                handle = this.notes.IsUpdating(URect);
+                updating = this.notes.IsUpdating(URect);
             }
-            if (!handle && this.journal != null)
+            if (!updating && this.journal != null)
             {
-                handle = this.journal.IsUpdating(URect);
+                updating = this.journal.IsUpdating(URect);
             }
-            if (!handle && this.webView != null)
+            if (!updating && this.webView != null)
             {
-                handle = this.webView.IsUpdating(URect);
+                updating = this.webView.IsUpdating(URect);
             }
-            if (!handle && this.todoBar != null)
+            if (!updating && this.todoBar != null)
             {
-                handle = this.todoBar.IsUpdating(URect);
+                updating = this.todoBar.IsUpdating(URect);
             }
-            return handle;
+            return updating;
         }
 
         internal void UpdateParam(OBDELIXIntRegionType ARegionType, WindowsAPI.WINDOWPOS ARegionPos, IntPtr ARegionHandle)
@@ -312,40 +312,40 @@ namespace FenveRa.Extensions
         {
             // Every region is always asked, with no short-circuit, so each subclassed window gets
             // the clip message; the result is true if any region handled it.
-            Boolean ASdone = false;
+            Boolean anyHandled = false;
             if (superGrid != null)
             {
-                ASdone = superGrid.HandleBitBlt(graphics, SourceDC, ref UpdateRgn) || ASdone;
+                anyHandled = superGrid.HandleBitBlt(graphics, SourceDC, ref UpdateRgn) || anyHandled;
             }
             if (readingPane != null)
             {
-                ASdone = readingPane.HandleBitBlt(graphics, SourceDC, ref UpdateRgn) || ASdone;
+                anyHandled = readingPane.HandleBitBlt(graphics, SourceDC, ref UpdateRgn) || anyHandled;
             }
             if (taskView != null)
             {
-                ASdone = taskView.HandleBitBlt(graphics, SourceDC, ref UpdateRgn) || ASdone;
+                anyHandled = taskView.HandleBitBlt(graphics, SourceDC, ref UpdateRgn) || anyHandled;
             }
             if (navigationPane != null)
             {
-                ASdone = navigationPane.HandleBitBlt(graphics, SourceDC, ref UpdateRgn) || ASdone;
+                anyHandled = navigationPane.HandleBitBlt(graphics, SourceDC, ref UpdateRgn) || anyHandled;
             }
             if (notes != null)
             {
-                ASdone = notes.HandleBitBlt(graphics, SourceDC, ref UpdateRgn) || ASdone;
+                anyHandled = notes.HandleBitBlt(graphics, SourceDC, ref UpdateRgn) || anyHandled;
             }
             if (journal != null)
             {
-                ASdone = journal.HandleBitBlt(graphics, SourceDC, ref UpdateRgn) || ASdone;
+                anyHandled = journal.HandleBitBlt(graphics, SourceDC, ref UpdateRgn) || anyHandled;
             }
             if (webView != null)
             {
-                ASdone = webView.HandleBitBlt(graphics, SourceDC, ref UpdateRgn) || ASdone;
+                anyHandled = webView.HandleBitBlt(graphics, SourceDC, ref UpdateRgn) || anyHandled;
             }
             if (todoBar != null)
             {
-                ASdone = todoBar.HandleBitBlt(graphics, SourceDC, ref UpdateRgn) || ASdone;
+                anyHandled = todoBar.HandleBitBlt(graphics, SourceDC, ref UpdateRgn) || anyHandled;
             }
-            return ASdone;
+            return anyHandled;
         }
 
         internal IntPtr Handle

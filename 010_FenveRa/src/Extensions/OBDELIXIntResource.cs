@@ -561,7 +561,7 @@ namespace FenveRa.Extensions
             WindowsAPI.WINDOWPOS ARegionPos = (WindowsAPI.WINDOWPOS)Marshal.PtrToStructure(ARegionPosPtr, typeof(WindowsAPI.WINDOWPOS));
 
             IntPtr AHandle = ARegionHandle;
-            int style = 0;
+            int controlId = 0;
 
             if (IntUpdateExplorerParam != null)
             {
@@ -573,12 +573,12 @@ namespace FenveRa.Extensions
             string sObject = Utils.GetWindowPath(IntPtr.Zero, AHandle);
             if (sObject == "rctrl_renwnd32\\SUPERGRID")
             {
-                style = (int)WindowsAPI.GetWindowLongCheckUnicode(AHandle, (int)WindowsAPI.WindowLongFlags.ID);
-                if (style == SuperGridControlId)
+                controlId = (int)WindowsAPI.GetWindowLongCheckUnicode(AHandle, (int)WindowsAPI.WindowLongFlags.ID);
+                if (controlId == SuperGridControlId)
                 {
                     regionType = OBDELIXIntRegionType.Supergrid;
                 }
-                else if (style == TodoBarControlId)
+                else if (controlId == TodoBarControlId)
                 {
                     regionType = OBDELIXIntRegionType.TodoBar;
                 }
@@ -629,14 +629,14 @@ namespace FenveRa.Extensions
             if (regionType != OBDELIXIntRegionType.Unknown)
             {
                 IntPtr parent = IntPtr.Zero;
-                IntPtr ntPtr = WindowsAPI.GetParent(AHandle);
+                IntPtr ancestor = WindowsAPI.GetParent(AHandle);
 
                 // Walks up to the last ancestor below the desktop; a window with no parent yields
                 // zero and is not recorded.
-                while (ntPtr != WindowsAPI.GetDesktopWindow() && ntPtr != IntPtr.Zero)
+                while (ancestor != WindowsAPI.GetDesktopWindow() && ancestor != IntPtr.Zero)
                 {
-                    parent = ntPtr;
-                    ntPtr = WindowsAPI.GetParent(parent);
+                    parent = ancestor;
+                    ancestor = WindowsAPI.GetParent(parent);
                 }
 
                 if (parent != IntPtr.Zero)

@@ -28,12 +28,12 @@ namespace FenveRa.Extensions
 
         internal Image GetPictureFromHandle(IntPtr AHandle)
         {
-            Image htmlViewer = null;
+            Image picture = null;
             if (AHandle != IntPtr.Zero)
             {
-                PictureHelper.GetPictureFromObdelixForm(AHandle, ref htmlViewer);
+                PictureHelper.GetPictureFromObdelixForm(AHandle, ref picture);
             }
-            return htmlViewer;
+            return picture;
         }
 
         internal String GetCaptionFromHandle(IntPtr AHandle)
@@ -532,9 +532,9 @@ namespace FenveRa.Extensions
                 System.Drawing.Graphics gp = System.Drawing.Graphics.FromImage(bitmap);
                 Draw(gp, new System.Drawing.Rectangle(0, 0, wPos.cx, wPos.cy));
                 // The transparent background colour keeps the alpha of the drawn pixels.
-                IntPtr rgn = bitmap.GetHbitmap(System.Drawing.Color.FromArgb(0, 0, 0, 0));
-                UpdateLayer(wPos, rgn);
-                WindowsAPI.DeleteObject(rgn);
+                IntPtr hBitmap = bitmap.GetHbitmap(System.Drawing.Color.FromArgb(0, 0, 0, 0));
+                UpdateLayer(wPos, hBitmap);
+                WindowsAPI.DeleteObject(hBitmap);
 
                 gp.Dispose();
                 bitmap.Dispose();

@@ -1430,11 +1430,11 @@ namespace FenveRa.Extensions
                 if (tmpState == ObdelixInternalRegionState.ssHidden) step = SplitterDepth.Collapsed;
                 else
                     if (tmpState == ObdelixInternalRegionState.ssMinimized) step = 4;
-                int spaceWidth = 10;
+                int minHeight = 10;
                 // With a header, the minimum height for Top and Bottom layouts is header plus
                 // splitter plus 1. Example: header 26 and splitter 6 give a minimum of 33. Without
                 // a header the minimum stays at 10.
-                if (IsHeaderVisible()) { headerHeight = HeaderHeight; spaceWidth = headerHeight + step + 1; }
+                if (IsHeaderVisible()) { headerHeight = HeaderHeight; minHeight = headerHeight + step + 1; }
                 // The pane and the app window both start from MainPos. Each layout branch then
                 // moves one edge of the app window to make room for the pane.
                 ScreenPos = fAppWindow.MainPos;
@@ -1570,9 +1570,9 @@ namespace FenveRa.Extensions
                                 UserHeight = ScreenPos.cy - headerHeight;
                         }
                         else
-                            if (ScreenPos.cy < spaceWidth)
+                            if (ScreenPos.cy < minHeight)
                         {
-                            ScreenPos.cy = spaceWidth;
+                            ScreenPos.cy = minHeight;
                             if (SplitterMove.Y != 0)
                                 UserHeight = ScreenPos.cy - headerHeight;
                         }
@@ -1606,9 +1606,9 @@ namespace FenveRa.Extensions
                             if (SplitterMove.Y != 0) UserHeight = ScreenPos.cy - headerHeight;
                         }
                         else
-                            if (ScreenPos.cy < spaceWidth)
+                            if (ScreenPos.cy < minHeight)
                         {
-                            ScreenPos.cy = spaceWidth;
+                            ScreenPos.cy = minHeight;
                             if (SplitterMove.Y != 0) UserHeight = ScreenPos.cy - headerHeight;
                         }
                         switch (fObdelixControl.FormRegion.State)
@@ -2767,7 +2767,7 @@ namespace FenveRa.Extensions
                     ImgOffset = 160;
                 int z = 17 * btnImage;
                 bool focused = false;
-                bool butDis = false;
+                bool fillBackground = false;
                 Color butColor = SystemColors.Control;
                 switch (state)
                 {
@@ -2776,18 +2776,18 @@ namespace FenveRa.Extensions
                         break;
                     case ObdelixTaskPaneButtonState.isFocused:
                         focused = true;
-                        butDis = true;
+                        fillBackground = true;
                         butColor = fBtnColor.FocusedBegin;
                         break;
                     case ObdelixTaskPaneButtonState.isPressed:
                         focused = true;
-                        butDis = true;
+                        fillBackground = true;
                         butColor = fBtnColor.SelectedBegin;
                         ImgOffset += 17;
                         x = (int) ThemeIndex * 2 + 1;
                         break;
                 }
-                if (butDis)
+                if (fillBackground)
                 {
                     if (ThemeIndex == ThemeColorIndex.Unknown)
                     {

@@ -38,13 +38,13 @@ namespace FenveRa.Extensions {
             WindowsAPI.RECT windowRect;
             var rect = new WindowsAPI.RECT();
             var pos = new WindowsAPI.WINDOWPOS();
-            var posSize = Marshal.AllocHGlobal(Marshal.SizeOf(pos));
+            var posPtr = Marshal.AllocHGlobal(Marshal.SizeOf(pos));
             var res = false;
             WindowsAPI.GetWindowRect(owner.ObdelixHandle, out windowRect);
             if (subclassHandle != IntPtr.Zero &&
                 (int) WindowsAPI.SendMessage(subclassHandle, (int) SubclassMessages.msgGetAppWindowPos,
-                    (IntPtr) LayoutIndex, posSize) == 77) {
-                pos = (WindowsAPI.WINDOWPOS) Marshal.PtrToStructure(posSize, typeof (WindowsAPI.WINDOWPOS));
+                    (IntPtr) LayoutIndex, posPtr) == 77) {
+                pos = (WindowsAPI.WINDOWPOS) Marshal.PtrToStructure(posPtr, typeof (WindowsAPI.WINDOWPOS));
                 rect.Left = pos.x;
                 rect.Top = pos.y;
                 rect.Right = pos.x + pos.cx;
@@ -59,7 +59,7 @@ namespace FenveRa.Extensions {
                 res = true;
             }
             // Freed on both paths; the buffer is never read after this.
-            Marshal.FreeHGlobal(posSize);
+            Marshal.FreeHGlobal(posPtr);
             // Fallback: uses the host client space beside the dock window. For Left it spans from
             // the dock's right edge to the client's right edge, and so on for the other sides.
             if (!res) {

@@ -30,13 +30,13 @@ namespace FenveRa.Extensions
 			try
 			{
 				ObdelixFormParam[] array = new ObdelixFormParam[count];
-				int pointerSize = Marshal.SizeOf(typeof(ObdelixFormParam));
+				int structSize = Marshal.SizeOf(typeof(ObdelixFormParam));
 				IntPtr itr = ptrArray;
 				for(int i = 0; i < count; i++)
 				{
 					// The address is computed as a long so the offset is right on both 32- and
 					// 64-bit processes.
-					IntPtr rptr = (IntPtr)(((long)itr) + i*pointerSize);
+					IntPtr rptr = (IntPtr)(((long)itr) + i*structSize);
 					array[i] = new ObdelixFormParam();
 					array[i] = PtrToObdelixFormParam(rptr);
 				}
@@ -55,11 +55,11 @@ namespace FenveRa.Extensions
 			{
 				// The list is cleared first, so on failure it holds only the items read so far.
 				formParams.Clear();
-				int pointerSize = Marshal.SizeOf(typeof(ObdelixFormParam));
+				int structSize = Marshal.SizeOf(typeof(ObdelixFormParam));
 				IntPtr itr = ptrArray;
 				for(int i = 0; i < count; i++)
 				{
-					IntPtr rptr = (IntPtr)(((long)itr) + i*pointerSize);
+					IntPtr rptr = (IntPtr)(((long)itr) + i*structSize);
 					ObdelixFormParam formParam = new ObdelixFormParam();
 					formParam = PtrToObdelixFormParam(rptr);
 					formParams.Add(formParam);
@@ -78,11 +78,11 @@ namespace FenveRa.Extensions
 		public static void SaveToExistsPtr(ObdelixFormParam[] array, IntPtr ptrArray)
 		{
 			ObdelixFormParam theStruct;
-			int pointerSize = Marshal.SizeOf(typeof(ObdelixFormParam));
+			int structSize = Marshal.SizeOf(typeof(ObdelixFormParam));
 			IntPtr itr = ptrArray;
 			for(int i = 0; i < array.Length; i++)
 			{
-				IntPtr rptr = (IntPtr)(((long)itr) + i*pointerSize);
+				IntPtr rptr = (IntPtr)(((long)itr) + i*structSize);
 				theStruct = array[i];
 				Marshal.StructureToPtr(theStruct, rptr, false);
 			}
@@ -90,11 +90,11 @@ namespace FenveRa.Extensions
 
 		public static void SaveObdelixDragItemsArrayToExistsPtr(ArrayList array, IntPtr ptrArray)
 		{
-			int pointerSize = Marshal.SizeOf(typeof(ObdelixDragItemParams));
+			int structSize = Marshal.SizeOf(typeof(ObdelixDragItemParams));
 			IntPtr itr = ptrArray;
 			for(int i = 0; i < array.Count; i++)
 			{
-				IntPtr rptr = (IntPtr)(((long)itr) + i*pointerSize);
+				IntPtr rptr = (IntPtr)(((long)itr) + i*structSize);
 				// Items must all be ObdelixDragItemParams, or the cast throws part way and leaves
 				// earlier items written.
 				Marshal.StructureToPtr((ObdelixDragItemParams)array[i], rptr, false);
@@ -112,11 +112,11 @@ namespace FenveRa.Extensions
 		public static void SaveObdelixFormParamArrayToExistsPtr(ArrayList array, IntPtr ptrArray)
 		{
 			ObdelixContainerForm theForm;
-			int pointerSize = Marshal.SizeOf(typeof(ObdelixFormParam));
+			int structSize = Marshal.SizeOf(typeof(ObdelixFormParam));
 			IntPtr itr = ptrArray;
 			for(int i = 0; i < array.Count; i++)
 			{
-				IntPtr rptr = (IntPtr)(((long)itr) + i*pointerSize);
+				IntPtr rptr = (IntPtr)(((long)itr) + i*structSize);
 				// Items must be ObdelixContainerForm; their Param struct is what gets written.
 				theForm = (ObdelixContainerForm)array[i];
 				Marshal.StructureToPtr(theForm.Param, rptr, false);

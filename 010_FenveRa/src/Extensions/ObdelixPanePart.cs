@@ -92,8 +92,8 @@ namespace FenveRa.Extensions
     /// </summary>
     private OBDELIXPanePartsCollection partsCollection;
 
-    private EventHandler ec;
-    private EventHandler ed;
+    private EventHandler clickHandler;
+    private EventHandler dblClickHandler;
 
     #endregion
 
@@ -378,7 +378,7 @@ namespace FenveRa.Extensions
     {
       // BeginUpdate and EndUpdate bracket the loop so that several state changes lead to one
       // redraw, and the finally block keeps that pairing even when something throws.
-      bool b = false;
+      bool hit = false;
       Owner.BeginUpdate();
       try
       {
@@ -390,7 +390,7 @@ namespace FenveRa.Extensions
             // hovered branch keeps the new state.
             if (part.UpdateState(ACursorPos, AState))
             {
-              b = true;
+              hit = true;
             }
             else if (part.Disabled())
             {
@@ -404,8 +404,8 @@ namespace FenveRa.Extensions
         }
         else
         {
-          b = fBounds.Contains(ACursorPos);
-          if (b)
+          hit = fBounds.Contains(ACursorPos);
+          if (hit)
           {
             if (this.Disabled())
             {
@@ -422,7 +422,7 @@ namespace FenveRa.Extensions
       {
         Owner.EndUpdate();
       }
-      return b;
+      return hit;
     }
 
     internal void ResetState(ObdelixTaskPaneButtonState AState, ObdelixPanePart current)
@@ -593,7 +593,7 @@ namespace FenveRa.Extensions
       while (reUpdate)
       {
         reUpdate = false;
-        int ne = 0;
+        int neededWidth = 0;
         int iFixed = 0;
         int iFloat = 0;
         ObdelixPanePart anchor;
@@ -624,10 +624,10 @@ namespace FenveRa.Extensions
             }
           }
 
-          ne = DefaultWidth;
+          neededWidth = DefaultWidth;
           // Removes one lowest-priority child per pass until the default width fits or no children
           // remain.
-          if (ne > Width && anchor != null)
+          if (neededWidth > Width && anchor != null)
           {
             fParts.Remove(anchor);
             if (anchor.Floating)
@@ -637,7 +637,7 @@ namespace FenveRa.Extensions
             anchor.Dispose();
             anchor = null;
           }
-        } while((ne > Width) && (fParts.Count > 0));
+        } while((neededWidth > Width) && (fParts.Count > 0));
 
         // When every child has been dropped there is nothing to lay out.
         if (fParts.Count <= 0)
@@ -859,12 +859,12 @@ namespace FenveRa.Extensions
     /// </summary>
     internal virtual void DoMouseUp(object Sender, int Param, Point MousePt)
     {
-      if (ec != null)
+      if (clickHandler != null)
       {
         // A click fires only when the button goes up on a part that is still pressed, so pressing,
         // leaving and releasing does not count as a click.
         if (fState == ObdelixTaskPaneButtonState.isPressed)
-          ec(this, new EventArgs());
+          clickHandler(this, new EventArgs());
       }
     }
     /// <summary>
@@ -886,9 +886,9 @@ namespace FenveRa.Extensions
     /// </summary>
     internal virtual void DoMouseDblClick(object Sender, int Param, Point MousePt)
     {
-      if (ed != null)
+      if (dblClickHandler != null)
       {
-        ed(this, new EventArgs());
+        dblClickHandler(this, new EventArgs());
       }
     }
     #endregion
@@ -900,54 +900,54 @@ namespace FenveRa.Extensions
       {
         // A compare-and-swap loop retries until no other thread has changed the delegate between
         // reading it and writing the combined one.
-        EventHandler def = ec;
-        EventHandler nec;
+        EventHandler current = clickHandler;
+        EventHandler expected;
         do
         {
-          nec = def;
-          EventHandler ndef = (EventHandler)System.Delegate.Combine(nec, value);
-          def = System.Threading.Interlocked.CompareExchange<EventHandler>(ref ec, ndef, nec);
+          expected = current;
+          EventHandler combined = (EventHandler)System.Delegate.Combine(expected, value);
+          current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref clickHandler, combined, expected);
         }
-        while (def != nec);
+        while (current != expected);
       }
       remove
       {
-        EventHandler def = ec;
-        EventHandler nec;
+        EventHandler current = clickHandler;
+        EventHandler expected;
         do
         {
-          nec = def;
-          EventHandler ndef = (EventHandler)System.Delegate.Remove(nec, value);
-          def = System.Threading.Interlocked.CompareExchange<EventHandler>(ref ec, ndef, nec);
+          expected = current;
+          EventHandler combined = (EventHandler)System.Delegate.Remove(expected, value);
+          current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref clickHandler, combined, expected);
         }
-        while (def != nec);
+        while (current != expected);
       }
     }
     public event EventHandler OnDblClick
     {
       add
       {
-        EventHandler def = ed;
-        EventHandler ned;
+        EventHandler current = dblClickHandler;
+        EventHandler expected;
         do
         {
-          ned = def;
-          EventHandler ndef = (EventHandler)System.Delegate.Combine(ned, value);
-          def = System.Threading.Interlocked.CompareExchange<EventHandler>(ref ed, ndef, ned);
+          expected = current;
+          EventHandler combined = (EventHandler)System.Delegate.Combine(expected, value);
+          current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref dblClickHandler, combined, expected);
         }
-        while (def != ned);
+        while (current != expected);
       }
       remove
       {
-        EventHandler def = ed;
-        EventHandler ned;
+        EventHandler current = dblClickHandler;
+        EventHandler expected;
         do
         {
-          ned = def;
-          EventHandler ndef = (EventHandler)System.Delegate.Remove(ned, value);
-          def = System.Threading.Interlocked.CompareExchange<EventHandler>(ref ed, ndef, ned);
+          expected = current;
+          EventHandler combined = (EventHandler)System.Delegate.Remove(expected, value);
+          current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref dblClickHandler, combined, expected);
         }
-        while (def != ned);
+        while (current != expected);
       }
     }
     #endregion

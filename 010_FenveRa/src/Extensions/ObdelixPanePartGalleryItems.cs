@@ -37,7 +37,7 @@ namespace FenveRa.Extensions
     /// Picks the visible window of gallery items: drops leading items while the whole row is too
     /// wide, drops trailing items that do not fit, then lays out the rest.
     /// </summary>
-    private void UpdateBounds_1() {
+    private void UpdateVisibleItemBounds() {
       fStartIndex = 0;
       fEndIndex = Int32.MaxValue;
 
@@ -177,7 +177,7 @@ namespace FenveRa.Extensions
     }
 
     protected override void UpdateBounds() {
-      UpdateBounds_1();
+      UpdateVisibleItemBounds();
     }
 
     /// <summary>

@@ -244,11 +244,11 @@ namespace FenveRa.Extensions
           RctHeader = fFormAreaPart.fBounds;
         }
 
-        int RctHeight = RctHeader.Bottom;
+        int shadowBottom = RctHeader.Bottom;
         if (fFormAreaPart != null) {
-          RctHeight = fFormAreaPart.fBounds.Bottom;
+          shadowBottom = fFormAreaPart.fBounds.Bottom;
         }
-        Rectangle SdcRect = Rectangle.FromLTRB(RctHeader.Left, RctHeader.Top, RctHeader.Right, RctHeight);
+        Rectangle SdcRect = Rectangle.FromLTRB(RctHeader.Left, RctHeader.Top, RctHeader.Right, shadowBottom);
         SdcRect.Inflate(4, 4);
         Owner.DrawShadow(dc, SdcRect, ObdelixSkinPartKind.Shadow);
       }

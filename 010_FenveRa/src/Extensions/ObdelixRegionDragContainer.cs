@@ -543,7 +543,7 @@ namespace FenveRa.Extensions
 
 		internal void MousePassing(Point mouseOffset)
 		{
-			ObdelixDragCustomControl oldControl;
+			ObdelixDragCustomControl hitControl;
 			if (!this.enableDragAndDrop)
 				return;
 
@@ -553,17 +553,17 @@ namespace FenveRa.Extensions
            
 			// The hit test uses the cursor position relative to this overlay window, not the
 			// mouseOffset argument. mouseOffset is only forwarded to DoMouseHover.
-			oldControl					= dragControls.FindControl(this.GetMouseCursorPos());
+			hitControl					= dragControls.FindControl(this.GetMouseCursorPos());
 			// Selecting another control sets the previously selected one back to isUp. A control
 			// left in isFocused would otherwise still pass the state check in DoMouseSelect.
-			this.SelectedControl		= oldControl;
-			if (oldControl != null)
+			this.SelectedControl		= hitControl;
+			if (hitControl != null)
 			{
-				oldControl.State		= ObdelixTaskPaneButtonState.isFocused;
+				hitControl.State		= ObdelixTaskPaneButtonState.isFocused;
 				// Only true when the assignment above was refused or changed by the State setter.
 				// Setting isFocused goes on to DoMouseFocused, which can set the state to
 				// isDisabled. In that case the preview panel is hidden.
-				if (oldControl.State  != ObdelixTaskPaneButtonState.isFocused)
+				if (hitControl.State  != ObdelixTaskPaneButtonState.isFocused)
 					this.DoMouseHover(mouseOffset, null);
 			}
 			else

@@ -57,21 +57,21 @@ namespace FenveRa.Extensions
                 IntPtr parentLayoutHandle = fOwner.AppWindow.Handle;
                 // The buffer holds exactly one pointer, which is what the reply writes; it is
                 // freed even if SendMessage throws.
-                IntPtr pStr = Marshal.AllocHGlobal(IntPtr.Size);
+                IntPtr handlePtr = Marshal.AllocHGlobal(IntPtr.Size);
                 try
                 {
                     // Asks the app window for a nested layout window; a reply of 77 means the
-                    // handle was written into pStr and is used instead.
-                    IntPtr HRESULT = SubclassMessages.msgExistsLayout.SendMessage(
-                        parentLayoutHandle, new IntPtr(16), pStr);
-                    if (HRESULT.ToInt32() == 77)
+                    // handle was written into handlePtr and is used instead.
+                    IntPtr reply = SubclassMessages.msgExistsLayout.SendMessage(
+                        parentLayoutHandle, new IntPtr(16), handlePtr);
+                    if (reply.ToInt32() == 77)
                     {
-                        parentLayoutHandle = Marshal.ReadIntPtr(pStr);
+                        parentLayoutHandle = Marshal.ReadIntPtr(handlePtr);
                     }
                 }
                 finally
                 {
-                    Marshal.FreeHGlobal(pStr);
+                    Marshal.FreeHGlobal(handlePtr);
                 }
 
                 WindowsAPI.RECT body = new WindowsAPI.RECT();
@@ -87,28 +87,28 @@ namespace FenveRa.Extensions
                 WindowsAPI.OffsetRect(ref body, -bounds.Left, -bounds.Top);
                 WindowsAPI.OffsetRect(ref split, -bounds.Left, -bounds.Top);
 
-                WindowsAPI.WINDOWPOS hitTest = fOwner.ScreenPos;
+                WindowsAPI.WINDOWPOS panePos = fOwner.ScreenPos;
                 switch (fOwner.FormLayout)
                 {
                     case OBDELIXWindowLayout.Left:
                         // The allowed area is widened by the pane's own width or height on its
                         // docked side, then shrunk 10 pixels on each end of the drag axis so the
                         // panel cannot be dragged to zero or past the body.
-                        body.Left = body.Left - hitTest.cx; 
+                        body.Left = body.Left - panePos.cx; 
                         body.Top = split.Top; 
                         body.Bottom = split.Bottom; 
 
                         WindowsAPI.InflateRect(ref body, -10, 0);
                         break;
                     case OBDELIXWindowLayout.Right:
-                        body.Right = body.Right + hitTest.cx;
+                        body.Right = body.Right + panePos.cx;
                         body.Top = split.Top;
                         body.Bottom = split.Bottom;
 
                         WindowsAPI.InflateRect(ref body, -10, 0);
                         break;
                     case OBDELIXWindowLayout.Top:
-                        body.Top = body.Top - hitTest.cy;
+                        body.Top = body.Top - panePos.cy;
                         if (fOwner.IsHeaderVisible())
                         {
                             // With a header showing, the top limit moves in by the header height
@@ -118,7 +118,7 @@ namespace FenveRa.Extensions
                         WindowsAPI.InflateRect(ref body, 0, -10);
                         break;
                     case OBDELIXWindowLayout.Bottom:
-                        body.Bottom = body.Bottom + hitTest.cy;
+                        body.Bottom = body.Bottom + panePos.cy;
                         if (fOwner.IsHeaderVisible())
                         {
                             body.Bottom = body.Bottom - (fOwner.HeaderHeight - 10);
