@@ -20,7 +20,7 @@ namespace FenveRa.Extensions {
       }
       set {
         // Reassigning the same handle is a no-op, so the window procedure is not subclassed twice.
-        if ((IntPtr)value != handle) {
+        if (value != handle) {
           // Only a live window or IntPtr.Zero is accepted; any other value leaves the current
           // subclass in place.
           if (WindowsAPI.IsWindow(value) || value == IntPtr.Zero) {
@@ -343,7 +343,7 @@ namespace FenveRa.Extensions {
         Utils.OBDELIXOlReceiverWindowCaption, "", (int)SubclassMessages.msgCTPVisibleChanged, IntPtr.Zero, ptr, true);
 
       //pointers should be released befor that exit
-      owner.lostPointers.Add((object)ptr);
+      owner.lostPointers.Add(ptr);
     }
 
 

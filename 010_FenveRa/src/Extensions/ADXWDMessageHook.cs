@@ -80,7 +80,7 @@ namespace FenveRa.Extensions
                     // применимо только к 2003 версии и ниже
                     if ((fParent.HostVersion == OBDELIXHostVersion.v2000 || fParent.HostVersion == OBDELIXHostVersion.v2002
                         || fParent.HostVersion == OBDELIXHostVersion.v2003) &&
-                        ((IntPtr)msg.wParam).ToInt32() == SC_KEYMENU)
+                        msg.wParam.ToInt32() == SC_KEYMENU)
                         fParent.MenuActive = true;
                     break;
                 case (int)WindowsMessages.WM_ENTERIDLE:
@@ -93,7 +93,7 @@ namespace FenveRa.Extensions
                         // Menu idle is taken into account only when the owner is the main document
                         // frame.
                         if (classN == "OpusApp" &&
-                            ((IntPtr)msg.wParam).ToInt32() == MSGF_MENU)
+                            msg.wParam.ToInt32() == MSGF_MENU)
                         {
                             fParent.MenuActive = true;
                         }

@@ -77,7 +77,7 @@ namespace FenveRa.Extensions
                     // применимо только к 2003 версии и ниже
                     if ((fParent.HostVersion == OBDELIXHostVersion.v2000 || fParent.HostVersion == OBDELIXHostVersion.v2002
                         || fParent.HostVersion == OBDELIXHostVersion.v2003) &&
-                        ((IntPtr)msg.wParam).ToInt32() == SC_KEYMENU)
+                        msg.wParam.ToInt32() == SC_KEYMENU)
                     {
                         fParent.MenuActive = true;                        
                     }
@@ -91,7 +91,7 @@ namespace FenveRa.Extensions
                         !fParent.MenuActive)
                     {
                         if (WindowsAPI.GetClassName(msg.hWnd) == "XLMAIN" &&
-                            ((IntPtr)msg.wParam).ToInt32() == MSGF_MENU)
+                            msg.wParam.ToInt32() == MSGF_MENU)
                         {
                             fParent.MenuActive = true;
                         }
@@ -197,8 +197,8 @@ namespace FenveRa.Extensions
                         // Low word is the activation state and high word is the minimized flag.
                         // For example, 0x00010001 is active but minimized, which does not count as
                         // a restore.
-                        int activeState = ((IntPtr)msg.wParam).ToInt32() & 0xffff;
-                        int minimized = ((IntPtr)msg.wParam).ToInt32() >> 16;
+                        int activeState = msg.wParam.ToInt32() & 0xffff;
+                        int minimized = msg.wParam.ToInt32() >> 16;
                         if (activeState != 0 && minimized == 0)
                         {
                             // ActiveControl is set only on deactivation, while an add-in form has
@@ -235,7 +235,7 @@ namespace FenveRa.Extensions
                 case (int)WindowsMessages.WM_PARENTNOTIFY:
                     // The low word of wParam holds the event that caused the notice. For a click
                     // it is the mouse button message.
-                    short ch = (short)((IntPtr)msg.wParam).ToInt32();
+                    short ch = (short)msg.wParam.ToInt32();
                     if ((ch == (int)WindowsMessages.WM_LBUTTONDOWN) ||
                         (ch == (int)WindowsMessages.WM_RBUTTONDOWN) ||
                         (ch == (int)WindowsMessages.WM_MBUTTONDOWN))

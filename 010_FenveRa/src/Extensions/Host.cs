@@ -210,7 +210,7 @@ namespace FenveRa.Extensions {
             catch (Exception e) {
                 // Exceptions are logged and the message still gets default handling, so none leave
                 // the window procedure.
-                Log.AddException(e.Message, string.Format("ObdelixWMIEmulateWindow.WndProc({0:x}; {1:x}; {2:x})", (Int32)m.Msg, m.WParam.ToInt64(), m.LParam.ToInt64()));
+                Log.AddException(e.Message, string.Format("ObdelixWMIEmulateWindow.WndProc({0:x}; {1:x}; {2:x})", m.Msg, m.WParam.ToInt64(), m.LParam.ToInt64()));
                 base.WndProc(ref m);
             }
         }

@@ -229,7 +229,7 @@ namespace FenveRa.Extensions
             if (lParam == IntPtr.Zero || (int)wParam != PM_REMOVE)
                 return 0;
             WindowsAPI.MSG msg = (WindowsAPI.MSG)Marshal.PtrToStructure(lParam, typeof(WindowsAPI.MSG));
-            if ((int)msg.message < WM_KEYFIRST || (int)msg.message > WM_KEYLAST)
+            if (msg.message < WM_KEYFIRST || msg.message > WM_KEYLAST)
                 return 0;
             if (fParent != null && fParent.MenuActive)
                 return 0;
@@ -239,7 +239,7 @@ namespace FenveRa.Extensions
             Control control = Control.FromChildHandle(msg.hwnd);
             if (control == null)
                 return 0;
-            Message m = Message.Create(msg.hwnd, (int)msg.message, msg.wParam, msg.lParam);
+            Message m = Message.Create(msg.hwnd, msg.message, msg.wParam, msg.lParam);
             if (control.PreProcessControlMessage(ref m) == PreProcessControlState.MessageProcessed)
             {
                 msg.message = 0;

@@ -141,7 +141,7 @@ namespace FenveRa.Extensions
           // Another subclasser in the chain is removing itself: if its proc (lParam) is our next
           // proc, we adopt its successor (wParam) and return 1 so it knows it was unlinked through
           // us rather than by SetWindowLong.
-          if ((IntPtr)lParam == OldWindowProc)
+          if (lParam == OldWindowProc)
           {
             OldWindowProc = wParam;
             return 1;
@@ -611,7 +611,7 @@ namespace FenveRa.Extensions
               if (fOwner.fContainer != null && fOwner.fContainer.Count > 0)
                 res = 55;
 
-              return (int)res;
+              return res;
             }
           }
         }
@@ -885,7 +885,7 @@ namespace FenveRa.Extensions
       // Writing OldWindowProc back into GWL_WNDPROC is only done when we are on top of the chain
       // or no other subclasser in the chain took the removal message. Otherwise a later subclasser
       // would be cut out.
-      bool restore = (IntPtr)WindowsAPI.GetWindowLongCheckUnicode(Handle, WindowsAPI.GWL_WNDPROC) == NewWindowProc;
+      bool restore = WindowsAPI.GetWindowLongCheckUnicode(Handle, WindowsAPI.GWL_WNDPROC) == NewWindowProc;
       if (!restore)
         restore = SubclassMessages.msgRemovingWndProc.SendMessage(Handle, OldWindowProc, NewWindowProc) != (IntPtr)1;
 
@@ -897,13 +897,13 @@ namespace FenveRa.Extensions
     {
       AppWindowMessageHandler e = OnNegotiateWindowMessage;
       if (e != null)
-        return e((int)uMsg, wParam, lParam);
+        return e(uMsg, wParam, lParam);
 
       return 0;
     }
     public bool CurrentProcEqualMyNewProc()
     {
-      return ((IntPtr)WindowsAPI.GetWindowLongCheckUnicode(Handle, WindowsAPI.GWL_WNDPROC)) == NewWindowProc;
+      return WindowsAPI.GetWindowLongCheckUnicode(Handle, WindowsAPI.GWL_WNDPROC) == NewWindowProc;
     }
     public void RestoreOldWindowProc()
     {

@@ -248,7 +248,7 @@ namespace FenveRa.Extensions
                 theSize = fRequiredSize;
 
                 WindowsAPI.WINDOWPOS pos = fContainerPane.ScreenPos;  //here is where I am
-                pos.flags = (int)(WindowsAPI.SWP_NOZORDER | WindowsAPI.SWP_NOACTIVATE);
+                pos.flags = WindowsAPI.SWP_NOZORDER | WindowsAPI.SWP_NOACTIVATE;
 
                 switch(fContainerPane.FormLayout)
                 {

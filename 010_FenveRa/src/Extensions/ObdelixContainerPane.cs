@@ -3154,7 +3154,7 @@ namespace FenveRa.Extensions
             // The background follows the host's own left command-bar dock, so the pane matches the
             // native task pane gradient. With no such dock, false is returned and callers draw
             // something else.
-            IntPtr TaskPanHandle = Utils.FindAnyChildWindow(HostHandle, (string)"MsoDockLeft", (string)"MsoCommandBarDock", (bool)false);
+            IntPtr TaskPanHandle = Utils.FindAnyChildWindow(HostHandle, "MsoDockLeft", "MsoCommandBarDock", false);
             if (TaskPanHandle != IntPtr.Zero)
             {
                 result = true;
@@ -3223,7 +3223,7 @@ namespace FenveRa.Extensions
             int gradientIndex = 2 * ((int)ThemeIndex - 10);
             if (AppVersion == OBDELIXHostVersion.v2010) gradientIndex = 2 * ((int)ThemeIndex - 20);
             bool result = false;
-            IntPtr TaskPanHandle = Utils.FindAnyChildWindow(HostHandle, (string)"MsoDockLeft", (string)"MsoCommandBarDock", (bool)false);
+            IntPtr TaskPanHandle = Utils.FindAnyChildWindow(HostHandle, "MsoDockLeft", "MsoCommandBarDock", false);
             if (TaskPanHandle != IntPtr.Zero)
             {
                 result = true;

@@ -304,7 +304,7 @@ namespace FenveRa.Extensions
 						IntPtr p				= (IntPtr)(pt + (i * sz));
 						ObdelixDragItemParams param	= new ObdelixDragItemParams();
 						param					= (ObdelixDragItemParams)Marshal.PtrToStructure(p, typeof(ObdelixDragItemParams));
-						this.AddItem( param.DragLayout, param.ItemType, (IntPtr)param.ItemHandle);
+						this.AddItem( param.DragLayout, param.ItemType, param.ItemHandle);
 					}
 				}
 			}
@@ -1083,7 +1083,7 @@ namespace FenveRa.Extensions
 			// to this same application window. The preview then grows to take back the space the
 			// pane itself now uses.
 			if ((this.owner.currentItemsCount < 2) &&
-				((IntPtr)this.appHandle == this.owner.currentAppHandle))
+				(this.appHandle == this.owner.currentAppHandle))
 			{
 				switch(owner.currentLayout)
 				{
