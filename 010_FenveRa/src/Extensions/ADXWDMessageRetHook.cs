@@ -20,8 +20,7 @@ namespace FenveRa.Extensions
         protected override void DefaultHandler(WindowsAPI.CWPRETSTRUCT msg)
         {
             Point p;
-            int message = msg.message;           
-            if (message != (int)WindowsMessages.WM_MOUSEACTIVATE) return;
+            if (msg.message != (int)WindowsMessages.WM_MOUSEACTIVATE) return;
             // The hook acts only when the host's answer was MA_ACTIVATEANDEAT, which drops the
             // activating click.
             if (msg.result == MA_ACTIVATEANDEAT)

@@ -52,8 +52,6 @@ namespace FenveRa.Extensions
 			{
 				if (this.selfReleasing)
 				{
-					int i = 0;
-					i = i + 1;
 				}
 				this.comObject = null;
 			}

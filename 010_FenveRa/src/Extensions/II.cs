@@ -150,8 +150,7 @@ namespace FenveRa.Extensions
                 fState = _obdelixRegionParam.State;
                 // Masks to the low two bits, so flags stored in higher bits are dropped. For
                 // example, 6 becomes 2.
-                int exState = (int)fState & 3;
-                fState = (ObdelixInternalRegionState)exState;
+                fState = (ObdelixInternalRegionState)((int)fState & 3);
                 // A state the owner asked for ahead of time wins over loaded values. It is used
                 // once and then cleared back to ssUnknown.
                 if (Owner.NeededRegionState != ObdelixInternalRegionState.ssUnknown)

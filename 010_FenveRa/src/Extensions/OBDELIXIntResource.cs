@@ -484,11 +484,9 @@ namespace FenveRa.Extensions
 
         internal int DoAddCTP(object CTPFactory, object CTPParentWindow, IntPtr pCTPParam)
         {
-            int result;
             if (IntAddCTP != null)
             {
-                result = IntAddCTP(CTPFactory, CTPParentWindow, pCTPParam);
-                return result;
+                return IntAddCTP(CTPFactory, CTPParentWindow, pCTPParam);
 
             }
 
@@ -497,9 +495,7 @@ namespace FenveRa.Extensions
 
             ADXCTPParams CTPParam = (ADXCTPParams)Marshal.PtrToStructure(pCTPParam, typeof(ADXCTPParams));
 
-            result = this.obdelixCTPItems.AddCTP(CTPFactory, CTPParentWindow, CTPParam);
-
-            return result;
+            return this.obdelixCTPItems.AddCTP(CTPFactory, CTPParentWindow, CTPParam);
         }
 
         /// <summary>

@@ -427,8 +427,7 @@ namespace FenveRa.Extensions
                     fOwner.FormRegion.Size = regionParam.Size;
 
                     // Only the low two bits of State are kept as the internal region state.
-                    int state = ((int)regionParam.State & 3);
-                    fOwner.FormRegion.fState = (ObdelixInternalRegionState)state;
+                    fOwner.FormRegion.fState = (ObdelixInternalRegionState)((int)regionParam.State & 3);
                 }
 
                 Owner.UpdateDockLayout(true);
@@ -466,9 +465,7 @@ namespace FenveRa.Extensions
           }
           else
           { 
-            IntPtr currentPtr = IntPtr.Zero;
-            currentPtr = WindowsAPI.GetWindowLongCheckUnicode(Handle, WindowsAPI.GWL_WNDPROC);
-            if (currentPtr == NewWindowProc) 
+            if (WindowsAPI.GetWindowLongCheckUnicode(Handle, WindowsAPI.GWL_WNDPROC) == NewWindowProc) 
             {
               ObdelixMarshal.SaveToExistsPtr(MainPos, lParam);
               return (int)SubclassResult.Changed;
@@ -592,8 +589,7 @@ namespace FenveRa.Extensions
 #region msgSetMainPos
         else if (uMsg == (int)SubclassMessages.msgSetMainPos)
         {
-            WindowsAPI.WINDOWPOS pos = ObdelixMarshal.PtrToWINDOWPOS(lParam);
-            MainPos = pos;
+            MainPos = ObdelixMarshal.PtrToWINDOWPOS(lParam);
             return (int)SubclassResult.Changed;
         }
 #endregion

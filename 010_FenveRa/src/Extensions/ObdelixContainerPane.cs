@@ -407,8 +407,7 @@ namespace FenveRa.Extensions
             {
                 if (fObdelixControl != null)
                 {
-                    int userHeight = fObdelixControl.UserHeight + SplitterDepth.Normal;
-                    return userHeight;
+                    return fObdelixControl.UserHeight + SplitterDepth.Normal;
                 }
                 return 0;
             }

@@ -19,9 +19,7 @@ namespace FenveRa.Extensions
 
 		public static ObdelixFormParam PtrToObdelixFormParam(IntPtr ptr) 
 		{
-			ObdelixFormParam theStruct = new ObdelixFormParam(); // init to null
-			theStruct = (ObdelixFormParam)Marshal.PtrToStructure(ptr, typeof(ObdelixFormParam));
-			return theStruct;
+			return (ObdelixFormParam)Marshal.PtrToStructure(ptr, typeof(ObdelixFormParam));
 		}
 
 		// intptr is one amount of pointer memory - an array of pointers
@@ -155,9 +153,7 @@ namespace FenveRa.Extensions
 		#region IntPtr Methods for WINDOWPOS
 		public static WindowsAPI.WINDOWPOS PtrToWINDOWPOS(IntPtr ptr) 
 		{
-			WindowsAPI.WINDOWPOS theStruct = new WindowsAPI.WINDOWPOS(); // init to null
-			theStruct = (WindowsAPI.WINDOWPOS)Marshal.PtrToStructure(ptr, typeof(WindowsAPI.WINDOWPOS));
-			return theStruct;
+			return (WindowsAPI.WINDOWPOS)Marshal.PtrToStructure(ptr, typeof(WindowsAPI.WINDOWPOS));
 		}
 
 		public static void SaveToExistsPtr(WindowsAPI.WINDOWPOS theStruct, IntPtr ptr)

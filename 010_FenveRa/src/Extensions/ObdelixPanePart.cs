@@ -784,9 +784,8 @@ namespace FenveRa.Extensions
     {
       // The part type must have a public constructor taking (ObdelixContainerPane, ObdelixPanePart, int),
       // or GetConstructor returns null.
-      Type my = ClassPart;
       System.Reflection.ConstructorInfo myInfo =
-        my.GetConstructor(new Type[] { typeof(ObdelixContainerPane),
+        ClassPart.GetConstructor(new Type[] { typeof(ObdelixContainerPane),
                                          typeof(ObdelixPanePart), 
                                          typeof(int)});
       ObdelixPanePart ret =
