@@ -459,7 +459,7 @@ namespace FenveRa.Extensions {
       int ret = 0;
       // 32 is WM_SETCURSOR; default processing runs first so that the split cursor set next
       // overrides the window's own cursor.
-      if (uMsg == 32) {
+      if (uMsg == (int)WindowsAPI.WindowsMessages.WM_SETCURSOR) {
 
         ret = (int)spltSubclass.DefaultWndProc(hwnd, uMsg, wParam, lParam);
 

@@ -132,8 +132,8 @@ namespace FenveRa.Extensions {
         hookStruct = (WindowsAPI.MOUSEHOOKSTRUCT)Marshal.PtrToStructure(lParam, typeof(WindowsAPI.MOUSEHOOKSTRUCT));
 
         switch ((int)wParam) {
-          case 0x0201://WM_LBUTTONDOWN:
-          case 0x0203://WM_LBUTTONDBLCLK:
+          case (int)WindowsAPI.WindowsMessages.WM_LBUTTONDOWN:
+          case (int)WindowsAPI.WindowsMessages.WM_LBUTTONDBLCLK:
 
             mousePt = Control.MousePosition;
 
@@ -146,7 +146,7 @@ namespace FenveRa.Extensions {
             }
             break;
 
-          case 0x0200:// WM_MOUSEMOVE :
+          case (int)WindowsAPI.WindowsMessages.WM_MOUSEMOVE:
             mousePt = Control.MousePosition;
 
             if (fItem != null) {
@@ -156,7 +156,7 @@ namespace FenveRa.Extensions {
             }
             break;
 
-          case 0x0202: //WM_LBUTTONUP:
+          case (int)WindowsAPI.WindowsMessages.WM_LBUTTONUP:
             if (fItem != null) {
               // mousePt is still (0,0) here, but the ruler applies the last offset it stored, not
               // this point.
@@ -178,7 +178,7 @@ namespace FenveRa.Extensions {
       if (lParam != IntPtr.Zero) {
         WindowsAPI.CWPSTRUCT s = (WindowsAPI.CWPSTRUCT)Marshal.PtrToStructure(lParam, typeof(WindowsAPI.CWPSTRUCT));
 
-        if (s.message == 32) {// WM_SETCURSOR
+        if (s.message == (int)WindowsAPI.WindowsMessages.WM_SETCURSOR) {
           int uiHit = (int)s.lParam & 0xFFFF;
           // A hit-test value of 1 (HTCLIENT) is the only case checked against splitter bands.
           if (uiHit == 1) {

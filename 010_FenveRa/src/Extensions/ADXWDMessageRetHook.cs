@@ -31,7 +31,7 @@ namespace FenveRa.Extensions
                 WindowsAPI.ScreenToClient(msg.hWnd, ref p);
                 // Packs the coordinates as lParam (X in the low word, Y in the high word) and
                 // posts the click again with the button-down flag.
-                WindowsAPI.PostMessage(msg.hWnd, 0x201, new IntPtr(1), new IntPtr(p.X + (p.Y << 16)));
+                WindowsAPI.PostMessage(msg.hWnd, (int)WindowsMessages.WM_LBUTTONDOWN, new IntPtr((int)WindowsAPI.ModifierKeys.MK_LBUTTON), new IntPtr(p.X + (p.Y << 16)));
             }
         }
     }

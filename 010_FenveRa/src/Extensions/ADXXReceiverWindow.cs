@@ -15,7 +15,7 @@ namespace FenveRa.Extensions
             CreateParams createstruct = new CreateParams();
             createstruct.Parent = WindowsAPI.GetDesktopWindow();
             // 0x40000000 is WS_CHILD. Without WS_VISIBLE the window stays hidden.
-            createstruct.Style = 0x40000000;
+            createstruct.Style = WindowsAPI.WS_CHILD;
             createstruct.Caption = caption;
 
             this.CreateHandle(createstruct);

@@ -172,7 +172,7 @@ namespace FenveRa.Extensions
     /// </summary>
     internal abstract class OBDELIXMessageHook : OBDELIXHook
     {
-        protected OBDELIXMessageHook() : base(4)
+        protected OBDELIXMessageHook() : base((int)WindowsAPI.HookType.WH_CALLWNDPROC)
         {
         }
 

@@ -131,7 +131,7 @@ namespace FenveRa.Extensions
           // Sign-extends the low 16 bits of wParam, so the event code is the LOWORD; code 2 is
           // WM_DESTROY of a child window.
           int code = ((int)wParam << 16) >> 16;
-          if (code == 2 && ObdelixAppWindowBehaviour.Singleton !=null)
+          if (code == WindowsAPI.WM_DESTROY && ObdelixAppWindowBehaviour.Singleton !=null)
             ObdelixAppWindowBehaviour.Singleton.WM_PARENTNOTIFY_DESTROY(hwnd, uMsg, wParam, lParam, this);
         }
 #endregion

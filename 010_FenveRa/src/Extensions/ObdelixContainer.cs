@@ -515,7 +515,7 @@ namespace FenveRa.Extensions
             {
                 System.Windows.Forms.CreateParams baseParams = base.CreateParams;
                 // Style and extended style are replaced, not combined, for a layered tool window.
-                baseParams.Style = 0x04000000;
+                baseParams.Style = WindowsAPI.WS_CLIPSIBLINGS;
                 baseParams.ExStyle = 0x000800A0;
                 return baseParams;
             }

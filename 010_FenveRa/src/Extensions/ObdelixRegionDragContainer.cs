@@ -131,7 +131,7 @@ namespace FenveRa.Extensions
 						WindowsAPI.GetWindowRect(hostHandle, out hostRect);
 						// Sizes the overlay to cover the host window exactly.
 						WindowsAPI.SetWindowPosAndRestoreStyle(this.ObdelixHandle, IntPtr.Zero, hostRect.Left, hostRect.Top, 
-							                                   hostRect.Right -hostRect.Left, hostRect.Bottom -hostRect.Top, 20);
+							                                   hostRect.Right -hostRect.Left, hostRect.Bottom -hostRect.Top, WindowsAPI.SWP_NOZORDER | WindowsAPI.SWP_NOACTIVATE);
 					}
 
 					if ((ContainerPane != null) &&

@@ -214,7 +214,7 @@ namespace FenveRa.Extensions
             
             // Param 1 is taken as the left button held; moves without it, or before a valid mouse
             // down, are ignored.
-            if ((Param == 1) && fMouseDown && fSplitMove)
+            if ((Param == (int)WindowsAPI.ModifierKeys.MK_LBUTTON) && fMouseDown && fSplitMove)
             {
                 // Offset from the grab point; it is checked against the constraints before any
                 // drawing or resizing.
