@@ -162,7 +162,7 @@ namespace FenveRa.Extensions {
             if (value == false && AppHandle != IntPtr.Zero) {
               // A reply of 77 from the pane window vetoes hiding, and the pane stays visible.
               IntPtr msg = SubclassMessages.msgExists.SendMessage(AppHandle, IntPtr.Zero, IntPtr.Zero);
-              if ((int)msg == 77) {
+              if ((int)msg == SubclassMessages.resOk) {
                 return;
               }
 

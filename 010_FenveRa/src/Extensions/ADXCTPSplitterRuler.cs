@@ -69,7 +69,7 @@ namespace FenveRa.Extensions {
 
         // Asks the pane window whether the offset is allowed; only the reply 77 permits the move.
         int resValue = (int)SubclassMessages.msgObdelixCommand.SendMessage(owner.AppHandle, (IntPtr)ADXCTPCommandParamType.CanResizingCustomTaskPane, ptr);
-        if (resValue != 77) {
+        if (resValue != SubclassMessages.resOk) {
           ret = false;
         }
 

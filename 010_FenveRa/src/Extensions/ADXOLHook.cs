@@ -142,7 +142,7 @@ namespace FenveRa.Extensions
                 IntPtr OldProc = WindowsAPI.GetWindowLongCheckUnicode(parent, (int)WindowLongFlags.GWL_WNDPROC);
                 // The parent's current window procedure is called directly. A reply of 77 to
                 // msgExists means it is subclassed, and only then is the scroll window attached.
-                if (WindowsAPI.CallWindowProc(OldProc, parent, (int)SubclassMessages.msgExists, IntPtr.Zero, IntPtr.Zero).ToInt32() == 77)
+                if (WindowsAPI.CallWindowProc(OldProc, parent, (int)SubclassMessages.msgExists, IntPtr.Zero, IntPtr.Zero).ToInt32() == SubclassMessages.resOk)
                 {
                     // Clearing first makes the next assignment count as a new handle, even if it
                     // is the same one.

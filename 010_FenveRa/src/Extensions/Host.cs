@@ -297,12 +297,12 @@ namespace FenveRa.Extensions {
                         // Sends msgExists down the existing chain. A reply of 77 means the window
                         // is already subclassed this way, so it is not wrapped twice and Handle
                         // stays unchanged.
-                        if ((int)WindowsAPI.CallWindowProc(OldWindowProc, value, (int)SubclassMessages.msgExists, IntPtr.Zero, IntPtr.Zero) != 77) {
+                        if ((int)WindowsAPI.CallWindowProc(OldWindowProc, value, (int)SubclassMessages.msgExists, IntPtr.Zero, IntPtr.Zero) != SubclassMessages.resOk) {
                             WindowsAPI.SetWindowProcCheckUnicode(value, WindowsAPI.GWL_WNDPROC, NewWindowProcDelegate);
                             fHandle = value;
                         }
                         else {
-                            OldWindowProc = (IntPtr)0;
+                            OldWindowProc = IntPtr.Zero;
                         }
                     }
                     else {
@@ -312,8 +312,8 @@ namespace FenveRa.Extensions {
                                 WindowsAPI.SetWindowLongCheckUnicode(fHandle, WindowsAPI.GWL_WNDPROC, OldWindowProc);
                             }
                         }
-                        fHandle = (IntPtr)0;
-                        OldWindowProc = (IntPtr)0;
+                        fHandle = IntPtr.Zero;
+                        OldWindowProc = IntPtr.Zero;
                     }
                 }
             }
@@ -327,7 +327,7 @@ namespace FenveRa.Extensions {
             }
             if (uMsg == (int)SubclassMessages.msgExists) {
                 // Reply recognised by the probe in the Handle setter.
-                return 77;
+                return SubclassMessages.resOk;
             }
             return base.WndProc(hwnd, uMsg, wParam, lParam);
         }

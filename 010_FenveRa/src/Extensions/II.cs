@@ -297,7 +297,7 @@ namespace FenveRa.Extensions
                 IntPtr handle = Marshal.AllocHGlobal(Marshal.SizeOf(param));
                 try
                 {
-                    if ((int)SubclassMessages.msgGetRegionParam.SendMessage(RegionHandle, handle, (IntPtr)((int)layout)) == 77)
+                    if ((int)SubclassMessages.msgGetRegionParam.SendMessage(RegionHandle, handle, (IntPtr)((int)layout)) == SubclassMessages.resOk)
                     {
                         param = (ObdelixRegionParam)Marshal.PtrToStructure(handle, typeof(ObdelixRegionParam));
                         bResult = true;
@@ -325,7 +325,7 @@ namespace FenveRa.Extensions
                     // fDeleteOld is false because the buffer is freshly allocated and holds no
                     // earlier struct to release.
                     Marshal.StructureToPtr(param, handle, false);
-                    if ((int)SubclassMessages.msgSetRegionParam.SendMessage(RegionHandle, handle, (IntPtr)((int)layout)) == 77)
+                    if ((int)SubclassMessages.msgSetRegionParam.SendMessage(RegionHandle, handle, (IntPtr)((int)layout)) == SubclassMessages.resOk)
                     {
                         bResult = true;
                     }

@@ -74,7 +74,7 @@ namespace FenveRa.Extensions
         EventOptions options = EventOptions.None;
         bool IsLockRegionState
         {
-            get { return (1 & (int)options) == 1; }
+            get { return ((int)EventOptions.LockRegionState & (int)options) == (int)EventOptions.LockRegionState; }
         }
         bool IsLockRefreshInspectorTab
         {

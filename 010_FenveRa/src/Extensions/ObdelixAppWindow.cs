@@ -219,7 +219,7 @@ namespace FenveRa.Extensions
               {
                 // A reply of 77 to msgExists means the next proc already takes care of
                 // positioning, so msgWMISetPos is sent only when the reply is anything else.
-                if ((int)WindowsAPI.CallWindowProc(OldWindowProc, hwnd, (int)SubclassMessages.msgExists, IntPtr.Zero, IntPtr.Zero) != 77)
+                if ((int)WindowsAPI.CallWindowProc(OldWindowProc, hwnd, (int)SubclassMessages.msgExists, IntPtr.Zero, IntPtr.Zero) != (int)SubclassResult.Changed)
                 {
                   // Пытаемся задать такое же положение, что и родителя
                   WindowsAPI.CallWindowProc(OldWindowProc, hwnd, (int)SubclassMessages.msgWMISetPos, IntPtr.Zero, screenPtr);
@@ -284,7 +284,7 @@ namespace FenveRa.Extensions
             if (Pane.ContainerForm.ActivateClientLayout())
               return (int)SubclassResult.Changed;
           }
-          else if ((int)wParam == 211)
+          else if ((int)wParam == (int)ADXCTPCommandParamType.CanResizingCustomTaskPane)
           {
             var p = (WindowsAPI.POINT)Marshal.PtrToStructure(lParam, typeof(WindowsAPI.POINT));
             if (Owner.VerifyConstraints(WindowsAPI.GetNetPoint(p)))

@@ -216,7 +216,7 @@ namespace FenveRa.Extensions
                 // A reply of 77 is the yes answer in this message set; the first yes ends the
                 // scan.
                 if ((int)WindowsAPI.SendMessage(f.Param.FormHandle,
-                    (int)SubclassMessages.msgExistServiceForm, IntPtr.Zero, IntPtr.Zero) == 77)
+                    (int)SubclassMessages.msgExistServiceForm, IntPtr.Zero, IntPtr.Zero) == SubclassMessages.resOk)
                 {
                     result = true;
                     break;
@@ -238,7 +238,7 @@ namespace FenveRa.Extensions
                 foreach (ObdelixContainerForm item in this)
                 {
                     if ((int)WindowsAPI.SendMessage((item).Param.FormHandle,
-                        (int)SubclassMessages.msgObdelixCommand, (IntPtr)177, IntPtr.Zero) == 77)
+                        (int)SubclassMessages.msgObdelixCommand, (IntPtr)177, IntPtr.Zero) == SubclassMessages.resOk)
                     {
                         return true;
                     }
@@ -257,7 +257,7 @@ namespace FenveRa.Extensions
                 foreach (ObdelixContainerForm item in this)
                 {
                     if ((int)WindowsAPI.SendMessage((item).Param.FormHandle, 
-                        (int)SubclassMessages.msgObdelixCommand, (IntPtr)188, IntPtr.Zero) != 77)
+                        (int)SubclassMessages.msgObdelixCommand, (IntPtr)188, IntPtr.Zero) != SubclassMessages.resOk)
                     {
                         return false;
                     }
@@ -277,7 +277,7 @@ namespace FenveRa.Extensions
             foreach (ObdelixContainerForm item in this)
             {
                 if ((int)WindowsAPI.SendMessage((item).Param.FormHandle,
-                    (int)SubclassMessages.msgObdelixCommand, (IntPtr)222, (IntPtr)state) == 77)
+                    (int)SubclassMessages.msgObdelixCommand, (IntPtr)222, (IntPtr)state) == SubclassMessages.resOk)
                 {
                     return true;
                 }

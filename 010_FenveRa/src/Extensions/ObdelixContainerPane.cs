@@ -344,7 +344,7 @@ namespace FenveRa.Extensions
                 }
             }
         }
-        internal virtual IntPtr PositionInZOrder { get { return (IntPtr)0; } }
+        internal virtual IntPtr PositionInZOrder { get { return IntPtr.Zero; } }
         internal virtual ObdelixSplitterDepth SplitterDepth
         {
             get
@@ -640,7 +640,7 @@ namespace FenveRa.Extensions
             WindowsAPI.SetParent(ObdelixHandle, fObdelixControl.AppWindow.Parent);
             // A non-zero value from PositionInZOrder puts the window after that handle without
             // moving, sizing or activating it.
-            if(PositionInZOrder != (IntPtr)0)
+            if(PositionInZOrder != IntPtr.Zero)
             {
             	WindowsAPI.SetWindowPosAndRestoreStyle(ObdelixHandle, PositionInZOrder, 0, 0, 0, 0, (int)WindowsAPI.WindowPosFlags.SWP_NOMOVE | (int)WindowsAPI.WindowPosFlags.SWP_NOSIZE | (int)WindowsAPI.WindowPosFlags.SWP_NOACTIVATE);
             }
@@ -1683,7 +1683,7 @@ namespace FenveRa.Extensions
                 {
                     tmpFlags = (int)WindowsAPI.WindowPosFlags.SWP_NOSIZE;
                 }
-                if (PositionInZOrder != (IntPtr)0)
+                if (PositionInZOrder != IntPtr.Zero)
                 {
                     ScreenPos.flags = (int)WindowsAPI.WindowPosFlags.SWP_NOACTIVATE | tmpFlags;
                 }
@@ -2078,7 +2078,7 @@ namespace FenveRa.Extensions
             // Clicking the item that is already floating toggles it closed.
             if (hWnd == FloatingFormHandle)
             {
-                FloatingFormHandle = (IntPtr)0;
+                FloatingFormHandle = IntPtr.Zero;
             }
             else
             {
@@ -3518,7 +3518,7 @@ namespace FenveRa.Extensions
             int fIndex = -1;
             // A form is active only while it is floating, so with nothing floating no item draws
             // as active.
-            if (FloatingFormHandle != (IntPtr) 0)
+            if (FloatingFormHandle != IntPtr.Zero)
             {
                 fIndex = fContainer.GetIndex(FloatingFormHandle);
             }
@@ -3736,7 +3736,7 @@ namespace FenveRa.Extensions
                 int retVal = (int)SubclassMessages.msgGetAppWindowPos.SendMessage(fAppWindow.Handle, IntPtr.Zero, a);
                 // 77 is the only reply that means the position buffer was filled. Any other reply
                 // gives an empty rectangle.
-                if (retVal == 77)
+                if (retVal == SubclassMessages.resOk)
                 {
                     WindowsAPI.WINDOWPOS pos = new WindowsAPI.WINDOWPOS();
                     pos = (WindowsAPI.WINDOWPOS)Marshal.PtrToStructure(a, typeof(WindowsAPI.WINDOWPOS));

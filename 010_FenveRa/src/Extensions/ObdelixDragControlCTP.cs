@@ -43,7 +43,7 @@ namespace FenveRa.Extensions {
             WindowsAPI.GetWindowRect(owner.ObdelixHandle, out windowRect);
             if (subclassHandle != IntPtr.Zero &&
                 (int) WindowsAPI.SendMessage(subclassHandle, (int) SubclassMessages.msgGetAppWindowPos,
-                    (IntPtr) LayoutIndex, posPtr) == 77) {
+                    (IntPtr) LayoutIndex, posPtr) == SubclassMessages.resOk) {
                 pos = (WindowsAPI.WINDOWPOS) Marshal.PtrToStructure(posPtr, typeof (WindowsAPI.WINDOWPOS));
                 rect.Left = pos.x;
                 rect.Top = pos.y;

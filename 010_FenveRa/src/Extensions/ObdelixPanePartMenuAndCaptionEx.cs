@@ -25,7 +25,7 @@ namespace FenveRa.Extensions {
         }
 
         internal override void Paint(Graphics dc) {
-            Owner.DrawPaneButton(dc, Bounds, -1, State, DockStyle.None);
+            Owner.DrawPaneButton(dc, Bounds, (int)ObdelixTaskPaneButton.None, State, DockStyle.None);
             base.Paint(dc);
         }
 

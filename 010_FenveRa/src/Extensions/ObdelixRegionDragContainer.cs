@@ -507,7 +507,7 @@ namespace FenveRa.Extensions
 					if ((int)WindowsAPI.SendMessage(this.formHandle, 
 						                         (int)SubclassMessages.msgGetFormDefaultSize, 
 						                         IntPtr.Zero, 
-						                         p) == 77)
+						                         p) == SubclassMessages.resOk)
 					{
 						sz						= (Size)Marshal.PtrToStructure(p, typeof(Size));
 					}
@@ -524,7 +524,7 @@ namespace FenveRa.Extensions
 			IntPtr p		= Marshal.AllocHGlobal(IntPtr.Size);
 			// 77 means the form reports a window already at this layout and wrote its handle into
 			// p.
-			bool result		= (int)SubclassMessages.msgExistsLayout.SendMessage(appHandle, (IntPtr)layout, p) == 77;
+			bool result		= (int)SubclassMessages.msgExistsLayout.SendMessage(appHandle, (IntPtr)layout, p) == SubclassMessages.resOk;
 			if (result)
 			{
 				IntPtr appWindow		= Marshal.ReadIntPtr(p);
@@ -601,7 +601,7 @@ namespace FenveRa.Extensions
 					// 77 is the value the form returns when it handled the message. Any other
 					// result leaves parms as filled by GetLayoutParams, and that item is treated
 					// as disabled further down.
-					if (res == 77)
+					if (res == SubclassMessages.resOk)
 					{
 						parms				= (ObdelixDragLayoutParams)Marshal.PtrToStructure(p, typeof(ObdelixDragLayoutParams));
 						// A non-positive size from the form falls back to the form's default size.
@@ -635,7 +635,7 @@ namespace FenveRa.Extensions
 				// A control is previewed only when the form answered, the item is enabled, and
 				// there is a positive size or the layout is Client. Every other path marks the
 				// button disabled and shows the invalid cursor.
-				if ((res == 77) && 
+				if ((res == SubclassMessages.resOk) && 
 					(!parms.Disabled))
 				{
 					if ((parms.LayoutSize > 0) || 
@@ -895,7 +895,7 @@ namespace FenveRa.Extensions
 						this.InitializeItems(m.LParam);
 						// Replies 77 to show that the item list was taken. A zero LParam is
 						// answered with zero and does not change the items.
-						m.Result = (IntPtr)77;
+						m.Result = (IntPtr)SubclassMessages.resOk;
 					}
 					else
 						m.Result = IntPtr.Zero;
@@ -1038,7 +1038,7 @@ namespace FenveRa.Extensions
 		    IntPtr p = ObdelixMarshal.NewPtr(layoutStruct);
 			// With the form's answer, the position is converted from the parent's client area to
 			// the screen. Otherwise the handle's own window rect is used as is.
-			if ((int)WindowsAPI.SendMessage(appHandle, (int)SubclassMessages.msgGetAppWindowPos, (IntPtr)LayoutIndex, p) == 77)
+			if ((int)WindowsAPI.SendMessage(appHandle, (int)SubclassMessages.msgGetAppWindowPos, (IntPtr)LayoutIndex, p) == SubclassMessages.resOk)
 			{
 				layoutStruct		= (WindowsAPI.WINDOWPOS)Marshal.PtrToStructure(p, typeof(WindowsAPI.WINDOWPOS));
 			    Result.Left			= layoutStruct.x;

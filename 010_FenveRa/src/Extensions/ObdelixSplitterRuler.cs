@@ -64,7 +64,7 @@ namespace FenveRa.Extensions
                     // handle was written into handlePtr and is used instead.
                     IntPtr reply = SubclassMessages.msgExistsLayout.SendMessage(
                         parentLayoutHandle, new IntPtr(16), handlePtr);
-                    if (reply.ToInt32() == 77)
+                    if (reply.ToInt32() == SubclassMessages.resOk)
                     {
                         parentLayoutHandle = Marshal.ReadIntPtr(handlePtr);
                     }
