@@ -120,7 +120,7 @@ namespace FenveRa.Extensions
 #region WM_SETREDRAW
         else if (uMsg == WindowsAPI.WM_SETREDRAW)
         {
-          if (wParam == IntPtr.Zero && fOwner.ItemType == 10 && fOwner.HostVersion < 14)
+          if (wParam == IntPtr.Zero && fOwner.ItemType == (int)ObdelixItemType.OlReadingPane && fOwner.HostVersion < (int)OBDELIXHostVersion.v2010)
             return 0;
         }
 #endregion
@@ -691,7 +691,7 @@ namespace FenveRa.Extensions
 #region проверка дополнительных "обстоятельств" наличия адаптированного окна
           // executeRedraw and the RefreshItems list let these item types refresh even when the
           // host window is hidden.
-          bool executeRedraw = fOwner.fItemType == 10 && (fOwner.HostVersion == 11 || fOwner.HostVersion == 12 || fOwner.HostVersion == 14);
+          bool executeRedraw = fOwner.fItemType == (int)ObdelixItemType.OlReadingPane && (fOwner.HostVersion == (int)OBDELIXHostVersion.v2003 || fOwner.HostVersion == (int)OBDELIXHostVersion.v2007 || fOwner.HostVersion == (int)OBDELIXHostVersion.v2010);
           bool exceptBringWindowItem = executeRedraw || Array.IndexOf<int>(RefreshItems, fOwner.fItemType) >= 0;
 #endregion
           if (Handle != IntPtr.Zero)
@@ -707,7 +707,7 @@ namespace FenveRa.Extensions
                 if (fOwner != null && fOwner.IsSupportAdjacentWindow())
                     if (DoNegotiateWindowMessage((int)SubclassMessages.msgNegotiateWindowPane, (IntPtr)6, IntPtr.Zero) > 0)
                     {
-                        if (fOwner.HostVersion < 15)
+                        if (fOwner.HostVersion < (int)OBDELIXHostVersion.v2013)
                             WindowsAPI.Invalidate(fOwner.HostHandle);
                         return;
                     }

@@ -24,7 +24,7 @@ namespace FenveRa.Extensions
             rect2.Height += 1;
             // Inspector windows with a client layout drop that extra pixel, except for item type
             // 13.
-            if (base.ObdelixControl.IsClientLayout && ObdelixControl.IsInspector() && base.ObdelixControl.fItemType != 13)
+            if (base.ObdelixControl.IsClientLayout && ObdelixControl.IsInspector() && base.ObdelixControl.fItemType != (int)ObdelixItemType.OlWordMailInspector)
             {
                 rect2.Height -= 1;
             }
@@ -46,7 +46,7 @@ namespace FenveRa.Extensions
                 int result = base.HeaderHeight;
                 // Inspector panes get a header one pixel taller, except for item type 13; the
                 // setter passes the value straight to the base.
-                if(ObdelixControl != null && ObdelixControl.IsInspector() && ObdelixControl.fItemType != 13)
+                if(ObdelixControl != null && ObdelixControl.IsInspector() && ObdelixControl.fItemType != (int)ObdelixItemType.OlWordMailInspector)
                 {
                     result = result + 1;
                 }

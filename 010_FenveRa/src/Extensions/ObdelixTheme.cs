@@ -141,16 +141,16 @@ namespace FenveRa.Extensions
         /// </summary>
         internal static ThemeColorIndex GetThemeIndex(int appVersion)
         {
-            if (appVersion < 12)
+            if (appVersion < (int)OBDELIXHostVersion.v2007)
                 return ThemeColorIndex.Unknown;
-            string valueName = appVersion >= 15 ? "UI Theme" : "Theme";
+            string valueName = appVersion >= (int)OBDELIXHostVersion.v2013 ? "UI Theme" : "Theme";
             int value = -1;
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey(String.Format(@"Software\Microsoft\Office\{0}.0\Common", appVersion)))
             {
                 if (key != null && key.GetValue(valueName) is int)
                     value = (int)key.GetValue(valueName);
             }
-            if (appVersion >= 15)
+            if (appVersion >= (int)OBDELIXHostVersion.v2013)
             {
                 switch (value)
                 {
@@ -159,7 +159,7 @@ namespace FenveRa.Extensions
                     default: return ThemeColorIndex.Office2013_White;
                 }
             }
-            if (appVersion == 12)
+            if (appVersion == (int)OBDELIXHostVersion.v2007)
             {
                 switch (value)
                 {
