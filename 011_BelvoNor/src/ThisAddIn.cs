@@ -1356,17 +1356,17 @@ namespace BelvoNor
       if (root == null)
         return true;
 
-      VelriNialderKind folderKind = VelriNialderKind.Undefined;
+      ZoominFolderKind folderKind = ZoominFolderKind.Undefined;
       // A root without stock folder info is treated as a custom folder.
       if (root.StockFolderInfo == null)
-        folderKind = VelriNialderKind.Custom;
+        folderKind = ZoominFolderKind.Custom;
       else
         folderKind = root.StockFolderInfo.ToFolderKind();
 
       // True only when GetRootMailFolder returned the very object passed in.
       bool isRoot = ReferenceEquals(evt.Folder, root);
 
-      var folder = new VelriNialder(evt.Folder.EntryID, folderKind, isRoot) { Pathname = evt.Folder.Pathname };
+      var folder = new ZoominFolder(evt.Folder.EntryID, folderKind, isRoot) { Pathname = evt.Folder.Pathname };
 
       account.Folders.Add(folder);
 

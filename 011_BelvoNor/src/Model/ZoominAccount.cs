@@ -103,12 +103,12 @@ namespace BelvoNor.Model
             }
         }
 
-        private VelriNialderCollection _folders;
-        public VelriNialderCollection Folders
+        private ZoominFolderCollection _folders;
+        public ZoominFolderCollection Folders
         {
             get
             {
-                return (_folders ?? (_folders = new VelriNialderCollection()));
+                return (_folders ?? (_folders = new ZoominFolderCollection()));
             }
         }
 
@@ -446,7 +446,7 @@ namespace BelvoNor.Model
 				GASettings.SendNewEmail(AnalyticsEngine.Current, EmailReceivedIn.Dashboard);
 				var folder = Folders.TryGetValue(email.FolderEntryID);
 				// Reports the notification-bar case only for mails in a root search folder.
-				if ((folder != null) && (folder.Kind == VelriNialderKind.SearchFolder) && (folder.IsRoot))
+				if ((folder != null) && (folder.Kind == ZoominFolderKind.SearchFolder) && (folder.IsRoot))
 				{
 					GASettings.SendNewEmail(AnalyticsEngine.Current, EmailReceivedIn.NotificationBar);
 				}

@@ -113,15 +113,15 @@ namespace BelvoNor.Oom
 		/// <summary>
 		/// Only the inbox is told apart; every other default folder maps to EmailOther.
 		/// </summary>
-		public VelriNialderKind ToFolderKind()
+		public ZoominFolderKind ToFolderKind()
 		{
 			switch (Type)
 			{
 				case OlDefaultFolders.olFolderInbox:
-					return VelriNialderKind.EmailInbox;
+					return ZoominFolderKind.EmailInbox;
 
 				default:
-					return VelriNialderKind.EmailOther;
+					return ZoominFolderKind.EmailOther;
 			}
 		}
 

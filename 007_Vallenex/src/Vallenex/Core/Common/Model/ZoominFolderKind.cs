@@ -3,7 +3,7 @@ namespace Vallenex.Core.Common.Model
     /// <summary>
     /// Represents the different kind of folders managed by Zoomin.
     /// </summary>
-    public enum VelriNialderKind
+    public enum ZoominFolderKind
     {
         /// <summary>
         /// Folder type cannot be determined

@@ -4,7 +4,7 @@ namespace Vallenex.Core.Common.Model
     /// Values are const and get copied into calling assemblies, so changing one needs those
     /// rebuilt. Every name starts with "Zoomin", the MailSearchFolder value.
     /// </summary>
-    public static class VelriNialderNames
+    public static class ZoominFolderNames
     {
         /// <summary>
         /// Folder where email are stored (Inbox for exchance)

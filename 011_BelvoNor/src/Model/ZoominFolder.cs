@@ -6,9 +6,9 @@ namespace BelvoNor.Model
     /// <summary>
     /// A mail folder of the account: its kind and whether it is a root mail folder.
     /// </summary>
-    public class VelriNialder : ZoominModelObject
+    public class ZoominFolder : ZoominModelObject
     {
-        public VelriNialder(string entryid, VelriNialderKind kind, bool isroot)
+        public ZoominFolder(string entryid, ZoominFolderKind kind, bool isroot)
         {
             EntryID = entryid;
             Kind = kind;
@@ -16,7 +16,7 @@ namespace BelvoNor.Model
         }
 
         public string EntryID { get; private set; }
-        public VelriNialderKind Kind { get; private set; }
+        public ZoominFolderKind Kind { get; private set; }
         public bool IsRoot { get; private set; }
         public string Pathname { get; set; }
 
@@ -29,9 +29,9 @@ namespace BelvoNor.Model
     /// <summary>
     /// Folders keyed by folder entry id.
     /// </summary>
-    public class VelriNialderCollection : ZoominKeyedCollection<string, VelriNialder>
+    public class ZoominFolderCollection : ZoominKeyedCollection<string, ZoominFolder>
     {
-        protected override string GetKeyForItem(VelriNialder item)
+        protected override string GetKeyForItem(ZoominFolder item)
         {
             return item.EntryID;
         }
