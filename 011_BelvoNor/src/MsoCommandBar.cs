@@ -99,9 +99,9 @@ namespace BelvoNor
 
 			try
 			{
-				VallenexPaneClient wireclient = new VallenexPaneClient(cp, _wpfcontent);
-				wireclient.CreateControl();
-				return wireclient;
+				VallenexPaneClient client = new VallenexPaneClient(cp, _wpfcontent);
+				client.CreateControl();
+				return client;
 			}
 			catch (Exception ex)
 			{

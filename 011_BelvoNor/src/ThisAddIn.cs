@@ -40,7 +40,7 @@ namespace BelvoNor
   using FenveRa;
 
   /// <summary>
-  /// ProgId must match _prodId, which names the Outlook add-in registry key.
+  /// ProgId must match _progId, which names the Outlook add-in registry key.
   /// </summary>
   [ProgId("BelvoNor.Addin")]
   [Guid("BF678F07-F59C-4C26-8FF1-3D4AA7C3E905")]
@@ -203,7 +203,7 @@ namespace BelvoNor
     /// <summary>
     /// Must stay equal to the ProgId attribute on the class.
     /// </summary>
-    static readonly string _prodId = "BelvoNor.Addin";
+    static readonly string _progId = "BelvoNor.Addin";
     static readonly string _addinFriendlyName = "Zoomin Mail Outlook Addin";
     static readonly string _addinDescription = "Zoomin Mail Outlook Addin";
 
@@ -250,8 +250,8 @@ namespace BelvoNor
         Registry.ClassesRoot.CreateSubKey("CLSID\\{" + type.GUID.ToString().ToUpper() + "}\\Programmable");
 
         // Create the HKCU\\Software\\Microsoft\\Office\\Outlook\\AddIns\\{PROG_ID} key
-        Registry.CurrentUser.CreateSubKey(_addinOfficeRegistryKey + _prodId);
-        RegistryKey officeRegKey = Registry.CurrentUser.OpenSubKey(_addinOfficeRegistryKey + _prodId, true);
+        Registry.CurrentUser.CreateSubKey(_addinOfficeRegistryKey + _progId);
+        RegistryKey officeRegKey = Registry.CurrentUser.OpenSubKey(_addinOfficeRegistryKey + _progId, true);
         // LoadBehavior 3 makes Outlook load the add-in at startup.
         officeRegKey.SetValue("LoadBehavior", 3);
         officeRegKey.SetValue("FriendlyName", _addinFriendlyName);
@@ -264,7 +264,7 @@ namespace BelvoNor
         // are shown and not rethrown.
         string strTxt = string.Format("{1}{1}Details:{1}{1}{0}", ex.Message, Environment.NewLine);
         System.Windows.MessageBox.Show("An error occured." + strTxt,
-          "Register " + _prodId,
+          "Register " + _progId,
           MessageBoxButton.OK,
           MessageBoxImage.Error);
       }
@@ -284,13 +284,13 @@ namespace BelvoNor
 
 
         // Remove the HKCU\\Software\\Microsoft\\Office\\Outlook\\AddIns\\{PROG_ID} key
-        Registry.CurrentUser.DeleteSubKey(_addinOfficeRegistryKey + _prodId, false);
+        Registry.CurrentUser.DeleteSubKey(_addinOfficeRegistryKey + _progId, false);
       }
       catch (Exception ex)
       {
         string strTxt = string.Format("{1}{1}Details:{1}{1}{0}", ex.Message, Environment.NewLine);
         System.Windows.MessageBox.Show("An error occured." + strTxt,
-          "Unregister " + _prodId,
+          "Unregister " + _progId,
           MessageBoxButton.OK,
           MessageBoxImage.Error);
       }
@@ -1161,13 +1161,13 @@ namespace BelvoNor
     /// </summary>
     public void ReloadEmail(string emailEntryId, ZoominAccount account)
     {
-      ZoominMail TempMail = OomMailItem.ReadZoominMail(emailEntryId);
+      ZoominMail reloadedMail = OomMailItem.ReadZoominMail(emailEntryId);
       OomAccount oomAcc = GetOomAccount(account);
-      if (TempMail != null)
+      if (reloadedMail != null)
       {
-        LogManager.Log("Email set for reloadation:" + TempMail.Subject);
-        ZoominModel.AddEMail(TempMail, account);
-        oomAcc.MessageStore.SaveExistingEmail(TempMail);
+        LogManager.Log("Email set for reloadation:" + reloadedMail.Subject);
+        ZoominModel.AddEMail(reloadedMail, account);
+        oomAcc.MessageStore.SaveExistingEmail(reloadedMail);
       }
       else
       {
@@ -1421,12 +1421,12 @@ namespace BelvoNor
     }
 
 
-    public ZoominExplorer GetModelExplorer(OomExplorer exporer)
+    public ZoominExplorer GetModelExplorer(OomExplorer explorer)
     {
-      if (exporer == null)
+      if (explorer == null)
         return null;
 
-      return ZoominModel.Explorers.TryGetValue(exporer.ExplorerID);
+      return ZoominModel.Explorers.TryGetValue(explorer.ExplorerID);
     }
 
     public ZoominExplorer GetModelExplorer(NetOffice.OutlookApi.Explorer explorer)
@@ -1438,12 +1438,12 @@ namespace BelvoNor
       return GetModelExplorer(oomExplorer);
     }
 
-    public OomExplorer GetOomExplorer(ZoominExplorer exporer)
+    public OomExplorer GetOomExplorer(ZoominExplorer explorer)
     {
-      if (exporer == null)
+      if (explorer == null)
         return null;
 
-      return OomApplication.Explorers.Collection.TryGetValue(exporer.ExplorerID);
+      return OomApplication.Explorers.Collection.TryGetValue(explorer.ExplorerID);
     }
 
     public OomExplorer GetOomExplorer(NetOffice.OutlookApi.Explorer explorer)

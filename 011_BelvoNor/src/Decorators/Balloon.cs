@@ -312,70 +312,70 @@ namespace BelvoNor.Decorators
             var brdmrg = CalcBorderMargin(false, true);
             // Body rectangle: the render area minus the pointer strip, so the triangle tip lands
             // on the element's outer edge.
-            var broad = new Rect(brdmrg.Left, brdmrg.Top,
+            var bodyRect = new Rect(brdmrg.Left, brdmrg.Top,
                 RenderSize.Width - (brdmrg.Left + brdmrg.Right),
                 RenderSize.Height - (brdmrg.Top + brdmrg.Bottom)
                 );
-            start = broad.TopLeft;
+            start = bodyRect.TopLeft;
             var points = new PointCollection();
             if (PlutchSide == PlutchSide.Top)
             {
-                double x = broad.Width * PlutchPosition;
+                double x = bodyRect.Width * PlutchPosition;
                 // Keeps the whole triangle base on the edge: the center is clamped to between half
                 // a pointer width from each end. Example: width 200, position 0 gives x 12.5.
                 x = Math.Max(x, PlutchWidth/2);
-                x = Math.Min(x, broad.Width-PlutchWidth/2);
+                x = Math.Min(x, bodyRect.Width-PlutchWidth/2);
 
-                var Start = new Point(broad.Left + x, broad.Top);
-                var trg = new Triangle(Start, PlutchWidth, PlutchHeight, PlutchSide);
+                var anchor = new Point(bodyRect.Left + x, bodyRect.Top);
+                var trg = new Triangle(anchor, PlutchWidth, PlutchHeight, PlutchSide);
                 
                 points.Add(trg.Pt1);
                 points.Add(trg.Pt2);
                 points.Add(trg.Pt3);
             }
-            points.Add(broad.TopRight);
+            points.Add(bodyRect.TopRight);
             if (PlutchSide == PlutchSide.Right)
             {
-                double y = broad.Height * PlutchPosition;
+                double y = bodyRect.Height * PlutchPosition;
                 y = Math.Max(y, PlutchWidth/2);
-                y = Math.Min(y, broad.Height-PlutchWidth/2);
+                y = Math.Min(y, bodyRect.Height-PlutchWidth/2);
 
-                var Start = new Point(broad.Right, broad.Top + y);
-                var trg = new Triangle(Start, PlutchWidth, PlutchHeight, PlutchSide);
+                var anchor = new Point(bodyRect.Right, bodyRect.Top + y);
+                var trg = new Triangle(anchor, PlutchWidth, PlutchHeight, PlutchSide);
 
                 points.Add(trg.Pt1);
                 points.Add(trg.Pt2);
                 points.Add(trg.Pt3);
             }
-            points.Add(broad.BottomRight);
+            points.Add(bodyRect.BottomRight);
             if (PlutchSide == PlutchSide.Bottom)
             {
-                double x = broad.Width * PlutchPosition;
+                double x = bodyRect.Width * PlutchPosition;
                 x = Math.Max(x, PlutchWidth / 2);
-                x = Math.Min(x, broad.Width - PlutchWidth / 2);
+                x = Math.Min(x, bodyRect.Width - PlutchWidth / 2);
                 
-                var Start = new Point(broad.Left+x, broad.Bottom);
-                var trg = new Triangle(Start, PlutchWidth, PlutchHeight, PlutchSide);
+                var anchor = new Point(bodyRect.Left+x, bodyRect.Bottom);
+                var trg = new Triangle(anchor, PlutchWidth, PlutchHeight, PlutchSide);
 
                 points.Add(trg.Pt1);
                 points.Add(trg.Pt2);
                 points.Add(trg.Pt3);
             }
-            points.Add(broad.BottomLeft);
+            points.Add(bodyRect.BottomLeft);
             if (PlutchSide == PlutchSide.Left)
             {
-                double y = broad.Height * PlutchPosition;
+                double y = bodyRect.Height * PlutchPosition;
                 y = Math.Max(y, PlutchWidth / 2);
-                y = Math.Min(y, broad.Height - PlutchWidth / 2);
+                y = Math.Min(y, bodyRect.Height - PlutchWidth / 2);
 
-                var Start = new Point(broad.Left, broad.Top+y);
-                var trg = new Triangle(Start, PlutchWidth, PlutchHeight, PlutchSide);
+                var anchor = new Point(bodyRect.Left, bodyRect.Top+y);
+                var trg = new Triangle(anchor, PlutchWidth, PlutchHeight, PlutchSide);
 
                 points.Add(trg.Pt1);
                 points.Add(trg.Pt2);
                 points.Add(trg.Pt3);
             }
-            points.Add(broad.TopLeft);
+            points.Add(bodyRect.TopLeft);
             return points;
         }
         /// <summary>
@@ -440,7 +440,7 @@ namespace BelvoNor.Decorators
 
                 // This rectangle is only used to place snapping guidelines; it is not drawn.
                 var brdmrg = CalcBorderMargin(true, true);
-                var broad = new Rect(brdmrg.Left, brdmrg.Top,
+                var borderRect = new Rect(brdmrg.Left, brdmrg.Top,
                     RenderSize.Width + 2,
                     RenderSize.Height + 2
                     );
@@ -449,10 +449,10 @@ namespace BelvoNor.Decorators
                 // rather than blurring across two.
                 var thk = pen.Thickness / 2;
                 var gs = new GuidelineSet();
-                gs.GuidelinesX.Add(broad.Left + thk);
-                gs.GuidelinesX.Add(broad.Right + thk + 0.7);
-                gs.GuidelinesY.Add(broad.Top + thk);
-                gs.GuidelinesY.Add(broad.Bottom + thk + 0.4);
+                gs.GuidelinesX.Add(borderRect.Left + thk);
+                gs.GuidelinesX.Add(borderRect.Right + thk + 0.7);
+                gs.GuidelinesY.Add(borderRect.Top + thk);
+                gs.GuidelinesY.Add(borderRect.Bottom + thk + 0.4);
                 dc.PushGuidelineSet(gs);
 
                 // Drawn as separate segments from start; the last point equals start, so the
@@ -477,17 +477,17 @@ namespace BelvoNor.Decorators
             var geometry = new StreamGeometry();
             using (var context = geometry.Open())
             {
-                bool pencornor = (null != pen);
+                bool isStroked = (null != pen);
                 // The figure starts below the top left corner by its radius so the first arc turns
                 // into the top edge.
                 context.BeginFigure(rect.TopLeft + new Vector(0, cornerRadius.TopLeft), null != brush, true);
-                context.ArcTo(new Point(rect.TopLeft.X + cornerRadius.TopLeft, rect.TopLeft.Y), new Size(cornerRadius.TopLeft, cornerRadius.TopLeft), 90, false, SweepDirection.Clockwise, pencornor, true);
-                context.LineTo(rect.TopRight - new Vector(cornerRadius.TopRight, 0), pencornor, true);
-                context.ArcTo(new Point(rect.TopRight.X, rect.TopRight.Y + cornerRadius.TopRight), new Size(cornerRadius.TopRight, cornerRadius.TopRight), 90, false, SweepDirection.Clockwise, pencornor, true);
-                context.LineTo(rect.BottomRight - new Vector(0, cornerRadius.BottomRight), pencornor, true);
-                context.ArcTo(new Point(rect.BottomRight.X - cornerRadius.BottomRight, rect.BottomRight.Y), new Size(cornerRadius.BottomRight, cornerRadius.BottomRight), 90, false, SweepDirection.Clockwise, pencornor, true);
-                context.LineTo(rect.BottomLeft + new Vector(cornerRadius.BottomLeft, 0), pencornor, true);
-                context.ArcTo(new Point(rect.BottomLeft.X, rect.BottomLeft.Y - cornerRadius.BottomLeft), new Size(cornerRadius.BottomLeft, cornerRadius.BottomLeft), 90, false, SweepDirection.Clockwise, pencornor, true);
+                context.ArcTo(new Point(rect.TopLeft.X + cornerRadius.TopLeft, rect.TopLeft.Y), new Size(cornerRadius.TopLeft, cornerRadius.TopLeft), 90, false, SweepDirection.Clockwise, isStroked, true);
+                context.LineTo(rect.TopRight - new Vector(cornerRadius.TopRight, 0), isStroked, true);
+                context.ArcTo(new Point(rect.TopRight.X, rect.TopRight.Y + cornerRadius.TopRight), new Size(cornerRadius.TopRight, cornerRadius.TopRight), 90, false, SweepDirection.Clockwise, isStroked, true);
+                context.LineTo(rect.BottomRight - new Vector(0, cornerRadius.BottomRight), isStroked, true);
+                context.ArcTo(new Point(rect.BottomRight.X - cornerRadius.BottomRight, rect.BottomRight.Y), new Size(cornerRadius.BottomRight, cornerRadius.BottomRight), 90, false, SweepDirection.Clockwise, isStroked, true);
+                context.LineTo(rect.BottomLeft + new Vector(cornerRadius.BottomLeft, 0), isStroked, true);
+                context.ArcTo(new Point(rect.BottomLeft.X, rect.BottomLeft.Y - cornerRadius.BottomLeft), new Size(cornerRadius.BottomLeft, cornerRadius.BottomLeft), 90, false, SweepDirection.Clockwise, isStroked, true);
                 context.Close();
             }
 

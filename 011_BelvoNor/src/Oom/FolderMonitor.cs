@@ -145,12 +145,12 @@ namespace BelvoNor.Oom
         }
         protected override bool HandleOomEvent(OomEvent evt)
         {
-            var routEvt = evt as OomFolderRemovedEvent;
-            if (routEvt != null)
+            var removedEvt = evt as OomFolderRemovedEvent;
+            if (removedEvt != null)
             {
                 foreach (var fld in RootFolders)
                 {
-                    if (routEvt.Source == fld)
+                    if (removedEvt.Source == fld)
                     {
                         RootFolders.Remove(fld);
                         // Returning false stops the removed root folder's event from propagating

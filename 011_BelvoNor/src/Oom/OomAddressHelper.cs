@@ -180,10 +180,10 @@ namespace BelvoNor.Oom
             }
 
             var addresses = new List<SmtpAddress>();
-            foreach (var excusesmtp in smtp)
+            foreach (var smtpString in smtp)
             {
                 var smtpaddress = new SmtpAddress();
-                smtpaddress.Address = excusesmtp;
+                smtpaddress.Address = smtpString;
                 smtpaddress.DisplayName = address.Name;
                 addresses.Add(smtpaddress);
             }

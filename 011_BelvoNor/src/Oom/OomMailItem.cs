@@ -724,9 +724,9 @@ namespace BelvoNor.Oom
       if (email == null || account == null || membership == null)
         return false;
 
-      bool useEmailSmtpAddress = false;
+      bool expandLists = false;
 
-      var ccSet = OomMailHelper.GetRecipientOfType(email, OlMailRecipientType.olCC, useEmailSmtpAddress);
+      var ccSet = OomMailHelper.GetRecipientOfType(email, OlMailRecipientType.olCC, expandLists);
       // When the account is only on CC or BCC, this returns true with an empty membership. The
       // caller still stores that empty set and the current checksum, so the mail stays out of
       // every stack until the checksum changes.
@@ -736,7 +736,7 @@ namespace BelvoNor.Oom
         return true; // Skip evaluation of membership if account is on CC
       }
 
-      var bccSet = OomMailHelper.GetRecipientOfType(email, OlMailRecipientType.olBCC, useEmailSmtpAddress);
+      var bccSet = OomMailHelper.GetRecipientOfType(email, OlMailRecipientType.olBCC, expandLists);
       if (bccSet.Contains(account.SmtpAddress))
       {
         LogManager.Log(LogSeverityType.Debug, "Membership skipped because account address \"{0}\" is BCC", account.SmtpAddress);

@@ -220,16 +220,16 @@ namespace BelvoNor.Oom
         #region Sub folders events handling
         void HandleSubFolderAdd(MAPIFolder subFolder)
         {
-            var x = new OomMailSourceFolder(this, new Folder(subFolder));
+            var newFolder = new OomMailSourceFolder(this, new Folder(subFolder));
             LogManager.Log("New Folder:" + subFolder.FullFolderPath);
-            _subFolders.Add(subFolder.EntryID, x);
-            x.LoadSubFolders();
+            _subFolders.Add(subFolder.EntryID, newFolder);
+            newFolder.LoadSubFolders();
 
             var existingIds = new Vallenex.Core.Common.Model.ZoominStringSet();
             var checksum = GetOomAccount().StackEvaluationChecksum;
             // A new folder starts with an empty set of known ids, so all its recent mail is
             // treated as new; monitoring starts only if this folder already monitors.
-            x.LoadEmails(existingIds, checksum, folder =>
+            newFolder.LoadEmails(existingIds, checksum, folder =>
             {
                 if (_monitoringChanges)
                     folder.StartMonitorChanges();
@@ -429,13 +429,13 @@ namespace BelvoNor.Oom
                 param.Request = OomMailItem.GetSummarizerRequest(mail, ZoominSettings.SummarizerVersion);
                 param.EvaluationRequest = new Helpers.SummarizationQueue.EvaluationRequest(mail.EntryID);
 
-                string tmp;
+                string addressEntryId;
                 // Both the sender and the sent-representing sender are added, so delegated mail is
                 // evaluated against both addresses.
-                if (OomPropertyHelper.TryGetValue(properties, Vallenex.Business.Mail.MAPIProperties.PR_SENDER_ENTRYID, out tmp))
-                    param.EvaluationRequest.Params.AddSenders(OomAddressHelper.GetSmtpAddress(tmp));
-                if (OomPropertyHelper.TryGetValue(properties, Vallenex.Business.Mail.MAPIProperties.PR_SENT_REPRESENTING_ENTRYID, out tmp))
-                    param.EvaluationRequest.Params.AddSenders(OomAddressHelper.GetSmtpAddress(tmp));
+                if (OomPropertyHelper.TryGetValue(properties, Vallenex.Business.Mail.MAPIProperties.PR_SENDER_ENTRYID, out addressEntryId))
+                    param.EvaluationRequest.Params.AddSenders(OomAddressHelper.GetSmtpAddress(addressEntryId));
+                if (OomPropertyHelper.TryGetValue(properties, Vallenex.Business.Mail.MAPIProperties.PR_SENT_REPRESENTING_ENTRYID, out addressEntryId))
+                    param.EvaluationRequest.Params.AddSenders(OomAddressHelper.GetSmtpAddress(addressEntryId));
 
                 param.loadedMail = OomMailItem.ReadZoominMail(mail);
                 summEvent.RequestParameters.Add(param);
@@ -531,7 +531,7 @@ namespace BelvoNor.Oom
                 _disposableObjects = disposableObjects;
             }
 
-            private void DisposeObjects(object srr, EventArgs args)
+            private void DisposeObjects(object sender, EventArgs args)
             {
                 foreach (var disp in _disposableObjects)
                     disp.Dispose();
@@ -581,13 +581,13 @@ namespace BelvoNor.Oom
 
         protected override bool HandleOomEvent(OomEvent evt)
         {
-            var routEvt = evt as OomFolderRemovedEvent;
-            if (routEvt != null)
+            var removedEvt = evt as OomFolderRemovedEvent;
+            if (removedEvt != null)
             {
                 // A removed child is dropped from the dictionary before the event continues up the
                 // hierarchy.
-                if (_subFolders.ContainsKey(routEvt.Folder.EntryID))
-                    _subFolders.Remove(routEvt.Folder.EntryID);
+                if (_subFolders.ContainsKey(removedEvt.Folder.EntryID))
+                    _subFolders.Remove(removedEvt.Folder.EntryID);
             }
             return base.HandleOomEvent(evt);
         }

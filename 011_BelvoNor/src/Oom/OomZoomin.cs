@@ -59,10 +59,10 @@ namespace BelvoNor.Oom
         {
             if (inspector == null)
                 return null;
-            foreach (OomInspector oometc in Collection)
+            foreach (OomInspector oomInspector in Collection)
             {
-                if (oometc.InspectorEquals(inspector))
-                    return oometc;
+                if (oomInspector.InspectorEquals(inspector))
+                    return oomInspector;
             }
             return null;
         }
@@ -120,16 +120,16 @@ namespace BelvoNor.Oom
         /// </summary>
         protected override bool EnableMonitor(Type evttype, bool enable)
         {
-            Inspectors activity = Inspectors;
+            Inspectors inspectors = Inspectors;
             if (evttype == typeof(OomInspectorCreateEvent))
             {
                 if (enable)
                 {
-                    activity.NewInspectorEvent -= new Inspectors_NewInspectorEventHandler(HandleNewInspector);
-                    activity.NewInspectorEvent += new Inspectors_NewInspectorEventHandler(HandleNewInspector);
+                    inspectors.NewInspectorEvent -= new Inspectors_NewInspectorEventHandler(HandleNewInspector);
+                    inspectors.NewInspectorEvent += new Inspectors_NewInspectorEventHandler(HandleNewInspector);
                 }
                 else
-                    activity.NewInspectorEvent -= new Inspectors_NewInspectorEventHandler(HandleNewInspector);
+                    inspectors.NewInspectorEvent -= new Inspectors_NewInspectorEventHandler(HandleNewInspector);
                 return true;
             }
             return base.EnableMonitor(evttype, enable);

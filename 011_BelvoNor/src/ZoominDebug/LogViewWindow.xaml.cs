@@ -82,10 +82,10 @@ namespace BelvoNor.ZoominDebug
                     _cvs.Filter += this.HandleEntryFilter;
 
                     // Binds Source to the Entries property so the view follows that collection.
-                    var         skybinding = new Binding("Entries");
-                    skybinding.Source = this;
+                    var         entriesBinding = new Binding("Entries");
+                    entriesBinding.Source = this;
 
-                    BindingOperations.SetBinding(_cvs, CollectionViewSource.SourceProperty, skybinding);
+                    BindingOperations.SetBinding(_cvs, CollectionViewSource.SourceProperty, entriesBinding);
 
                 }
                 return _cvs;

@@ -209,13 +209,13 @@ namespace BelvoNor.Helpers.PictureFinder
                     {
                         // The item is looked up fresh by entry ID, so a contact deleted since
                         // loading yields null and is skipped.
-                        dynamic thirdPartyObject = Globals.GetItemFromId(contactWithPicture.EntryId);
+                        dynamic contactItem = Globals.GetItemFromId(contactWithPicture.EntryId);
 
-                        using (IDisposable guard = thirdPartyObject)
+                        using (IDisposable guard = contactItem)
                         {
-                            if (thirdPartyObject != null && thirdPartyObject.HasPicture)
+                            if (contactItem != null && contactItem.HasPicture)
                             {
-                                Attachment attachment = thirdPartyObject.Attachments["ContactPicture.jpg"];
+                                Attachment attachment = contactItem.Attachments["ContactPicture.jpg"];
                                 if (attachment != null)
                                 {
                                     // Creates a new temp file on each call; it is handed to the

@@ -15,9 +15,9 @@ namespace BelvoNor.Helpers.WPF.Converters
         {
             // Both the value and the parameter are cast, so a value of any other type makes the
             // cast throw. The comparison uses ZoominBox's == operator.
-            ZoominBox v1 = (ZoominBox)value;
-            ZoominBox v2 = (ZoominBox)parameter;
-            return v1 == v2;
+            ZoominBox box = (ZoominBox)value;
+            ZoominBox parameterBox = (ZoominBox)parameter;
+            return box == parameterBox;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
