@@ -4,19 +4,16 @@ using System.Windows.Forms;
 
 using Office = NetOffice.OfficeApi;
 using Outlook = NetOffice.OutlookApi;
-using SInterop = System.Runtime.InteropServices;
 using BelvoNor.Oom;
 using Vallenex;
 using BelvoNor.Controls.Ribbon;
 using BelvoNor.Controls;
 using BelvoNor.VTask;
 using BelvoNor.Decorators;
-using Outlook2003 = NetOffice.OutlookApi.Enums;
 using BelvoNor.Model;
 
 
 
-using Noti = BelvoNor.Model.ZoominNotification;
 
 namespace BelvoNor
 {

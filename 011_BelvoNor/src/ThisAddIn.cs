@@ -23,7 +23,7 @@ namespace BelvoNor
   using Oom;
   using Bratatra.Core.Log;
   using Helpers;
-  using xs = Vallenex.Business.Mail;
+  using BusinessMail = Vallenex.Business.Mail;
   using Vallenex.Core.Common.Helper;
   using Bratatra.Core.Helper;
   using System.Security.Cryptography;
@@ -1140,10 +1140,10 @@ namespace BelvoNor
         ZoominMail mail;
         // UpdateEMail returns false when the id is not in the model. The mail is reloaded from
         // Outlook and the update is tried once more.
-        if (!account.UpdateEMail(val.EntryID, val.Box, val.Flags.HasFlag(xs.PR_MESSAGE_FLAGS_VALUES.MSGFLAG_READ), out mail))
+        if (!account.UpdateEMail(val.EntryID, val.Box, val.Flags.HasFlag(BusinessMail.PR_MESSAGE_FLAGS_VALUES.MSGFLAG_READ), out mail))
         {
           ReloadEmail(val.EntryID, account);
-          account.UpdateEMail(val.EntryID, val.Box, val.Flags.HasFlag(xs.PR_MESSAGE_FLAGS_VALUES.MSGFLAG_READ), out mail);
+          account.UpdateEMail(val.EntryID, val.Box, val.Flags.HasFlag(BusinessMail.PR_MESSAGE_FLAGS_VALUES.MSGFLAG_READ), out mail);
         }
         if (mail != null)
           EMailsToSave.Add(mail);
@@ -1183,7 +1183,7 @@ namespace BelvoNor
         string oldId;
         // A model entry tracked under the previously recorded original id is stale once the item
         // is synced, so it is removed.
-        if (OomPropertyHelper.TryGetValue(pa, xs.MetadataProperty.WellKnownId.OriginalEntryId.MAPIProperty, out oldId))
+        if (OomPropertyHelper.TryGetValue(pa, BusinessMail.MetadataProperty.WellKnownId.OriginalEntryId.MAPIProperty, out oldId))
           if (account.DeleteEMail(oldId))
             LogManager.Log("Deleting email that should have been tracked... wtf?");
 
@@ -1191,13 +1191,13 @@ namespace BelvoNor
         string origId = email.EntryID;
         // The long-term entry id is preferred when the property is present. Otherwise the current
         // EntryID is recorded as the original.
-        if (OomPropertyHelper.TryGetValue(pa, xs.MAPIProperties.PR_LONG_TERM_ENTRYID_FROM_TABLE, out binOrigId))
+        if (OomPropertyHelper.TryGetValue(pa, BusinessMail.MAPIProperties.PR_LONG_TERM_ENTRYID_FROM_TABLE, out binOrigId))
           origId = pa.BinaryToString(binOrigId);
 
         // Write original ID
         try
         {
-          OomPropertyHelper.SetValue(pa, xs.MetadataProperty.WellKnownId.OriginalEntryId.MAPIProperty, origId);
+          OomPropertyHelper.SetValue(pa, BusinessMail.MetadataProperty.WellKnownId.OriginalEntryId.MAPIProperty, origId);
           email.Save();
         }
         catch (Exception ex)

@@ -1,9 +1,7 @@
 using System.Xml.Serialization;
 
-using Outlook2003 = NetOffice.OutlookApi.Enums;
 using Outlook = NetOffice.OutlookApi;
 using Office = NetOffice.OfficeApi;
-using SInterop = System.Runtime.InteropServices;
 using BelvoNor.Controls;
 using BelvoNor.Controls.Ribbon;
 using BelvoNor.Decorators;

@@ -1,5 +1,3 @@
-using NmOutlook2003 = NetOffice.OutlookApi.Enums;
-
 namespace BelvoNor.Oom
 {
     /// <summary>

@@ -7,9 +7,9 @@ using Bratatra.Core.Helpers;
 using BelvoNor.Helpers.WPF;
 using BelvoNor.Helpers;
 using BelvoNor.Test;
-using OFileInfo = Microsoft.Win32.OpenFileDialog;
-using CFileInfo = System.IO.FileInfo;
-using CDirectoryInfo = System.IO.DirectoryInfo;
+using OpenFileDialog = Microsoft.Win32.OpenFileDialog;
+using FileInfo = System.IO.FileInfo;
+using DirectoryInfo = System.IO.DirectoryInfo;
 
 namespace BelvoNor.Controls.Ribbon
 {
@@ -60,7 +60,7 @@ namespace BelvoNor.Controls.Ribbon
 
 		private void ExecuteBrowseScriptCommand(object parameter)
 		{
-			OFileInfo ofd = new OFileInfo();
+			OpenFileDialog ofd = new OpenFileDialog();
 			ofd.Title = "Select the script file";
 			ofd.Filter = "XAML Files (.xaml)|*.xaml";
 			// ShowDialog returns bool?, so cancel and null both leave ScriptFile unchanged.
@@ -107,7 +107,7 @@ namespace BelvoNor.Controls.Ribbon
 			}
 			
 			// load the test contexts
-			var alltests = XamlHelper.Load<AutomatedTests>(new CFileInfo(this.ScriptFile));
+			var alltests = XamlHelper.Load<AutomatedTests>(new FileInfo(this.ScriptFile));
 			// A null result from Load is reported and nothing runs.
 			if (alltests == null)
 			{
@@ -116,7 +116,7 @@ namespace BelvoNor.Controls.Ribbon
 			}
 
 			// create a test infrastructure
-			CDirectoryInfo outdir = new CDirectoryInfo(OutputDirectory);
+			DirectoryInfo outdir = new DirectoryInfo(OutputDirectory);
 			// The output directory is not created here; it must already exist.
 			if (!outdir.Exists)
 			{
