@@ -62,8 +62,8 @@ namespace BelvoNor.Oom
 
         public string DisplayName
         {
-            // Per QA-21, use the display name pertinant to the mail account as seen
-            // by the client software.
+            // Use the display name pertinent to the mail account as seen by the
+            // client software.
             get { return Account.CurrentUser.Name; }
         }
 
