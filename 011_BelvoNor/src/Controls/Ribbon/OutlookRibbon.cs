@@ -353,7 +353,7 @@ namespace BelvoNor.Controls.Ribbon {
 				NetOffice.OutlookApi.Enums.OlObjectClass cntx;
 				// Ribbon ids are classified by the window type of the context. A context of any
 				// other class gives Unknown.
-				if (OomObjectHelper.GetObjectClass((object)pRibbonControl.Context, out cntx)) {
+				if (OomObjectHelper.GetObjectClass(pRibbonControl.Context, out cntx)) {
 					if (cntx == NetOffice.OutlookApi.Enums.OlObjectClass.olExplorer)
 						return OutlookCommandCntx.ExplorerRibbon;
 					else if (cntx == NetOffice.OutlookApi.Enums.OlObjectClass.olInspector)
