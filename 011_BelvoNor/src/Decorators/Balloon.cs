@@ -392,8 +392,7 @@ namespace BelvoNor.Decorators
             double width = Math.Max(0, constraint.Width - (margin.Left + margin.Right));
             double height = Math.Max(0, constraint.Height - (margin.Top + margin.Bottom));
             Child.Measure(new Size(width, height));
-            Size childDesiredSize = Child.DesiredSize;
-            width = childDesiredSize.Width + (margin.Left + margin.Right);
+            width = Child.DesiredSize.Width + (margin.Left + margin.Right);
             height = Child.DesiredSize.Height + (margin.Top + margin.Bottom);
             return new Size(width, height);
         }

@@ -51,8 +51,7 @@ namespace BelvoNor.Oom
                 // folders.
                 Globals.DelayAddinThreadPost(() =>
                 {
-                    var hashAcc = GetOomAccount().StackEvaluationChecksum;
-                    this.LoadEmails(hashAcc);
+                    this.LoadEmails(GetOomAccount().StackEvaluationChecksum);
                 }, 200);
             }
         }

@@ -159,13 +159,11 @@ namespace BelvoNor.Oom
             args.GetFiltersString(OomQueryLanguage.DASL);
             try
             {
-                Search search = Application.AdvancedSearch(
+                return Application.AdvancedSearch(
                     args.GetScopeString(),
                     args.GetFiltersString(OomQueryLanguage.DASL),
                     args.SearchSubFolders,
                     args.SearchId);
-
-                return search;
             }
             catch (Exception ex)
             {

@@ -80,8 +80,7 @@ namespace BelvoNor.Oom
 		public NO.Folder GetSelectedFolder()
 		{
 			if (Explorer.CurrentFolder == null) return null;
-			NO.Folder folder = new NO.Folder(Explorer.CurrentFolder);
-			return folder;
+			return new NO.Folder(Explorer.CurrentFolder);
 		}
 
 		public static bool NavigateToStack(ZoominExplorer ziexplorer, ZoominAccount ziaccount, ZoominBox box, ZoominStack stack)

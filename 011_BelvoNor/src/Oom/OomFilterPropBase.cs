@@ -30,8 +30,7 @@ namespace BelvoNor.Oom
         }
         public string GetConditionString()
         {
-            string strCondition = GetFilterCondition();
-            return strCondition;
+            return GetFilterCondition();
         }
         public string GetValueString()
         {
@@ -68,8 +67,7 @@ namespace BelvoNor.Oom
             string strCondition = GetConditionString();
             string strValue = GetValueString();
 
-            string strFilter = string.Format("{0} {1} {2}", strProperty, strCondition, strValue);
-            return strFilter;
+            return string.Format("{0} {1} {2}", strProperty, strCondition, strValue);
         }
     }
 }

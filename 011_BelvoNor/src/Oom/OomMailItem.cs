@@ -209,8 +209,7 @@ namespace BelvoNor.Oom
         if (bigrams == null)
           return new List<string>();
 
-        List<string> list = bigrams.Select(bigram => bigram.Entry).Take(maxCount).ToList();
-        return list;
+        return bigrams.Select(bigram => bigram.Entry).Take(maxCount).ToList();
       }
       catch(Exception exc)
       {
@@ -447,9 +446,7 @@ namespace BelvoNor.Oom
         if (email == null)
           return null;
 
-        var res = ReadZoominMail(email);
-
-        return res;
+        return ReadZoominMail(email);
       }
     }
 
@@ -583,9 +580,7 @@ namespace BelvoNor.Oom
           }
 
           // Make it a VallenexMailEx
-          var returnValue = LoadVallenexMailEx(item);
-
-          return returnValue;
+          return LoadVallenexMailEx(item);
         }
       }
     }
@@ -641,7 +636,7 @@ namespace BelvoNor.Oom
           return null;
         }
 
-        var result2 = new VallenexMailEx()
+        return new VallenexMailEx()
         {
           Account = account,
           EMail = vallenexEmail,
@@ -649,8 +644,6 @@ namespace BelvoNor.Oom
           From = from,
           Summary = result
         };
-
-        return result2;
       }
     }
 

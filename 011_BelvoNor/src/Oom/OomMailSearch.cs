@@ -422,8 +422,7 @@ namespace BelvoNor.Oom
         {
             // Use a different approach, based on 'IS NULL'
             string prop = GetPropertyString();
-            string MAPIFILTER = string.Format("{0} IS NULL", prop);
-            return MAPIFILTER;
+            return string.Format("{0} IS NULL", prop);
         }
     }
     /// <summary>

@@ -210,9 +210,7 @@ namespace BelvoNor.Oom
             // The full table is kept for later disposal since the restricted table is derived from
             // it.
             AddDisposableObject(table);
-            var rtable = OomMailTableHelper.GetRestrictedTable(table, cutoffDate);
-
-            return rtable;
+            return OomMailTableHelper.GetRestrictedTable(table, cutoffDate);
         }
 
         #endregion

@@ -84,15 +84,13 @@ namespace BelvoNor.Oom
             }
 
             // The style is always set to accordion because it is not read from the item.
-            var retStack = new ZoominStack(guid, stackFilter) {
+            return new ZoominStack(guid, stackFilter) {
                 EntryID = mail.EntryID,
                 FromText = fromText,
                 AboutText = aboutText,
                 Style = StackStyle.Accordion,
                 Visibility = visibility
             };
-
-            return retStack;
         }
 
         /// <summary>

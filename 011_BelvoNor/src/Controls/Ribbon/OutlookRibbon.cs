@@ -147,8 +147,7 @@ namespace BelvoNor.Controls.Ribbon {
 				SupportsLargeSize = false,
 				CommandNameSuffix = ContextMenuSuffix
 			};
-			var toReturn = tabCommands.GenerateXml(Commands);
-			return toReturn;
+			return tabCommands.GenerateXml(Commands);
 		}
 
 		private string GenerateContextMenuMultiXml() {
@@ -157,8 +156,7 @@ namespace BelvoNor.Controls.Ribbon {
 				SupportsLargeSize = false,
 				CommandNameSuffix = ContextMenuMultiSuffix
 			};
-			var toReturn = tabCommands.GenerateXml(Commands);
-			return toReturn;
+			return tabCommands.GenerateXml(Commands);
 		}
 
 		private class RibbonXmlGenerator {

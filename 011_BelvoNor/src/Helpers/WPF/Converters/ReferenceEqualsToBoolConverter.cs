@@ -13,9 +13,7 @@ namespace BelvoNor.Helpers.WPF.Converters
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            object val = value;
-            object para = parameter;
-            return object.ReferenceEquals(val, para);
+            return object.ReferenceEquals(value, parameter);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
