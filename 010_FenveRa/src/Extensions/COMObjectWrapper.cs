@@ -50,9 +50,6 @@ namespace FenveRa.Extensions
 		{
 			if (this.comObject != null)
 			{
-				if (this.selfReleasing)
-				{
-				}
 				this.comObject = null;
 			}
 		}
