@@ -144,9 +144,9 @@ namespace Tests
 				.GetResourceSet(CultureInfo.InvariantCulture, true, false).Cast<DictionaryEntry>().Select(e => (string)e.Key).ToList();
 			Assert.Contains("resources/resourcedictionary.baml", keys);
 			var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-			while (!Directory.Exists(Path.Combine(dir.FullName, "011_BelvoNor")))
+			while (!Directory.Exists(Path.Combine(dir.FullName, "BelvoNor")))
 				dir = dir.Parent;
-			var assets = File.ReadAllText(Path.Combine(dir.FullName, "011_BelvoNor", "src", "Resources", "Assets.cs"));
+			var assets = File.ReadAllText(Path.Combine(dir.FullName, "BelvoNor", "src", "Resources", "Assets.cs"));
 			var paths = Regex.Matches(assets, "\"/(Resources/Assets/[^\"]+)\"").Cast<Match>().Select(m => m.Groups[1].Value.ToLowerInvariant()).ToList();
 			Assert.Equal(22, paths.Count);
 			Assert.All(paths, p => Assert.Contains(p, keys));
@@ -154,7 +154,7 @@ namespace Tests
 			// The brushes looked up by key are in the compiled dictionary.
 			var stream = (Stream)new ResourceManager("BelvoNor.g", typeof(ThisAddIn).Assembly).GetObject("resources/resourcedictionary.baml");
 			var baml = new StreamReader(stream, System.Text.Encoding.UTF8).ReadToEnd();
-			var src = Path.Combine(dir.FullName, "011_BelvoNor", "src");
+			var src = Path.Combine(dir.FullName, "BelvoNor", "src");
 			var brushes = Regex.Matches(File.ReadAllText(Path.Combine(src, "Resources", "ZoominBrushes.cs")) + File.ReadAllText(Path.Combine(src, "Controls", "ZoominNotificationControl.xaml.cs")),
 				"(?:LoadResourceBrush|FindResource)\\(\"(\\w+)\"\\)").Cast<Match>().Select(m => m.Groups[1].Value).Distinct().ToList();
 			Assert.Equal(19, brushes.Count);
