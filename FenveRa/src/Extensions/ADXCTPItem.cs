@@ -165,9 +165,9 @@ namespace FenveRa.Extensions {
               if ((int)msg == SubclassMessages.resOk) {
                 return;
               }
-
-              Intf.Visible = value;
             }
+
+            Intf.Visible = value;
           } else {
             // Runs when Intf is null or the state already matches, so a null Intf throws here and
             // the exception is swallowed.
