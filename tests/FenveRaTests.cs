@@ -151,5 +151,34 @@ namespace Tests
             Assert.Equal(OBDELIXOlExplorerLayout.DockTop, FenveRaManager.ConvertObdelixDockPositionToOBDELIXOlExplorerLayout(ObdelixDockPosition.dockTop));
             Assert.Throws<Exception>(() => FenveRaManager.ConvertOBDELIXOlExplorerLayoutToObdelixDockPosition(OBDELIXOlExplorerLayout.ReadingPane));
         }
+
+        class HostWatch : HostHandleWatchObject
+        {
+            public Action Run;
+            public int Runs;
+
+            public HostWatch(int host) { hostHandle = (IntPtr)host; }
+
+            protected override void DoExecute(int Message) { Runs++; if (Run != null) Run(); }
+        }
+
+        [Fact]
+        public void AWatchObjectDeletedDuringATickGoesAfterItAndTheOthersStillRun()
+        {
+            var engine = new WatchEngine(IntPtr.Zero);
+            var first = new HostWatch(1);
+            var second = new HostWatch(2);
+            // The explorer closes on another thread while the first object runs.
+            var closing = new System.Threading.Thread(() => engine.DeleteByHostHandle((IntPtr)1));
+            first.Run = () => { closing.Start(); closing.Join(500); };
+            engine.Add(first);
+            engine.Add(second);
+
+            typeof(WatchEngine).GetMethod("Execute", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(engine, new object[] { null });
+            closing.Join();
+
+            Assert.Equal(1, second.Runs);
+            Assert.Equal(1, engine.Count);
+        }
     }
 }

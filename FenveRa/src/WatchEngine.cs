@@ -110,18 +110,18 @@ namespace FenveRa
                             return;
                         }
 
-                        // Runs without the list lock, so Add or DeleteByHostHandle can change the
-                        // list during the pass.
-                        for (int i = 0; 0 <= i && i < watchObjects.Count; i++)
-                        {
-                            if (!((WatchObject)watchObjects[i]).Pause)
-                            {
-                                ((WatchObject)watchObjects[i]).Execute();
-                            }
-                        }
-
+                        // Runs under the list lock, so Add or DeleteByHostHandle waits for the
+                        // pass to end.
                         lock (watchObjects)
                         {
+                            for (int i = 0; 0 <= i && i < watchObjects.Count; i++)
+                            {
+                                if (!((WatchObject)watchObjects[i]).Pause)
+                                {
+                                    ((WatchObject)watchObjects[i]).Execute();
+                                }
+                            }
+
                             // Removal keeps i in place so the next item, shifted down, is checked
                             // too.
                             for (int i = 0; 0 <= i && i < watchObjects.Count; )
