@@ -81,8 +81,7 @@ namespace BelvoNor.Oom
                     if (_searchFolder != null)
                     {
                         InitializeSearchFolderProperties(_searchFolder);
-                        // The move hook cancels any move and drops the cache so the next read
-                        // recreates the folder.
+                        // The move hook cancels any move, so the folder stays where it is.
                         _searchFolder.Folder.BeforeFolderMoveEvent += OnSearchFolderMoved;
                     }
                     else
@@ -111,12 +110,8 @@ namespace BelvoNor.Oom
 
         private void OnSearchFolderMoved(MAPIFolder moveTo, ref bool cancel)
         {
-            // The move is always canceled, and the handler detaches itself to avoid holding the
-            // dead folder.
+            // The move is always canceled, so the folder and the cached reference stay valid.
             cancel = true;
-            _searchFolder.Folder.BeforeFolderMoveEvent -= OnSearchFolderMoved;
-            _searchFolder = null;
-            // The search folder will be recreated as needed by the above lazy getter
         }
         
         private void CreateSearch(OomSearchArgs args)
