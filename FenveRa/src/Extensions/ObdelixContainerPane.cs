@@ -1961,10 +1961,8 @@ namespace FenveRa.Extensions
                 }
                 if (tmpParam.DataObject != IntPtr.Zero)
                     Marshal.Release(tmpParam.DataObject);
-                // This releases the runtime callable wrapper that was pulled out by reflection, so
-                // the COM data object is not held until finalisation.
-                if (dataObject != null)
-                    Marshal.ReleaseComObject(dataObject);
+                // The data object pulled out by reflection stays with WinForms, which reuses it for
+                // the later drag-over and drop events of the same drag.
 
             }
         }
