@@ -529,10 +529,10 @@ namespace FenveRa.Extensions
                                 case OBDELIXHostType.Outlook:
                                     break;
                             }
-                            if (mainLoopIntercept != null)
-                                mainLoopIntercept.RegisterMessageHandler(IntParam);
 
                         }
+                        if (mainLoopIntercept != null)
+                            mainLoopIntercept.RegisterMessageHandler(IntParam);
                     }
                     break;
                 case OBDELIXAdvCommand.UnregisterMainLoopHandler:
