@@ -17,6 +17,7 @@ namespace FenveRa.Extensions
 
         private IntPtr dc = IntPtr.Zero;
         private IntPtr bitmap = IntPtr.Zero;
+        private IntPtr oldBitmap = IntPtr.Zero;
         internal IntPtr DC
         {
             get
@@ -33,8 +34,8 @@ namespace FenveRa.Extensions
             if (dc != IntPtr.Zero)
             {
 
-                // Deselects the bitmap from the DC before it is deleted.
-                WindowsAPI.SelectObject(dc, IntPtr.Zero);
+                // Selects the DC's original bitmap back, so the buffer bitmap can be deleted.
+                WindowsAPI.SelectObject(dc, oldBitmap);
 
                 if (bitmap != IntPtr.Zero)
                 {
@@ -74,7 +75,7 @@ namespace FenveRa.Extensions
                 this.dc = WindowsAPI.CreateCompatibleDC(SourceDC);
                 this.bitmap = WindowsAPI.CreateCompatibleBitmap(SourceDC, width, height);
                 WindowsAPI.ReleaseDC(Handle, SourceDC);
-                WindowsAPI.SelectObject(this.dc, this.bitmap);
+                this.oldBitmap = WindowsAPI.SelectObject(this.dc, this.bitmap);
 
 
             }
