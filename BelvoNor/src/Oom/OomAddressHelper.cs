@@ -190,16 +190,16 @@ namespace BelvoNor.Oom
             return addresses;
         }
 
-        /// <summary>
-        /// The first read takes no lock, so a concurrent add can race with it.
-        /// </summary>
         public static List<SmtpAddress> GetSmtpAddress(AddressEntry address)
         {
             var entryid = address.ID;
             List<SmtpAddress> addresses;
-            if (FullyLoadedEntryIDToAddressCache.TryGetValue(entryid, out addresses))
+            lock (FullyLoadedEntryIDToAddressCache)
             {
-                return addresses;
+                if (FullyLoadedEntryIDToAddressCache.TryGetValue(entryid, out addresses))
+                {
+                    return addresses;
+                }
             }
 
             addresses = LoadSmtpAddress(address);
@@ -244,9 +244,12 @@ namespace BelvoNor.Oom
                 }
 
                 List<SmtpAddress> addresses;
-                if (EntryIDToAddressCache.TryGetValue(entryid, out addresses))
+                lock (EntryIDToAddressCache)
                 {
-                    return addresses;
+                    if (EntryIDToAddressCache.TryGetValue(entryid, out addresses))
+                    {
+                        return addresses;
+                    }
                 }
 
                 // Failed lookups cache null, so the same entry ID is not looked up again.
