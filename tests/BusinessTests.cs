@@ -129,6 +129,8 @@ namespace Tests
 			Assert.Equal(MessageStatusType.Priority, message.PreviousStatus);
 			message.With(MetadataProperty.WellKnownId.FlagStatus, 2);
 			Assert.Equal(MessageStatusType.Think, message.Status);
+			message.Status = MessageStatusType.Done;
+			Assert.Equal(MessageStatusType.Done, message.Status);
 		}
 
 		[Fact]

@@ -280,8 +280,8 @@ namespace Vallenex.Business.Mail
 				// Messages with neither property are treated as Priority.
 				return MessageStatusType.Priority;
 			}
-			// The setter writes only the Status property, never FlagStatus, so if a flag status
-			// exists the getter keeps returning the flag-derived value.
+			// The setter writes the Status property, and the flag status too where one exists,
+			// since the getter reads that first.
 			set
 			{
 				// Do nothing when the status doesn't change
@@ -298,6 +298,12 @@ namespace Vallenex.Business.Mail
 				MetadataProperty metaData = new MetadataPropertyInt(MetadataProperty.WellKnownId.Status, intValue);
 
 				SetMetadataProperty(metaData);
+
+				if (null != GetMetadataProperty(MetadataProperty.WellKnownId.FlagStatus))
+				{
+					int flagValue = value == MessageStatusType.Done ? FlagStatusComplete : value == MessageStatusType.Think ? FlagStatusFlagged : 0;
+					SetMetadataProperty(new MetadataPropertyInt(MetadataProperty.WellKnownId.FlagStatus, flagValue));
+				}
 			}
 		}
 
